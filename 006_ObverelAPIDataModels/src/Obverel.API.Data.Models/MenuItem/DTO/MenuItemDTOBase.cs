@@ -1,0 +1,16 @@
+#region UsingDirectives
+
+using Obverel.API.Data.Models.Helpers.StaticClasses;
+using Obverel.API.Data.Models.Infrastructure.DTO.Base;
+using Obverel.API.Data.Models.Infrastructure.Interfaces;
+using System.Runtime.Serialization;
+
+#endregion
+
+namespace Obverel.DataModels.DTOs
+{
+    [DataContract(Namespace = "")]
+    public class MenuItemDTOBase : DTOBase
+    {
+    }
+}

@@ -1,0 +1,22 @@
+#region UsingDirectives
+
+using Obverel.API.Data.Models.Infrastructure.Attributes;
+using Obverel.API.Data.Models.Infrastructure.Validation.Validators;
+using Obverel.API.Data.Models.Infrastructure.Validation.Validators.ForExtensions.ValidatableTypeExtensions;
+using System.Runtime.Serialization;
+
+#endregion
+
+namespace Obverel.DataModels.DTOs
+{
+    [DataContract(Namespace = "")]
+    public class DeleteNoteDTO : NoteDTOBase
+    {
+        #region Properties
+
+        [DataMember]
+        public int NoteID { get; set; }
+
+        #endregion        
+    }
+}

@@ -1,0 +1,15 @@
+#region UsingDirectives
+
+using Obverel.API.Data.Models.Infrastructure.DTO.Base;
+using Obverel.API.Data.Models.Infrastructure.Interfaces;
+using System.Runtime.Serialization;
+
+#endregion
+
+namespace Obverel.DataModels.DTOs
+{
+    [DataContract(Namespace = "")]
+    public class PriorityDTOBase : DTOBase
+    {
+    }
+}

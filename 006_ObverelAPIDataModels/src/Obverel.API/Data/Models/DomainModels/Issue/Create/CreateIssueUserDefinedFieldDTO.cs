@@ -1,0 +1,9 @@
+using System.Runtime.Serialization;
+
+namespace Obverel.DataModels.DTOs
+{
+    [DataContract(Namespace = "")]
+    public class CreateIssueUserDefinedFieldDTO: IssueUserDefinedFieldDTOBase
+    {
+    }
+}

@@ -1,0 +1,8 @@
+using System.Runtime.Serialization;
+
+namespace Obverel.DataModels.DTOs
+{
+    [DataContract(Namespace = "")]
+	public class UserTypeDTOBase : DTOBase
+    {}
+}

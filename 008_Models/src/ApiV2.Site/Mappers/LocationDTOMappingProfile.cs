@@ -1,0 +1,89 @@
+using System.Collections.Generic;
+using System.Linq;
+using AutoMapper;
+using Obverel.ApiV2.Site.Mappers.Helpers;
+using Obverel.ApiV2.Site.Models.DTO.Locations;
+using Obverel.ApiV2.Site.Models.DTO.Locations.Udfs;
+using Obverel.ApiV2.Site.Models.DTO.UserDefinedFields.Values;
+using Obverel.Domain.Models.Filters;
+using Obverel.Domain.Models.Filters.FieldFilters;
+using Obverel.Domain.Models.Location;
+using Obverel.Domain.Models.UserDefinedFields;
+using LocationModels = Obverel.Domain.Models.Location;
+
+namespace Obverel.ApiV2.Site.Mappers
+{
+    public partial class LocationDTOMappingProfile : Profile
+    {
+        public LocationDTOMappingProfile()
+        {
+            CreateMap<CreateLocationDTO, CreateLocation>()
+                //custom mapper properties:
+                .ForMember(o => o.PhoneOne, opt => opt.MapFrom(s=>s.PhoneOne))
+                .ForMember(o => o.PhoneTwo, opt => opt.MapFrom(s => s.PhoneTwo))
+                .ForMember(o => o.RegionIid, opt => opt.MapFrom(s => s.RegionIid))
+                .ForMember(o => o.OrganizationIid, opt => opt.MapFrom(s => s.OrganizationIid));
+
+
+            CreateMap<ViewLocation, LocationDTO>()
+                //custom mapper properties:
+                .ForMember(o => o.CreatedByUserNumber, opt => opt.MapFrom(s => s.CreatedByUserNumber))
+                .ForMember(o => o.ModifiedByUserNumber, opt => opt.MapFrom(s => s.ModifiedByUserNumber))
+                .ForMember(o => o.AddressLineOne, opt => opt.MapFrom(s => s.Address1))
+                .ForMember(o => o.AddressLineTwo, opt => opt.MapFrom(s => s.Address2))
+                .ForMember(o => o.PostalCode, opt => opt.MapFrom(s => s.Zip))
+                .ForMember(o => o.PhoneOne, opt => opt.MapFrom(s => s.Phone))
+                .ForMember(o => o.PhoneTwo, opt => opt.MapFrom(s => s.Phone2))
+                .ForMember(o => o.ModifiedDate, opt => opt.MapFrom(s => s.ModifiedDate))
+                .ForMember(o => o.RegionIid, opt => opt.MapFrom(s => s.RegionId))
+                .ForMember(o => o.OrganizationIid, opt => opt.MapFrom(s => s.OrganizationId))
+                .ForMember(o => o.UserDefinedFieldValues, opt => opt.MapFrom(s => MapUdfsFromViewLocation(s)));
+
+            CreateMap<UpdateLocation, UpdateLocationDTO>()
+                //custom mapper properties:
+                .ForMember(o => o.AddressLineOne, opt => opt.MapFrom(s => s.Address1))
+                .ForMember(o => o.AddressLineTwo, opt => opt.MapFrom(s => s.Address2))
+                .ForMember(o => o.PostalCode, opt => opt.MapFrom(s => s.Zip))
+                .ForMember(o => o.PhoneOne, opt => opt.MapFrom(s => s.Phone))
+                .ForMember(o => o.PhoneTwo, opt => opt.MapFrom(s => s.Phone2))
+                .ForMember(o => o.RegionIid, opt => opt.MapFrom(s => s.RegionId))
+                .ForMember(o => o.OrganizationIid, opt => opt.MapFrom(s => s.OrganizationId))
+                .ReverseMap();
+
+            CreateMap<UpdateLocationDTO, UpdateLocation> ()
+                .ForMember(o => o.Address1, opt => opt.MapFrom(s => s.AddressLineOne))
+                .ForMember(o => o.Address2, opt => opt.MapFrom(s => s.AddressLineTwo))
+                .ForMember(o => o.Zip, opt => opt.MapFrom(s => s.PostalCode))
+                .ForMember(o => o.Phone, opt => opt.MapFrom(s => s.PhoneOne))
+                .ForMember(o => o.Phone2, opt => opt.MapFrom(s => s.PhoneTwo))
+                .ForMember(o => o.RegionId, opt => opt.MapFrom(s => s.RegionIid))
+                .ForMember(o => o.OrganizationId, opt => opt.MapFrom(s => s.OrganizationIid));
+
+            CreateMap<LocationUdfFilterDTO, IEnumerable<ILocationUdfFilter>>()
+                .ConvertUsing((src, foo, context) => LocationHelper.MapUdfFilters(src, context.Mapper));
+
+            CreateMap<IEnumerable<UserDefinedFieldValue>, ReadonlyLocationUdfValuesDTO>()
+                .ForMember(opt => opt.TextUdfValues, opt => opt.MapFrom(s => s.OfType<TextUserDefinedFieldValue>()));
+
+            CreateMap<LocationPageAndSortDTO, Sort<LocationModels.LocationSortOptions>>(MemberList.Destination)
+                .ForMember(opt => opt.SortOn, opt => opt.MapFrom(src => src.SortField))
+                .ForMember(opt => opt.Direction, opt => opt.MapFrom(src => src.SortDirection));
+
+            CreateMap<LocationPageAndSortDTO, FilterBase<LocationModels.LocationSortOptions>>(MemberList.Destination)
+                .ForMember(opt => opt.Sort, opt => opt.MapFrom(src => src))
+                .ForMember(opt => opt.Page, opt => opt.MapFrom(src => src.PageNumber))
+                .ForMember(opt => opt.PageLength, opt => opt.MapFrom(src => src.PageSize))
+                .ForMember(opt => opt.Sorts, opt => opt.Ignore())
+                .ForMember(opt => opt.IncludeTotalCount, opt => opt.Ignore());
+            CreateMap<LocationPageAndSortDTO, LocationFilter>(MemberList.Destination)
+                .ForMember(o => o.LocationIId, opt => opt.Ignore())
+                .ForMember(o => o.Address1Field, opt => opt.Ignore())
+                .ForMember(o => o.Address2Field, opt => opt.Ignore())
+                .ForMember(o => o.NameField, opt => opt.Ignore())
+                .ForMember(o => o.ZipField, opt => opt.Ignore())
+                .ForMember(o => o.LastModifiedByUser, opt => opt.Ignore());
+
+        }
+    }
+
+}

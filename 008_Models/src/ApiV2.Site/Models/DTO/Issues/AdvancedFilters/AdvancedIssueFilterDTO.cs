@@ -1,0 +1,6 @@
+using Swashbuckle.AspNetCore.Annotations;
+
+namespace Obverel.ApiV2.Site.Models.DTO.Issues;
+
+[SwaggerSchema("__AdvancedFilter")]
+public class AdvancedIssueFilterDTO : IssuePageAndSortDTO { }

@@ -1,0 +1,31 @@
+using Obverel.ApiV2.Site.Models.DTO.UserDefinedFields.Values;
+using Swashbuckle.AspNetCore.Annotations;
+
+namespace Obverel.ApiV2.Site.Models.DTO.Organizations.Udfs
+{
+    [SwaggerSchema("__Udf_Value", Required = [nameof(TextFields), nameof(DateFields), nameof(ListFields)])]
+    public class ReadonlyOrganizationUdfValuesDTO : OrganizationUdfValues
+    {
+    }
+
+
+    [SwaggerSchema("__Udf_Value")]
+    public class WritableOrganizationUdfValuesDTO : OrganizationUdfValues
+    {
+    }
+
+
+
+
+    public abstract class OrganizationUdfValues
+    {
+        [SwaggerSchema(Nullable = false)]
+        public IEnumerable<TextUdfValueDTO> TextFields { get; set; } = new List<TextUdfValueDTO>();
+
+        [SwaggerSchema(Nullable = false)]
+        public IEnumerable<DateUdfValueDTO> DateFields { get; set; } = new List<DateUdfValueDTO>();
+
+        [SwaggerSchema(Nullable = false)]
+        public IEnumerable<ListUdfValueDTO> ListFields { get; set; } = new List<ListUdfValueDTO>();
+    }
+}

@@ -1,0 +1,15 @@
+namespace Obverel.ApiV2.Site.Models.DTO.ConfigurationItems
+{
+    public enum ConfigurationItemSortOptionsDTO
+    {
+        Iid,
+        Id,
+        Name,
+        Type,
+        Description,
+        IsActive,
+        ModifiedByUserId,
+        ModifiedByUserIid,
+        ModifiedDate,
+    }
+}

@@ -1,0 +1,57 @@
+using System;
+using Obverel.ApiV2.Site.Models.DTO.FieldFilters;
+using Obverel.ApiV2.Site.Models.Interfaces;
+using Swashbuckle.AspNetCore.Annotations;
+
+namespace Obverel.ApiV2.Site.Models.DTO.Departments;
+
+[SwaggerSchema(Description = "__Filter")]
+public class DepartmentFilterDTO : DepartmentPageAndSortDTO, IModifiedAuditFilter, ICreatedAuditFilter {
+    /// <summary>
+    /// Gets or sets the 'int' property to filter on.
+    /// </summary>
+    /// <value>The 'int' property to filter on.</value>
+    public IntCriteriaDTO Iid { get; set; }
+
+    /// <summary>
+    /// Gets or sets the 'string' property to filter on.
+    /// </summary>
+    /// <value>The 'string' property to filter on.</value>
+    public StringCriteriaDTO Name { get; set; }
+
+    /// <summary>
+    /// Gets or sets the 'bool' property to filter on.
+    /// </summary>
+    /// <value>The 'bool' property to filter on.</value>
+    public BooleanCriteriaDTO IsActive { get; set; }
+
+    /// <summary>
+    /// Gets or sets the 'bool' property to filter on.
+    /// </summary>
+    /// <value>The 'bool' property to filter on.</value>
+    public BooleanCriteriaDTO IsInternal { get; set; }
+
+    /// <summary>
+    /// Gets or sets the 'int' property to filter on.
+    /// </summary>
+    /// <value>The 'int' property to filter on.</value>
+    public IntCriteriaDTO CreatedByUserIid { get; set; }
+
+    /// <summary>
+    /// Gets or sets the 'DateTime' property to filter on.
+    /// </summary>
+    /// <value>The 'DateTime' property to filter on.</value>
+    public DateTimeCriteriaDTO CreatedDate { get; set; }
+
+    /// <summary>
+    /// Gets or sets the 'int' property to filter on.
+    /// </summary>
+    /// <value>The 'int' property to filter on.</value>
+    public IntCriteriaDTO ModifiedByUserIid { get; set; }
+
+    /// <summary>
+    /// Gets or sets the 'DateTime' property to filter on.
+    /// </summary>
+    /// <value>The 'DateTime' property to filter on.</value>
+    public DateTimeCriteriaDTO ModifiedDate { get; set; }
+}

@@ -1,0 +1,11 @@
+namespace Obverel.ApiV2.Site.Models.DTO.History.IssueSubstatusHistory
+{
+    public enum IssueSubstatusHistorySortOptionsDTO
+    {
+        Id,
+        IssueIid,
+        SubstatusIid,
+        ModifiedById,
+        ModifiedDate
+    }
+}

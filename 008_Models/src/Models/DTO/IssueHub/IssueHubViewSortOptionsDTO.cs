@@ -1,0 +1,7 @@
+namespace Obverel.ApiV2.Site.Models.DTO.IssueHub
+{
+    public enum IssueHubViewSortOptionsDTO
+    {
+        Iid,
+    }
+}

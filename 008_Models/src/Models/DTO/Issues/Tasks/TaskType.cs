@@ -1,0 +1,15 @@
+using System.ComponentModel;
+using System.Text.Json.Serialization;
+using Obverel.Domain.Models;
+
+namespace Obverel.ApiV2.Site.Models.DTO.Issues.Tasks
+{
+    [JsonConverter(typeof(EnumWithDescriptionJsonParser<TaskType>))]
+    public enum TaskType
+    {
+        Complete,
+
+        [Description($"Yes/No")]
+        YesNo
+    }
+}

@@ -1,0 +1,10 @@
+namespace Obverel.ApiV2.Site.Models.DTO.Locations.Regions
+{
+    public enum RegionSortOptionsDTO
+    {
+        Iid,
+        Id,
+        Name,
+        ModifiedDate,
+    }
+}

@@ -1,0 +1,33 @@
+namespace Obverel.ApiV2.Site.Models.DTO.Projects
+{
+    public enum ProjectSortOptionsDTO
+    {
+        Iid,
+        Id,
+        Description,
+        Code,
+        Title,
+        ManagerIid,
+        OrganizationIid,
+        LocationIid,
+        IsOpen,
+        CloseDate,
+        OpenDate,
+        TargetDate,
+        IsExclusiveToProjectMembers,
+        CategoryIid,
+        RequiredByDate,
+        EstimatedHours,
+        ActualHours,
+        EstimatedBudget,
+        ActualBudget,
+        PercentCompleted,
+        SubstatusIid,
+        CreatedBy,
+        CreatedDate,
+        ModifiedBy,
+        ModifiedDate,
+        CreatedByUserIid,
+        ModifiedByUserIid
+    }
+}

@@ -1,0 +1,39 @@
+namespace Obverel.ApiV2.Site.Models.DTO.Users.Enums
+{
+    public enum UserSortOptionsDTO
+    {
+        Iid,
+        Id,
+        DisplayName,
+        FirstName,
+        LastName,
+        IsAgent,
+        IsActive,
+        CanLogin,
+        IsSysAdmin,
+        AuthenticationType,
+        PhoneNumber,
+        Email,
+        Sms,
+        PrimaryOrganizationIid,
+        DepartmentIid,
+        LocationIid,
+        TimeZone,
+        ShouldHonorDaylightSavingsTime,
+        AddressOne,
+        AddressTwo,
+        City,
+        State,
+        Zip,
+        Country,
+        LastLogin,
+        LoginAttempts,
+        AuthenticationSource,
+        AuthenticationUserId,
+        CreatedDate,
+        CreatedBy,
+        ModifiedDate,
+        HomePage,
+        IssueHubViewIid
+    }
+}

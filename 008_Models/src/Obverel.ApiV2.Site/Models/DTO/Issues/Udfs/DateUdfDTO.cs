@@ -1,0 +1,6 @@
+using System.Diagnostics.CodeAnalysis;
+
+namespace Obverel.ApiV2.Site.Models.DTO.Issues.Udfs;
+
+public class DateUdfDTO:BaseUdfDTO<DateOnly> {
+}

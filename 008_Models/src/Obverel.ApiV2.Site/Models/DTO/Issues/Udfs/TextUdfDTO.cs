@@ -1,0 +1,5 @@
+using System.Diagnostics.CodeAnalysis;
+
+namespace Obverel.ApiV2.Site.Models.DTO.Issues.Udfs;
+
+public class TextUdfDTO:BaseUdfDTO<string> { }

@@ -1,0 +1,42 @@
+using Obverel.ApiV2.Site.Models.Interfaces;
+using Swashbuckle.AspNetCore.Annotations;
+using System.ComponentModel.DataAnnotations;
+
+namespace Obverel.ApiV2.Site.Models.DTO.Tasks
+{
+    [SwaggerSchema(Description = "__Readonly_Model", Required = ["Iid", "Id", "Name", "Type", "DisplayOrder", "IsActive", "CreatedByUserIid", "CreatedDate", "ModifiedByUserIid", "ModifiedDate"])]
+    public class TaskDTO : IModifiedAudit, ICreatedAudit
+    {
+        [SwaggerSchema("__IID", Nullable = false, ReadOnly = true)]
+        public int Iid { get; set; }
+
+        [SwaggerSchema(Nullable = false)]
+        public int Id { get; set; }
+
+        [MaxLength(50)]
+        [SwaggerSchema(Nullable = false)]
+        public string Name { get; set; }
+
+        [MaxLength(50)]
+        [SwaggerSchema(Nullable = false)]
+        public string Type { get; set; }
+
+        [SwaggerSchema(Nullable = true)]
+        public double? DisplayOrder { get; set; }
+
+        [SwaggerSchema("Defaults to `true`.", Nullable = false)]
+        public bool IsActive { get; set; } = true;
+
+        [SwaggerSchema("__createdByUserIid", ReadOnly = true, Nullable = true)]
+        public int? CreatedByUserIid { get; set; }
+
+        [SwaggerSchema("__createdDate", ReadOnly = true, Nullable = false)]
+        public DateTimeOffset? CreatedDate { get; set; }
+
+        [SwaggerSchema("__modifiedByUserIid", ReadOnly = true, Nullable = true)]
+        public int? ModifiedByUserIid { get; set; }
+
+        [SwaggerSchema("__modifiedDate", ReadOnly = true, Nullable = true)]
+        public DateTimeOffset? ModifiedDate { get; set; }
+    }
+}

@@ -1,0 +1,18 @@
+using Obverel.ApiV2.Site.Models.DTO.FieldFilters;
+using Obverel.ApiV2.Site.Models.DTO.SortOptions;
+using Obverel.ApiV2.Site.Models.Interfaces;
+using Obverel.Domain.Common.SortOption;
+using Swashbuckle.AspNetCore.Annotations;
+
+namespace Obverel.ApiV2.Site.Models.DTO.ConfigurationItems
+{
+    #region PagedSortFilter
+    /// <summary>
+    /// Contains data transfer details related to paging and sorting.
+    /// </summary>
+    [SwaggerSchema(Description = "__PageAndSort")]
+    public class ConfigurationItemPageAndSortDTO : PagedFilterBaseDTO<ConfigurationItemSortOptionsDTO>
+    {
+    }
+    #endregion PagedSortFilter
+}

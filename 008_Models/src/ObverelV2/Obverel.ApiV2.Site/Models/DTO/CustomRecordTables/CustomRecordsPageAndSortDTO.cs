@@ -1,0 +1,13 @@
+using Obverel.ApiV2.Site.Models.DTO.SortOptions;
+using Swashbuckle.AspNetCore.Annotations;
+
+namespace Obverel.ApiV2.Site.Models.DTO.CustomRecordTables
+{
+    /// <summary>
+    /// Contains data transfer details related to paging and sorting.
+    /// </summary>
+    [SwaggerSchema(Description = "__PageAndSort")]
+    public class CustomRecordsPageAndSortDTO : PagedFilterBaseDTO<CustomRecordsSortOptionsDTO>
+    {
+    }
+}

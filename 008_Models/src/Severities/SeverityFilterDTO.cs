@@ -1,0 +1,29 @@
+using Obverel.ApiV2.Site.Models.DTO.FieldFilters;
+using Obverel.ApiV2.Site.Models.Interfaces;
+using Swashbuckle.AspNetCore.Annotations;
+
+namespace Obverel.ApiV2.Site.Models.DTO.Severities
+{
+
+    [SwaggerSchema(Description = "__Filter")]
+    public class SeverityFilterDTO: SeverityPageAndSortDTO, IModifiedAuditFilter, ICreatedAuditFilter
+    {
+        public IntCriteriaDTO? Iid { get; set; } = null;
+
+        public IntCriteriaDTO? Id { get; set; } = null;
+
+        public StringCriteriaDTO? Name { get; set; } = null;
+
+        public StringCriteriaDTO? Description { get; set; } = null;
+
+        public FloatCriteriaDTO? DisplayOrder { get; set; } = null;
+
+        public IntCriteriaDTO? CreatedByUserIid { get; set; } = null;
+
+        public DateTimeCriteriaDTO? CreatedDate { get; set; } = null;
+
+        public IntCriteriaDTO? ModifiedByUserIid { get; set; } = null;
+
+        public DateTimeCriteriaDTO? ModifiedDate { get; set; } = null;
+    }
+}

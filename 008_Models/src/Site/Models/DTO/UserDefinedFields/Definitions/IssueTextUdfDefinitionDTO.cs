@@ -1,0 +1,15 @@
+using Swashbuckle.AspNetCore.Annotations;
+
+namespace Obverel.ApiV2.Site.Models.DTO.UserDefinedFields.Definitions
+{
+    [SwaggerSchema(Required =
+    [
+        nameof(Iid),
+        nameof(Name),
+        nameof(IsPrivate)
+    ])]
+    public class IssueTextUdfDefinitionDTO : IssueUdfDefinitionDTO
+    {
+    }
+
+}

@@ -1,0 +1,6 @@
+namespace Obverel.ApiV2.Site.Models.DTO.UserDefinedFields.Values
+{
+    public class DateUdfValueDTO : UdfValueDTO<DateOnly>
+    {
+    }
+}

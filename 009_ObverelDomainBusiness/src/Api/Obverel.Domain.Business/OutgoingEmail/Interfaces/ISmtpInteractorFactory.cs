@@ -1,0 +1,7 @@
+namespace Obverel.Domain.Business.OutgoingEmail.Interfaces
+{
+    public interface ISmtpInteractorFactory
+    {
+        ISmtpInteractor GetSmtpInteractor(string serverType);
+    }
+}

@@ -1,0 +1,12 @@
+using System.Threading.Tasks;
+using Obverel.Domain.Business.Users.Interfaces;
+using Obverel.Domain.Models;
+using Obverel.Domain.Models.QuickNote;
+
+namespace Obverel.Domain.Business.QuickNote.Interfaces
+{
+    public interface IQuickNoteShareWithUserSearchInteractor
+    {
+        Task<PagedServiceLayerResponse<QuickNoteShareWithUser>> GetPaged(QuickNoteShareWithUserFilter filter, IUserIds user);
+    }
+}

@@ -1,0 +1,13 @@
+using System.Threading.Tasks;
+using Obverel.Domain.Business.Users.Interfaces;
+using Obverel.Domain.Models;
+using Obverel.Domain.Models.QuickNote;
+
+namespace Obverel.Domain.Business.QuickNote.Interfaces
+{
+    public interface ISearchQuickNoteInteractor
+    {
+        Task<PagedServiceLayerResponse<QuickNoteExisting>> Search(QuickNoteFilter filter,
+            IUserIds initiatingUser);
+    }
+}

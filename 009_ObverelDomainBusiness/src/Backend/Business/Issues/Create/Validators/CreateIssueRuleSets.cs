@@ -1,0 +1,10 @@
+namespace Obverel.Domain.Business.Issues.Create.Validators
+{
+    public enum CreateIssueRuleSets
+    {
+        AlwaysRequiredFields,
+        Existence,
+        UDF,
+        SiteAndUserPermissions
+    }
+}

@@ -1,0 +1,12 @@
+namespace Obverel.Domain.Business.Issues.History.Models
+{
+    public enum OperationType
+    {
+        IssueClose,
+        IssueCreate,
+        IssueEdit,
+        IssueAssign,
+        TaskAdd,
+        ApplySubstatusRule
+    }
+}

@@ -1,0 +1,7 @@
+namespace Obverel.Domain.Business.LegacyValidation.Interfaces
+{
+    public interface IRuleEvaluator
+    {
+        IRuleEvaluatorResult EvaluateRule();
+    }
+}

@@ -1,0 +1,83 @@
+using System;
+using System.Threading.Tasks;
+using Obverel.Domain.Business.Authentication.Interfaces;
+using Obverel.Domain.Business.Authentication.Models;
+using Obverel.Domain.Business.Licensing.Interfaces;
+using Obverel.Domain.Business.Users.Interfaces;
+using Obverel.Domain.Business.Web.Interfaces;
+using Obverel.Domain.Business.Web.Models;
+using Obverel.Domain.Common.Globals;
+using Obverel.Domain.Common.Interactors;
+using Obverel.Domain.Models.User;
+
+namespace Obverel.Domain.Business.Authentication.UserSessions.Orchestrators;
+
+public class UserSessionsCreateMfaOrchestrator : IUserSessionsCreateMfaOrchestrator
+{
+    private readonly IUserInteractor _userInteractor;
+    private readonly IApplicationParameterInteractor _parameterInteractor;
+    private readonly IDateInteractor _dateInteractor;
+    private readonly ICookieInteractor _cookieInteractor;
+    private readonly ISessionSigningKeyGetInteractor _sessionSigningKeyGetInteractor;
+    private readonly IJwtInteractor _jwtInteractor;
+
+    public UserSessionsCreateMfaOrchestrator(
+        IUserInteractor userInteractor,
+        IApplicationParameterInteractor parameterInteractor,
+        IDateInteractor dateInteractor,
+        ICookieInteractor cookieInteractor,
+        ISessionSigningKeyGetInteractor sessionSigningKeyGetInteractor,
+        IJwtInteractor jwtInteractor)
+    {
+        _userInteractor = userInteractor;
+        _parameterInteractor = parameterInteractor;
+        _dateInteractor = dateInteractor;
+        _sessionSigningKeyGetInteractor = sessionSigningKeyGetInteractor;
+        _cookieInteractor = cookieInteractor;
+        _jwtInteractor = jwtInteractor;
+    }
+
+    public async Task<UserAuthenticatedSession> Create(string userId, WaitingForMfa waitingForMfa)
+    {
+        var userResponse = await GetUser(userId);
+        if (userResponse == null)
+        {
+            throw new ArgumentException($"User '{userId}' not found", nameof(userId));
+        }
+
+        if (waitingForMfa == WaitingForMfa.No)
+        {
+            throw new ArgumentException("waitingForMfa must be not be WaitingForMfa.No when creating a session for MFA",nameof(waitingForMfa));
+        }
+
+        var sessionId = Guid.NewGuid().ToString("D");
+
+        var validMinutes = _parameterInteractor.GetApplicationParameterValueOrDefaultAsInt32(Globals.ApplicationParameter.AuthenticationMfaOtpMagicTokenExpirationInMinutes, defaultValue: 120, false);
+        var expirationDateUtc = _dateInteractor.GetUtcNow().AddMinutes(validMinutes);
+        var expirationDateLocal = _dateInteractor.ToLocalTime(expirationDateUtc);
+
+        CreateJwt(userId, sessionId, waitingForMfa, expirationDateUtc);
+
+        return new UserAuthenticatedSession
+        {
+            IsValid = true,
+            UserId = userId,
+            SessionId = sessionId,
+            IsWaitingForMfa = waitingForMfa,
+            IsExpirationRolling = true,
+            ExpirationDateLocal = expirationDateLocal
+        };
+    }
+
+    private async Task<User?> GetUser(string userId)
+    {
+        var response = await _userInteractor.GetById(userId);
+        return response.IsSuccess ? response.Data : null;
+    }
+
+    private void CreateJwt(string userId, string sessionId, WaitingForMfa waitingForMfa, DateTime expirationDateUtc)
+    {
+        var tokenValue = _jwtInteractor.CreateToken(expirationDateUtc, userId, sessionId, waitingForMfa, _sessionSigningKeyGetInteractor.Get());
+        _cookieInteractor.Set(_jwtInteractor.GetCookieName(), tokenValue, expirationDateUtc, "/", isSecure: true);
+    }
+}

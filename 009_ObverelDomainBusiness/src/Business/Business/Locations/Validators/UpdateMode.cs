@@ -1,0 +1,7 @@
+namespace Obverel.Domain.Business.Locations.Validators;
+
+public enum UpdateMode
+{
+    Single,
+    Many
+}

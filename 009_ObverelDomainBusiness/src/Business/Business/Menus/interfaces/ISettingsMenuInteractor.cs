@@ -1,0 +1,8 @@
+using Obverel.Domain.Models.Menus;
+
+namespace Obverel.Domain.Business.Menus.interfaces;
+
+public interface ISettingsMenuInteractor
+{
+    Task<SettingsMenu> GetSettingsMenu(string userId);
+}

@@ -1,0 +1,11 @@
+using Obverel.Domain.Business.Users.Interfaces;
+using Obverel.Domain.Models;
+using Obverel.Domain.Models.Organization;
+
+namespace Obverel.Domain.Business.Organizations.Interfaces;
+
+public interface IFindOrganizationInteractor
+{
+    Task<ServiceLayerResponse<ExistingOrganization>> Find(OrganizationFilter filter,
+        IUserIds initiatingUser);
+}

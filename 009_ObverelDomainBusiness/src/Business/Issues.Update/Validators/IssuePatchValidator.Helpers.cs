@@ -1,0 +1,252 @@
+using FluentValidation;
+using Obverel.Domain.Business.FluentValidationUtilities;
+using Obverel.Domain.Business.FluentValidationUtilities.CustomValidators;
+using Obverel.Domain.Business.Issues.Create.Validators;
+using Obverel.Domain.Business.LabelTranslation.Interfaces;
+using Obverel.Domain.Business.Users.Interfaces;
+using Obverel.Domain.Common.Translation.Extensions;
+using Obverel.Domain.DataAccess.Repository.Contacts.Interfaces;
+using Obverel.Domain.DataAccess.Repository.Issues.Queries.Interfaces;
+using Obverel.Domain.DataAccess.Repository.Users.Interfaces;
+using Obverel.Domain.Models;
+using Obverel.Domain.Models.Authorization;
+using Obverel.Domain.Models.Date;
+using Obverel.Domain.Models.Issue.Create;
+using Obverel.Domain.Models.Issue.Update;
+using Obverel.Domain.Models.Patch;
+using Obverel.Domain.Models.Patch.Factories.Interfaces;
+using Obverel.Domain.Models.Restrictions;
+using static Obverel.Domain.Business.FluentValidationUtilities.CustomValidators.ValidatorsForClaimsAuthorization;
+using static Obverel.Domain.Business.FluentValidationUtilities.CustomValidators.ValidatorsForConfigurationSettings;
+using static Obverel.Domain.Business.FluentValidationUtilities.CustomValidators.ValidatorsForDateTime;
+using static Obverel.Domain.Business.FluentValidationUtilities.CustomValidators.ValidatorsForEntities;
+using static Obverel.Domain.Business.FluentValidationUtilities.CustomValidators.ValidatorsForExistingEntity;
+using static Obverel.Domain.Business.FluentValidationUtilities.CustomValidators.ValidatorsForIntegers;
+using static Obverel.Domain.Business.FluentValidationUtilities.CustomValidators.ValidatorsForStrings;
+
+namespace Obverel.Domain.Business.Issues.Update.Validators;
+
+public partial class IssuePatchValidator : AbstractValidator<PatchIssueRequest>
+{
+	private class AssignedToValidator : AbstractValidator<PatchRequest>
+	{
+		public AssignedToValidator(IssuePatchValidator parent)
+		{
+			RuleFor(x => x.IntValue)
+					.Cascade(CascadeMode.Stop)
+					.MustAsync(async (request, assignedToIid, context, cancellationToken) =>
+						await parent._claimsAuthorizer.Authorize(AuthorizationClaim.ModifyIssueAssignedTo, context.RootContextData["initiatingUser"] as IUserIds))
+				.WithMessageAsync(async () =>
+				{
+					await parent._labelTranslator.SetupTranslations();
+
+					return parent._labelTranslator.TranslateLabels("User is not authorized to assign {custom.issue.label.plural}.");
+				})
+					.UserHasPermission(
+						async (PatchRequest request) => await parent._claimsAuthorizer.Authorize(AuthorizationClaim.RecieveAssignedTo, parent._userIdsFactory.Create(request.IntValue)),
+						null)
+					.When(x => x.IntValue is not 0, ApplyConditionTo.CurrentValidator)
+				.WithMessageAsync(async () =>
+				{
+					await parent._labelTranslator.SetupTranslations();
+
+					return parent._labelTranslator.TranslateLabels("User is not authorized to be assigned {custom.issue.label.plural}.");
+				})
+					.GreaterThan(0)
+					.When(x => x.IntValue is not 0, ApplyConditionTo.CurrentValidator)
+					.WithMessage($"{PatchIssueFieldPaths.AssignedTo} must be a positive integer.");
+		}
+	}
+	private class NextActionValidator : AbstractValidator<PatchRequest>
+	{
+		public NextActionValidator(IssuePatchValidator parent)
+		{
+			RuleFor(x => x.IntValue)
+					.Cascade(CascadeMode.Stop)
+					.FeatureIsEnabled(
+						async () =>
+							await parent._claimsAuthorizer.AreFeaturesRequiredByClaimEnabled(AuthorizationClaim.ModifyIssueNextAction),
+						 "Next Action")
+					.WithName("NextActionUser")
+
+					.MustAsync(
+						async (request, assignedToIid, context, cancellationToken) =>
+								await parent._claimsAuthorizer.Authorize(AuthorizationClaim.ModifyIssueNextAction, context.RootContextData["initiatingUser"] as IUserIds))
+				.WithMessageAsync(async () =>
+				{
+					await parent._labelTranslator.SetupTranslations();
+
+					return parent._labelTranslator.TranslateLabels("User is not authorized to next action {custom.issue.label.plural}.");
+				})
+
+					.MustAsync(async (request, assignedToIid, context, cancellationToken) =>
+							await parent._claimsAuthorizer.Authorize(AuthorizationClaim.RecieveNextAction, parent._userIdsFactory.Create(request.IntValue)))
+					.When(x => x.IntValue is not 0, ApplyConditionTo.CurrentValidator)
+				.WithMessageAsync(async () =>
+				{
+					await parent._labelTranslator.SetupTranslations();
+
+					return parent._labelTranslator.TranslateLabels("User is not authorized to be next actioned on {custom.issue.label.plural}.");
+				})
+
+					.GreaterThan(0)
+					.When(x => x.IntValue is not 0, ApplyConditionTo.CurrentValidator)
+					.WithMessage($"{PatchIssueFieldPaths.NextActionUser} must be a positive integer.");
+		}
+	}
+	private class SubmitterValidator : AbstractValidator<PatchRequest>
+	{
+		public SubmitterValidator(IssuePatchValidator parent)
+		{
+			RuleFor(x => x.IntValue)
+					.Cascade(CascadeMode.Stop)
+					.MustAsync(async (request, submitterIid, context, cancellationToken) =>
+						await parent._claimsAuthorizer.Authorize(AuthorizationClaim.ModifyIssueSubmitter, context.RootContextData["initiatingUser"] as IUserIds))
+				.WithMessageAsync(async () =>
+				{
+					await parent._labelTranslator.SetupTranslations();
+
+					return parent._labelTranslator.TranslateLabels("User is not authorized to change the submitter on {custom.issue.label.plural}.");
+				})
+					.GreaterThan(0)
+					.WithMessage($"{PatchIssueFieldPaths.SubmitUser} must be a positive integer.");
+		}
+	}
+	private class TargetDateValidator : AbstractValidator<PatchRequest>
+	{
+		public TargetDateValidator(IssuePatchValidator parent)
+		{
+			RuleFor(x => x.DateValue)
+					.Cascade(CascadeMode.Stop)
+					.FeatureIsEnabled(async () =>
+						await parent._claimsAuthorizer.AreFeaturesRequiredByClaimEnabled(AuthorizationClaim.ModifyIssueTargetDate),
+						 "Target Date")
+					.WithName("TargetDate");
+		}
+	}
+	private class RequiredByDateValidator : AbstractValidator<PatchRequest>
+	{
+		public RequiredByDateValidator(IssuePatchValidator parent)
+		{
+			RuleFor(x => x.DateValue)
+					.Cascade(CascadeMode.Stop)
+					.FeatureIsEnabled(
+						async () =>
+						await parent._claimsAuthorizer.AreFeaturesRequiredByClaimEnabled(AuthorizationClaim.ModifyIssueRequiredByDate),
+						 "Required By Date")
+					.WithName("RequiredByDate");
+		}
+	}
+	private class CauseValidator : AbstractValidator<PatchRequest>
+	{
+		public CauseValidator(IssuePatchValidator parent, PatchIssueRequest request)
+		{
+			RuleFor(x => x.IntValue)
+					.Cascade(CascadeMode.Stop)
+					.FeatureIsEnabled(
+						async () =>
+						await parent._claimsAuthorizer.AreFeaturesRequiredByClaimEnabled(AuthorizationClaim.ModifyIssueCause),
+						 "Causes")
+					.WithName("Cause")
+					.DoesExistWithCustomMessage(
+						async (int causeIid) => await parent._issueCreateRepositoryWrapper.DoesCauseExist(causeIid),
+						$"{{PropertyValue}} is not a valid {PatchIssueFieldPaths.Cause}.")
+					.When(x => x.IntValue is not 0, ApplyConditionTo.CurrentValidator)
+					 .MustAsync(async (patchRequest, cause, context, token) =>
+					 {
+						 var currentIssue = await parent._issueRepository.GetIssue(request.IssueNumber!);
+
+						 return !currentIssue.IsOpen;
+					 })
+				.WithMessageAsync(async () =>
+				{
+					await parent._labelTranslator.SetupTranslations();
+
+					return parent._labelTranslator.TranslateLabels($"{PatchIssueFieldPaths.Cause} can only be modified when the {{custom.issue.label}} is closed.");
+				});
+		}
+	}
+	private class ClassValidator : AbstractValidator<PatchRequest>
+	{
+		public ClassValidator(IssuePatchValidator parent)
+		{
+			RuleFor(x => x.IntValue)
+					.Cascade(CascadeMode.Stop)
+					.GreaterThan(0)
+				.WithMessage($"{PatchIssueFieldPaths.Class} must be a positive integer.")
+
+					.FeatureIsEnabled(
+						async () =>
+						await parent._claimsAuthorizer.AreFeaturesRequiredByClaimEnabled(AuthorizationClaim.ModifyIssueClass),
+						 "Classes")
+					.WithName("Class")
+					.DoesExistWithCustomMessage(
+						async (int classIid) => await parent._issueCreateRepositoryWrapper.DoesClassExist(classIid),
+						$"{{PropertyValue}} is not a valid {PatchIssueFieldPaths.Class}.")
+					.When(x => x.IntValue is not 0, ApplyConditionTo.CurrentValidator);
+		}
+	}
+	private class ConfigurationItemValidator : AbstractValidator<PatchRequest>
+	{
+		public ConfigurationItemValidator(IssuePatchValidator parent)
+		{
+			RuleFor(x => x.IntValue)
+					.Cascade(CascadeMode.Stop)
+					.FeatureIsEnabled(
+						async () =>
+						await parent._claimsAuthorizer.AreFeaturesRequiredByClaimEnabled(AuthorizationClaim.ModifyIssueConfigurationItem),
+						 "Configuration Items")
+					.WithName("ConfigItem")
+					.DoesExistWithCustomMessage(
+						async (int configItemIid) => await parent._issueCreateRepositoryWrapper.DoesConfigurationItemExist(configItemIid),
+						$"{{PropertyValue}} is not a valid {PatchIssueFieldPaths.ConfigurationItem}.")
+					.When(x => x.IntValue is not 0, ApplyConditionTo.CurrentValidator);
+		}
+	}
+	private partial class Subtype4Validator : AbstractValidator<PatchRequest>
+	{
+		public Subtype4Validator(IssuePatchValidator parent, PatchIssueRequest request)
+		{
+			RuleFor(x => x.IntValue)
+					.Cascade(CascadeMode.Stop)
+					.FeatureIsEnabled(
+						async () => await parent._claimsAuthorizer.AreFeaturesRequiredByClaimEnabled(AuthorizationClaim.ModifyIssueProductSubType4Item),
+						 "Subtype 4")
+					.WithName("SubType4")
+					.DoesExistWithCustomMessage(
+						async (int subtype4Iid)
+							=> await parent.ExistsAndIsAccessible<ProductSubType4, Data.SubType4>
+									(subtype4Iid,
+										parent._issueTypeSubTypeRepository,
+										parent._subtype4UserRestrictionsRepository,
+										RestrictedEntityType.SubType4,
+										"")
+					,
+						$"{{PropertyValue}} is not a valid {PatchIssueFieldPaths.ProductSubType4Item}.")
+				.When(x => x.Value is not null, ApplyConditionTo.CurrentValidator)
+
+					.MustAsync(async (patchRequest, taskAssignedToIid, context, token) =>
+					{
+						var currentIssueSubtype4 = (await parent._issueRepository.GetIssueProductSubtype4(request.IssueNumber!))?.ProductSubType4?.ProductSubType4Id;
+
+						if (currentIssueSubtype4 != patchRequest.IntValue || !parent._issueAutomationManager.IsProductSubtype4Triggered)
+						{
+							return true;
+						}
+
+						parent._issueAutomationManager.IsSecurityError(true);
+
+						return false;
+					})
+				.WithMessage($"{{PropertyValue}} is not a valid {PatchIssueFieldPaths.ProductSubType4Item}.")
+					.When(x => x.Value is not null, ApplyConditionTo.CurrentValidator)
+
+					.UserCanSeeEntityWithMessage(
+						parent._restrictionsRepository,
+						RestrictedEntityType.SubType4,
+						$"{{PropertyValue}} is not a valid {PatchIssueFieldPaths.ProductSubType4Item}.")
+					.When(x => x.Value is not null, ApplyConditionTo.CurrentValidator);
+		}
+	}
+
+}

@@ -1,0 +1,7 @@
+namespace Obverel.Domain.Business.Licensing.LicenseServer.Models
+{
+    public class LicenseServerDetailsResponse
+    {
+        public string SignedDetails { get; set; }
+    }
+}

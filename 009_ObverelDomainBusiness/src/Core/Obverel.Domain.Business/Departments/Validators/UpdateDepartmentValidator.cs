@@ -1,0 +1,24 @@
+using FluentValidation;
+using Obverel.Domain.Business.Attachments;
+using Obverel.Domain.Business.Utilities;
+using Obverel.Domain.Business.Utilities.Mime.Interfaces;
+using Obverel.Domain.Models;
+using Obverel.Domain.Models.Attachment;
+using Obverel.Domain.Models.Department;
+
+namespace Obverel.Domain.Business.Departments.Validators
+{
+  public class UpdateDepartmentValidator : AbstractValidator<UpdateDepartment>
+  {
+    public UpdateDepartmentValidator()
+    {
+      RuleFor(d => d.Id).NotNull();
+      RuleFor(d => d.IsInternal).NotNull();
+
+      RuleFor(department => department.Name)
+      .Length(1, 50);
+      RuleFor(department => department.Name).NotNull();
+
+    }
+  }
+}

@@ -1,0 +1,10 @@
+using Obverel.Domain.Models.User;
+using System.Threading.Tasks;
+
+namespace Obverel.Domain.Business.ActiveDirectory.Interfaces
+{
+    public interface IActiveDirectoryUserSpecificationSetImporter
+    {
+        Task ImportUserSpecificationSetAsync(UserSpecificationSet userSpecificationSetToImport);
+    }
+}

@@ -1,0 +1,12 @@
+namespace Obverel.Domain.Business
+{
+    public enum ToggleInteractorResult
+    {
+        Success,
+        ConflictWithResourceState,
+        NotFound,
+        NotAuthorized,
+        Failure,
+        Pending
+    }
+}

@@ -1,0 +1,25 @@
+using Obverel.Domain.Business.Users.Interfaces;
+using Obverel.Domain.Models;
+using Obverel.Domain.Models.Attachments;
+
+namespace Obverel.Domain.Business.Attachments.Interfaces;
+
+public interface IQuickNoteAttachmentInteractor {
+    Task<ServiceLayerResponse> UploadAttachments(
+        IEnumerable<FileAttachment> files, PrivateableAttachmentInput attachmentInput, IUserIds initiatingUser);
+
+    Task<ServiceLayerResponse<IEnumerable<PrivateableViewAttachment>>>
+        GetAttachments(IEnumerable<int> quickNoteIds, IUserIds initiatingUser);
+
+    Task<ServiceLayerResponse<IEnumerable<PrivateableViewAttachment>>>
+        GetAttachmentsByIds(IEnumerable<int> quickNoteAttachmentIds, IUserIds initiatingUser);
+
+    Task<ServiceLayerResponse<GetAttachmentStreamResponse>> GetAttachmentStream(
+        int attachmentId, IUserIds initiatingUser);
+
+    Task<ServiceLayerResponse<(byte[], string)>> GetAttachmentPreview(int attachmentId, IUserIds initiatingUser);
+
+    Task<ServiceLayerResponse> SetAttachmentVisibility(int attachmentId, bool isPrivate, IUserIds initiatingUser);
+
+    Task<ServiceLayerResponse> DeleteAttachment(int attachmentId, IUserIds initiatingUser);
+}

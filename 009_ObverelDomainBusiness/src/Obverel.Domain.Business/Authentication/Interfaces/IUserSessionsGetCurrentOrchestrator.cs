@@ -1,0 +1,7 @@
+using Obverel.Domain.Business.Authentication.Models;
+
+namespace Obverel.Domain.Business.Authentication.Interfaces;
+
+public interface IUserSessionsGetCurrentOrchestrator {
+    Task<UserAuthenticatedSession?> Get();
+}

@@ -1,0 +1,5 @@
+namespace Obverel.Domain.Business.Authentication.Interfaces;
+
+public interface IUserSessionsRemoveCurrentSessionOrchestrator {
+    Task Remove();
+}

@@ -1,0 +1,7 @@
+namespace Obverel.Domain.Business.Authentication.Models;
+
+public enum WaitingForMfa {
+    No,
+    FromSignIn,
+    FromMagicLink
+}

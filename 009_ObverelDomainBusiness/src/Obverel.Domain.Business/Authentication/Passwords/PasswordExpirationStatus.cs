@@ -1,0 +1,7 @@
+namespace Obverel.Domain.Business.Authentication.Passwords;
+
+public enum PasswordExpirationStatus {
+    Set,
+    NotSet,
+    Expired
+}

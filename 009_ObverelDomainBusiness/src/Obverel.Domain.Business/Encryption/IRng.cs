@@ -1,0 +1,6 @@
+namespace Obverel.Domain.Business.Encryption;
+
+public interface IRng
+{
+    byte[] NextBytes(int count);
+}

@@ -1,0 +1,13 @@
+using SecurityDriven.Inferno;
+using System.Text;
+
+
+namespace Obverel.Domain.Business.Encryption
+{
+    public class Rng : Obverel.Domain.Business.Encoding.IRng
+    {
+        private readonly CryptoRandom _cryptoRandom;
+        public Rng() { _cryptoRandom = new CryptoRandom(); }
+        public byte[] NextBytes(int count) => _cryptoRandom.NextBytes(count);
+    }
+}

@@ -1,0 +1,6 @@
+namespace Obverel.Domain.Business.EntityImports.Importing.Interfaces;
+
+public interface IFileImporterFactory
+{
+    IFileImporter GetFileImporter(string fileName);
+}

@@ -1,0 +1,6 @@
+namespace Obverel.Domain.Business.IssueHub.Exceptions;
+
+public class TabNotFoundException : Exception
+{
+    public TabNotFoundException() { }
+}

@@ -1,0 +1,5 @@
+namespace Obverel.Domain.Business.SupportUser;
+
+public class SupportRequestResponse
+{
+}

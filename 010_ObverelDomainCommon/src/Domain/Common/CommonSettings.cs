@@ -1,0 +1,19 @@
+using System.Configuration;
+
+namespace Obverel.Domain.Common
+{
+	public sealed class CommonSettings
+	{
+		public CommonSettings()
+		{
+		}
+
+		private void SettingChangingEventHandler(object sender, System.Configuration.SettingChangingEventArgs e)
+		{
+		}
+
+		private void SettingsSavingEventHandler(object sender, System.ComponentModel.CancelEventArgs e)
+		{
+		}
+	}
+}

@@ -1,0 +1,7 @@
+namespace Obverel.Domain.Common.Interfaces
+{
+    public interface ISiteConfiguration
+    {
+        string ConnectionString { get; }
+    }
+}

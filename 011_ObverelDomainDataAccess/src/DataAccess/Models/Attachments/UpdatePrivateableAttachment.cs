@@ -1,0 +1,7 @@
+namespace Obverel.Domain.DataAccess.Models.Attachments
+{
+    public class UpdatePrivateableAttachment : CreatePrivateableAttachment
+    {
+        public int Id { get; set; }
+    }
+}

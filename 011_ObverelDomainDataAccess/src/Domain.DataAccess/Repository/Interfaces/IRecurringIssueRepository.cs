@@ -1,0 +1,10 @@
+using System.Threading.Tasks;
+using Obverel.Domain.DataAccess.Models;
+
+namespace Obverel.Domain.DataAccess.Repository.Interfaces
+{
+    public interface IRecurringIssueRepository
+    {
+        Task<RecurringIssue> GetById(int id);
+    }
+}

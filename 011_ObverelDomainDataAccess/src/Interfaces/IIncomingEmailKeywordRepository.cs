@@ -1,0 +1,16 @@
+using Dapper;
+using Obverel.Domain.DataAccess.Models;
+using Obverel.Domain.Encoding.EncodedDataAccess.Repository.Interfaces;
+using Obverel.Domain.Models.Locations;
+
+using SqlKata;
+using SqlKata.Execution;
+using System.Threading.Tasks;
+
+namespace Obverel.Domain.DataAccess.Repository.Interfaces
+{
+    public interface IIncomingEmailKeywordRepository
+    {
+        Task<IncomingEmailKeyword?> GetById(int productId);
+    }
+}

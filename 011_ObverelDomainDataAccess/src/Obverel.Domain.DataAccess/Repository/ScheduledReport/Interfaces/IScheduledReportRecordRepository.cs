@@ -1,0 +1,8 @@
+using Obverel.Domain.Models.ScheduledReport;
+
+namespace Obverel.Domain.DataAccess.Repository.ScheduledReport.Interfaces;
+
+public interface IScheduledReportRecordRepository
+{
+    Task<ScheduledReportRecord> GetRecord(int reportId);
+}

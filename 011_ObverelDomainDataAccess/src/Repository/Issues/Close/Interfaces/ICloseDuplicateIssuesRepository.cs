@@ -1,0 +1,6 @@
+namespace Obverel.Domain.DataAccess.Repository.Issues.Close.Interfaces;
+
+public interface ICloseDuplicateIssuesRepository
+{
+    Task UpdateIssueStatus(IEnumerable<int> issuesToClose, string initiatingUserId);
+}

@@ -1,0 +1,8 @@
+using Obverel.Domain.Models.User;
+
+namespace Obverel.Domain.DataAccess.Repository.UsersLoginHistories.Interfaces;
+
+public interface IUsersLoginHistoryRepository
+{
+    Task Create(UsersLoginHistory usersLoginHistory);
+}

@@ -1,0 +1,6 @@
+namespace Obverel.Domain.DataAccess.Repository;
+
+public interface IAdfsUserLicensingRepository
+{
+    Task<int> GetExistingAgentCount();
+}

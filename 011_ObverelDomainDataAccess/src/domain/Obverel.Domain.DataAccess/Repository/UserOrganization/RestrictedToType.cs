@@ -1,0 +1,7 @@
+namespace Obverel.Domain.DataAccess.Repository;
+
+public enum RestrictedToType
+{
+    Group,
+    Organization
+}

@@ -1,0 +1,7 @@
+using Obverel.Domain.Models.Filters;
+
+namespace Obverel.Domain.Models.Issue;
+
+public class RootAdvancedIssueFilter : AdvancedRootFilter<AdvancedIssueFilter, AdvancedIssueSortOptions>
+{
+}

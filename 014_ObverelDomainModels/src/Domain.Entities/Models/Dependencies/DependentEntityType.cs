@@ -1,0 +1,7 @@
+namespace Obverel.Domain.Models.Dependencies
+{
+    public enum DependentEntityType
+    {
+        UdfListItem,
+    }
+}

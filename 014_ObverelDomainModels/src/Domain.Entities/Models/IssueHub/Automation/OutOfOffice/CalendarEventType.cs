@@ -1,0 +1,7 @@
+namespace Obverel.Domain.Models.Automation.OutOfOffice
+{
+    public enum CalendarEventType
+    {
+        OutOfOffice = 0
+    }
+}

@@ -1,0 +1,16 @@
+namespace Obverel.Domain.Models.Department
+{
+    public enum DepartmentSortOptions
+    {
+        Id,
+        Name,
+        IsActive,
+        IsInternal,
+        CreatedBy, 
+        CreatedByUserIid,
+        CreatedDate,
+        ModifiedBy,
+        ModifiedByUserIid,
+        ModifiedDate
+    }
+}

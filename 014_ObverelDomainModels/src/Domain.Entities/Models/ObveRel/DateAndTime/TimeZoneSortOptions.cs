@@ -1,0 +1,32 @@
+namespace Obverel.Domain.Models.DateAndTime
+{
+    public enum TimeZoneSortOptions
+    {
+        TimeZoneID,
+        TimeZone,
+        Display,
+        DaylightDisplay,
+        DaylightAbbreviation,
+        StandardDisplay,
+        StandardAbbreviation,
+        Bias,
+        DaylightBias,
+        StandardBias,
+        DaylightYear,
+        DaylightMonth,
+        DaylightDOWCount,
+        DaylightDayOfWeek,
+        DaylightHour,
+        DaylightMinute,
+        DaylightSecond,
+        DaylightMillisecond,
+        StandardYear,
+        StandardMonth,
+        StandardDOWCount,
+        StandardDayOfWeek,
+        StandardHour,
+        StandardMinute,
+        StandardSecond,
+        StandardMillisecond
+    }
+}

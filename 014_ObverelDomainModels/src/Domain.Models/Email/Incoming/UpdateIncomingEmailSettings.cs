@@ -1,0 +1,6 @@
+namespace Obverel.Domain.Models.Email.Incoming
+{
+    public class UpdateIncomingEmailSettings : CreateIncomingEmailSettings {
+        public int Id { get; set; }
+    }
+}

@@ -1,0 +1,6 @@
+namespace Obverel.Domain.Models.Email.Incoming
+{
+    public class ViewIncomingEmailSettings: UpdateIncomingEmailSettings {
+        public ReferencedEntityStringId ModifiedBy { get; set; }
+    }
+}

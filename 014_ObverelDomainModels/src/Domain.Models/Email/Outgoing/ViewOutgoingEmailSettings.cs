@@ -1,0 +1,6 @@
+namespace Obverel.Domain.Models.Email.Outgoing
+{
+    public class ViewOutgoingEmailSettings: UpdateOutgoingEmailSettings {
+        public ReferencedEntityStringId ModifiedBy { get; set; }
+    }
+}

@@ -1,0 +1,7 @@
+namespace Obverel.Domain.Models.ReportWriter;
+
+public class ReportWriterSharedWith
+{
+    public string UserOrGroupId { get; set; }
+    public string DisplayName { get; set; }
+}

@@ -1,0 +1,7 @@
+using Obverel.Domain.Models.Filters;
+
+namespace Obverel.Domain.Models.SLA.ServiceLevelAgreements;
+
+public class SlaCalcRootFilter : AdvancedRootFilter<SlaCalcFilter, SlaCalcSortOptions>
+{
+}

@@ -1,0 +1,7 @@
+using Obverel.Domain.Models.Filters;
+
+namespace Obverel.Domain.Models.SLA.ServiceLevels;
+
+public class ServiceLevelRootFilter : AdvancedRootFilter<ServiceLevelFilter, ServiceLevelSortOptions>
+{
+}

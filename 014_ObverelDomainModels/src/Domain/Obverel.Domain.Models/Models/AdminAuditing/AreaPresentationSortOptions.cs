@@ -1,0 +1,7 @@
+namespace Obverel.Domain.Models.AdminAuditing;
+
+public enum AreaPresentationSortOptions
+{
+    Id,
+    PresentationName
+}

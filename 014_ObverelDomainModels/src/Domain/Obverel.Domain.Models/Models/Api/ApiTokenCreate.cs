@@ -1,0 +1,5 @@
+namespace Obverel.Domain.Models.Api;
+
+public class ApiTokenCreate : ApiTokenBase
+{
+}

@@ -1,0 +1,7 @@
+public enum ApiTokenSortOptions
+{
+	UserName,
+	Name,
+	ExpirationDate,
+    ModifiedDate
+}

@@ -1,0 +1,8 @@
+namespace Obverel.Domain.Models.Authentication;
+
+public enum PasswordlessLoginAction
+{
+    Request,
+    Extend,
+    Revoke,
+}

@@ -1,0 +1,9 @@
+namespace Obverel.Domain.Models;
+
+public enum StyleOwnerType
+{
+	Theme,
+	Site,
+	Organization,
+	User
+}

@@ -1,0 +1,7 @@
+namespace Obverel.Domain.Models.Issue.Create.ServiceLevelIssues 
+{
+	public class CreateServiceLevelIssue : UpdateServiceLevelIssue
+	{
+		public int? AgreementIid { get; set; }
+	}
+}

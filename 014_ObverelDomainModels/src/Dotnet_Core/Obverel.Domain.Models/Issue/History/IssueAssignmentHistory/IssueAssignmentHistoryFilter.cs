@@ -1,0 +1,15 @@
+using Obverel.Domain.Models.Filters;
+using Obverel.Domain.Models.Filters.FieldFilters;
+
+namespace Obverel.Domain.Models.Issue.History.IssueAssignmentHistory 
+{
+	public class IssueAssignmentHistoryFilter : AdvancedFilter<IssueAssignmentHistoryFilter>
+	{
+		public IntFilter Id { get; set; }
+		public IntFilter IssueIid { get; set; }
+		public StringFilter AssignedToId { get; set; }
+		public DateFilter AssignedDate { get; set; }
+		public StringFilter AssignedById { get; set; }
+		public StringFilter AutoAssignType { get; set; }
+	}
+}

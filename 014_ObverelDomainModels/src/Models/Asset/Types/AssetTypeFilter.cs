@@ -1,0 +1,17 @@
+using Obverel.Domain.Models.Filters;
+using Obverel.Domain.Models.Filters.FieldFilters;
+
+namespace Obverel.Domain.Models.Asset.Types;
+
+public class AssetTypeFilter : AdvancedFilter<AssetTypeFilter>
+{
+    public IntFilter? Iid { get; set; }
+    public IntFilter? Id { get; set; }
+    public StringFilter? Name { get; set; }
+    public BooleanFilter? IncludePcFields { get; set; }
+    public FloatFilter? DisplayOrder { get; set; }
+    public ReferencedEntityStringIdFilter? CreatedByUser { get; set; }
+    public DateFilter? CreatedDate { get; set; }
+    public ReferencedEntityStringIdFilter? ModifiedByUser { get; set; }
+    public DateFilter? ModifiedDate { get; set; }
+}

@@ -1,0 +1,7 @@
+using Obverel.Domain.Models.Filters;
+
+namespace Obverel.Domain.Models.Asset.Types;
+
+public class RootAssetTypeFilter : AdvancedRootFilter<AssetTypeFilter, AssetTypeSortOptions>
+{
+}

@@ -1,0 +1,6 @@
+namespace Obverel.Domain.Models.Attachments;
+
+public class AttachmentInput
+{
+    public int EntityId { get; set; }
+}

@@ -1,0 +1,6 @@
+namespace Obverel.Domain.Models.Attachments;
+
+public class PrivateableAttachmentInput : AttachmentInput
+{
+    public bool IsPrivate { get; set; }
+}

@@ -1,0 +1,6 @@
+namespace Obverel.Domain.Models.Attachments;
+
+public class PrivateableViewAttachment : ViewAttachment
+{
+    public bool IsPrivate { get; set; }
+}

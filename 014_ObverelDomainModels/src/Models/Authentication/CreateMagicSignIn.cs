@@ -1,0 +1,24 @@
+using System;
+
+namespace Obverel.Domain.Models.Authentication;
+
+/// <summary>
+/// Data object to be used when creating a new magic sign in.
+/// </summary>
+public class CreateMagicSignIn
+{
+    /// <summary>
+    /// The internal ID/IID used in the database of the user to tie the sign in to.
+    /// </summary>
+    public int UserIid { get; set; }
+
+    /// <summary>
+    /// The token used to complete the magic sign in process.
+    /// </summary>
+    public Guid Token { get; set; }
+
+    /// <summary>
+    /// When the magic sign in link will no longer available to login with.
+    /// </summary>
+    public DateTime ExpirationDateUtc { get; set; }
+}

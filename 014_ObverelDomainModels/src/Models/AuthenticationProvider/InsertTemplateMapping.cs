@@ -1,0 +1,18 @@
+using System;
+
+namespace Obverel.Domain.Models.AuthenticationProvider;
+
+public class InsertTemplateMapping
+{
+    public Guid? Id { get; set; }
+    public Guid AuthenticationProviderId { get; set; }
+    public string Claim { get; set; } = null!;
+
+    public string? PartialValue { get; set; }
+
+    public string UserTemplateId { get; set; } = null!;
+
+    public int PriorityOrder { get; set; }
+    public bool ExactMatch { get; set; }
+    public string ModifiedBy { get; set; } = null!;
+}

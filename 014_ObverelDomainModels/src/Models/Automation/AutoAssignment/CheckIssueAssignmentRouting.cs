@@ -1,0 +1,9 @@
+using Obverel.Domain.Models.User;
+
+namespace Obverel.Domain.Models.Automation.AutoAssignment;
+
+public class CheckIssueAssignmentRouting
+{
+    public ReferencedUser? AssignedTo { get; set; }
+    public AutoAssignmentsChkParams? FieldsToCheck { get; set; }
+}

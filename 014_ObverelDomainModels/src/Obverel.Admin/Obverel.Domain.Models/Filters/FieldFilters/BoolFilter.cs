@@ -1,0 +1,10 @@
+namespace Obverel.Domain.Models.Filters.FieldFilters;
+
+public class BooleanFilter: BaseFieldFilter<List<bool>, BooleanMatchType>
+{
+    public static implicit operator BooleanFilter(bool b) => new()
+    {
+        Type = b ? BooleanMatchType.Equal : BooleanMatchType.NotEqual,
+        Values = [b],
+    };
+}

@@ -1,0 +1,6 @@
+namespace Obverel.Domain.Models.Import;
+
+[AttributeUsage(AttributeTargets.Property)]
+public class OptionalImportColumnAttribute : Attribute
+{
+}

@@ -1,0 +1,6 @@
+namespace Obverel.Domain.Models.IssueHub;
+
+public class OrganizationRestriction
+{
+    public int OrganizationId { get; set; }
+}

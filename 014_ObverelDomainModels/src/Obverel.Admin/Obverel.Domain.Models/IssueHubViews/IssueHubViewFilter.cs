@@ -1,0 +1,9 @@
+using Obverel.Domain.Models.Filters;
+using Obverel.Domain.Models.Filters.FieldFilters;
+
+namespace Obverel.Domain.Models.IssueHubViews;
+
+public class IssueHubViewFilter : FilterBase<IssueHubViewSortOptions>
+{
+    public BooleanFilter IsActive { get; set; }
+}

@@ -1,0 +1,6 @@
+namespace Obverel.Domain.Models.User.Filters;
+
+public enum GroupMembershipSortOptions
+{
+    GroupNumber
+}

@@ -1,0 +1,23 @@
+namespace Obverel.Domain.Models.Filters.FieldFilters
+{
+    public enum DateMatchType
+    {
+        MatchAny,
+        IsEmpty,
+        HasValue,
+        CustomRange,
+        Today,
+        Yesterday,
+        Tomorrow,
+        ThisWeek,
+        LastWeek,
+        NextWeek,
+        ThisMonth,
+        LastMonth,
+        NextMonth,
+        ThisYear,
+        LastYear,
+        NextYear,
+        ValueIsBetween
+    }
+}

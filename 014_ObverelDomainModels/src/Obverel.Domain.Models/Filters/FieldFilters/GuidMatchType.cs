@@ -1,0 +1,8 @@
+namespace Obverel.Domain.Models.Filters.FieldFilters
+{
+    public enum GuidMatchType
+    {
+        MatchAny,
+        HasValue,
+    }
+}

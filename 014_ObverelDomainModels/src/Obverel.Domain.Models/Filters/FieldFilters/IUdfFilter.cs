@@ -1,0 +1,7 @@
+namespace Obverel.Domain.Models.Filters.FieldFilters
+{
+    public interface IUdfFilter
+    {
+        int Id { get; set; }
+    }
+}

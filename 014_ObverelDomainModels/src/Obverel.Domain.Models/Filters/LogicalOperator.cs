@@ -1,0 +1,8 @@
+namespace Obverel.Domain.Models.Filters
+{
+    public enum LogicalOperator
+    {
+        Or,
+        And
+    }
+}

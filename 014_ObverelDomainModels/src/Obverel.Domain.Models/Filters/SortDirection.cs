@@ -1,0 +1,8 @@
+namespace Obverel.Domain.Models.Filters
+{
+    public enum SortDirection
+    {
+        Ascending = 0,
+        Descending = 1
+    }
+}

@@ -1,0 +1,9 @@
+namespace Obverel.Domain.Models.IdentityManagement
+{
+    public enum ActiveDirectoryUserMappingSortOptions
+    {
+        PropertyName,
+        UserDefinedFieldId,
+        ModifiedBy
+    }
+}

@@ -1,0 +1,12 @@
+namespace Obverel.Domain.Models.Issue.History.IssueAssignmentHistory
+{
+    public enum IssueAssignmentHistorySortOptions
+    {
+        Id,
+        IssueIid,
+        AssignedTo,
+        AssignedBy,
+        AssignedDate,
+        AutoAssignType,
+    }
+}

@@ -1,0 +1,52 @@
+using System.Threading.Tasks;
+
+namespace Obverel.Domain.Models.Issue.History.IssueAuditHistory
+{
+    public enum AuditField
+    {
+        AssignedTo,
+        NextActionedTo,
+        Cause,
+        Class,
+        ConfigItem,
+        ClosedDate,
+        IssueType,
+        Location,
+        Organization,
+        Priority,
+        Project,
+        RequiredByDate,
+        ResponsibleDepartment,
+        Severity,
+        Solution,
+        FirstCallResolution,
+        FirstResponseTime,
+        SpecFunc1,
+        SpecFunc2,
+        SpecFunc3,
+        SpecFunc4,
+        SpecFunc5,
+        Substatus,
+        Subject,
+        SubType,
+        SubType2,
+        SubType3,
+        SubType4,
+        SubmittedDate,
+        TargetDate,
+        Task,
+        SubmittedBy,
+        Note,
+        Description,
+        UdfText,
+        UdfLargeText,
+        UdfList,
+        UdfDate,
+        UdfDecimal,
+        UdfNumber,
+        UdfYesNo,
+        UdfHyperlink,
+        UdfAssociatedIssue,
+        UdfMultiSelect
+    }
+}

@@ -1,0 +1,19 @@
+using System;
+using System.Collections.Generic;
+
+namespace Obverel.Domain.Models.Issue.Update
+{
+    public enum PatchIssueUdFieldPaths
+    {
+        Text,
+        LargeText,
+        List,
+        Date,
+        Decimal,
+        Number,
+        YesNo,
+        Hyperlink,
+        AssociatedIssue,
+        MultiSelect
+    }
+}

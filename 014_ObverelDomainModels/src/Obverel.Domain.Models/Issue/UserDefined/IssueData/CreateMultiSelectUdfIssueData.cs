@@ -1,0 +1,8 @@
+using Obverel.Domain.Models.UserDefinedFields;
+
+namespace Obverel.Domain.Models.Issue.UserDefined.IssueData;
+
+public class CreateMultiSelectUdfIssueData : CreateMultiValueUdfIssueData
+{
+    public virtual UdfType UdfType { get { return UdfType.MultiSelect; } }
+}

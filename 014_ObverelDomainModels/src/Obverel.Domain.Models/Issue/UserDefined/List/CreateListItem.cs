@@ -1,0 +1,6 @@
+namespace Obverel.Domain.Models.Issue.UserDefined.List;
+
+public class CreateListItem : ListItemBase
+{
+
+}

@@ -1,0 +1,18 @@
+using System.Collections.Generic;
+
+namespace Obverel.Domain.Models.Issue.UserDefined.List
+{
+    public enum ListItemSortOption
+    {
+        UDFieldsID,
+        FieldId,
+        DisplayName,
+        DisplayOrder,
+        Active,
+        ReferenceNumber,
+        CreatedBy,
+        CreatedDate,
+        ModifiedBy,
+        ModifiedDate
+    }
+}

@@ -1,0 +1,7 @@
+namespace Obverel.Domain.Models.Issue.UserDefined.List;
+
+public class MultiSelectListItem : MultiSelectListItemBase
+{
+    public int Id { get; set; }
+
+}

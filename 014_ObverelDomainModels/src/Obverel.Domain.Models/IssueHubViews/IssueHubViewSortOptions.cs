@@ -1,0 +1,7 @@
+namespace Obverel.Domain.Models.IssueHubViews
+{
+    public enum IssueHubViewSortOptions
+    {
+        Id
+    }
+}

@@ -1,0 +1,8 @@
+namespace Obverel.Domain.Models.KnowledgeBase
+{
+    public enum KnowledgeBaseCategorySortOptions
+    {
+        Id,
+        Name,
+    }
+}

@@ -1,0 +1,11 @@
+namespace Obverel.Domain.Models.Licensing
+{
+    public enum AgentForComplianceSortOptions
+    {
+        DisplayName,
+        Email,
+        LastLoginDate,
+        IsSysAdmin,
+        PrimaryOrganizationName,
+    }
+}

@@ -1,0 +1,8 @@
+namespace Obverel.Domain.Models.Microsoft
+{
+    public enum MicrosoftApplicationAuthMethod
+    {
+        Secret,
+        Certificate
+    }
+}

@@ -1,0 +1,12 @@
+namespace Obverel.Domain.Models.Attachments;
+
+public enum BlockedAttachmentSortOptions
+{
+    Id,
+    AttachmentName,
+    AttachmentHash,
+    PhysicalFileName,
+    IsHashOutdated,
+    CreatedDate,
+    ModifiedBy
+}

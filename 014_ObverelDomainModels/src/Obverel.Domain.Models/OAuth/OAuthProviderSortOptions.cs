@@ -1,0 +1,12 @@
+namespace Obverel.Domain.Models.OAuth
+{
+    public enum OAuthProviderSortOptions
+    {
+        Id,
+        Name,
+        ClientId,
+        AuthenticationProviderTypeId,
+        ModifiedBy,
+        ModifiedDate
+    }
+}

@@ -1,0 +1,5 @@
+namespace Obverel.Domain.Models.Organization;
+
+public class CreateOrganization : BaseOrganization
+{
+}

@@ -1,0 +1,8 @@
+namespace Obverel.Domain.Models.Organization
+{
+    public enum OrganizationMembershipSortOptions
+    {
+        Id,
+        Name
+    }
+}

@@ -1,0 +1,9 @@
+namespace Obverel.Domain.Models.Organization
+{
+    public enum OrganizationSortOptions
+    {
+        Id,
+        Name,
+        ModifiedDate
+    }
+}

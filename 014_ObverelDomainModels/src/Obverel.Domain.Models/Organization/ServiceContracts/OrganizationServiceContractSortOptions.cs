@@ -1,0 +1,10 @@
+namespace Obverel.Domain.Models.Organization.ServiceContracts
+{
+    public enum OrganizationServiceContractSortOptions
+    {
+        Id,
+        OrganizationId,
+        BeginDate,
+        ContractName
+    }
+}

@@ -1,0 +1,16 @@
+namespace Obverel.Domain.Models.Priorities
+{
+    public enum PrioritySortOptions
+    {
+        Id,
+        Iid,
+        Name,
+        DisplayOrder,
+        Message,
+        Color,
+        CreatedByUserIid,
+        CreatedDate,
+        ModifiedByUserIid,
+        ModifiedDate
+    }
+}

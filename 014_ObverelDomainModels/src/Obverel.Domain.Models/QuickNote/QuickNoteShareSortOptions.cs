@@ -1,0 +1,12 @@
+namespace Obverel.Domain.Models.QuickNote
+{
+    public enum QuickNoteShareSortOptions
+    {
+        Id,
+        QuickNoteName,
+        ShareWithName,
+        SharedBy,
+        SharedByName,
+        SharedDate,
+    }
+}

@@ -1,0 +1,10 @@
+namespace Obverel.Domain.Models.QuickNote
+{
+    public enum QuickNoteShareWithUserSortOptions
+    {
+        UserId,
+        UserDisplayName,
+        QuickNoteId,
+        ShareId
+    }
+}

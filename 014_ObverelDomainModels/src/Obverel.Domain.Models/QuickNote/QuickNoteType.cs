@@ -1,0 +1,9 @@
+namespace Obverel.Domain.Models.QuickNote
+{
+    public enum QuickNoteType
+    {
+        None = 0,
+        Issue = 1,
+        KnowledgeBase = 2
+    }
+}

@@ -1,0 +1,10 @@
+namespace Obverel.Domain.Models.Region
+{
+    public enum RegionSortOptions
+    {
+        Iid,
+        Code,
+        Name,
+        ModifiedDate
+    }
+}

@@ -1,0 +1,6 @@
+namespace Obverel.Domain.Models.Restrictions;
+
+public enum RestrictionSortOptions
+{
+    ItemId
+}

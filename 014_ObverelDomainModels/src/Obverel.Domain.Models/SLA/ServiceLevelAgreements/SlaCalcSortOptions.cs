@@ -1,0 +1,9 @@
+namespace Obverel.Domain.Models.SLA.ServiceLevelAgreements;
+
+public enum SlaCalcSortOptions
+{
+	ClientIid,
+	ClientType,
+	SeverityIid,
+	ResponseTime
+}

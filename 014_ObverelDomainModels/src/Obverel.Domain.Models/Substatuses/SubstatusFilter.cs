@@ -1,0 +1,18 @@
+using Obverel.Domain.Models.Filters;
+using Obverel.Domain.Models.Filters.FieldFilters;
+
+namespace Obverel.Domain.Models.Substatuses;
+
+public class SubstatusRootFilter : AdvancedRootFilter<SubstatusFilter, SubstatusSortOptions> { }
+
+public class SubstatusFilter : AdvancedFilter<SubstatusFilter>
+{
+    public IntFilter? Iid { get; set; }
+    public IntFilter? Id { get; set; }
+    public StringFilter? Name { get; set; }
+    public FloatFilter? DisplayOrder { get; set; }
+    public IntFilter? CreatedByUserIid { get; set; }
+    public DateFilter? CreatedDate { get; set; }
+    public IntFilter? ModifiedByUserIid { get; set; }
+    public DateFilter? ModifiedDate { get; set; }
+}

@@ -1,0 +1,16 @@
+namespace Obverel.Domain.Models.Substatuses;
+
+public class ViewSubstatus
+{
+    public int Iid => Id;
+
+    public int Id { get; set; }
+    public string? Name { get; set; }
+    public double? DisplayOrder { get; set; }
+    public string? ModifiedBy { get; set; }
+    public int? ModifiedByUserIid { get; set; }
+    public DateTime? ModifiedDate { get; set; }
+    public string? CreatedBy { get; set; }
+    public int? CreatedByUserIid { get; set; }
+    public DateTime? CreatedDate { get; set; }
+}

@@ -1,0 +1,12 @@
+namespace Obverel.Domain.Models.SupportUser;
+
+public enum SupportRequestSortOptions
+{
+	Id,
+	RequestingUserId,
+	RequestingUserIid,
+	RequestingUserName,
+	CreatedDateUtc,
+	RequestType,
+	DurationInMinutes
+}

@@ -1,0 +1,9 @@
+namespace Obverel.Domain.Models.Tasks;
+
+public enum TaskGroupItemSortOptions
+{
+	Id,
+	DisplayOrder,
+	DependencyOrder,
+	TaskGroupId
+}

@@ -1,0 +1,5 @@
+using Obverel.Domain.Models.Filters;
+
+namespace Obverel.Domain.Models.Tasks.TaskGroups;
+
+public class AdvancedTaskGroupFilter : AdvancedRootFilter<TaskGroupFilter, TaskGroupSortOptions> { }

@@ -1,0 +1,6 @@
+namespace Obverel.Domain.Models.Tokens;
+
+public enum TokenSortOptions
+{
+	FieldName
+}

@@ -1,0 +1,9 @@
+namespace Obverel.Domain.Models.User;
+
+public enum RedirectAfterIssueSubmit
+{
+    IssueView,
+    IssueSubmit,
+    Dashboard,
+    IssueHub
+}

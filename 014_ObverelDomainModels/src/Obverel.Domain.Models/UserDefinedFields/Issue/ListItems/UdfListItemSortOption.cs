@@ -1,0 +1,21 @@
+namespace Obverel.Domain.Models.UserDefinedFields.Issue.ListItems;
+
+public enum UdfListItemSortOption
+{
+    Iid,
+    ParentUserDefinedFieldIid,
+    ParentUserDefinedFieldName,
+    Name,
+    DisplayOrder,
+    IsActive,
+    ReferenceNumber,
+    TaskGroupIid,
+    TaskGroupName,
+    CreatedByUserName,
+    CreatedByUserId,
+    CreatedByUserIid,
+    CreatedDate,
+    ModifiedByUserName,
+    ModifiedByUserId,
+    ModifiedDate
+}

@@ -1,0 +1,8 @@
+namespace Obverel.Domain.Models.UserDefinedFields;
+
+public enum UdfDefinitionsSortOptions
+{
+	Iid,
+	Name,
+	IsPrivate
+}

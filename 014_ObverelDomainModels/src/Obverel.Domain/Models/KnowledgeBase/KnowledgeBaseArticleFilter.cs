@@ -1,0 +1,8 @@
+using Obverel.Domain.Models.Filters;
+
+namespace Obverel.Domain.Models.KnowledgeBase
+{
+    public class KnowledgeBaseArticleFilter : FilterBase<KnowledgeBaseArticleSortOptions>
+    {
+    }
+}

@@ -1,0 +1,9 @@
+using System.Collections.Generic;
+
+namespace Obverel.Domain.Models.Department
+{
+    public class CreateManyDepartments
+    {
+        public IEnumerable<CreateDepartment> Departments { get; set; } = new List<CreateDepartment>();
+    }
+}

@@ -1,0 +1,9 @@
+using System.Collections.Generic;
+
+namespace Obverel.Domain.Models.Location
+{
+    public class CreateManyLocations
+    {
+        public IEnumerable<CreateLocation> Locations { get; set; }
+    }
+}

@@ -1,0 +1,7 @@
+using Obverel.Domain.Models.Contracts;
+
+namespace Obverel.Domain.Models.Notes {
+	public class UpdateNoteDto : Note {
+		public int Id {get; set;}
+	}
+}

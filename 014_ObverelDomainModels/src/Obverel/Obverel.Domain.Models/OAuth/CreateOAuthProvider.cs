@@ -1,0 +1,5 @@
+namespace Obverel.Domain.Models.OAuth;
+
+public class CreateOAuthProvider : BaseOAuthProvider 
+{
+}

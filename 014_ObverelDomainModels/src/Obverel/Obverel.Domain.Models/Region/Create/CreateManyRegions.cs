@@ -1,0 +1,9 @@
+using System.Collections.Generic;
+
+namespace Obverel.Domain.Models.Region
+{
+    public class CreateManyRegions
+    {
+        public IEnumerable<CreateRegion> Regions { get; set; } = new List<CreateRegion>();
+    }
+}

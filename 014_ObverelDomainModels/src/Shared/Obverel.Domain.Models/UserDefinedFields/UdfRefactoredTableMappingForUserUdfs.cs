@@ -1,0 +1,32 @@
+using System.Collections.Generic;
+
+#nullable enable
+
+namespace Obverel.Domain.Models.UserDefinedFields;
+
+public static class UserUdfMapping
+{
+    public enum UdfId
+    {
+        Text1 = 1,
+        Text2 = 2,
+        Text3 = 3,
+        Date1 = 4,
+        List1 = 5,
+        List2 = 6,
+        List3 = 7
+    }
+
+    private static readonly IReadOnlyDictionary<UdfId, UdfListOptionsTableAndFields>
+        _udfListOptionTableAndFields = new Dictionary<UdfId, UdfListOptionsTableAndFields>
+        {
+            { UdfId.List1, new UdfListOptionsTableAndFields { Table = "UsersUDef1", IdField = "UsersUDef1ID", ValueField = "UsersUDef1" } }
+            , { UdfId.List2, new UdfListOptionsTableAndFields { Table = "UsersUDef2", IdField = "UsersUDef2ID", ValueField = "UsersUDef2" } }
+            , { UdfId.List3, new UdfListOptionsTableAndFields { Table = "UsersUDef3", IdField = "UsersUDef3ID", ValueField = "UsersUDef3" } }
+        };
+
+    public static UdfListOptionsTableAndFields GetListOptionTableAndFields(int listItemId)
+    {
+        return _udfListOptionTableAndFields[(UdfId)listItemId];
+    }
+}

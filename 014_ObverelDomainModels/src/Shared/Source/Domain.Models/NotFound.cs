@@ -1,0 +1,5 @@
+namespace Obverel.Domain.Models;
+
+public class NotFound : Error
+{
+}

@@ -1,0 +1,7 @@
+using Obverel.Domain.Models.Filters;
+
+namespace Obverel.Domain.Models.Billing;
+
+public class IssueLineItemRootFilter : AdvancedRootFilter<IssueLineItemFilter, IssueLineItemSortOptions>
+{
+}

@@ -1,0 +1,17 @@
+namespace Obverel.Domain.Models.Causes;
+
+public class ViewCause
+{
+    public int Iid => Id;
+    public int Id { get; set; }
+    public string? Name { get; set; }
+    public double? DisplayOrder { get; set; }
+
+    public string? CreatedBy { get; set; }
+    public int? CreatedByUserIid { get; set; }
+    public DateTime? CreatedDate { get; set; }
+
+    public string? ModifiedBy { get; set; }
+    public int? ModifiedByUserIid { get; set; }
+    public DateTime? ModifiedDate { get; set; }
+}

@@ -1,0 +1,7 @@
+using Obverel.Domain.Models.Filters;
+
+namespace Obverel.Domain.Models.Classes;
+
+public class ClassRootFilter : AdvancedRootFilter<ClassFilter, ClassSortOptions>
+{
+}

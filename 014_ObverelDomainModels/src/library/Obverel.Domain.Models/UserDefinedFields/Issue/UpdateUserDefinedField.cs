@@ -1,0 +1,10 @@
+#nullable enable
+
+namespace Obverel.Domain.Models.UserDefinedFields.Issue
+{
+    public class UpdateUserDefinedField : UserDefinedFieldBase
+    {
+        public int Iid => Id;
+        public int Id { get; set; }
+    }
+}

@@ -1,0 +1,7 @@
+namespace Obverel.Domain.SecureStorage.Interfaces;
+
+public interface ISecureKeyStorage
+{
+    byte[] RetrieveKey(int encrypterId);
+    byte[] RetrieveKey();
+}

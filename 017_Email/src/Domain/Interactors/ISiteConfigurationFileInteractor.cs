@@ -1,0 +1,6 @@
+namespace Obverel.Services.Email.Common.Interfaces;
+
+public interface ISiteConfigurationFileInteractor
+{
+    string ReadConnectionStringFromSiteConfiguration(string connectionStringName);
+}

@@ -1,0 +1,206 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Net.Http;
+using System.Threading;
+using System.Threading.Tasks;
+using Obverel.Domain.Common.Threading;
+using Obverel.Services.Email.Common.DataTypes;
+using Obverel.Services.Email.Common.Exceptions;
+using Obverel.Services.Email.Common.Infrastructure.Factories.Interfaces;
+using Obverel.Services.Email.Common.Interactors.O365.Interfaces;
+using Obverel.Domain.Common.ExtensionMethods;
+using Microsoft.Extensions.Logging;
+using Message = Microsoft.Graph.Message;
+using Microsoft.Graph;
+
+namespace Obverel.Services.Email.Common.Interactors.O365
+{
+    public class GraphApiInteractor : IGraphApiInteractor
+    {
+        private readonly ILogger<GraphApiInteractor> _logger;
+        private readonly AsyncLazy<GraphServiceClient> _getGraphClient;
+
+        private readonly string[] _emailProperties = new[]
+        {
+            "body",
+            "subject",
+            "id",
+            "hasAttachments",
+            "from",
+            "bccRecipients",
+            "sentDateTime",
+            "sender",
+            "toRecipients",
+            "ccRecipients",
+            "uniqueBody"
+        };
+
+        public GraphApiInteractor(ILogger<GraphApiInteractor> logger, IGraphServiceClientFactory graphServiceClientFactory, Guid? office365ApplicationId)
+        {
+            _logger = logger;
+            _getGraphClient = new AsyncLazy<GraphServiceClient>(async () => {
+                _logger.LogDebug("Creating the Microsoft Graph client.");
+                return await graphServiceClientFactory.CreateClient(office365ApplicationId);
+            });
+        }
+
+        public async Task<IEnumerable<string>> GetUnreadEmailIds(string apiUserId)
+        {
+            try
+            {
+                var graphServiceClient = await _getGraphClient;
+
+                _logger.LogTrace("Getting unread messages from the server.");
+
+                var unreadMessages = await graphServiceClient.Users[apiUserId].MailFolders.Inbox.Messages
+                                                                         .Request()
+                                                                         .Filter("isRead eq false")
+                                                                         .Select("id")
+                                                                         .OrderBy("receivedDateTime")
+                                                                         .GetAsync();
+
+                var resultIds = unreadMessages.Select(e => e.Id);
+
+                var remainingUnreadMessages = await GetUnreadEmailIdsPaged(unreadMessages.NextPageRequest);
+
+                return resultIds.Union(remainingUnreadMessages);
+            }
+            catch (ServiceException graphAPIResourceException) when (graphAPIResourceException.IsMatch("ResourceNotFound"))
+            {
+                _logger.LogError("({0}) - {1}", graphAPIResourceException.Error.Code, graphAPIResourceException.GetAllExceptionMessages());
+
+                throw new ServerNotFoundException("User does not have an email box", graphAPIResourceException);
+            }
+            catch (ServiceException graphAPIGeneralException) when (graphAPIGeneralException.IsMatch("generalException"))
+            {
+                _logger.LogError("({0}) - {1}", graphAPIGeneralException.Error.Code, graphAPIGeneralException.GetAllExceptionMessages());
+
+                if (graphAPIGeneralException.InnerException?.InnerException?.Message?.Contains("tenant ID") == true)
+                {
+                    throw new MailServerAuthenticationException("Invalid Tenant ID", graphAPIGeneralException);
+                }
+
+                if (graphAPIGeneralException.InnerException?.InnerException?.Message?.Contains("wrong tenant") == true)
+                {
+                    throw new MailServerAuthenticationException("Invalid Client ID", graphAPIGeneralException);
+                }
+
+                throw new MailServerAuthenticationException("Invalid Client ID, Tenant ID, or Client Secret", graphAPIGeneralException);
+            }
+            catch (Exception ex)
+            {
+                throw new MailServerAuthenticationException("Invalid Client ID, Tenant ID, or Client Secret", ex);
+            }
+        }
+
+        public async Task<IEnumerable<string>> GetUnreadEmailIdsPaged(IMailFolderMessagesCollectionRequest mailFolderMessagesCollectionRequest)
+        {
+            var result = new List<string>();
+
+            while (mailFolderMessagesCollectionRequest != null)
+            {
+                var unreadMessages = await mailFolderMessagesCollectionRequest.GetAsync();
+                result.AddRange(unreadMessages.Select(e => e.Id));
+                mailFolderMessagesCollectionRequest = unreadMessages.NextPageRequest;
+            }
+
+            return result;
+        }
+
+        public async Task<Message> GetInboxMessageById(string apiUserId, string messageId)
+        {
+            var graphServiceClient = await _getGraphClient;
+
+            _logger.LogTrace($"Retrieving message `{messageId}` from the server.");
+
+            var message = await graphServiceClient.Users[apiUserId].Messages[messageId].Request()
+                                                                               .Select(string.Join(",", _emailProperties))
+                                                                               .Expand(e => e.Attachments)
+                                                                               .GetAsync();
+
+            return message;
+        }
+
+        public async Task<IList<Microsoft.Graph.Attachment>> GetAttachmentsForMessage(string apiUserId, string messageId)
+        {
+            var graphServiceClient = await _getGraphClient;
+
+            _logger.LogTrace($"Getting attachments for message `{messageId}`");
+
+            var attachments = await graphServiceClient.Users[apiUserId].Messages[messageId].Attachments.Request().GetAsync();
+            var attachmentsList = attachments.CurrentPage.ToList();
+
+            while (attachments.NextPageRequest != null)
+            {
+                attachments = await attachments.NextPageRequest.GetAsync();
+                attachmentsList.AddRange(attachments.CurrentPage);
+            }
+
+            return attachmentsList;
+        }
+
+        public async Task<Stream> GetAttachmentData(string apiUserId, string messageId, string attachmentId)
+        {
+            var graphServiceClient = await _getGraphClient;
+
+            _logger.LogTrace($"Getting attachment data for message `{messageId}`");
+            var attachmentRequestBuilder = graphServiceClient.Users[apiUserId].Messages[messageId].Attachments[attachmentId];
+            var AttachmentContent = await new MessageContentRequestBuilder(attachmentRequestBuilder.AppendSegmentToRequestUrl("$value"), attachmentRequestBuilder.Client)
+                .Request()
+                .GetAsync(default(CancellationToken), HttpCompletionOption.ResponseContentRead);
+            return AttachmentContent;
+        }
+
+        public async Task SendMessage(string sendingApiUserId, Message message, CancellationToken cancellationToken)
+        {
+            var graphServiceClient = await _getGraphClient;
+            _logger.LogTrace($"Sending message:\n\tSubject: {message?.Subject ?? "<No Subject>"}\n\tTo: {string.Join(", ", message?.ToRecipients?.Select(m => m.EmailAddress.Address) ?? Enumerable.Empty<string>())}");
+
+            await graphServiceClient.Users[sendingApiUserId].SendMail(message: message).Request().PostAsync(cancellationToken);
+        }
+
+        public async Task<string> GetUserIdByMailAddress(string mailAddress)
+        {
+            var graphServiceClient = await _getGraphClient;
+                        
+            _logger.LogTrace($"Attempting retrieval of Microsoft Graph User Id based on email address `{mailAddress}`.");
+
+            var users = await graphServiceClient.Users.Request().Filter($"mail eq '{mailAddress?.Replace("'", "''")}'").Select("id").GetAsync();
+
+            if (users == null || users.Count == 0)
+            {
+                throw new Exception("User not found");
+            }
+
+            var userId = users.First().Id;
+
+            _logger.LogDebug("Found user with id: {0} for email {1}", userId, mailAddress);
+
+            return userId;
+        }
+
+        public async Task HandleProcessedEmail(string apiUserId, string messageId, bool shouldDeleteAfterProcessing = false)
+        {
+            var graphServiceClient = await _getGraphClient;
+
+            if (shouldDeleteAfterProcessing)
+            {
+                _logger.LogTrace($"Deleting message `{messageId}` from the server.");
+                await graphServiceClient.Users[apiUserId].Messages[messageId].Request().DeleteAsync();
+            }
+            else
+            {
+                _logger.LogTrace($"Setting message `{messageId}` read status to true.");
+
+                var updatedMessage = new Message()
+                {
+                    IsRead = true
+                };
+
+                await graphServiceClient.Users[apiUserId].Messages[messageId].Request().UpdateAsync(updatedMessage);
+            }
+        }
+    }
+}

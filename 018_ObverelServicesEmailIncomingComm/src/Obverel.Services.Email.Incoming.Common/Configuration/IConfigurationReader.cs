@@ -1,0 +1,7 @@
+namespace Obverel.Services.Email.Incoming.Common.Configuration
+{
+  public interface IConfigurationReader
+  {
+    SiteConfiguration GetSiteConfiguration();
+  }
+}

@@ -1,0 +1,15 @@
+using System.Threading.Tasks;
+using Obverel.Domain.Models.Dto;
+
+namespace Obverel.Services.Email.Incoming.Common
+{
+  /// <summary> manage interaction with mailbox table</summary>
+  public interface IMailboxRepository
+  {
+    /// <summary> Find the mailbox settings for a mailbox by its id</summary>
+    Task<MailboxSettings> GetMailboxSettingsById(int mailboxId);
+
+    /// <summary> Find the userid of the user to notify for a given mailbox</summary>
+    Task<string> GetNotifyUserForMailbox(int mailboxId);
+  }
+}

@@ -1,0 +1,6 @@
+namespace Obverel.Services.Email.Incoming.MessageProcessor.BlockedAttachments;
+
+public interface IBlockedAttachmentsRepository
+{
+    Task<IEnumerable<string>> GetBlockedAttachmentHashes();
+}

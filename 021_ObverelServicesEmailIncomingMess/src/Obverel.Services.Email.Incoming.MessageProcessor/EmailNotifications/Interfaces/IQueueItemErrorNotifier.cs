@@ -1,0 +1,6 @@
+namespace Obverel.Services.Email.Incoming.MessageProcessor.EmailNotifications;
+
+public interface IQueueItemErrorNotifier
+{
+    Task SendErrorForQueueItem(string error, QueueItem item);
+}

@@ -1,0 +1,7 @@
+namespace Obverel.Services.Email.Incoming.MessageProcessor;
+
+public interface IExistingIssueProcess
+{
+    Task<(int? issueNbr, bool issueIsClosed, int noteId)> TryProcessingIssueUpdate(QueueItem queueItem,
+        MailboxSettings mailboxSettings, string initiatingUserId, ExistingIssue issue);
+}

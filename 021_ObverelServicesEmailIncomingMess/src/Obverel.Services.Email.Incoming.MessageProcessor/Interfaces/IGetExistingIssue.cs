@@ -1,0 +1,6 @@
+namespace Obverel.Services.Email.Incoming.MessageProcessor;
+
+public interface IGetExistingIssue
+{
+    Task<ExistingIssue?> GetExistingIssueByEmailSubject(string subject);
+}

@@ -1,0 +1,10 @@
+namespace Obverel.Services.Email.Incoming.MessageProcessor;
+
+public interface IMessageProcessor
+{
+    /// <summary>
+    /// Process a single queue item
+    /// </summary>
+    /// <returns>Tuple of Status (string), IssueNbr (int)</returns>
+    Task<(string, int)> ProcessSingleMessage(QueueItem queueItem);
+}

@@ -1,0 +1,6 @@
+namespace Obverel.Services.Email.Incoming.MessageProcessor;
+
+public interface IReplySeparatorParser
+{
+    string RemoveSeparatorAndAnyTextAfter(string text);
+}

@@ -1,0 +1,7 @@
+namespace Obverel.Services.Email.Incoming.MessageProcessor;
+
+public enum IssueStatus
+{
+    Closed,
+    Open
+}

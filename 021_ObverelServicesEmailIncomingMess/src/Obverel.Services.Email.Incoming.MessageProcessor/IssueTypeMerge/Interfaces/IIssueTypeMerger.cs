@@ -1,0 +1,6 @@
+namespace Obverel.Services.Email.Incoming.MessageProcessor.IssueTypeMerge;
+
+public interface IIssueTypeMerger
+{
+    NewIssue Merge(NewIssue issue, IssueTypeTree issueType);
+}

@@ -1,0 +1,6 @@
+namespace Obverel.Services.Email.Incoming.MessageProcessor.MessageToken;
+
+public interface ITokenParser
+{
+    IList<Token> GetTokensFromString(string message);
+}

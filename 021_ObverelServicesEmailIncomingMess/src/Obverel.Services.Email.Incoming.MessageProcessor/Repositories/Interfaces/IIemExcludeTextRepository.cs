@@ -1,0 +1,6 @@
+namespace Obverel.Services.Email.Incoming.MessageProcessor.Repositories.Interfaces;
+
+public interface IIemExcludeTextRepository
+{
+    Task<IList<string>> GetIemExcludeTextItems();
+}

@@ -1,0 +1,6 @@
+namespace Obverel.Services.Email.Incoming.MessageProcessor.Repositories.Interfaces;
+
+public interface IIssueTypeRepository
+{
+    Task<IssueTypeTree> GetMatchingIssueTypeTree(string subject, bool matchExact);
+}

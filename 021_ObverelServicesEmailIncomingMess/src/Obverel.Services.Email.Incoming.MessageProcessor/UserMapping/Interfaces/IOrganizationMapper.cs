@@ -1,0 +1,6 @@
+namespace Obverel.Services.Email.Incoming.MessageProcessor.UserMapping;
+
+public interface IOrganizationMapper
+{
+    Task<int> DetermineOrganization(string email);
+}

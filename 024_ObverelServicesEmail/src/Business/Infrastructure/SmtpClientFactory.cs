@@ -1,0 +1,20 @@
+using MailKit;
+using MailKit.Net.Smtp;
+using Obverel.Services.Email.Outgoing.Business.Infrastructure.Interfaces;
+
+namespace Obverel.Services.Email.Outgoing.Business.Infrastructure
+{
+    /// <summary>
+    /// This class is used as an injectable object that will allow 
+    /// the creation of <see cref="SmtpClient"/> objects, and will also 
+    /// inject a logger instance during instance creation.    
+    /// </summary>
+    public class SmtpClientFactory : ISmtpClientFactory
+    {
+        /// <inheritdoc />
+        public ISmtpClient CreateClient(IProtocolLogger protocolLogger = null)
+        {
+            return protocolLogger == null ? new SmtpClient() : new SmtpClient(protocolLogger);
+        }
+    }
+}

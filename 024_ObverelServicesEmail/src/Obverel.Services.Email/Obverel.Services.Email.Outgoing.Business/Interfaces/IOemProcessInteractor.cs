@@ -1,0 +1,6 @@
+namespace Obverel.Services.Email.Outgoing.Business.Interfaces;
+
+public interface IOemProcessInteractor
+{
+    Task ProcessOutgoingEmail(CancellationToken cancellationToken);
+}
