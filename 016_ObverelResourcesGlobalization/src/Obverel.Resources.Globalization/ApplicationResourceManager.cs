@@ -42,7 +42,7 @@ namespace Obverel.Resources.Globalization
         #endregion
 
         #region Resource Managers
-        private static readonly Lazy<Assembly> _currentExecutingAssemblyLazyInitializer = new Lazy<Assembly>(Assembly.GetExecutingAssembly);
+        private static readonly Lazy<Assembly> _currentExecutingAssemblyLazyInitializer = new Lazy<Assembly>(() => Assembly.GetExecutingAssembly());
 
         private static readonly Lazy<IReadOnlyDictionary<String, ResourceManager>> _resourceManagerDictionaryLazyInitializer = new Lazy<IReadOnlyDictionary<String, ResourceManager>>(() =>
         {
