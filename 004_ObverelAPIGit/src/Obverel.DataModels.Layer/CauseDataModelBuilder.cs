@@ -1,10 +1,7 @@
 using Obverel.API.Data.Models.Models.CauseModels;
 using AutoMapper;
 using Obverel.BusinessLogic;
-using Obverel.Data.Access.Repositories.Interfaces.CauseRepositoryInterfaces;
-using Obverel.DataModels.CustomExceptions;
 using Obverel.DataModels.DTOs;
-using Obverel.DataModels.Interface_Mapping;
 using Obverel.Domain.Common;
 using Obverel.Domain.Common.Globals;
 using Obverel.Domain.Common.Reflection;

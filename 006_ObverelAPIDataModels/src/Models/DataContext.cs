@@ -10,7 +10,6 @@ using System.Threading.Tasks;
 
 using Obverel.API.Data.Models.Infrastructure;
 using Obverel.API.Data.Models.Infrastructure.Interfaces;
-using Obverel.API.Data.Models.Properties;
 using Obverel.Domain.Common.Properties;
 
 namespace Obverel.API.Data.Models.Models {

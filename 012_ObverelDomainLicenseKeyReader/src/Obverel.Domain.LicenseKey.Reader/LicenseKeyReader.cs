@@ -7,6 +7,8 @@ using System.Text;
 // ReSharper disable once CheckNamespace
 namespace Obverel.Domain.LicenseKey.Reader;
 
+using Encoding = System.Text.Encoding;
+
 /// <summary>
 /// <para>Provides methods for decoding Obverel license key blobs to model structure.</para>
 /// </summary>

@@ -6,14 +6,17 @@ using System.Net.Http;
 using System.Threading;
 using System.Threading.Tasks;
 using Obverel.Domain.Common.Threading;
-using Obverel.Services.Email.Common.DataTypes;
 using Obverel.Services.Email.Common.Exceptions;
 using Obverel.Services.Email.Common.Infrastructure.Factories.Interfaces;
 using Obverel.Services.Email.Common.Interactors.O365.Interfaces;
 using Obverel.Domain.Common.ExtensionMethods;
 using Microsoft.Extensions.Logging;
-using Message = Microsoft.Graph.Message;
+using Message = Microsoft.Graph.Models.Message;
 using Microsoft.Graph;
+using Microsoft.Graph.Models;
+using Microsoft.Graph.Models.ODataErrors;
+using Microsoft.Graph.Users.Item.SendMail;
+using Microsoft.Graph.Users.Item.MailFolders.Item.Messages;
 
 namespace Obverel.Services.Email.Common.Interactors.O365
 {
@@ -54,26 +57,27 @@ namespace Obverel.Services.Email.Common.Interactors.O365
 
                 _logger.LogTrace("Getting unread messages from the server.");
 
-                var unreadMessages = await graphServiceClient.Users[apiUserId].MailFolders.Inbox.Messages
-                                                                         .Request()
-                                                                         .Filter("isRead eq false")
-                                                                         .Select("id")
-                                                                         .OrderBy("receivedDateTime")
-                                                                         .GetAsync();
+                var inboxMessages = graphServiceClient.Users[apiUserId].MailFolders["inbox"].Messages;
+                var unreadMessages = await inboxMessages.GetAsync(request =>
+                                                                         {
+                                                                             request.QueryParameters.Filter = "isRead eq false";
+                                                                             request.QueryParameters.Select = new[] { "id" };
+                                                                             request.QueryParameters.Orderby = new[] { "receivedDateTime" };
+                                                                         });
 
-                var resultIds = unreadMessages.Select(e => e.Id);
+                var resultIds = unreadMessages.Value.Select(e => e.Id);
 
-                var remainingUnreadMessages = await GetUnreadEmailIdsPaged(unreadMessages.NextPageRequest);
+                var remainingUnreadMessages = await GetUnreadEmailIdsPaged(inboxMessages, unreadMessages.OdataNextLink);
 
                 return resultIds.Union(remainingUnreadMessages);
             }
-            catch (ServiceException graphAPIResourceException) when (graphAPIResourceException.IsMatch("ResourceNotFound"))
+            catch (ODataError graphAPIResourceException) when (graphAPIResourceException.Error?.Code == "ResourceNotFound")
             {
                 _logger.LogError("({0}) - {1}", graphAPIResourceException.Error.Code, graphAPIResourceException.GetAllExceptionMessages());
 
                 throw new ServerNotFoundException("User does not have an email box", graphAPIResourceException);
             }
-            catch (ServiceException graphAPIGeneralException) when (graphAPIGeneralException.IsMatch("generalException"))
+            catch (ODataError graphAPIGeneralException) when (graphAPIGeneralException.Error?.Code == "generalException")
             {
                 _logger.LogError("({0}) - {1}", graphAPIGeneralException.Error.Code, graphAPIGeneralException.GetAllExceptionMessages());
 
@@ -95,15 +99,15 @@ namespace Obverel.Services.Email.Common.Interactors.O365
             }
         }
 
-        public async Task<IEnumerable<string>> GetUnreadEmailIdsPaged(IMailFolderMessagesCollectionRequest mailFolderMessagesCollectionRequest)
+        public async Task<IEnumerable<string>> GetUnreadEmailIdsPaged(MessagesRequestBuilder mailFolderMessagesRequestBuilder, string nextPageLink)
         {
             var result = new List<string>();
 
-            while (mailFolderMessagesCollectionRequest != null)
+            while (nextPageLink != null)
             {
-                var unreadMessages = await mailFolderMessagesCollectionRequest.GetAsync();
-                result.AddRange(unreadMessages.Select(e => e.Id));
-                mailFolderMessagesCollectionRequest = unreadMessages.NextPageRequest;
+                var unreadMessages = await mailFolderMessagesRequestBuilder.WithUrl(nextPageLink).GetAsync();
+                result.AddRange(unreadMessages.Value.Select(e => e.Id));
+                nextPageLink = unreadMessages.OdataNextLink;
             }
 
             return result;
@@ -115,27 +119,29 @@ namespace Obverel.Services.Email.Common.Interactors.O365
 
             _logger.LogTrace($"Retrieving message `{messageId}` from the server.");
 
-            var message = await graphServiceClient.Users[apiUserId].Messages[messageId].Request()
-                                                                               .Select(string.Join(",", _emailProperties))
-                                                                               .Expand(e => e.Attachments)
-                                                                               .GetAsync();
+            var message = await graphServiceClient.Users[apiUserId].Messages[messageId].GetAsync(request =>
+                                                                               {
+                                                                                   request.QueryParameters.Select = _emailProperties;
+                                                                                   request.QueryParameters.Expand = new[] { "attachments" };
+                                                                               });
 
             return message;
         }
 
-        public async Task<IList<Microsoft.Graph.Attachment>> GetAttachmentsForMessage(string apiUserId, string messageId)
+        public async Task<IList<Microsoft.Graph.Models.Attachment>> GetAttachmentsForMessage(string apiUserId, string messageId)
         {
             var graphServiceClient = await _getGraphClient;
 
             _logger.LogTrace($"Getting attachments for message `{messageId}`");
 
-            var attachments = await graphServiceClient.Users[apiUserId].Messages[messageId].Attachments.Request().GetAsync();
-            var attachmentsList = attachments.CurrentPage.ToList();
+            var attachmentsRequestBuilder = graphServiceClient.Users[apiUserId].Messages[messageId].Attachments;
+            var attachments = await attachmentsRequestBuilder.GetAsync();
+            var attachmentsList = attachments.Value.ToList();
 
-            while (attachments.NextPageRequest != null)
+            while (attachments.OdataNextLink != null)
             {
-                attachments = await attachments.NextPageRequest.GetAsync();
-                attachmentsList.AddRange(attachments.CurrentPage);
+                attachments = await attachmentsRequestBuilder.WithUrl(attachments.OdataNextLink).GetAsync();
+                attachmentsList.AddRange(attachments.Value);
             }
 
             return attachmentsList;
@@ -147,9 +153,9 @@ namespace Obverel.Services.Email.Common.Interactors.O365
 
             _logger.LogTrace($"Getting attachment data for message `{messageId}`");
             var attachmentRequestBuilder = graphServiceClient.Users[apiUserId].Messages[messageId].Attachments[attachmentId];
-            var AttachmentContent = await new MessageContentRequestBuilder(attachmentRequestBuilder.AppendSegmentToRequestUrl("$value"), attachmentRequestBuilder.Client)
-                .Request()
-                .GetAsync(default(CancellationToken), HttpCompletionOption.ResponseContentRead);
+            var attachmentContentRequest = attachmentRequestBuilder.ToGetRequestInformation();
+            attachmentContentRequest.URI = new Uri(attachmentContentRequest.URI.AbsoluteUri + "/$value");
+            var AttachmentContent = await graphServiceClient.RequestAdapter.SendPrimitiveAsync<Stream>(attachmentContentRequest, cancellationToken: default(CancellationToken));
             return AttachmentContent;
         }
 
@@ -158,7 +164,7 @@ namespace Obverel.Services.Email.Common.Interactors.O365
             var graphServiceClient = await _getGraphClient;
             _logger.LogTrace($"Sending message:\n\tSubject: {message?.Subject ?? "<No Subject>"}\n\tTo: {string.Join(", ", message?.ToRecipients?.Select(m => m.EmailAddress.Address) ?? Enumerable.Empty<string>())}");
 
-            await graphServiceClient.Users[sendingApiUserId].SendMail(message: message).Request().PostAsync(cancellationToken);
+            await graphServiceClient.Users[sendingApiUserId].SendMail.PostAsync(new SendMailPostRequestBody { Message = message }, cancellationToken: cancellationToken);
         }
 
         public async Task<string> GetUserIdByMailAddress(string mailAddress)
@@ -167,7 +173,11 @@ namespace Obverel.Services.Email.Common.Interactors.O365
                         
             _logger.LogTrace($"Attempting retrieval of Microsoft Graph User Id based on email address `{mailAddress}`.");
 
-            var users = await graphServiceClient.Users.Request().Filter($"mail eq '{mailAddress?.Replace("'", "''")}'").Select("id").GetAsync();
+            var users = (await graphServiceClient.Users.GetAsync(request =>
+            {
+                request.QueryParameters.Filter = $"mail eq '{mailAddress?.Replace("'", "''")}'";
+                request.QueryParameters.Select = new[] { "id" };
+            }))?.Value;
 
             if (users == null || users.Count == 0)
             {
@@ -188,7 +198,7 @@ namespace Obverel.Services.Email.Common.Interactors.O365
             if (shouldDeleteAfterProcessing)
             {
                 _logger.LogTrace($"Deleting message `{messageId}` from the server.");
-                await graphServiceClient.Users[apiUserId].Messages[messageId].Request().DeleteAsync();
+                await graphServiceClient.Users[apiUserId].Messages[messageId].DeleteAsync();
             }
             else
             {
@@ -199,7 +209,7 @@ namespace Obverel.Services.Email.Common.Interactors.O365
                     IsRead = true
                 };
 
-                await graphServiceClient.Users[apiUserId].Messages[messageId].Request().UpdateAsync(updatedMessage);
+                await graphServiceClient.Users[apiUserId].Messages[messageId].PatchAsync(updatedMessage);
             }
         }
     }

@@ -1,5 +1,4 @@
 using System.Threading.Tasks; 
-using Obverel.Domain.Models.Dto;
 
 namespace Obverel.Services.Email.Incoming.Common
 {

@@ -1,9 +1,8 @@
+using Obverel.API.Data.Models.Models;
 using AutoMapper;
 using Obverel.API.Data.Models.Infrastructure.Interfaces;
 using Obverel.API.Data.Models.Models.OrganizationModels;
-using Obverel.API.Data.Models.Properties;
 using Obverel.BusinessLogic;
-using Obverel.Domain.Common.Errors;
 using Obverel.Domain.Common.ExtensionMethods;
 using Obverel.Domain.Common.Globals;
 using Obverel.Domain.Common.Utilities;

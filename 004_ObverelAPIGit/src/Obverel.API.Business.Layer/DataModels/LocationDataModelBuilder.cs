@@ -2,7 +2,6 @@ namespace Obverel.DataModels
 {
     using Obverel.API.Data.Models.Models.LocationModels;
     using Obverel.API.Data.Models.Models.OrganizationModels;
-    using Obverel.API.Data.Models.Properties;
     using Obverel.API.Data.Models.Infrastructure.Interfaces;
     using Obverel.BusinessLogic;
     using Obverel.Domain.Common.ExtensionMethods;

@@ -1,8 +1,6 @@
 using AutoMapper;
-using Obverel.API.Data.Models.Models.CategoryModels;
 using Obverel.API.Data.Models.Models.ProjectModels;
 using Obverel.DataModels.DTOs;
-using Obverel.Domain.Models.Categories;
 using Obverel.Domain.Models.Projects;
 
 namespace Obverel.DataModels

@@ -5,7 +5,6 @@ using System.Globalization;
 using System.Linq;
 using System.Threading.Tasks;
 using Obverel.API.Data.Models.Models.IssueSubTypeModels;
-using Obverel.API.Data.Models.Properties;
 using Obverel.DataModels;
 using Obverel.DataModels.DTOs;
 using Obverel.Domain.Common.Globals;

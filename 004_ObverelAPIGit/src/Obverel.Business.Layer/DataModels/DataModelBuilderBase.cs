@@ -787,7 +787,17 @@ namespace Obverel.DataModels
         /// <param name="model"></param>
         /// <param name="validationContext"></param>
         /// <returns></returns>
-        public abstract Task<DTOValidationResults> ValidateDataModelAsync(Object model, Globals.ValidationContext validationContext);
+        public virtual Task<DTOValidationResults> ValidateDataModelAsync(Object model, Globals.ValidationContext validationContext)
+        {
+            // Dispatch to the builder's own validator for its DTO type: ValidateDataModelAsync(<DTO base>, ValidationContext)
+            System.Reflection.MethodInfo typedValidator = GetType().GetMethods().FirstOrDefault(method => method.Name == nameof(ValidateDataModelAsync)
+                && method.GetParameters().Length == 2 && method.GetParameters()[0].ParameterType != typeof(Object)
+                && method.GetParameters()[0].ParameterType != typeof(DTOs.DTOBase) && method.GetParameters()[0].ParameterType.IsInstanceOfType(model));
+
+            return typedValidator != null
+                ? (Task<DTOValidationResults>)typedValidator.Invoke(this, new[] { model, validationContext })
+                : Task.FromResult(new DTOValidationResults());
+        }
 
         /// <summary>
         /// A asynchronous invocation of this method shall cause the in-hand
@@ -797,7 +807,7 @@ namespace Obverel.DataModels
         /// <param name="dataModel">An <see cref="object"/>-typed data model instance to rebuild.</param>
         /// <param name="rebuildParameters"></param>
         /// <returns></returns>
-        public abstract Task<object> RebuildAsync(Object dataModel, Object rebuildParameters = null);
+        public virtual Task<object> RebuildAsync(Object dataModel, Object rebuildParameters = null) => Task.FromResult(dataModel);
 
         /// <summary>
         /// A asynchronous invocation of this method shall cause the in-hand
@@ -811,7 +821,7 @@ namespace Obverel.DataModels
         /// <returns>
         /// A sequence of <see cref="dynamic"/>-typed instances that satisfy the query criteria.
         /// </returns>
-        public abstract Task<IEnumerable<dynamic>> QueryAsync(dynamic queryParameters = null);
+        public virtual Task<IEnumerable<dynamic>> QueryAsync(dynamic queryParameters = null) => Task.FromResult(Enumerable.Empty<dynamic>());
 
         /// <summary>
         /// Asynchronously get all <see cref="IEnumerable{TDataModel}"/> ordered by the in-scope 

@@ -5,7 +5,6 @@ using System.Xml.Schema;
 using System.Xml.XPath;
 using System.ComponentModel.DataAnnotations;
 using System.Resources;
-using Obverel.Resources.Globalization.DataModels;
 
 namespace Obverel.API.Data.Models.Models.UserModels
 {

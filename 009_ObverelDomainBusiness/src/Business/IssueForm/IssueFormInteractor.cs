@@ -17,7 +17,6 @@ using Obverel.Domain.Models.Filters.FieldFilters;
 using Obverel.Domain.Models.Issue;
 using Obverel.Domain.Models.IssueForm;
 using Obverel.Domain.Models.UserDefinedFields;
-using Obverel.Domain.Models.ViewModels;
 using Microsoft.Extensions.Logging;
 
 namespace Obverel.Domain.Business.IssueForm

@@ -60,11 +60,11 @@ public class LicenseDetailsInteractor : ILicenseDetailsInteractor
                 HasAssetManagement = _applicationLicense.IsAssetManagementModuleEnabled,
                 IsCloud = _applicationLicense.DeploymentEnvironment == 0, //0 => Cloud
                 SiteId = _applicationParameterInteractor.GetApplicationParameterValueOrDefaultAsString(
-                    Common.Globals.Globals.ApplicationParameter.SiteId,
+                    Domain.Common.Globals.Globals.ApplicationParameter.SiteId,
                     createIfParameterDoesntExist: false
                 ),
                 CanSubmitAgentRequest = _applicationParameterInteractor.GetApplicationParameterValueOrDefaultAsBoolean(
-                    Common.Globals.Globals.ApplicationParameter.AllowAgentRequests,
+                    Domain.Common.Globals.Globals.ApplicationParameter.AllowAgentRequests,
                     false,
                     createIfParameterDoesntExist: false
                 ),

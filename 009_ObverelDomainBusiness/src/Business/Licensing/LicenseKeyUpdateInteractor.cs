@@ -32,13 +32,13 @@ public class LicenseKeyUpdateInteractor : ILicenseKeyUpdateInteractor
         var newLicenseDetails = _licenseKeyReader.Decode(licenseDetails.LicenseKey);
         UpdateUsers(newLicenseDetails.IsProductivityModelEnabled, _applicationLicense.IsProductivityModelEnabled, initiatingUserId);
         
-        _parameters.SetApplicationParameter(Common.Globals.Globals.ApplicationParameter.LicenseKey,
+        _parameters.SetApplicationParameter(Domain.Common.Globals.Globals.ApplicationParameter.LicenseKey,
             licenseDetails.LicenseKey,
             initiatingUserId);
-        _parameters.SetApplicationParameter(Common.Globals.Globals.ApplicationParameter.LicenseResponseContent,
+        _parameters.SetApplicationParameter(Domain.Common.Globals.Globals.ApplicationParameter.LicenseResponseContent,
             licenseResponse,
             initiatingUserId);
-        _parameters.SetApplicationParameter(Common.Globals.Globals.ApplicationParameter.LicenseResponseContentToken,
+        _parameters.SetApplicationParameter(Domain.Common.Globals.Globals.ApplicationParameter.LicenseResponseContentToken,
             licenseDetails.Token.ToString(),
             initiatingUserId);
 
@@ -65,7 +65,7 @@ public class LicenseKeyUpdateInteractor : ILicenseKeyUpdateInteractor
     public Task<bool> DoesSiteIdMatchLicenseDetails(AuthorizeResponseDetails licenseDetails)
     {
         var currentSiteId = _parameters.GetApplicationParameterValueOrDefaultAsString(
-            Common.Globals.Globals.ApplicationParameter.SiteId,
+            Domain.Common.Globals.Globals.ApplicationParameter.SiteId,
             createIfParameterDoesntExist: false
         );
 

@@ -2,7 +2,6 @@ using Obverel.Domain.Business.Licensing.Interfaces;
 using Obverel.Domain.Business.Notifications.Interfaces;
 using Obverel.Domain.Common.Translation.Interfaces;
 using Obverel.Domain.DataAccess.Repository.Notifications.Interfaces;
-using Obverel.Domain.Models.ApplicationParameter;
 using Obverel.Domain.Models.Mfa;
 using Obverel.Domain.Models.User;
 

@@ -4,7 +4,6 @@ using Obverel.Domain.Business.Notifications.Interfaces;
 using Obverel.Domain.Common.Globals;
 using Obverel.Domain.Common.Translation.Interfaces;
 using Obverel.Domain.DataAccess.Repository.Notifications.Interfaces;
-using Obverel.Domain.Models.ApplicationParameter;
 using Obverel.Domain.Models.User;
 
 namespace Obverel.Domain.Business.Notifications;

@@ -5,7 +5,6 @@ using Obverel.Domain.DataAccess.Repository.Interfaces;
 using Obverel.Domain.Common.ExtensionMethods;
 using Obverel.Domain.Common.Translation.Interfaces;
 using Obverel.Domain.DataAccess.Repository.Notifications.Interfaces;
-using Obverel.Domain.Models.ApplicationParameter;
 using Obverel.Domain.Models.User;
 
 namespace Obverel.Domain.Business.Notifications;

@@ -6,7 +6,6 @@ using Obverel.Domain.Business.Users.Interfaces;
 using Obverel.Domain.DataAccess.Repository.Interfaces;
 using Obverel.Domain.DataAccess.Repository.SubStatus.Interfaces;
 using Obverel.Domain.Models;
-using Obverel.Domain.Models.Authorization.Claims;
 using Obverel.Domain.Models.Filters.FieldFilters;
 using Obverel.Domain.Models.Substatuses;
 using Microsoft.Extensions.Logging;

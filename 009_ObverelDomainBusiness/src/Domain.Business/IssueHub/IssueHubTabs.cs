@@ -1,11 +1,9 @@
 using FluentValidation;
 using Obverel.Domain.Business.Authorization.Interfaces;
 using Obverel.Domain.Business.IssueHub.Exceptions;
-using Obverel.Domain.Business.IssueHub.Extensions;
 using Obverel.Domain.Business.IssueHub.Interfaces;
 using Obverel.Domain.Business.IssueHub.Models;
 using Obverel.Domain.Business.Licensing.Interfaces;
-using Obverel.Domain.Business.ServiceLayer.Extensions;
 using Obverel.Domain.Business.Users.Interfaces;
 using Obverel.Domain.Common.Globals;
 using Obverel.Domain.Common.Translation.Interfaces;

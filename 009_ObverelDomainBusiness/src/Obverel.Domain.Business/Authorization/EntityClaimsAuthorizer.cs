@@ -18,7 +18,6 @@ using Obverel.Domain.Models.Authorization;
 using Obverel.Domain.Models.Filters;
 using Obverel.Domain.Models.Filters.FieldFilters;
 using Obverel.Domain.Models.Issue.Visibility;
-using Obverel.Domain.Models.KnowledgeCenter;
 using Obverel.Domain.Models.Organization;
 using Obverel.Domain.Models.QuickNote;
 using Obverel.Domain.Models.SavedSearch;

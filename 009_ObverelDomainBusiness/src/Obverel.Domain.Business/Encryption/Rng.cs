@@ -4,7 +4,7 @@ using System.Text;
 
 namespace Obverel.Domain.Business.Encryption
 {
-    public class Rng : Obverel.Domain.Business.Encoding.IRng
+    public class Rng : IRng
     {
         private readonly CryptoRandom _cryptoRandom;
         public Rng() { _cryptoRandom = new CryptoRandom(); }

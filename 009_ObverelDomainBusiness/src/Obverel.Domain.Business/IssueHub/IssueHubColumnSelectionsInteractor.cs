@@ -4,7 +4,7 @@ using Obverel.Domain.Common.Globals;
 using Obverel.Domain.Common.Translation.Interfaces;
 using Obverel.Domain.DataAccess.Models.IssueHub;
 using Obverel.Domain.DataAccess.Repository.IssueHub.Interfaces;
-using Obverel.Domain.Licensing.Common.Infrastructure.LicensingPermissions;
+using static Obverel.Domain.Licensing.Common.Infrastructure.LicensingPermissions;
 using Obverel.Domain.Models.IssueHub;
 using Microsoft.Extensions.Logging;
 using static Obverel.Domain.Common.Globals.Globals;

@@ -1,6 +1,5 @@
 using Obverel.Domain.Business.Issues.Interfaces;
 using Obverel.Domain.Business.Issues.TimeOpen;
-using Obverel.Domain.Common.Enums;
 using Obverel.Domain.Common.Interactors;
 using Obverel.Domain.DataAccess.Repository.HoursOfOperation;
 using Obverel.Domain.Models.Substatuses;

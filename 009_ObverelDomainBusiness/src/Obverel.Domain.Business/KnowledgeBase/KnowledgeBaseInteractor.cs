@@ -1,5 +1,4 @@
 using Obverel.Domain.Business.Authorization.Interfaces;
-using Obverel.Domain.Business.Common.ValidatorExtensions;
 using Obverel.Domain.Business.KnowledgeBase.Interfaces;
 using Obverel.Domain.Business.Licensing.Interfaces;
 using Obverel.Domain.Business.Users.Interfaces;
@@ -7,7 +6,6 @@ using Obverel.Domain.DataAccess.Models.KnowledgeBase;
 using Obverel.Domain.DataAccess.Repository.Interfaces;
 using Obverel.Domain.DataAccess.Repository.KnowledgeBase.Interfaces;
 using Obverel.Domain.Encoding;
-using Obverel.Domain.Implementation;
 using Obverel.Domain.Models;
 using Obverel.Domain.Models.Authorization;
 using Obverel.Domain.Models.Filters;
@@ -120,6 +118,9 @@ public class KnowledgeBaseInteractor(
                 Sort = new() { Field = KnowledgeBaseCategorySortOptions.DisplayOrder, Direction = SortDirection.Ascending }
             }))
             .Items.FirstOrDefault();
+
+    public async Task<ServiceLayerResponse<KnowledgeBaseCategory>> GetExistingArchiveCategory(string initiatingUserId) =>
+        new ServiceLayerResponse<KnowledgeBaseCategory>().SetData(await GetExistingArchiveCategory());
 
     public async Task<ServiceLayerResponse<bool>> CanArticleBeArchived(int articleId, string initiatingUserId)
     {

@@ -1,15 +1,9 @@
 using Dapper;
 using FluentValidation.Results;
-using Obverel.Domain.Business.Configuration;
 using Obverel.Domain.Business.Licensing.Interfaces;
 using Obverel.Domain.Business.Licensing.LicenseServer;
 using Obverel.Domain.Business.Licensing.LicenseServer.Models;
-using Obverel.Domain.Business.Validation.ValidationScenario;
-using Obverel.Domain.Common.Configuration;
-using Obverel.Domain.Common.Resources.Messaging;
-using Obverel.Domain.DataAccess.Contexts;
 using Obverel.Domain.Licensing;
-using Obverel.Domain.Licensing.Common.CustomExceptions;
 using Obverel.Domain.Licensing.Common.Infrastructure;
 using Obverel.Domain.Licensing.Common.LicenseKeyModel;
 using Obverel.Domain.LicenseKey.Reader;

@@ -3,6 +3,7 @@ using Microsoft.Extensions.Logging;
 using Obverel.Domain.Business.Authorization.Interfaces;
 using Obverel.Domain.Business.Licensing.Interfaces;
 using Obverel.Domain.Business.Microsoft.Interfaces;
+using Obverel.Domain.Business.SecureStorage;
 using Obverel.Domain.Business.SecureStorage.Interfaces;
 using Obverel.Domain.Business.Users.Interfaces;
 using Obverel.Domain.Common.ExtensionMethods;

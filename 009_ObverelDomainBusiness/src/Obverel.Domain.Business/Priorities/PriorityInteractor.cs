@@ -1,6 +1,5 @@
 using FluentValidation;
 using Obverel.Domain.Business.Authorization.Interfaces;
-using Obverel.Domain.Business.Helpers;
 using Obverel.Domain.Business.Licensing.Interfaces;
 using Obverel.Domain.Business.Priorities.Interfaces;
 using Obverel.Domain.Business.Users.Interfaces;

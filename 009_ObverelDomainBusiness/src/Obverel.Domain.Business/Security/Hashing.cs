@@ -4,6 +4,8 @@ using System.Text;
 
 namespace Obverel.Domain.Business.Security
 {
+    using Encoding = System.Text.Encoding;
+
     public static class Hashing
     {
         public static Func<byte[], HMACSHA256> HMAC256HashGenerator = (byte[] bytesToBeHashed) =>

@@ -11,7 +11,7 @@ using Microsoft.Extensions.Logging;
 
 namespace Obverel.Domain.Business.SupportUser
 {
-    using static Common.Globals.Globals;
+    using static Domain.Common.Globals.Globals;
 
     public class SupportUserInteractor : ISupportUserInteractor
     {

@@ -4,8 +4,6 @@ using System.Threading.Tasks;
 using Obverel.Domain.Business.Users.Interfaces;
 using Obverel.Domain.DataAccess;
 using Obverel.Domain.DataAccess.Repository.Interfaces;
-using Obverel.Domain.Models.ExceptionEntities;
-using Obverel.Domain.Models.Site;
 using Obverel.Domain.Models.User;
 
 namespace Obverel.Domain.Business.Users;

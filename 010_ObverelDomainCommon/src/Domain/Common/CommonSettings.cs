@@ -1,8 +1,8 @@
 using System.Configuration;
 
-namespace Obverel.Domain.Common
+namespace Obverel.Domain.Common.Properties
 {
-	public sealed class CommonSettings
+	public sealed partial class CommonSettings
 	{
 		public CommonSettings()
 		{

@@ -6,6 +6,8 @@ using System.Threading.Tasks;
 
 namespace Obverel.Domain.Common.AsynchronousFileIo
 {
+    using Encoding = System.Text.Encoding;
+
     public class AsynchronousFileIO
     {
         private const int _defaultFileBufferSize = 4096;
@@ -27,7 +29,7 @@ namespace Obverel.Domain.Common.AsynchronousFileIo
         {
             if (!File.Exists(filePath))
             {
-                throw new FileNotFoundException(message: ApplicationResourceManager.GetResourceString(ApplicationResourceManager.ResourceString.ERR_COULD_NOT_FIND_FILE_PATH, ApplicationResourceManager.ApplicationResourceDeployment.Server), fileName: filePath);
+                throw new FileNotFoundException(message: ApplicationResourceManager.GetResourceString(ApplicationResourceManager.ResourceString.FileNotFound, ApplicationResourceManager.ApplicationResourceDeployment.API), fileName: filePath);
             }
 
             byte[] buffer;
@@ -54,7 +56,7 @@ namespace Obverel.Domain.Common.AsynchronousFileIo
         {
             if (!File.Exists(filePath))
             {
-                throw new FileNotFoundException(message: ApplicationResourceManager.GetResourceString(ApplicationResourceManager.ResourceString.ERR_COULD_NOT_FIND_FILE_PATH, ApplicationResourceManager.ApplicationResourceDeployment.Server), fileName: filePath);
+                throw new FileNotFoundException(message: ApplicationResourceManager.GetResourceString(ApplicationResourceManager.ResourceString.FileNotFound, ApplicationResourceManager.ApplicationResourceDeployment.API), fileName: filePath);
             }
 
             byte[] buffer;
@@ -81,7 +83,7 @@ namespace Obverel.Domain.Common.AsynchronousFileIo
         {
             if (!File.Exists(filePath))
             {
-                throw new FileNotFoundException(message: ApplicationResourceManager.GetResourceString(ApplicationResourceManager.ResourceString.ERR_COULD_NOT_FIND_FILE_PATH, ApplicationResourceManager.ApplicationResourceDeployment.Server), fileName: filePath);
+                throw new FileNotFoundException(message: ApplicationResourceManager.GetResourceString(ApplicationResourceManager.ResourceString.FileNotFound, ApplicationResourceManager.ApplicationResourceDeployment.API), fileName: filePath);
             }
 
             using (FileStream sourceStream = new FileStream(filePath, FileMode.Open, FileAccess.Read, FileShare.Read, _defaultFileBufferSize, true))

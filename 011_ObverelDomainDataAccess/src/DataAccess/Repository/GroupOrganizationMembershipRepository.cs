@@ -2,7 +2,7 @@ using System.Data;
 using Obverel.Domain.DataAccess.QueryBuilder;
 using Obverel.Domain.DataAccess.Repository.Interfaces;
 using Obverel.Domain.DataAccess.Sql;
-using Obverel.Domain.Encoding.LegacyEncoding;
+using Obverel.Domain.Encoding;
 using Obverel.Domain.Models;
 using Obverel.Domain.Models.Organization;
 using Microsoft.Extensions.Logging;

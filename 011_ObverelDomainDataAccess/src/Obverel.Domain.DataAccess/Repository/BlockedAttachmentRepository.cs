@@ -69,7 +69,7 @@ public class BlockedAttachmentRepository : DapperRepository, IBlockedAttachmentR
                 attachment.ModifiedBy
 
             },
-			returnIdentity: true);
+			returnId: true);
 
 		var sql = Compile(query);
 

@@ -2,7 +2,7 @@ using Dapper;
 using Obverel.Domain.DataAccess.Constants.Query;
 using Obverel.Domain.DataAccess.Infrastructure.Interfaces;
 using Obverel.Domain.Encoding;
-using Obverel.Domain.Encoding.LegacyEncoding;
+using static Obverel.Domain.Encoding.LegacyEncoding;
 using Obverel.Domain.Models.Filters.FieldFilters;
 using Microsoft.Extensions.Logging;
 using SqlKata;

@@ -4,7 +4,7 @@ using Obverel.Domain.DataAccess.ExtensionMethods;
 using Obverel.Domain.DataAccess.Models.Queries;
 using Obverel.Domain.DataAccess.Repository.Common.Interfaces;
 using Obverel.Domain.DataAccess.Repository.Interfaces;
-using Obverel.Domain.Encoding.LegacyEncoding;
+using Obverel.Domain.Encoding;
 using Obverel.Domain.Models;
 using Obverel.Domain.Models.Department;
 using Microsoft.Extensions.Logging;

@@ -32,7 +32,7 @@ namespace Obverel.Domain.DataAccess.Repository
             var query = new Query("vwUserAndGroupTypes")
                 .AsCount()
                     .Where("UserID", userId)
-                    .Where("GroupUserTypeID", (int)GroupUserType.AgentOnly);
+                    .Where("GroupUserTypeID", (int)Obverel.Domain.Models.User.UserType.Agent);
 
             var clause = Compile(query);
 

@@ -1,3 +1,4 @@
+using Obverel.Domain.Models.Issue.Update;
 using Obverel.Domain.Models.Patch;
 using System;
 using System.Collections.Generic;

@@ -5,6 +5,7 @@ namespace Obverel.Domain.Models.Permissions
     [Flags]
     public enum Permission : long
     {
+        None = 0,
         CanDoBilling = 1,
         CanManageAssets = 2,
         CanManageSurveys = 4,

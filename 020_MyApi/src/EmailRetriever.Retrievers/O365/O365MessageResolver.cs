@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Microsoft.Graph;
+using Microsoft.Graph.Models;
 
 using IO365MessageResolver = Obverel.Services.Email.Incoming.EmailRetriever.Retrievers.O365.Interfaces.IO365MessageResolver;
 
@@ -9,7 +10,7 @@ namespace Obverel.Services.Email.Incoming.EmailRetriever.Retrievers.O365
 {
     public class O365MessageResolver: IO365MessageResolver
     {
-        public Common.Email ConvertToEmail(
+        public Email ConvertToEmail(
             Message message, 
             IEnumerable<FileAttachment> attachments, 
             IEnumerable<EmbeddedAttachment> embeddedAttachments,
@@ -19,7 +20,7 @@ namespace Obverel.Services.Email.Incoming.EmailRetriever.Retrievers.O365
         {
             var ccAddresses = ExtractEmailAddresses(message.CcRecipients, mailboxAddresses) ?? new List<(string, string)>();
             var toAddresses = (shouldIncludeToAddresses ? ExtractEmailAddresses(message.ToRecipients, mailboxAddresses) : null) ?? new List<(string, string)>();
-            return new Common.Email(
+            return new Email(
                 id,
                 message.Subject,
                 message.Body.Content,
@@ -49,18 +50,18 @@ namespace Obverel.Services.Email.Incoming.EmailRetriever.Retrievers.O365
             return emailAddresses.Where(a => !mailboxAddresses.Contains(a.Address, StringComparer.InvariantCultureIgnoreCase));
         }
 
-        private Common.EmailAttachment MapAttachment(FileAttachment attachment)
+        private EmailAttachment MapAttachment(FileAttachment attachment)
         {
-            return new Common.EmailAttachment
+            return new EmailAttachment
             {
                 FileName = attachment.Name,
                 Data = attachment.ContentBytes
             };
         }
 
-        private Common.EmailAttachment MapAttachment(EmbeddedAttachment attachment)
+        private EmailAttachment MapAttachment(EmbeddedAttachment attachment)
         {
-            return new Common.EmailAttachment
+            return new EmailAttachment
             {
                 FileName = attachment.Name + ".eml",
                 Data = attachment.Data

@@ -8,6 +8,7 @@ using Obverel.Domain.Common.Threading;
 using Obverel.Domain.Models.Email.Outgoing;
 using Microsoft.Extensions.Logging;
 using Microsoft.Graph;
+using Microsoft.Graph.Models;
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -40,7 +41,7 @@ namespace Obverel.Services.Email.Incoming.EmailRetriever.Retrievers.O365
 
         private Task<string> GetApiUser()
         {
-            if (_serverRetrievalSettings.MailSenderIdentifierType == MailSenderIdentifierType.Guid)
+            if (_serverRetrievalSettings.MailSenderIdentifierType == MailSenderIdentifierType.PrincipalOrObjectId)
             {
                 return Task.FromResult(_serverRetrievalSettings.UserId);
             }
@@ -74,7 +75,7 @@ namespace Obverel.Services.Email.Incoming.EmailRetriever.Retrievers.O365
                 : uniqueIds.Dequeue();
         }
 
-        public async Task<Common.Email> GetNextEmail()
+        public async Task<Email> GetNextEmail()
         {
             _logger.LogEntry();
             var id = await GetNextId();
@@ -85,7 +86,7 @@ namespace Obverel.Services.Email.Incoming.EmailRetriever.Retrievers.O365
             return email;
         }
 
-        private async Task<Common.Email> GetEmailById(string messageId)
+        private async Task<Email> GetEmailById(string messageId)
         {
             var message = await _graphApi.GetInboxMessageById(await _apiUserId, messageId);
             var attachments = await _graphApi.GetAttachmentsForMessage(await _apiUserId, messageId);
@@ -109,7 +110,7 @@ namespace Obverel.Services.Email.Incoming.EmailRetriever.Retrievers.O365
             return resultList;
         }
 
-        private async Task<Common.Email> ConvertToEmail(Message message, IList<Attachment> attachments, string messageId)
+        private async Task<Email> ConvertToEmail(Message message, IList<Attachment> attachments, string messageId)
         {
             var embeddedAttachments = await GetItemAttachments(attachments.OfType<ItemAttachment>(), messageId);
             LogReferenceAttachments(attachments.OfType<ReferenceAttachment>());
@@ -136,7 +137,7 @@ namespace Obverel.Services.Email.Incoming.EmailRetriever.Retrievers.O365
             }
         }
 
-        public async Task MarkEmailAsProcessed(Common.Email email)
+        public async Task MarkEmailAsProcessed(Email email)
         {
             await _graphApi.HandleProcessedEmail(await _apiUserId, email.Id.ToString(), _serverRetrievalSettings.DeleteAfterProcessing);
         }

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using Obverel.Domain.Common.Infrastructure;
-using Obverel.Domain.Models;
 
 namespace Obverel.Services.Email.Incoming.EmailRetriever.Retrievers
 {

@@ -33,7 +33,7 @@ namespace Obverel.Services.Email.Incoming.EmailRetriever.Retrievers
                 serverRetrievalSettings ?? throw new ArgumentNullException(nameof(serverRetrievalSettings));
             if (oAuthProviderFactory == null)
                 throw new ArgumentNullException(nameof(oAuthProviderFactory));
-            OAuthProvider = oAuthProviderFactory.GetOAuthProvider(AuthenticationProvider.ProviderType.Gmail);
+            OAuthProvider = oAuthProviderFactory.GetOAuthProvider(Obverel.Domain.Models.AuthenticationProvider.ProviderType.Google);
             OAuthProviderRepository = oAuthProviderRepository ?? throw new ArgumentNullException(nameof(oAuthProviderRepository));
             SecureStorage = secureStorage ?? throw new ArgumentNullException(nameof(secureStorage));
         }

@@ -4,7 +4,6 @@ using System.Linq;
 using System.Threading.Tasks;
 using AutoMapper;
 using Obverel.BusinessLogic;
-using Obverel.DataModels.DTOs.ValidationModels;
 using Obverel.Domain.Common.Utilities;
 using Obverel.DataModels;
 using Obverel.DataModels.DTOs;

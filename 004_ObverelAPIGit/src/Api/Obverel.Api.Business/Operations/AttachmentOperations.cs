@@ -7,7 +7,6 @@ using System.Threading.Tasks;
 using Obverel.API.Data.Models.Models.AttachmentModels;
 using Obverel.DataModels;
 using Obverel.DataModels.DTOs;
-using Obverel.Domain.Common.Diagnostics;
 using Obverel.Domain.Common.ExtensionMethods;
 using Obverel.Domain.Common.Globals;
 using Obverel.Resources.Globalization;
@@ -20,7 +19,7 @@ namespace Obverel.BusinessLogic
 
         private readonly AttachmentDataModelBuilder _attachmentDataModelBuilder;
 
-        [Obverel.API.Data.Models.Properties.UsedImplicitly]
+        [UsedImplicitly]
         private bool _isDisposed;
 
         public AttachmentOperations(IBusinessOperationsDependencyContainer<Attachment, ReadAttachmentDTO> container) : base(container)

@@ -13,7 +13,6 @@ using Obverel.API.Data.Models.Infrastructure;
 using Obverel.API.Data.Models.Models.NoteModels;
 using Obverel.DataModels;
 using Obverel.DataModels.DTOs;
-using Obverel.Domain.Common.Diagnostics;
 using Obverel.Domain.Common.ExtensionMethods;
 using Obverel.Domain.Common.Globals;
 using Obverel.Domain.Common.Linq;

@@ -8,14 +8,12 @@ using System.Linq;
 using System.Threading.Tasks;
 using Obverel.API.Data.Models.Models;
 using Obverel.API.Data.Models.Models.IssueSubTypeModels;
-using Obverel.API.Data.Models.Properties;
 using Obverel.DataModels;
 using Obverel.Domain.Common.Reflection;
 using Obverel.Domain.Common.Utilities;
 using Obverel.DataModels.DTOs;
 using Obverel.Domain.Common.Globals;
 using Obverel.Domain.Common.Validation;
-using Obverel.Domain.Models.Models;
 using Obverel.Resources.Globalization;
 
 #endregion

@@ -6,7 +6,6 @@ using System.Globalization;
 using System.Linq;
 using System.Threading.Tasks;
 using AutoMapper;
-using Obverel.API.Data.Models.Context;
 using Obverel.API.Data.Models.Models.LocationModels;
 using ObveRel.Common;
 using Obverel.DataModels;
@@ -31,7 +30,7 @@ namespace Obverel.BusinessLogic
         #region Fields
         private readonly LocationDataModelBuilder _locationDataModelBuilder;
 
-        [Obverel.API.Data.Models.Properties.UsedImplicitly]
+        [UsedImplicitly]
         private bool _isDisposed;
 
         #endregion

@@ -5,7 +5,6 @@ using System.Globalization;
 using System.Linq;
 using System.Threading.Tasks;
 using AutoMapper;
-using Obverel.API.Data.Models.Context;
 using Obverel.API.Data.Models.Models.MenuItemModels;
 using ObveRel.Common;
 using Obverel.DataModels;
@@ -104,7 +103,7 @@ namespace Obverel.BusinessLogic
 
 
         #region IDisposable Support
-        [Obverel.API.Data.Models.Properties.UsedImplicitly]
+        [UsedImplicitly]
         private bool _isDisposed;
 
         protected override void Dispose(bool disposing)

@@ -6,7 +6,6 @@ using System.Linq;
 using System.Threading.Tasks;
 using Obverel.API.Data.Models.Infrastructure.Database;
 using Obverel.API.Data.Models.Models.NoteModels;
-using Obverel.API.Data.Models.Properties;
 using Obverel.API.Data.Models.Repository;
 using Obverel.DataModels;
 using Obverel.DataModels.DTOs;

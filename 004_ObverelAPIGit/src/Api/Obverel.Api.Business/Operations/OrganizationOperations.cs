@@ -5,20 +5,16 @@ using System.Globalization;
 using System.Linq;
 using System.Threading.Tasks;
 using Obverel.API.Data.Models.Models.OrganizationModels;
-using Obverel.API.Data.Models.Properties;
 using Obverel.BusinessLogic;
 using Obverel.DataModels;
 using Obverel.DataModels.DTOs;
 using ObveRel.Common;
-using Obverel.DataModels.DTOs.ValidationModels;
 using Obverel.Domain.Common.Validation;
 using Obverel.Resources.Globalization;
 using Obverel.Domain.Common.Globals;
 using Obverel.Domain.Common.Properties;
 using Obverel.Domain.Common.Utilities;
-using Obverel.Domain.Business.Utilities;
 using Obverel.Domain.Common.Reflection;
-using static ObveRel.Common.Exceptions;
 
 namespace Obverel.API.BusinessLayer.Operations
 {

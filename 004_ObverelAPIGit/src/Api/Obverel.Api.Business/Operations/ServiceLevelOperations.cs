@@ -9,12 +9,10 @@ using System.Threading.Tasks;
 using ObveRel.Common;
 
 using Obverel.API.Data.Models.Models.ServiceLevelModels;
-using Obverel.API.Data.Models.Properties;
 using Obverel.DataModels;
 using Obverel.DataModels.DTOs;
 using Obverel.Domain.Business;
 using Obverel.Domain.Common.Globals;
-using Obverel.Domain.Common.ObjectModel;
 using Obverel.Domain.Common.Reflection;
 using Obverel.Domain.Common.Utilities;
 using Obverel.Domain.Common.Validation;

@@ -5,7 +5,6 @@ using System.Globalization;
 using System.Linq;
 using System.Threading.Tasks;
 using Obverel.API.Data.Models.Models.SubStatusModels;
-using Obverel.API.Data.Models.Properties;
 using ObveRel.Common;
 using Obverel.DataModels;
 using Obverel.DataModels.DTOs;

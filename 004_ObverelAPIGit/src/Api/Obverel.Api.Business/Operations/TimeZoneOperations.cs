@@ -4,7 +4,6 @@ using System.Globalization;
 using System.Linq;
 using System.Threading.Tasks;
 using Obverel.API.Data.Models.Models.TimeZoneModels;
-using Obverel.API.Data.Models.Properties;
 using ObveRel.Common;
 using Obverel.DataModels;
 using Obverel.DataModels.DTOs;

@@ -5,8 +5,6 @@ using System.Globalization;
 using System.Linq;
 using System.Linq.Expressions;
 using System.Threading.Tasks;
-using ObveRel.Api.Business;
-using ObveRel.Business;
 using ObveRel.Common;
 using Obverel.DataModels;
 using Obverel.DataModels.DTOs;
@@ -16,7 +14,6 @@ using Obverel.Domain.Common.Utilities;
 using Obverel.Domain.Common.Validation;
 using Obverel.Resources.Globalization;
 using Obverel.API.Data.Models.Models.UserDefinedFieldModels;
-using Obverel.API.Data.Models.Properties;
 
 namespace Obverel.BusinessLogic
 {

@@ -1,7 +1,6 @@
 using ObveRel.Common;
 using Obverel.API.Data.Models;
 using Obverel.API.Data.Models.Models.UserModels;
-using Obverel.API.Data.Models.Properties;
 using Obverel.API.Data.Models.Repository;
 using Obverel.DataModels;
 using Obverel.DataModels.DTOs;

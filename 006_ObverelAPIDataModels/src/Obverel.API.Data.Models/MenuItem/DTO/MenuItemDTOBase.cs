@@ -1,7 +1,5 @@
 #region UsingDirectives
 
-using Obverel.API.Data.Models.Helpers.StaticClasses;
-using Obverel.API.Data.Models.Infrastructure.DTO.Base;
 using Obverel.API.Data.Models.Infrastructure.Interfaces;
 using System.Runtime.Serialization;
 

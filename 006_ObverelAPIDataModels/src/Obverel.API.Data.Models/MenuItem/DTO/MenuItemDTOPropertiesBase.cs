@@ -2,7 +2,6 @@
 
 using System.Runtime.Serialization;
 using Obverel.API.Data.Models.Infrastructure.Attributes;
-using Obverel.API.Data.Models.Infrastructure.DTO.Base;
 using Obverel.API.Data.Models.Infrastructure.Interfaces;
 using System.Xml.Serialization;
 using ObveRel.Common;

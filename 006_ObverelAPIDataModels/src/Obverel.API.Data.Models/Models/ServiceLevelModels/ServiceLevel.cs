@@ -3,7 +3,7 @@ using System.ComponentModel.DataAnnotations;
 using System.ComponentModel.DataAnnotations.Schema;
 using Obverel.API.Data.Models.Infrastructure;
 using Obverel.API.Data.Models.Infrastructure.Attributes;
-using Obverel.API.Data.Models.Shared;
+using Obverel.API.Data.Models.Data.Extensions;
 using Obverel.API.Data.Models.Infrastructure.Interfaces;
 using System.Data.Entity.ModelConfiguration;
 

@@ -2,9 +2,7 @@
 using System.Runtime.Serialization;
 using Obverel.API.Data.Models.Infrastructure.Attributes;
 using Obverel.API.Data.Models.Infrastructure.Interfaces;
-using Obverel.API.Data.Models.Infrastructure.DTO.Base;
 using System.Xml.Serialization;
-using Obverel.API.Data.Models.Infrastructure.DataAnnotations.HtmlEncoded;
 #endregion
 
 namespace Obverel.DataModels.DTOs

@@ -3,8 +3,6 @@
 using System;
 using System.Runtime.Serialization;
 using Obverel.API.Data.Models.Infrastructure.Attributes;
-using Obverel.API.Data.Models.Infrastructure.DTO.Base;
-using Obverel.API.Data.Models.Infrastructure.Validation.Validators.ForExtensions.ValidatableTypeExtensions;
 
 #endregion
 

@@ -1,7 +1,6 @@
 #region UsingDirectives
 
 using System.Runtime.Serialization;
-using Obverel.API.Data.Models.Infrastructure.DTO.Base;
 
 #endregion
 

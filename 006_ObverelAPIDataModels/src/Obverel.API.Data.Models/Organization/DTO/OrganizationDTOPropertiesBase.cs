@@ -3,10 +3,7 @@
 using System;
 using System.Runtime.Serialization;
 using Obverel.API.Data.Models.Infrastructure.Attributes;
-using Obverel.API.Data.Models.Infrastructure.Validation.Validators;
-using Obverel.API.Data.Models.Infrastructure.Validation.Validators.ForExtensions.ValidatableTypeExtensions;
 using System.ComponentModel.DataAnnotations;
-using Obverel.API.Data.Models.Infrastructure.Helpers;
 
 #endregion
 

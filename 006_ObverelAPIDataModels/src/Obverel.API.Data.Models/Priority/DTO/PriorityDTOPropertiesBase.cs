@@ -1,6 +1,5 @@
 #region UsingDirectives
 
-using Obverel.API.Data.Models.Infrastructure.DTO.Base;
 using System.Runtime.Serialization;
 
 #endregion

@@ -1,5 +1,4 @@
 using Obverel.API.Data.Models.Infrastructure.Interfaces;
-using Obverel.DataModels.DTOs.DTODescriptors;
 using Obverel.Domain.Models;
 using Obverel.Resources.Globalization;
 using ObveRel.Common;

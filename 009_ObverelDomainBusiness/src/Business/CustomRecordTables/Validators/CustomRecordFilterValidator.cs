@@ -1,5 +1,4 @@
 using FluentValidation;
-using Obverel.Domain.Business.Base.Validation;
 using Obverel.Domain.Models.CustomRecordTable;
 using Obverel.Domain.Models.Filters;
 using Obverel.Domain.Models.Filters.FieldFilters;

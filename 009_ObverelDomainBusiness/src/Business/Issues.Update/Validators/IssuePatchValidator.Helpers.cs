@@ -2,27 +2,18 @@ using FluentValidation;
 using Obverel.Domain.Business.FluentValidationUtilities;
 using Obverel.Domain.Business.FluentValidationUtilities.CustomValidators;
 using Obverel.Domain.Business.Issues.Create.Validators;
-using Obverel.Domain.Business.LabelTranslation.Interfaces;
 using Obverel.Domain.Business.Users.Interfaces;
-using Obverel.Domain.Common.Translation.Extensions;
-using Obverel.Domain.DataAccess.Repository.Contacts.Interfaces;
-using Obverel.Domain.DataAccess.Repository.Issues.Queries.Interfaces;
 using Obverel.Domain.DataAccess.Repository.Users.Interfaces;
 using Obverel.Domain.Models;
 using Obverel.Domain.Models.Authorization;
-using Obverel.Domain.Models.Date;
 using Obverel.Domain.Models.Issue.Create;
 using Obverel.Domain.Models.Issue.Update;
 using Obverel.Domain.Models.Patch;
-using Obverel.Domain.Models.Patch.Factories.Interfaces;
 using Obverel.Domain.Models.Restrictions;
+using Obverel.Domain.Models.Issue;
 using static Obverel.Domain.Business.FluentValidationUtilities.CustomValidators.ValidatorsForClaimsAuthorization;
-using static Obverel.Domain.Business.FluentValidationUtilities.CustomValidators.ValidatorsForConfigurationSettings;
-using static Obverel.Domain.Business.FluentValidationUtilities.CustomValidators.ValidatorsForDateTime;
 using static Obverel.Domain.Business.FluentValidationUtilities.CustomValidators.ValidatorsForEntities;
 using static Obverel.Domain.Business.FluentValidationUtilities.CustomValidators.ValidatorsForExistingEntity;
-using static Obverel.Domain.Business.FluentValidationUtilities.CustomValidators.ValidatorsForIntegers;
-using static Obverel.Domain.Business.FluentValidationUtilities.CustomValidators.ValidatorsForStrings;
 
 namespace Obverel.Domain.Business.Issues.Update.Validators;
 

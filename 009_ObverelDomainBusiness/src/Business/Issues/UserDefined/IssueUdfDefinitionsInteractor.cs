@@ -1,6 +1,5 @@
 using FluentValidation;
 using Obverel.Domain.Business.Authorization.Interfaces;
-using Obverel.Domain.Business.Infrastructure.ResponseUtilities;
 using Obverel.Domain.Business.Issues.UserDefined.Interfaces;
 using Obverel.Domain.Business.Users.Interfaces;
 using Obverel.Domain.DataAccess.Repository.Interfaces;

@@ -1,6 +1,5 @@
 using FluentValidation;
 using Obverel.Domain.Business.FluentValidationUtilities.CustomValidators;
-using Obverel.Domain.Common.String;
 using Obverel.Domain.DataAccess.Repository.SubStatus.Interfaces;
 using Obverel.Domain.Models.Substatuses;
 

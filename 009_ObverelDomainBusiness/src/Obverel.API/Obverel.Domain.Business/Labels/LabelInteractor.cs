@@ -1,7 +1,7 @@
 using Obverel.Domain.Business.Labels.Interfaces;
 using Obverel.Domain.Business.Licensing.Interfaces;
 using Obverel.Domain.Common.Globals;
-using Obverel.Domain.Encoding.LegacyEncoding;
+using static Obverel.Domain.Encoding.LegacyEncoding;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;

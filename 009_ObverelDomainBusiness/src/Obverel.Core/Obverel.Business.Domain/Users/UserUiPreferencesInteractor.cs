@@ -2,7 +2,6 @@ using Obverel.Domain.Business.Users.Interfaces;
 using Obverel.Domain.DataAccess.Repository.Interfaces;
 using Obverel.Domain.Models;
 using Obverel.Domain.Models.User;
-using JWT.Common;
 using Microsoft.Extensions.Logging;
 using SecurityDriven.Inferno;
 using System;

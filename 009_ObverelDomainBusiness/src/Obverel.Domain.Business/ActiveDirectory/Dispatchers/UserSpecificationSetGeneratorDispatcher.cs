@@ -28,7 +28,7 @@ public partial class UserSpecificationSetGeneratorDispatcher : IUserSpecificatio
 {
     private readonly IEnumerable<ResolverDelegateContainer> _preLicensingValidationResolverDelegates;
     private readonly IEnumerable<ResolverDelegateContainer> _postLicensingValidationResolverDelegates;
-    private readonly IEnumerable<Common.Globals.Globals.ApplicationParameter> _applicationFeatureParametersToBeQueriedForEnabledState;
+    private readonly IEnumerable<Domain.Common.Globals.Globals.ApplicationParameter> _applicationFeatureParametersToBeQueriedForEnabledState;
     private readonly IActiveDirectoryApplicationMappingInteractor _activeDirectoryApplicationMappingInteractor;
     private readonly IActiveDirectoryUserSearchInteractorFactory _activeDirectoryUserSearchInteractorFactory;
     private readonly IApplicationFeatureParameterInteractor _applicationFeatureParameterInteractor;

@@ -1,4 +1,4 @@
-using Obverel.Domain.Business.ActiveDirectory.Interactors.LdapServer;
+using static Obverel.Domain.Business.ActiveDirectory.Interactors.LdapServer;
 using Obverel.Domain.Business.ActiveDirectory.Interfaces;
 using Obverel.Domain.Business.ActiveDirectory.Models;
 using Obverel.Domain.Models.User;

@@ -4,7 +4,7 @@ namespace Obverel.Domain.Business.ActiveDirectory.Resolvers
     using global::Obverel.Domain.Business.ActiveDirectory.Interfaces;
     using global::Obverel.Domain.Business.ActiveDirectory.Models;
     using global::Obverel.Domain.Business.ActiveDirectory.Resolvers.Interfaces;
-    using global::Obverel.Domain.Common.Globals.Globals;
+    using static global::Obverel.Domain.Common.Globals.Globals;
     using global::Obverel.Domain.Common.Interactors;
     using global::Obverel.Domain.DataAccess.Repository;
     using global::Obverel.Domain.DataAccess.Repository.Interfaces;

@@ -10,6 +10,7 @@ using JWT.Builder;
 using JWT.Exceptions;
 using JWT.Serializers;
 using Microsoft.Extensions.Logging;
+using Obverel.Domain.Business.Authorization;
 
 
 namespace Obverel.Domain.Business.Authentication.Interactors
@@ -62,7 +63,7 @@ namespace Obverel.Domain.Business.Authentication.Interactors
                 { "exp", (int) UnixEpoch.GetSecondsSince(expirationDateUtc) },
                 { "nbf", (int) UnixEpoch.GetSecondsSince(now) }
             };
-            if (isWaitingForMfa != WaitingForMfa.None)
+            if (isWaitingForMfa != WaitingForMfa.No)
             {
                 claims.Add("isWaitingForMfa", isWaitingForMfa.ToString());
             }

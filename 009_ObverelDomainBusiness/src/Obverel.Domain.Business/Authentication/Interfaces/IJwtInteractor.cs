@@ -1,4 +1,5 @@
 using Obverel.Domain.Business.Authentication.Models;
+using Obverel.Domain.Business.Authorization;
 
 namespace Obverel.Domain.Business.Authentication.Interfaces;
 

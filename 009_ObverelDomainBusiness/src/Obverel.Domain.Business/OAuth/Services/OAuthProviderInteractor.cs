@@ -7,7 +7,6 @@ using Obverel.Domain.Business.Users.Interfaces;
 using Obverel.Domain.DataAccess.Repository.OAuth.Interfaces;
 using Obverel.Domain.Models;
 using Obverel.Domain.Models.Authorization;
-using Obverel.Domain.Models.Enums;
 using Obverel.Domain.Models.Filters.FieldFilters;
 using Obverel.Domain.Models.OAuth;
 using Obverel.Domain.SecureStorage.Interfaces;

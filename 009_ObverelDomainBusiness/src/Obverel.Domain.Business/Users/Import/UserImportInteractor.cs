@@ -9,6 +9,7 @@ using Obverel.Domain.Business.Users.Import.Interfaces;
 using Obverel.Domain.Business.Users.Interfaces;
 using Obverel.Domain.Models;
 using Obverel.Domain.Models.Authorization;
+using Obverel.Domain.Models.Export;
 using Obverel.Domain.Models.Import;
 using Obverel.Domain.Models.User.Import;
 using Microsoft.Extensions.Logging;
@@ -118,6 +119,33 @@ public partial class UserImportInteractor : IUserImportInteractor
         return response;
     }
     
+    public async Task<ServiceLayerResponse<byte[]>> ExportTemplate(IUserIds initiatingUser, ExportType type)
+    {
+        var response = new ServiceLayerResponse<byte[]>();
+
+        try
+        {
+            if (!await _claimsAuthorizer.Authorize(AuthorizationClaim.ImportUserData, initiatingUser))
+            {
+                return response.AddInfo<Unauthorized>("User is not authorized to import Users");
+            }
+
+            var activeUdfColumns = await _userImportReferenceDataProvider.GetActiveUdfColumnDefinitions();
+            var referenceDataColumns = (await _userImportReferenceDataProvider.GetReferenceDataColumns(initiatingUser)).ToList();
+            var columns = GetStaticColumnDefinitions<UserForImport>().Concat(activeUdfColumns).ToList();
+
+            return await _entityImportInteractor.GenerateExportTemplate<UserForImport>(
+                type, GenerateImportInstructions(activeUdfColumns), referenceDataColumns, columns);
+        }
+        catch (Exception e)
+        {
+            _logger.Error("A problem occurred while exporting the Users import template", e);
+            response.AddInfo<Failure>("A problem occurred while exporting the Users import template");
+        }
+
+        return response;
+    }
+
     private static List<InstructionRow> GenerateImportInstructions(List<ColumnDefinition> activeUdfColumns)
     {
         var instructions = new List<InstructionRow>

@@ -4,7 +4,6 @@ using System.Threading.Tasks;
 using FluentValidation;
 using Obverel.Domain.Business.Authorization.Interfaces;
 using Obverel.Domain.Business.Licensing.Interfaces;
-using Obverel.Domain.Business.Misc;
 using Obverel.Domain.Business.Tokens.Interfaces;
 using Obverel.Domain.Business.Users.Interfaces;
 using Obverel.Domain.DataAccess.Repository.Tokens.Interfaces;

@@ -25,7 +25,6 @@ using Obverel.Domain.Models.Issue.History.IssueAuditHistory;
 using Obverel.Domain.Models.Issue.History.IssueNextActionHistory;
 using Obverel.Domain.Models.Issue.History.IssueSubstatusHistory;
 using Obverel.Domain.Models.Notes;
-using Obverel.Domain.Models.Notifications;
 using Microsoft.Extensions.Logging;
 
 namespace Obverel.Domain.Business.Issues.GlobalIssues;

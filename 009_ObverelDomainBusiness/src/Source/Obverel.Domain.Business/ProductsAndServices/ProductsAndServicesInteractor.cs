@@ -1,8 +1,6 @@
 using Obverel.Domain.Business.Common.Interfaces;
-using Obverel.Domain.Business.Extensions;
 using Obverel.Domain.Business.ProductsAndServices.Interfaces;
 using Obverel.Domain.DataAccess.Repository.Interfaces;
-using Obverel.Domain.Models.ProductsAndServices;
 using Microsoft.Extensions.Logging;
 using Obverel.Domain.Business.Authorization.Interfaces;
 using Obverel.Domain.Business.Licensing.Interfaces;

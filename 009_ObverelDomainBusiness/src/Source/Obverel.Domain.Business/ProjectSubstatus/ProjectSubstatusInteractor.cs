@@ -1,32 +1,18 @@
 using Obverel.Domain.Business.Common.Interfaces;
-using Obverel.Domain.Business.Extensions;
 using Obverel.Domain.Business.Licensing.Interfaces;
-using Obverel.Domain.Business.ProductsAndServices.Options;
-using Obverel.Domain.Business.ProductsAndServices.Validators;
 using Obverel.Domain.Business.ProjectSubstatus.Interfaces;
-using Obverel.Domain.Business.ProjectSubstatus.Options;
-using Obverel.Domain.Business.ProjectSubstatus.Validators;
-using Obverel.Domain.Business.Projects.Options;
 using Obverel.Domain.Business.Users.Interfaces;
-using Obverel.Domain.Common.Extensions;
 using Obverel.Domain.DataAccess;
 using Obverel.Domain.DataAccess.Repository.Common.Interfaces;
 using Obverel.Domain.DataAccess.Repository.Interfaces;
 using Obverel.Domain.DataAccess.Repository.ProjectSubstatusRepository.Interfaces;
 using Obverel.Domain.Models;
 using Obverel.Domain.Models.Authorization;
-using Obverel.Domain.Models.Parameters;
-using Obverel.Domain.Models.Properties;
 using Obverel.Domain.LicenseKey.Reader;
 using Microsoft.Extensions.Logging;
 using Microsoft.Extensions.Primitives;
 using Obverel.Domain.Business.Authorization.Interfaces;
-using Obverel.Domain.Business.ParameterDirectory.Interfaces;
-using Obverel.Domain.Models.ProjectCategories;
-using Obverel.Domain.Models.ProductsAndServices;
-using Obverel.Domain.Models.ProjectSubstatus;
 using Obverel.Domain.Models.Projects;
-using Obverel.Domain.Models.Substatus;
 
 namespace Obverel.Domain.Business.ProjectSubstatus
 {

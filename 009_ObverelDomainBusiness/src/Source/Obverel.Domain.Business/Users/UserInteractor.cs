@@ -9,7 +9,7 @@ using Obverel.Domain.Business.Visibility.Interfaces;
 using Obverel.Domain.Common.Globals;
 using Obverel.Domain.DataAccess.Repository;
 using Obverel.Domain.DataAccess.Repository.Interfaces;
-using Obverel.Domain.Licensing.Common.Infrastructure.LicensingPermissions;
+using static Obverel.Domain.Licensing.Common.Infrastructure.LicensingPermissions;
 using Obverel.Domain.Models;
 using Obverel.Domain.Models.Authorization;
 using Obverel.Domain.Models.Filters.FieldFilters;

@@ -4,7 +4,6 @@ using Obverel.Domain.Business.Licensing.Interfaces;
 using Obverel.Domain.Business.UserDefinedFields.Issues.ListItems.Interfaces;
 using Obverel.Domain.Business.UserDefinedFields.Issues.Orchestrators.Interfaces;
 using Obverel.Domain.Business.Users.Interfaces;
-using Obverel.Domain.Common.Constants;
 using Obverel.Domain.DataAccess.Repository.UserDefined.Issue.ListItems.Interfaces;
 using Obverel.Domain.Models;
 using Obverel.Domain.Models.Authorization;

@@ -45,7 +45,7 @@ namespace Obverel.Domain.Common.Utilities
         /// extension method which produces the actual string representation of the given expression.  For a much more detailed explanation of the output of this method -- please
         /// see the documentation for the ToSqlString extension method which is defined for "Linq Binary Expressions".
         /// </remarks>
-        public static string GenerateFilterCommand<T>(Expression<Func<T, bool>> filterCommandExpression)
+        public static string GenerateFilterCommand<T>(this Expression<Func<T, bool>> filterCommandExpression)
         {
             return filterCommandExpression.GenerateTextRepresentation();
         }

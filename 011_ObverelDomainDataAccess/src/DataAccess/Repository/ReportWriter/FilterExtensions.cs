@@ -1,5 +1,5 @@
 using Obverel.Domain.DataAccess.ExtensionMethods;
-using Obverel.Domain.Encoding.LegacyEncoding;
+using static Obverel.Domain.Encoding.LegacyEncoding;
 using Obverel.Domain.Models.ReportWriter;
 using SqlKata;
 

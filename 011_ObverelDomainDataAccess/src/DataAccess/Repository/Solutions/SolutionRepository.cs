@@ -9,7 +9,7 @@ using Obverel.Domain.Models.Solutions;
 using Obverel.Domain.Models.Users;
 using Microsoft.Extensions.Logging;
 using Obverel.Domain.DataAccess.ExtensionMethods;
-using Obverel.Domain.Encoding.LegacyEncoding;
+using Obverel.Domain.Encoding;
 using SqlKata;
 
 namespace Obverel.Domain.DataAccess.Repository.Solutions
@@ -46,7 +46,7 @@ namespace Obverel.Domain.DataAccess.Repository.Solutions
                         DisplayOrder = solution.DisplayOrder,
                         CreatedBy = initiatingUserId,
                         CreatedDate = DateTime.Now
-                    }, returnIdentity: true
+                    }, returnId: true
                     );
 
             SqlResult compiledSql = Compile(query);

@@ -39,7 +39,7 @@ public static class IssueNotesQueryBuilder
                 q =>
                     q.From("NotesMore AS nm")
                         .Select("nm.{NoteId,NoteText,DisplayOrder}", "an.IssueNbr")
-                        .Join("allNotes AS an", "an.NoteId", "nm.NoteId", method: "inner join")
+                        .Join("allNotes AS an", "an.NoteId", "nm.NoteId", type: "inner join")
             )
             .With(
                 "finalNotes",

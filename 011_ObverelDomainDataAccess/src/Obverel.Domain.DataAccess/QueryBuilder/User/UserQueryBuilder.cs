@@ -165,8 +165,8 @@ public static class UserQueryBuilder
         if (filter.GroupMembership?.Values.Any()  == true)
         {
             queryDefinition
-                .Join("groupsMembers as gm", "gm.UserId", "U.UserId", method: "inner join")
-                .Join("Users as g", "g.UserId", "gm.GroupId", method: "inner join")
+                .Join("groupsMembers as gm", "gm.UserId", "U.UserId", type: "inner join")
+                .Join("Users as g", "g.UserId", "gm.GroupId", type: "inner join")
                 .WhereIn("g.UserNbr", filter.GroupMembership.Values);
         }
 

@@ -4,7 +4,7 @@ using Obverel.Domain.DataAccess.ExtensionMethods;
 using Obverel.Domain.DataAccess.Repository.Authentication.Interfaces;
 using Obverel.Domain.Models.Api;
 using Obverel.Domain.Models.Filters;
-using Obverel.Domain.Models.Paging;
+using Obverel.Domain.Models;
 using Microsoft.Extensions.Logging;
 using SqlKata;
 

@@ -5,7 +5,7 @@ using Obverel.Domain.DataAccess.ExtensionMethods;
 using Obverel.Domain.DataAccess.Repository.Common.Interfaces;
 using Obverel.Domain.DataAccess.Repository.ConfigurationItems.Interfaces;
 using System.Collections.Generic;
-using Obverel.Domain.Encoding.LegacyEncoding;
+using static Obverel.Domain.Encoding.LegacyEncoding;
 using Obverel.Domain.Models;
 using Obverel.Domain.Models.ConfigurationItems;
 using Microsoft.Extensions.Logging;

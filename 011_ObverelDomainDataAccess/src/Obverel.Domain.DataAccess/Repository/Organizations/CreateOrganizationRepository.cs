@@ -5,7 +5,7 @@ using Obverel.Domain.DataAccess.Repository.Organizations.Interfaces;
 using Obverel.Domain.Models.Organization;
 using SqlKata;
 using Microsoft.Extensions.Logging;
-using Obverel.Domain.Encoding.LegacyEncoding;
+using static Obverel.Domain.Encoding.LegacyEncoding;
 using Obverel.Domain.Models.UserDefinedFields;
 using System;
 
@@ -33,22 +33,22 @@ public class CreateOrganizationRepository(IDbConnection connection, ILogger<Crea
                 ReplyToEmailName = StringAsDoubledApostropheHtml.Encode(organization.ReplyToEmailName),
                 ReplyToEmailAddress = StringAsDoubledApostropheHtml.Encode(organization.ReplyToEmailAddress),
                 Email = StringAsDoubledApostropheHtml.Encode(organization.Email),
-                Udf1 = StringAsDoubledApostropheHtml.Encode(organization.Udf.GetTextValueForDatabaseOperation(UdfNumber.First)),
-                Udf2 = StringAsDoubledApostropheHtml.Encode(organization.Udf.GetTextValueForDatabaseOperation(UdfNumber.Second)),
-                Udf3 = StringAsDoubledApostropheHtml.Encode(organization.Udf.GetTextValueForDatabaseOperation(UdfNumber.Third)),
-                Udf4 = StringAsDoubledApostropheHtml.Encode(organization.Udf.GetTextValueForDatabaseOperation(UdfNumber.Fourth)),
-                Udf5 = StringAsDoubledApostropheHtml.Encode(organization.Udf.GetTextValueForDatabaseOperation(UdfNumber.Fifth)),
+                Udf1 = StringAsDoubledApostropheHtml.Encode(organization.Udf.GetTextValueForDatabaseOperation((int)OrganizationUdfMapping.UdfId.Text1)),
+                Udf2 = StringAsDoubledApostropheHtml.Encode(organization.Udf.GetTextValueForDatabaseOperation((int)OrganizationUdfMapping.UdfId.Text2)),
+                Udf3 = StringAsDoubledApostropheHtml.Encode(organization.Udf.GetTextValueForDatabaseOperation((int)OrganizationUdfMapping.UdfId.Text3)),
+                Udf4 = StringAsDoubledApostropheHtml.Encode(organization.Udf.GetTextValueForDatabaseOperation((int)OrganizationUdfMapping.UdfId.Text4)),
+                Udf5 = StringAsDoubledApostropheHtml.Encode(organization.Udf.GetTextValueForDatabaseOperation((int)OrganizationUdfMapping.UdfId.Text5)),
                 IsInternal = organization.IsInternal,
                 ModifiedBy = initiatingUser,
                 DateCreated = DateTime.Now,
                 // UDF fields
-                Udf6 = organization.Udf.GetDateValueForDatabaseOperation(UdfNumber.Sixth),
-                Udf7 = organization.Udf.GetDateValueForDatabaseOperation(UdfNumber.Seventh),
-                Udf8 = organization.Udf.GetListValueForDatabaseOperation(UdfNumber.Eighth),
-                Udf9 = organization.Udf.GetListValueForDatabaseOperation(UdfNumber.Ninth),
-                Udf10 = organization.Udf.GetListValueForDatabaseOperation(UdfNumber.Tenth),
-                Udf11 = organization.Udf.GetListValueForDatabaseOperation(UdfNumber.Eleventh),
-                Udf12 = organization.Udf.GetListValueForDatabaseOperation(UdfNumber.Twelfth),
+                Udf6 = organization.Udf.GetDateValueForDatabaseOperation((int)OrganizationUdfMapping.UdfId.Date1),
+                Udf7 = organization.Udf.GetDateValueForDatabaseOperation((int)OrganizationUdfMapping.UdfId.Date2),
+                Udf8 = organization.Udf.GetListValueForDatabaseOperation((int)OrganizationUdfMapping.UdfId.List1),
+                Udf9 = organization.Udf.GetListValueForDatabaseOperation((int)OrganizationUdfMapping.UdfId.List2),
+                Udf10 = organization.Udf.GetListValueForDatabaseOperation((int)OrganizationUdfMapping.UdfId.List3),
+                Udf11 = organization.Udf.GetListValueForDatabaseOperation((int)OrganizationUdfMapping.UdfId.List4),
+                Udf12 = organization.Udf.GetListValueForDatabaseOperation((int)OrganizationUdfMapping.UdfId.List5),
             }, true));
 
         return await _connection.ExecuteScalarAsync<int>(query.Sql, query.NamedBindings);

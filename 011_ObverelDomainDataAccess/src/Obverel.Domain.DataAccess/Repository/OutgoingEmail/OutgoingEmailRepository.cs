@@ -7,7 +7,7 @@ using Dapper;
 using Obverel.Domain.DataAccess.ExtensionMethods;
 using Obverel.Domain.DataAccess.Models.OutgoingEmail;
 using Obverel.Domain.DataAccess.Repository.Interfaces;
-using Obverel.Domain.Encoding.LegacyEncoding;
+using static Obverel.Domain.Encoding.LegacyEncoding;
 using Obverel.Domain.Models;
 using Obverel.Domain.Models.Email.Outgoing;
 using SqlKata;

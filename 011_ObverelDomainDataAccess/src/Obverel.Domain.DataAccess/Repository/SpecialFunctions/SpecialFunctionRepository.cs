@@ -1,7 +1,8 @@
+using Microsoft.Extensions.Logging;
 using Dapper;
 using Obverel.Domain.DataAccess.Models.SpecialFunctions;
 using Obverel.Domain.DataAccess.Repository.SpecialFunctions.interfaces;
-using Obverel.Domain.Encoding.LegacyEncoding;
+using static Obverel.Domain.Encoding.LegacyEncoding;
 
 namespace Obverel.Domain.DataAccess.Repository.SpecialFunctions;
 

@@ -8,7 +8,8 @@ using Obverel.Domain.Models.Substatuses;
 using SqlKata;
 using System.Data;
 using System.Data.Common;
-using static Obverel.Domain.Encoding.LegacyEncoding.StringAsDoubledApostropheHtml;
+using static Obverel.Domain.Encoding.LegacyEncoding;
+using Microsoft.Extensions.Logging;
 
 namespace Obverel.Domain.DataAccess.Repository.SubStatuses;
 
@@ -62,7 +63,7 @@ public class SubstatusRepository : DapperRepository, ISubstatusRepository
         var query = new Query(TableNames.SubStatus)
             .AsInsert(new
             {
-                SubStatus = Encode(substatus.Name),
+                SubStatus = StringAsDoubledApostropheHtml.Encode(substatus.Name),
                 substatus.DisplayOrder,
                 CreatedBy = initiatingUserId,
                 CreatedDate = DateTime.Now,
@@ -78,7 +79,7 @@ public class SubstatusRepository : DapperRepository, ISubstatusRepository
         var query = new Query(TableNames.SubStatus)
             .AsUpdate(new
             {
-                SubStatus = Encode(substatus.Name),
+                SubStatus = StringAsDoubledApostropheHtml.Encode(substatus.Name),
                 substatus.DisplayOrder,
                 ModifiedBy = initiatingUserId,
                 ModifiedDate = DateTime.Now
@@ -124,7 +125,7 @@ public class SubstatusRepository : DapperRepository, ISubstatusRepository
     {
         var query = new Query(TableNames.SubStatus)
             .AsCount()
-            .Where(TableNames.SubStatus, Encode(name));
+            .Where(TableNames.SubStatus, StringAsDoubledApostropheHtml.Encode(name));
 
         var operation = Compile(query);
         var count = await _connection.ExecuteScalarAsync<int>(operation.Sql, operation.NamedBindings);
@@ -136,7 +137,7 @@ public class SubstatusRepository : DapperRepository, ISubstatusRepository
     {
         var query = new Query(TableNames.SubStatus)
             .AsCount()
-            .Where(TableNames.SubStatus, Encode(name))
+            .Where(TableNames.SubStatus, StringAsDoubledApostropheHtml.Encode(name))
             .WhereNot(ColumnNames.SubStatusId, id);
 
         var operation = Compile(query);
@@ -175,7 +176,7 @@ public class SubstatusRepository : DapperRepository, ISubstatusRepository
         return new ViewSubstatus
         {
             Id = encodedSubstatus.Id,
-            Name = Decode(encodedSubstatus.Name),
+            Name = StringAsDoubledApostropheHtml.Decode(encodedSubstatus.Name),
             DisplayOrder = encodedSubstatus.DisplayOrder,
             CreatedBy = encodedSubstatus.CreatedBy,
             CreatedByUserIid = encodedSubstatus.CreatedByUserIid,
@@ -204,7 +205,7 @@ public class SubstatusRepository : DapperRepository, ISubstatusRepository
     {
         return query.DefaultIntFilter(filter.Id, $"s.{ColumnNames.SubStatusId}", filter.IsOr)
             .DefaultIntFilter(filter.Iid, $"s.{ColumnNames.SubStatusId}", filter.IsOr)
-                .DefaultStringFilter(filter.Name, $"s.{ColumnNames.SubStatus}", Encode, filter.IsOr)
+                .DefaultStringFilter(filter.Name, $"s.{ColumnNames.SubStatus}", StringAsDoubledApostropheHtml.Encode, filter.IsOr)
                 .DefaultFloatFilter(filter.DisplayOrder, $"s.{nameof(ViewSubstatus.DisplayOrder)}", filter.IsOr)
                 .DefaultDateFilter(filter.CreatedDate, $"s.{nameof(ViewSubstatus.CreatedDate)}", filter.IsOr)
                 .DefaultDateFilter(filter.ModifiedDate, $"s.{nameof(ViewSubstatus.ModifiedDate)}", filter.IsOr)

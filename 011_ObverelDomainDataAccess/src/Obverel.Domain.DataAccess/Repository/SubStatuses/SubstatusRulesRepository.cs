@@ -1,3 +1,4 @@
+using Microsoft.Extensions.Logging;
 using Dapper;
 using Obverel.Domain.DataAccess.ExtensionMethods;
 using Obverel.Domain.DataAccess.Repository.Substatuses.Interfaces;

@@ -297,7 +297,7 @@ namespace Obverel.Domain.DataAccess.Repository
                     ReceivesWorkflowQNotificationEmails = true,
                     LTE_NbrLinesPerPage=1,
                     LTE_NbrLinesPerLine=1,
-                }, returnIdentity: true);
+                }, returnId: true);
             var sqlResult = Compile(query);
             var groupNumber = await _connection.QueryFirstOrDefaultAsync<int>(sqlResult.Sql, sqlResult.NamedBindings);
             if (groupToAdd.IsRoundRobin)

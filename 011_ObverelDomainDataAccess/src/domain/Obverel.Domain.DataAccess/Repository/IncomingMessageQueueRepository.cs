@@ -5,7 +5,7 @@ using Obverel.Domain.Models;
 using Obverel.Domain.Transactions;
 using Microsoft.Extensions.Logging;
 using System.Data;
-using Obverel.Domain.Encoding.LegacyEncoding;
+using static Obverel.Domain.Encoding.LegacyEncoding;
 
 namespace Obverel.Domain.DataAccess.Repository
 {

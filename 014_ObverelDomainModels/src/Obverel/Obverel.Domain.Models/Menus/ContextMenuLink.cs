@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using Obverel.Domain.Models.Constants;
 using Obverel.Domain.Models.Menus;
 
 namespace Obverel.Domain.Models.Menus

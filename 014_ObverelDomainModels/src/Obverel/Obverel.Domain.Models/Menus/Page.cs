@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using Obverel.Domain.Models.Authorization;
-using Obverel.Domain.Models.Constants;
 using Obverel.Domain.Models.Menus;
 using Obverel.Domain.Models.Translation;
 

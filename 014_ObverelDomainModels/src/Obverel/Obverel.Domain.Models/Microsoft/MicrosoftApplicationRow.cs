@@ -1,5 +1,3 @@
-using Obverel.Domain.Models.Users;
-
 namespace Obverel.Domain.Models.Microsoft;
 
 public class MicrosoftApplicationRow

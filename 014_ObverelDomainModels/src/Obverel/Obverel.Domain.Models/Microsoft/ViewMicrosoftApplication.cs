@@ -1,6 +1,5 @@
 using Obverel.Domain.Models.Metadata;
 using Obverel.Domain.Models.Translation;
-using Obverel.Domain.Models.Users;
 
 namespace Obverel.Domain.Models.Microsoft;
 

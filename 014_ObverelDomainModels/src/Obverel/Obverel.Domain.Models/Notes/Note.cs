@@ -1,5 +1,4 @@
 using System;
-using Obverel.Domain.Models.Users;
 
 namespace Obverel.Domain.Models.Notes
 {

@@ -17,6 +17,14 @@ public static class UserUdfMapping
         List3 = 7
     }
 
+    public const int Text1Id = (int)UdfId.Text1;
+    public const int Text2Id = (int)UdfId.Text2;
+    public const int Text3Id = (int)UdfId.Text3;
+    public const int Date1Id = (int)UdfId.Date1;
+    public const int List1Id = (int)UdfId.List1;
+    public const int List2Id = (int)UdfId.List2;
+    public const int List3Id = (int)UdfId.List3;
+
     private static readonly IReadOnlyDictionary<UdfId, UdfListOptionsTableAndFields>
         _udfListOptionTableAndFields = new Dictionary<UdfId, UdfListOptionsTableAndFields>
         {

@@ -14,7 +14,7 @@ namespace Obverel.Services.Email.Common.Interactors
         {
             _secureStorage = secureStorage;
         }
-        public async Task<(string DecryptedPassword, bool WasDecryptionSuccessful)> DecryptPassword(Guid PasswordId)
+        public async Task<(string ClearTextPassword, bool IsValid)> DecryptPassword(Guid PasswordId)
         {
             try
             {

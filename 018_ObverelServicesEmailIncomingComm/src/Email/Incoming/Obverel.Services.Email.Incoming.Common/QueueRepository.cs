@@ -203,10 +203,7 @@ namespace Obverel.Services.Email.Incoming.Common
                 var attachments = await GetAttachmentsForMessage(queueItem.ProcessingId.Value);
                 if (attachments.Any())
                 {
-                    queueItem = queueItem with
-                    {
-                        Attachments = attachments
-                    };
+                    queueItem = queueItem.CloneWith(newAttachments: attachments);
                 }
             }
 
@@ -315,16 +312,12 @@ namespace Obverel.Services.Email.Incoming.Common
                 });
 
                 result = !string.IsNullOrEmpty(queriedResult.ContentLegacy) || !string.IsNullOrEmpty(queriedResult.SubjectLegacy) ?
-                    queriedResult with
-                    {
-                        ContentLegacy = queriedResult.ContentLegacy,
-                        SubjectLegacy = queriedResult.SubjectLegacy,
-                        CcEmailAddresses = ccEmailAddresses.ToList()
-                    }
-                    : queriedResult with
-                    {
-                        CcEmailAddresses = ccEmailAddresses.ToList()
-                    };
+                    queriedResult.CloneWith(
+                        newContent: queriedResult.ContentLegacy,
+                        newSubject: queriedResult.SubjectLegacy,
+                        newCcEmailAddresses: ccEmailAddresses.ToList())
+                    : queriedResult.CloneWith(
+                        newCcEmailAddresses: ccEmailAddresses.ToList());
             }
 
             return result;

@@ -7,7 +7,6 @@ using System.Linq;
 using System.Threading.Tasks;
 using Obverel.API.Data.Models.Infrastructure.Database;
 using Obverel.API.Data.Models.Infrastructure.Interfaces;
-using Obverel.API.Data.Models.Properties;
 using Obverel.DataModels;
 using Obverel.DataModels.DTOs;
 using Obverel.Domain.Common.ExtensionMethods;

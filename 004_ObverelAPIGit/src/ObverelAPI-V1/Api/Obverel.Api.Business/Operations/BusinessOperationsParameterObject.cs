@@ -14,7 +14,7 @@ namespace Obverel.BusinessLogic
     /// </summary>
     /// <typeparam name="TEntity"></typeparam>
     /// <typeparam name="TDataModel"></typeparam>
-    public interface IBusinessOperationsDependencyContainer<TEntity, TDataModel>
+    public interface IBusinessOperationsDependencyContainer<TEntity, TDataModel> : System.IDisposable
         where TEntity : Obverel.API.Data.Models.Infrastructure.Entity
         where TDataModel : class
     {

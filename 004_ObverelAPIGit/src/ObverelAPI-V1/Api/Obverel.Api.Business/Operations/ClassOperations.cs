@@ -1,6 +1,5 @@
 using ObveRel.Common;
 using Obverel.API.Data.Models.Models.ClassModels;
-using Obverel.API.Data.Models.Properties;
 using Obverel.API.BusinessLayer.DataModelBuilder;
 using Obverel.DataModels.DTOs;
 using Obverel.Domain.Common.Globals;

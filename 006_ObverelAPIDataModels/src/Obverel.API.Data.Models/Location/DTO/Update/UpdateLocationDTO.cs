@@ -1,8 +1,6 @@
 #region Using Directives
 
 using Obverel.API.Data.Models.Infrastructure.Attributes;
-using Obverel.API.Data.Models.Infrastructure.Validation.Validators;
-using Obverel.API.Data.Models.Infrastructure.Validation.Validators.ForExtensions.ValidatableTypeExtensions;
 using System.Runtime.Serialization;
 
 #endregion

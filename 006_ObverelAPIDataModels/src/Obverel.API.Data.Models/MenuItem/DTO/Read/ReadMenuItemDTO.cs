@@ -3,7 +3,6 @@
 using System.Collections.Generic;
 using System.Xml.Serialization;
 using Obverel.API.Data.Models.Infrastructure.Attributes;
-using Obverel.API.Data.Models.Infrastructure.Validation.Validators;
 using System.Runtime.Serialization;
 using Obverel.API.Data.Models.Infrastructure.Interfaces;
 using ObveRel.Common;

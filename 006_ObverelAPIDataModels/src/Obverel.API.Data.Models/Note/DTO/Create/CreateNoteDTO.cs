@@ -1,8 +1,6 @@
 #region UsingDirectives
 
 using Obverel.API.Data.Models.Infrastructure.Attributes;
-using Obverel.API.Data.Models.Infrastructure.Validation.Validators;
-using Obverel.API.Data.Models.Infrastructure.Validation.Validators.ForExtensions.ValidatableTypeExtensions;
 using System;
 using System.Runtime.Serialization;
 

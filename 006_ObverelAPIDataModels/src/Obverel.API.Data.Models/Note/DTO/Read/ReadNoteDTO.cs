@@ -2,9 +2,7 @@
 
 using System.Runtime.Serialization;
 using Obverel.API.Data.Models.Infrastructure.Attributes;
-using Obverel.API.Data.Models.Infrastructure.DataAnnotations.HtmlEncoded;
 using Obverel.API.Data.Models.Infrastructure.Interfaces;
-using Obverel.API.Data.Models.Infrastructure.Validation.Validators;
 using System.Collections.Generic;
 using System;
 using System.Xml.Serialization;

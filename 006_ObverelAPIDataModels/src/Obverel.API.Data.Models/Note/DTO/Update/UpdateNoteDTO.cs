@@ -2,11 +2,8 @@
 
 using Obverel.API.Data.Models.Infrastructure.Attributes;
 using Obverel.API.Data.Models.Infrastructure.Interfaces;
-using Obverel.API.Data.Models.Infrastructure.Validation.Validators;
-using Obverel.API.Data.Models.Infrastructure.Validation.Validators.ForExtensions.ValidatableTypeExtensions;
 using System;
 using System.Runtime.Serialization;
-using Obverel.API.Data.Models.Infrastructure.DataAnnotations.HtmlEncoded;
 using System.Xml.Serialization;
 
 #endregion

@@ -1,11 +1,9 @@
 #region UsingDirectives
 
-using Obverel.API.Data.Models.Helpers.StaticClasses;
 using System;
 using System.Runtime.Serialization;
 using Obverel.API.Data.Models.Infrastructure.Attributes;
 using Obverel.API.Data.Models.Infrastructure.Interfaces;
-using Obverel.API.Data.Models.Infrastructure.Validation.Validators;
 using System.Collections.Generic;
 using System.Xml.Serialization;
 using ObveRel.Common;

@@ -1,5 +1,6 @@
 using Obverel.Domain.Business.Users.Interfaces;
 using Obverel.Domain.DataAccess.Models.KnowledgeBase;
+using Obverel.Domain.Models.KnowledgeBase;
 using Obverel.Domain.Models;
 using System.Threading.Tasks;
 

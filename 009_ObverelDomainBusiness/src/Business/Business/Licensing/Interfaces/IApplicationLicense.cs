@@ -1,4 +1,3 @@
-using Obverel.Domain.Common.Utilities.Exceptions;
 using Obverel.Domain.Licensing;
 using Obverel.Domain.LicenseKey.Reader;
 using Obverel.Domain.Licensing.Common.LicenseKeyModel;

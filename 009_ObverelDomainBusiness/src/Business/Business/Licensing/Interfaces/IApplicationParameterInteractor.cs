@@ -1,5 +1,5 @@
 using Obverel.Domain.Common.Globals;
-using Obverel.Domain.Common.Utilities.Utilities;
+using Obverel.Domain.Common.Utilities;
 using Obverel.Domain.Models;
 
 namespace Obverel.Domain.Business.Licensing.Interfaces;

@@ -1,32 +1,17 @@
 using FluentValidation;
 using Obverel.Domain.Business.Users.Interfaces;
 using Obverel.Domain.DataAccess.Repository.Attachments.Interfaces;
-using Obverel.Domain.DataAccess.Repository.Groups.Interfaces;
-using Obverel.Domain.DataAccess.Repository.Issues.CategoryGroups.Interfaces;
-using Obverel.Domain.DataAccess.Repository.Issues.Categories.Interfaces;
-using Obverel.Domain.DataAccess.Repository.Issues.LinkTypes.Interfaces;
-using Obverel.Domain.DataAccess.Repository.Issues.NumberGenerators.Interfaces;
-using Obverel.Domain.DataAccess.Repository.Issues.PriorityDefinitions.Interfaces;
-using Obverel.Domain.DataAccess.Repository.Issues.StatusDefinitions.Interfaces;
-using Obverel.Domain.DataAccess.Repository.Issues.SubTypes.Interfaces;
-using Obverel.Domain.DataAccess.Repository.Issues.Types.Interfaces;
 using Obverel.Domain.DataAccess.Repository.Issues.UserDefined.Interfaces;
-using Obverel.Domain.DataAccess.Repository.Persons.Interfaces;
 using Obverel.Domain.Models;
 using Obverel.Domain.Models.Authorization;
-using Obverel.Domain.Models.Common;
 using Obverel.Domain.Models.Filters;
 using Obverel.Domain.Models.Filters.FieldFilters;
 using Obverel.Domain.Models.Issue.Create;
-using Obverel.Domain.Models.Issue.Filter;
 using Obverel.Domain.Models.Issue.Update;
-using Obverel.Domain.Models.Issue.Ud;
-using Obverel.Domain.Models.Person;
-using Obverel.Domain.Models.PrimitiveFilters;
 using Obverel.Domain.Models.UserDefinedFields;
 using Obverel.Domain.Models.UserDefinedFields.Issue;
-using Obverel.Domain.Security.Authorization.Interfaces;
 using Microsoft.Extensions.Logging;
+using Obverel.Domain.Models.Issue;
 
 namespace Obverel.Domain.Business.Issues.Update.Validators;
 

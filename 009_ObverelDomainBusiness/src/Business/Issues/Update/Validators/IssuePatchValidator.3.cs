@@ -1,8 +1,6 @@
 using FluentValidation;
 using Obverel.Domain.Business.FluentValidationUtilities;
 using Obverel.Domain.Business.FluentValidationUtilities.CustomValidators;
-using Obverel.Domain.Business.FluentValidationUtilities.Extensions;
-using Obverel.Domain.Business.FluentValidationUtilities.Interfaces;
 using Obverel.Domain.Business.Issues.Interfaces;
 using Obverel.Domain.Business.Users.Interfaces;
 using Obverel.Domain.Common.Interfaces;
@@ -11,16 +9,13 @@ using Obverel.Domain.DataAccess;
 using Obverel.Domain.DataAccess.Repository.Issues.UserDefined.Interfaces;
 using Obverel.Domain.DataAccess.Repository.Interfaces;
 using Obverel.Domain.DataAccess.Repository.UserDefined.Issue.ListItems.Interfaces;
-using Obverel.Domain.Licensing.Interfaces;
 using Obverel.Domain.Models;
 using Obverel.Domain.Models.Filters.FieldFilters;
 using Obverel.Domain.Models.Issue;
 using Obverel.Domain.Models.Issue.Update;
-using Obverel.Domain.Models.PatchValues;
 using Obverel.Domain.Models.UserDefinedFields;
 using Obverel.Domain.Models.UserDefinedFields.Issue;
 using Obverel.Domain.Models.UserDefinedFields.Issue.ListItems;
-using Obverel.Domain.Transactions.DataAccessServiceClient.Transactions.Issues.Models;
 
 namespace Obverel.Domain.Business.Issues.Update.Validators;
 public partial class IssuePatchValidator : AbstractValidator<PatchIssueRequest>

@@ -3,20 +3,17 @@ using System.Linq;
 using FluentValidation;
 using Obverel.Domain.Business.Users.Interfaces;
 using Obverel.Domain.Common;
-using Obverel.Domain.DataAccess.Repository.Follow.Interfaces;
-using Obverel.Domain.DataAccess.Repository.GroupMembership.Interfaces;
 using Obverel.Domain.DataAccess.Repository.Issues.UserDefined.Interfaces;
 using Obverel.Domain.DataAccess.Repository.UserDefined.Issue.ListItems.Interfaces;
 using Obverel.Domain.Models;
 using Obverel.Domain.Models.Authorization;
 using Obverel.Domain.Models.Filters;
 using Obverel.Domain.Models.Filters.FieldFilters;
-using Obverel.Domain.Models.Follows;
-using Obverel.Domain.Models.GroupMemberships;
 using Obverel.Domain.Models.Issue.Update;
 using Obverel.Domain.Models.UserDefinedFields;
 using Obverel.Domain.Models.UserDefinedFields.Issue;
 using Obverel.Domain.Models.UserDefinedFields.Issue.ListItems;
+using Obverel.Domain.Models.Issue;
 
 namespace Obverel.Domain.Business.Issues.Update.Validators
 {

@@ -12,6 +12,7 @@ using Obverel.Domain.Models.Filters.FieldFilters;
 using Obverel.Domain.Models.Notes;
 using Obverel.Domain.Models.Translation;
 using Microsoft.Extensions.Logging;
+using Obverel.Domain.Business.Issues.Notes.Interfaces;
 
 namespace Obverel.Domain.Business.Issues.Notes;
 

@@ -1,4 +1,3 @@
-using Obverel.Domain.Models.Base;
 using Obverel.Domain.Models.Billing;
 using FluentValidation;
 

@@ -1,23 +1,13 @@
-using Obverel.Domain.Actions.Audits.ObjectTypes;
-using Obverel.Domain.Actions.Audits.ObjectTypes.Models;
-using Obverel.Domain.Business.SecurityGroups;
 using Obverel.Domain.Business.UserDefinedFields.Issues.Orchestrators.Interfaces;
 using Obverel.Domain.Business.UserDefinedFields.Issues.Validators;
-using Obverel.Domain.DataAccess.Audits.Queries;
-using Obverel.Domain.DataAccess.Interfaces;
-using Obverel.Domain.DataAccess.Queries;
 using Obverel.Domain.DataAccess.Repository.Issues.UserDefined.Interfaces;
 using Obverel.Domain.DataAccess.Repository.UserDefined.Issue.ListItems.Interfaces;
 using Obverel.Domain.Models;
 using Obverel.Domain.Models.Filters.FieldFilters;
-using Obverel.Domain.Models.Groups.Filters;
 using Obverel.Domain.Models.UserDefinedFields;
 using Obverel.Domain.Models.UserDefinedFields.Issue;
 using Obverel.Domain.Transactions;
 using Microsoft.Extensions.Logging;
-using Obverel.Domain.Actions.Audits.Builders;
-using Obverel.Domain.Models.UserDefinedFields.Issue.ListItem;
-using Obverel.Domain.UserLists.Helpers;
 using NotSupportedException = System.NotSupportedException;
 
 namespace Obverel.Domain.Business.UserDefinedFields.Issues.Orchestrators;

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 
-using Obverel.Domain.Models.Enums;
 using Obverel.Domain.Models.IdentityManagement;
 using Obverel.Domain.Models.Licensing.Interfaces;
 using Obverel.Domain.Models.User;

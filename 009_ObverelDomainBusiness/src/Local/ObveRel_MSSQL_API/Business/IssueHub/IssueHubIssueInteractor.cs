@@ -261,7 +261,7 @@ namespace Obverel.Domain.Business.IssueHub
             return new Paged<IssueHubIssueListItem>(paged.TotalItems, issueHubIssueListItems);
         }
 
-        public async Task<IEnumerable<(Guid tabId, int totalIssues)>> GetOpenIssuesCountsAdjustingFilterForUsersTimeZone(IEnumerable<Guid> tabIds, string requestingUserId)
+        public async Task<IEnumerable<(Guid tabId, int issueCount)>> GetOpenIssuesCountsAdjustingFilterForUsersTimeZone(IEnumerable<Guid> tabIds, string requestingUserId)
         {
             var loopVariableCapture = new List<(Guid id, IEnumerable<IssueHubColumnSelection> hubColumnSelections, IEnumerable<IssueHubIssueFilter> filters)>();
             foreach (var currentTabId in tabIds)

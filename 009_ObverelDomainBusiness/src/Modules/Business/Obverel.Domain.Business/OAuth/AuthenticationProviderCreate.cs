@@ -1,4 +1,3 @@
-using Obverel.Domain.Business.Authorization.Enums;
 using Obverel.Domain.Business.Authorization.Interfaces;
 using Obverel.Domain.Business.Users.Interfaces;
 using Obverel.Domain.DataAccess.Repository.Authentication.Interfaces;
@@ -116,22 +115,22 @@ public class AuthenticationProviderCreateInteractor : IAuthenticationProviderCre
         }
     }
 
-    private async Task AddDefaultMappings(Guid providerId, AuthenticationProvider.ProviderType type, string initiatingUserId)
+    private async Task AddDefaultMappings(Guid providerId, Models.AuthenticationProvider.ProviderType type, string initiatingUserId)
     {
         _logger.LogDebug("Adding default mappings for provider {ProviderId} of type {ProviderType}", providerId, type);
         switch (type)
         {
-            case AuthenticationProvider.ProviderType.Adfs:
+            case Models.AuthenticationProvider.ProviderType.Adfs:
                 await AddUdfPropertyMappings(providerId, initiatingUserId);
                 await AddUserProperties(providerId, _defaultAdfsUserPropertyMapping, initiatingUserId);
                 break;
-            case AuthenticationProvider.ProviderType.AzureAd:
+            case Models.AuthenticationProvider.ProviderType.AzureAd:
                 await AddUserProperties(providerId, _defaultAzureAdUserPropertyMapping, initiatingUserId);
                 break;
-            case AuthenticationProvider.ProviderType.OauthGeneric:
+            case Models.AuthenticationProvider.ProviderType.OauthGeneric:
                 await AddUserProperties(providerId, _defaultOauthUserPropertyMapping, initiatingUserId);
                 break;
-            case AuthenticationProvider.ProviderType.Unknown:
+            case Models.AuthenticationProvider.ProviderType.Unknown:
             default:
                 throw new ArgumentOutOfRangeException();
         }
@@ -205,7 +204,7 @@ public class AuthenticationProviderCreateInteractor : IAuthenticationProviderCre
 
     private async Task<Guid> SaveOauthApplication(CreateAuthenticationProviderRequest request, IUserIds initiatingUserId, CancellationToken cancellationToken)
     {
-        if (request.ProviderType == AuthenticationProvider.ProviderType.AzureAd)
+        if (request.ProviderType == Models.AuthenticationProvider.ProviderType.AzureAd)
         {
             if (!request.ApplicationId.HasValue)
             {

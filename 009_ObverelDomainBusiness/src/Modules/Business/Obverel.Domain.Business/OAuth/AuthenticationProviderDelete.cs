@@ -1,4 +1,3 @@
-using Obverel.Domain.Business.Authorization.Enums;
 using Obverel.Domain.Business.Authorization.Interfaces;
 using Obverel.Domain.Business.Users.Interfaces;
 using Obverel.Domain.DataAccess.Repository.Authentication.Interfaces;

@@ -1,7 +1,6 @@
 using Obverel.Domain.Business.Users.Interfaces;
 using Obverel.Domain.Models.Issue.Update;
 using Obverel.Domain.Models.Issue;
-using Obverel.Domain.Models.LocationData;
 
 namespace Obverel.Domain.Business.Issues.Update.Models;
 

@@ -1,16 +1,15 @@
 using FluentValidation;
-using Obverel.Domain.Business.Commands;
 using Obverel.Domain.Business.FluentValidationUtilities.CustomValidators;
 using Obverel.Domain.Business.FluentValidationUtilities;
 using Obverel.Domain.Business.Issues.Update.Validators;
 using Obverel.Domain.Business.Licensing.Interfaces;
 using Obverel.Domain.Business.Patch;
-using Obverel.Domain.Business.Securables.Validators;
 using Obverel.Domain.DataAccess.Repository.Interfaces;
 using Obverel.Domain.Encoding;
 using Obverel.Domain.Models;
 using Obverel.Domain.Models.Issue.Update;
 using Obverel.Domain.Models.Patch;
+using Obverel.Domain.Models.Issue;
 
 namespace Obverel.Domain.Business.Issues.Update.Validators;
 

@@ -1,16 +1,15 @@
 using System.Linq;
 using FluentValidation;
 using Obverel.Domain.Business.FluentValidationUtilities.CustomValidators;
-using Obverel.Domain.Business.Issues.Interface;
 using Obverel.Domain.Business.Patch;
 using Obverel.Domain.Business.Users.Interfaces;
-using Obverel.Domain.DataAccess.Repository.Issue.Interface;
 using Obverel.Domain.DataAccess.Repository.Users.Interfaces;
 using Obverel.Domain.Models;
 using Obverel.Domain.Models.Authorization;
 using Obverel.Domain.Models.Issue.Update;
 using Obverel.Domain.Models.Restrictions;
 using Obverel.Domain.Models.Subtypes;
+using Obverel.Domain.Models.Issue;
 
 namespace Obverel.Domain.Business.Issues.Update.Validators;
 

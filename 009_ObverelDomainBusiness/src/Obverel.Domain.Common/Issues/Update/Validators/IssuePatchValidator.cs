@@ -1,25 +1,18 @@
 using FluentValidation;
-using Obverel.Domain.Business.Customfields;
 using Obverel.Domain.Business.FluentValidationUtilities;
 using Obverel.Domain.Business.FluentValidationUtilities.CustomValidators;
-using Obverel.Domain.Business.Issues.Base.Validators;
-using Obverel.Domain.Business.Issues.Common.Interfaces;
 using Obverel.Domain.Business.Patch;
 using Obverel.Domain.Business.Users.Interfaces;
 using Obverel.Domain.Common.Translation;
 using Obverel.Domain.Common.Translation.Interfaces;
-using Obverel.Domain.DataAccess.Repository.Issues.Interfaces;
 using Obverel.Domain.DataAccess.Repository.Users.Interfaces;
 using Obverel.Domain.Models;
 using Obverel.Domain.Models.Authorization;
-using Obverel.Domain.Models.Customfields;
-using Obverel.Domain.Models.Customfields.Edit;
 using Obverel.Domain.Models.Issue;
 using Obverel.Domain.Models.Issue.Update;
 using Obverel.Domain.Models.Restrictions;
 using Obverel.Domain.Models.Subtypes;
 using Obverel.Domain.Models.Translation;
-using IssueStatus = Obverel.Domain.Models.Common.Bases.IssueStatus;
 
 namespace Obverel.Domain.Business.Issues.Update.Validators;
 
@@ -33,36 +26,6 @@ namespace Obverel.Domain.Business.Issues.Update.Validators;
 /// </remarks>
 public partial class IssuePatchValidator : AbstractValidator<PatchIssueRequest>
 {
-    /// <summary>
-    /// A validator for Subtype2.
-    /// </summary>
-    private partial class Subtype2Validator : AbstractValidator<PatchRequest>
-    {
-        public Subtype2Validator(IssuePatchValidator parent, PatchIssueRequest request)
-        {
-            RuleFor(x => x.IntValue)
-                .Cascade(CascadeMode.Stop)
-                .MustAsync(async (PatchRequest patchRequest, int subtype2Iid, ValidationContext<PatchRequest> context, CancellationToken token) =>
-                {
-                    var initiatingUser = context.RootContextData["initiatingUser"] as IUserIds;
-
-                    var issueSubtype1Iid = request.Operations.FirstOrDefault(x => PatchHelpers.TryGetDefinition(x, PatchIssueRequest.Definitions, out var definition, out _) && definition.PatchType == "SubType1")
-                        ?.IntValue;
-
-                    // If we did not modify the subtype1 in this request, check the database for the issue to get the associated subtype1 iid for validation.
-                    if (issueSubtype1Iid == null)
-                    {
-                        var issue = await parent._patchIssueWrappers.GetIssueFromCache(request.IssueNumber, initiatingUser);
-                        issueSubtype1Iid = issue?.SubType1?.Iid ?? 0;
-                    }
-
-                    return await parent._issueCreateRepositoryWrapper.DoesSubtypeHaveValidParent(subtype2Iid, issueSubtype1Iid.Value, SubtypeLevel.Two);
-                })
-                .WithMessage($"{{PropertyValue}} is not a valid {PatchIssueFieldPaths.Subtype2}.")
-                .When(x => x.Value != null, ApplyConditionTo.CurrentValidator);
-        }
-    }
-
     /// <summary>
     /// A validator for Subtype1.
     /// </summary>
@@ -151,43 +114,6 @@ public partial class IssuePatchValidator : AbstractValidator<PatchIssueRequest>
                 })
                 .WithMessage($"{{PropertyValue}} is not a valid {PatchIssueFieldPaths.Location}.")
                 .When(x => x.IntValue != 0, ApplyConditionTo.CurrentValidator);
-        }
-    }
-
-    /// <summary>
-    /// A general validator for organizations.
-    /// </summary>
-    private class OrganizationValidator : AbstractValidator<PatchRequest>
-    {
-        public OrganizationValidator(
-            IssuePatchValidator parent, 
-            PatchIssueRequest request)
-        {
-            RuleFor(x => x.IntValue)
-                .Cascade(CascadeMode.Stop)
-                .GreaterThan(0)
-                    .WithMessage($"{PatchIssueFieldPaths.SubmittedForUser} must be a positive integer.")
-                .MustAsync(async (PatchRequest patchRequest, int organizationIid, ValidationContext<PatchRequest> context, CancellationToken token) =>
-                {
-                    var initiatingUser = context.RootContextData["initiatingUser"] as IUserIds;
-
-                    var userIid = request.Operations.FirstOrDefault(x => PatchHelpers.TryGetDefinition(x, PatchIssueRequest.Definitions, out var definition, out _) && definition.PatchType == "SubmittedByUser")?.IntValue ?? 0;
-
-                    // If we did not modify the 'SubmittedByUserIid' in this request, check the database for the issue to get the submittedByUserIid iid for validation.
-                    if (userIid == 0)
-                    {
-                        var issue = await parent._patchIssueWrappers.GetIssueFromCache(request.IssueNumber, initiatingUser);
-                        userIid = issue?.SubmittedByUserIid ?? 0;
-                    }
-
-                    var organizations = await parent._issueCreateRepositoryWrapper.GetUserOrganizations(userIid);
-                    return organizations.Any(s => s.Iid == organizationIid);
-                }).WithMessageAsync(async () =>
-                    {
-                        await ((ILabelTranslator)parent._labelTranslator).SetupTranslations();
-                        return ((ILabelTranslator)parent._labelTranslator)
-                            .TranslateLabels("The specified {custom.organization.label} does not exist or the {custom.submitter.label} is not a member of it.");
-                    });
         }
     }
 }

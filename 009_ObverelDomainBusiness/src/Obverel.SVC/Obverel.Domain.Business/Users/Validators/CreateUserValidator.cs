@@ -1,5 +1,4 @@
 using FluentValidation;
-using Obverel.Domain.Business.FluentValidationUtilities.CustomExtensionMethods;
 using Obverel.Domain.Business.FluentValidationUtilities.CustomValidators;
 using Obverel.Domain.Business.IssueHub.Interfaces;
 using Obverel.Domain.Business.Licensing;

@@ -3,7 +3,6 @@ using System.Threading.Tasks;
 
 using FluentValidation;
 
-using Obverel.Domain.Models.Permissions.Claims;
 
 namespace Obverel.Domain.Business.FluentValidationUtilities.CustomValidators;
 

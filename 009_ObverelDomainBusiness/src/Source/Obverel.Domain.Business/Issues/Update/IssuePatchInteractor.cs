@@ -15,7 +15,7 @@ using Obverel.Domain.Models.Issue;
 using Obverel.Domain.Models.Issue.Update;
 using Obverel.Domain.Models.Permissions;
 using Obverel.Domain.Models.Translation;
-using Microsoft.Extensions.Logging;
+using global::Microsoft.Extensions.Logging;
 
 public class IssuePatchInteractor(
   ILogger<IssuePatchInteractor> _logger,

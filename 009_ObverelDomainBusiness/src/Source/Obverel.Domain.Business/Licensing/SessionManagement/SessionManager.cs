@@ -4,7 +4,6 @@ using Obverel.Domain.Business.Users.Interfaces;
 using Obverel.Domain.DataAccess.Repository;
 using Obverel.Domain.Models;
 using Obverel.Domain.Models.Authorization;
-using Obverel.Domain.Models.Authorization.SessionManagement;
 using Microsoft.Extensions.Logging;
 using System;
 using System.Threading.Tasks;

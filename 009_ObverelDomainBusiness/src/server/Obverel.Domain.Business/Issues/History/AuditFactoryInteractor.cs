@@ -6,10 +6,8 @@ using Obverel.Domain.Business.Issues.History.Interfaces;
 using Obverel.Domain.Business.Issues.History.Models;
 using Obverel.Domain.Common;
 using Obverel.Domain.Common.Translation.Interfaces;
-using Obverel.Domain.Common.Translation.Models;
 using Obverel.Domain.Models;
 using Obverel.Domain.Models.Issue.History.IssueAuditHistory;
-using Obverel.Domain.Models.Services.Labels;
 using Obverel.Domain.Models.UserDefinedFields;
 using Microsoft.Extensions.Logging;
 

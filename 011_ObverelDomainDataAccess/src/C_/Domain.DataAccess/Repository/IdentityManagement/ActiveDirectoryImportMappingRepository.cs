@@ -6,7 +6,7 @@ using System.Threading.Tasks;
 using Dapper;
 using Obverel.Domain.DataAccess.ExtensionMethods;
 using Obverel.Domain.DataAccess.Repository.IdentityManagement.Interfaces;
-using Obverel.Domain.Encoding.LegacyEncoding;
+using static Obverel.Domain.Encoding.LegacyEncoding;
 using Obverel.Domain.Models;
 using Obverel.Domain.Models.IdentityManagement;
 using Obverel.Domain.Models.Sorting;

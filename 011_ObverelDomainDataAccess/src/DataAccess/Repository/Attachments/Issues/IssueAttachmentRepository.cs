@@ -178,9 +178,9 @@ public class IssueAttachmentRepository : DapperRepository, IIssueAttachmentRepos
         var baseQuery = new Query("Attachments AS a")
             .LeftJoin("Users AS CBU", "CBU.UserID", "a.CreatedBy", "=")
             .LeftJoin("Users AS MBU", "MBU.UserID", "a.ModifiedBy", "=")
-            .Select($"a.{{AttachmentID AS {nameof(PrivateableAttachment.Id)}, IssueNbr AS {nameof(PrivateableAttachment.EntityId)}, FileName, OrigFileName, CreatedBy AS {nameof(PrivateableAttachment.CreatedByUserId)}, CreatedDate, ModifiedBy AS {nameof(PrivateableAttachment.ModifiedByUserId)}, ModifiedDate, FileSize, IsPrivate, FileHash, FileHashVersion}}")
-            .Select($"CBU.{{UserNbr as {nameof(PrivateableAttachment.CreatedByUserIid)}, DisplayName as {nameof(PrivateableAttachment.CreatedByUserName)}}}")
-            .Select($"MBU.{{UserNbr as {nameof(PrivateableAttachment.ModifiedByUserIid)},  DisplayName as {nameof(PrivateableAttachment.ModifiedByUserName)}}}");
+            .Select($"a.{{AttachmentID AS {nameof(PrivateableQueriedAttachment.Id)}, IssueNbr AS {nameof(PrivateableQueriedAttachment.EntityId)}, FileName, OrigFileName, CreatedBy AS {nameof(PrivateableQueriedAttachment.CreatedByUserId)}, CreatedDate, ModifiedBy AS {nameof(PrivateableQueriedAttachment.ModifiedByUserId)}, ModifiedDate, FileSize, IsPrivate, FileHash, FileHashVersion}}")
+            .Select($"CBU.{{UserNbr as {nameof(PrivateableQueriedAttachment.CreatedByUserIid)}, DisplayName as {nameof(PrivateableQueriedAttachment.CreatedByUserName)}}}")
+            .Select($"MBU.{{UserNbr as {nameof(PrivateableQueriedAttachment.ModifiedByUserIid)},  DisplayName as {nameof(PrivateableQueriedAttachment.ModifiedByUserName)}}}");
 
         var filterQuery = baseQuery
             .DefaultIntFilter(filter.AttachmentId, "a.AttachmentId", false)
@@ -191,7 +191,7 @@ public class IssueAttachmentRepository : DapperRepository, IIssueAttachmentRepos
         return filterQuery;
     }
 
-    public async Task<IEnumerable<(Guid unauthenticatedId, int attachmentId)>> GenerateUnauthenticatedAccessIdsForPublicAttachments(int entityId, string initiatingUserId)
+    public async Task<IEnumerable<(Guid AccessId, int AttachmentId)>> GenerateUnauthenticatedAccessIdsForPublicAttachments(int entityId, string initiatingUserId)
     {
         const string query = @"DECLARE @unauthenticatedIds TABLE (Id UNIQUEIDENTIFIER NOT NULL, AttachmentId INT NOT NULL)
               	    INSERT INTO IssueAttachmentsEmailedAsUnauthenticated ([Id], [AttachmentID])

@@ -35,9 +35,9 @@ public class RecurringIssueAttachmentRepository : DapperRepository, IRecurringIs
         var query = new Query("RecurringAttachments AS ra")
             .LeftJoin("Users AS CBU", "CBU.UserID", "ra.CreatedBy", "=")
             .LeftJoin("Users AS MBU", "MBU.UserID", "ra.ModifiedBy", "=")
-            .Select($"ra.{{AttachmentID AS {nameof(PrivateableAttachment.Id)}, RecurringID AS {nameof(PrivateableAttachment.EntityId)}, FileName, OrigFileName, CreatedBy AS {nameof(PrivateableAttachment.CreatedByUserId)}, CreatedDate, ModifiedBy AS {nameof(PrivateableAttachment.ModifiedByUserId)}, ModifiedDate, FileSize, IsPrivate}}")
-            .Select($"CBU.{{UserNbr as {nameof(PrivateableAttachment.CreatedByUserIid)}, DisplayName as {nameof(PrivateableAttachment.CreatedByUserName)}}}")
-            .Select($"MBU.{{UserNbr as {nameof(PrivateableAttachment.ModifiedByUserIid)},  DisplayName as {nameof(PrivateableAttachment.ModifiedByUserName)}}}")
+            .Select($"ra.{{AttachmentID AS {nameof(PrivateableQueriedAttachment.Id)}, RecurringID AS {nameof(PrivateableQueriedAttachment.EntityId)}, FileName, OrigFileName, CreatedBy AS {nameof(PrivateableQueriedAttachment.CreatedByUserId)}, CreatedDate, ModifiedBy AS {nameof(PrivateableQueriedAttachment.ModifiedByUserId)}, ModifiedDate, FileSize, IsPrivate}}")
+            .Select($"CBU.{{UserNbr as {nameof(PrivateableQueriedAttachment.CreatedByUserIid)}, DisplayName as {nameof(PrivateableQueriedAttachment.CreatedByUserName)}}}")
+            .Select($"MBU.{{UserNbr as {nameof(PrivateableQueriedAttachment.ModifiedByUserIid)},  DisplayName as {nameof(PrivateableQueriedAttachment.ModifiedByUserName)}}}")
             .Where("ra.RecurringID", entityId);
 
         var result = Compile(query);
@@ -136,9 +136,9 @@ public class RecurringIssueAttachmentRepository : DapperRepository, IRecurringIs
         var baseQuery = new Query("RecurringAttachments AS ra")
             .LeftJoin("Users AS CBU", "CBU.UserID", "ra.CreatedBy", "=")
             .LeftJoin("Users AS MBU", "MBU.UserID", "ra.ModifiedBy", "=")
-            .Select($"ra.{{AttachmentID AS {nameof(PrivateableAttachment.Id)}, RecurringID AS {nameof(PrivateableAttachment.EntityId)}, FileName, OrigFileName, CreatedBy AS {nameof(PrivateableAttachment.CreatedByUserId)}, CreatedDate, ModifiedBy AS {nameof(PrivateableAttachment.ModifiedByUserId)}, ModifiedDate, FileSize, IsPrivate}}")
-            .Select($"CBU.{{UserNbr as {nameof(PrivateableAttachment.CreatedByUserIid)}, DisplayName as {nameof(PrivateableAttachment.CreatedByUserName)}}}")
-            .Select($"MBU.{{UserNbr as {nameof(PrivateableAttachment.ModifiedByUserIid)},  DisplayName as {nameof(PrivateableAttachment.ModifiedByUserName)}}}");
+            .Select($"ra.{{AttachmentID AS {nameof(PrivateableQueriedAttachment.Id)}, RecurringID AS {nameof(PrivateableQueriedAttachment.EntityId)}, FileName, OrigFileName, CreatedBy AS {nameof(PrivateableQueriedAttachment.CreatedByUserId)}, CreatedDate, ModifiedBy AS {nameof(PrivateableQueriedAttachment.ModifiedByUserId)}, ModifiedDate, FileSize, IsPrivate}}")
+            .Select($"CBU.{{UserNbr as {nameof(PrivateableQueriedAttachment.CreatedByUserIid)}, DisplayName as {nameof(PrivateableQueriedAttachment.CreatedByUserName)}}}")
+            .Select($"MBU.{{UserNbr as {nameof(PrivateableQueriedAttachment.ModifiedByUserIid)},  DisplayName as {nameof(PrivateableQueriedAttachment.ModifiedByUserName)}}}");
 
         var filterQuery = baseQuery
             .DefaultIntFilter(filter.AttachmentId, "ra.AttachmentID", false)

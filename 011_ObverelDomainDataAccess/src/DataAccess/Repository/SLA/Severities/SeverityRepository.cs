@@ -9,7 +9,7 @@ using Obverel.Domain.Models.SLA.Severities;
 using Obverel.Domain.Models.Users;
 using Microsoft.Extensions.Logging;
 using Obverel.Domain.DataAccess.ExtensionMethods;
-using Obverel.Domain.Encoding.LegacyEncoding;
+using Obverel.Domain.Encoding;
 using SqlKata;
 
 namespace Obverel.Domain.DataAccess.Repository.SLA.Severities
@@ -46,7 +46,7 @@ namespace Obverel.Domain.DataAccess.Repository.SLA.Severities
                         SeverityDescription = LegacyEncoding.HtmlEncoderExcludingApostropheAndIncludingBracketsAndDoubleApostrophe.Encode(severity.Description),
                         CreatedBy = initiatingUserId,
                         CreatedDate = DateTime.Now
-                    }, returnIdentity: true
+                    }, returnId: true
                     );
 
             SqlResult compiledSql = Compile(query);

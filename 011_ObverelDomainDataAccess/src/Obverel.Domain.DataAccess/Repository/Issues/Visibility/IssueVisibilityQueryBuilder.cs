@@ -43,7 +43,7 @@ internal static class IssueVisibilityQueryBuilder
                 q => q.With(
                     "ProjectAssociationCte",
                     new Query("Issues AS i")
-                        .Join("Projects AS p", "i.ProjectID", "p.ProjectID", joinType: "inner join")
+                        .Join("Projects AS p", "i.ProjectID", "p.ProjectID", type: "inner join")
                         .LeftJoin("ProjectsMembers AS pm", "p.ProjectID", "pm.ProjectID")
                         .LeftJoin("GroupMembershipsCte AS gm", j => j.WhereRaw("[gm].[MemberId] IN ([p].[ProjectManagerIid], [pm].[UserIid])"))
                         .LeftJoin("OrganizationMembershipsCte AS om", "om.MemberOrganizationId", "p.OrganizationID")
@@ -305,7 +305,7 @@ internal static class IssueVisibilityQueryBuilder
     public static Query AddAssignedToQuery(this Query query, IssueVisibilityFilter filter)
     {
         var assignedToQuery = new Query("GroupMembershipsCte AS gm")
-            .Join("Issues AS i", "i.AssignedToIid", "gm.MemberId", joinType: "inner join")
+            .Join("Issues AS i", "i.AssignedToIid", "gm.MemberId", type: "inner join")
             .AddIssueFilters(filter)
             .Select("i.IssueNbr");
 
@@ -315,7 +315,7 @@ internal static class IssueVisibilityQueryBuilder
     public static Query AddNextActionQuery(this Query query, IssueVisibilitySettings settings, IssueVisibilityFilter filter)
     {
         var nextActionQuery = new Query("GroupMembershipsCte AS gm")
-            .Join("Issues AS i", "i.NextActionedToIid", "gm.MemberId", joinType: "inner join")
+            .Join("Issues AS i", "i.NextActionedToIid", "gm.MemberId", type: "inner join")
             .AddIssueFilters(filter)
             .Select("i.IssueNbr");
 
@@ -328,8 +328,8 @@ internal static class IssueVisibilityQueryBuilder
     public static Query AddTasksAssignedToQuery(this Query query, IssueVisibilitySettings settings, IssueVisibilityFilter filter)
     {
         var tasksAssignedToQuery = new Query("GroupMembershipsCte AS gm")
-            .Join("IssuesTasks AS it", "it.AssignedToIid", "gm.MemberId", joinType: "inner join")
-            .Join("Issues AS i", "i.IssueNbr", "it.IssueNbr", joinType: "inner join")
+            .Join("IssuesTasks AS it", "it.AssignedToIid", "gm.MemberId", type: "inner join")
+            .Join("Issues AS i", "i.IssueNbr", "it.IssueNbr", type: "inner join")
             .AddIssueFilters(filter)
             .Select("it.IssueNbr")
             .GroupBy("it.IssueNbr");
@@ -343,7 +343,7 @@ internal static class IssueVisibilityQueryBuilder
     public static Query AddSubmitterQuery(this Query query, IssueVisibilityFilter filter)
     {
         var submitterQuery = new Query("UserMetadata AS m")
-            .Join("Issues AS i", "i.SubmittedByIid", "m.UserNbr", joinType: "inner join")
+            .Join("Issues AS i", "i.SubmittedByIid", "m.UserNbr", type: "inner join")
             .AddIssueFilters(filter)
             .Select("i.IssueNbr");
 
@@ -353,7 +353,7 @@ internal static class IssueVisibilityQueryBuilder
     public static Query AddEntererQuery(this Query query, IssueVisibilityFilter filter)
     {
         Query entererQuery = new Query("UserMetadata AS m")
-            .Join("Issues AS i", "i.EnteredByIid", "m.UserNbr", joinType: "inner join")
+            .Join("Issues AS i", "i.EnteredByIid", "m.UserNbr", type: "inner join")
             .AddIssueFilters(filter)
             .Select("i.IssueNbr");
 
@@ -366,7 +366,7 @@ internal static class IssueVisibilityQueryBuilder
             .With(
                 "CombinedNotificationCte",
                 new Query("Subscriptions AS s")
-                .Join("GroupMembershipsCte AS gmcte", "gmcte.MemberId", "s.UserIid", joinType: "inner join")
+                .Join("GroupMembershipsCte AS gmcte", "gmcte.MemberId", "s.UserIid", type: "inner join")
                 .Join(
                     "Issues AS i",
                     j => j.WhereRaw("s.TypeIid = 2").On("i.IssueNbr", "s.ValueIid"),
@@ -375,7 +375,7 @@ internal static class IssueVisibilityQueryBuilder
             .AddIssueFilters(filter)
             .UnionAll(
                 new Query("Subscriptions AS s")
-                .Join("GroupMembershipsCte AS gmcte", "gmcte.MemberId", "s.UserIid", joinType: "inner join")
+                .Join("GroupMembershipsCte AS gmcte", "gmcte.MemberId", "s.UserIid", type: "inner join")
                 .Join(
                     "Issues AS i",
                     j => j.WhereRaw("s.TypeIid = 3").On(settings.FeatureVisibility.IsDepartmentBasedOnSubmitter ? "i.vAssigneeDepartmentIid" : "i.vSubmitterDepartmentIid", "s.ValueIid"),
@@ -385,7 +385,7 @@ internal static class IssueVisibilityQueryBuilder
             )
             .UnionAll(
                 new Query("Subscriptions AS s")
-                .Join("GroupMembershipsCte AS gmcte", "gmcte.MemberId", "s.UserIid", joinType: "inner join")
+                .Join("GroupMembershipsCte AS gmcte", "gmcte.MemberId", "s.UserIid", type: "inner join")
                 .Join(
                     "Issues AS i",
                     j => j.WhereRaw("s.TypeIid = 4").On("i.OrganizationID", "s.ValueIid"),
@@ -395,7 +395,7 @@ internal static class IssueVisibilityQueryBuilder
             )
             .UnionAll(
                 new Query("Subscriptions AS s")
-                .Join("GroupMembershipsCte AS gmcte", "gmcte.MemberId", "s.UserIid", joinType: "inner join")
+                .Join("GroupMembershipsCte AS gmcte", "gmcte.MemberId", "s.UserIid", type: "inner join")
                 .Join(
                     "Issues AS i",
                     j => j.WhereRaw("s.TypeIid = 5").On("i.IssueTypeID", "s.ValueIid"),
@@ -405,7 +405,7 @@ internal static class IssueVisibilityQueryBuilder
             )
             .UnionAll(
                 new Query("Subscriptions AS s")
-                .Join("GroupMembershipsCte AS gmcte", "gmcte.MemberId", "s.UserIid", joinType: "inner join")
+                .Join("GroupMembershipsCte AS gmcte", "gmcte.MemberId", "s.UserIid", type: "inner join")
                 .Join(
                     "Issues AS i",
                     j => j.WhereRaw("s.TypeIid = 6").On("i.IssueSubTypeID", "s.ValueIid"),
@@ -415,7 +415,7 @@ internal static class IssueVisibilityQueryBuilder
             )
             .UnionAll(
                 new Query("Subscriptions AS s")
-                .Join("GroupMembershipsCte AS gmcte", "gmcte.MemberId", "s.UserIid", joinType: "inner join")
+                .Join("GroupMembershipsCte AS gmcte", "gmcte.MemberId", "s.UserIid", type: "inner join")
                 .Join(
                     "Issues AS i",
                     j => j.WhereRaw("s.TypeIid = 7").On("i.IssueSubType2ID", "s.ValueIid"),
@@ -425,7 +425,7 @@ internal static class IssueVisibilityQueryBuilder
             )
             .UnionAll(
                 new Query("Subscriptions AS s")
-                .Join("GroupMembershipsCte AS gmcte", "gmcte.MemberId", "s.UserIid", joinType: "inner join")
+                .Join("GroupMembershipsCte AS gmcte", "gmcte.MemberId", "s.UserIid", type: "inner join")
                 .Join(
                     "Issues AS i",
                     j => j.WhereRaw("s.TypeIid = 8").On("i.IssueSubType3ID", "s.ValueIid"),
@@ -435,7 +435,7 @@ internal static class IssueVisibilityQueryBuilder
             )
             .UnionAll(
                 new Query("Subscriptions AS s")
-                .Join("GroupMembershipsCte AS gmcte", "gmcte.MemberId", "s.UserIid", joinType: "inner join")
+                .Join("GroupMembershipsCte AS gmcte", "gmcte.MemberId", "s.UserIid", type: "inner join")
                 .Join(
                     "Issues AS i",
                     j => j.WhereRaw("s.TypeIid = 9").On("i.IssueSubType4ID", "s.ValueIid"),
@@ -445,7 +445,7 @@ internal static class IssueVisibilityQueryBuilder
             )
             .UnionAll(
                 new Query("Subscriptions AS s")
-                .Join("GroupMembershipsCte AS gmcte", "gmcte.MemberId", "s.UserIid", joinType: "inner join")
+                .Join("GroupMembershipsCte AS gmcte", "gmcte.MemberId", "s.UserIid", type: "inner join")
                 .Join(
                     "Issues AS i",
                     j => j.WhereRaw("s.TypeIid = 10").On("i.PriorityID", "s.ValueIid"),
@@ -455,7 +455,7 @@ internal static class IssueVisibilityQueryBuilder
             )
             .UnionAll(
                 new Query("Subscriptions AS s")
-                .Join("GroupMembershipsCte AS gmcte", "gmcte.MemberId", "s.UserIid", joinType: "inner join")
+                .Join("GroupMembershipsCte AS gmcte", "gmcte.MemberId", "s.UserIid", type: "inner join")
                 .Join(
                     "Issues AS i",
                     j => j.WhereRaw("s.TypeIid = 11").On("i.LocationIid", "s.ValueIid"),
@@ -467,7 +467,7 @@ internal static class IssueVisibilityQueryBuilder
                 settings.FeatureVisibility.UseSla,
                 q => q.UnionAll(
                     new Query("Subscriptions AS s")
-                    .Join("GroupMembershipsCte AS gmcte", "gmcte.MemberId", "s.UserIid", joinType: "inner join")
+                    .Join("GroupMembershipsCte AS gmcte", "gmcte.MemberId", "s.UserIid", type: "inner join")
                     .Join(
                         "ServiceLevelIssues AS sli",
                         j => j.WhereRaw("s.TypeIid = 13").On("sli.SLAID", "s.ValueIid"),
@@ -484,7 +484,7 @@ internal static class IssueVisibilityQueryBuilder
                 settings.FeatureVisibility.UseProjects,
                 q => q.UnionAll(
                     new Query("Subscriptions AS s")
-                    .Join("GroupMembershipsCte AS gmcte", "gmcte.MemberId", "s.UserIid", joinType: "inner join")
+                    .Join("GroupMembershipsCte AS gmcte", "gmcte.MemberId", "s.UserIid", type: "inner join")
                     .Join(
                         "Issues AS i",
                         j => j.WhereRaw("s.TypeIid = 14").On("i.ProjectID", "s.ValueIid"),

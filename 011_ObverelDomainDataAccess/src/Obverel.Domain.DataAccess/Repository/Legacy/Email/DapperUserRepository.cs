@@ -1,10 +1,8 @@
 using Dapper;
-using Obverel.Domain.DataAccess.Models.Legacy.Shared;
 using Obverel.Domain.DataAccess.Models.Legacy.Users;
-using Obverel.Domain.DataAccess.Repository.APIKeys.Interfaces;
 using Obverel.Domain.DataAccess.Repository.Legacy.Email.Interfaces;
-using Obverel.Domain.Encoding.LegacyEncoding;
-using Obverel.Domain.Licensing.Common.Infrastructure.LicensingPermissions;
+using Obverel.Domain.Encoding;
+using static Obverel.Domain.Licensing.Common.Infrastructure.LicensingPermissions;
 using Obverel.Domain.Models.User;
 using Microsoft.Extensions.Logging;
 using SqlKata;

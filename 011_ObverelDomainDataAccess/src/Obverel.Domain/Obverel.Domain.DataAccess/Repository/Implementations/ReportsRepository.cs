@@ -118,10 +118,10 @@ namespace Obverel.Domain.DataAccess.Repository
             return ExecuteNonQuery(_sqlToMarkAllCsvExportsAsProcessed, new { processId, DateProcessed = DateTime.Now, status, statusMessage });
         }
 
-        public Task<ScheduledReport> GetScheduledReportDefinition(int id)
+        public Task<Models.Reports.ScheduledReport> GetScheduledReportDefinition(int id)
         {
             const string _sqlToPullReportDefinition = @"SELECT RptSchId AS Id, RptSchName As Name FROM ReportSchedule WHERE RptSchID = @Id";
-            return _connection.QuerySingleOrDefaultAsync<ScheduledReport>(_sqlToPullReportDefinition, new { Id = id });
+            return _connection.QuerySingleOrDefaultAsync<Models.Reports.ScheduledReport>(_sqlToPullReportDefinition, new { Id = id });
         }
     }
 }

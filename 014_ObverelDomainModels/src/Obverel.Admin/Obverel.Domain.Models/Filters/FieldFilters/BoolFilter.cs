@@ -4,7 +4,7 @@ public class BooleanFilter: BaseFieldFilter<List<bool>, BooleanMatchType>
 {
     public static implicit operator BooleanFilter(bool b) => new()
     {
-        Type = b ? BooleanMatchType.Equal : BooleanMatchType.NotEqual,
+        Type = b ? BooleanMatchType.IsTrue : BooleanMatchType.IsFalse,
         Values = [b],
     };
 }

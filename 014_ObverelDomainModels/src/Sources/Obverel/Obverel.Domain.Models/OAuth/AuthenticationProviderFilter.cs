@@ -1,8 +1,6 @@
 using Obverel.Domain.Models.Authorization;
 using Obverel.Domain.Models.Filters;
 using Obverel.Domain.Models.Filters.FieldFilters;
-using Obverel.Domain.Models.Roles;
-using Obverel.Domain.Models.Users;
 
 namespace Obverel.Domain.Models.OAuth
 {

@@ -1,6 +1,5 @@
 using Dapper.Contrib.Extensions;
 using Obverel.Domain.Common.Infrastructure;
-using Obverel.Domain.Models;
 
 namespace Obverel.Services.Email.Incoming.Common;
 

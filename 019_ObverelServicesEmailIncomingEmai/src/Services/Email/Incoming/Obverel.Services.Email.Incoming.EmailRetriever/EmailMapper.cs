@@ -9,7 +9,6 @@ namespace Obverel.Services.Email.Incoming.EmailRetriever
     using System.Linq;
     using System.Threading.Tasks;
     using static Obverel.Services.Email.Incoming.Common.QueueItem;
-    using EmailDbModel = Obverel.Domain.DataAccess.Models.Legacy.Email;
 
     /// <summary>
     /// <inheritdoc cref="IEmailMapper"/>

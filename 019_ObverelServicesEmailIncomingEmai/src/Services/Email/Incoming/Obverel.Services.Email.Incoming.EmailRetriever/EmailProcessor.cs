@@ -16,7 +16,6 @@ namespace Obverel.Services.Email.Incoming.EmailRetriever
     using System.Diagnostics;
     using System.Linq;
     using System.Threading.Tasks;
-    using DomainEmail = Obverel.Domain.DataAccess.Models.Legacy.Email;
 
     /// <summary>
     /// <inheritdoc cref="IEmailProcessor"/>

@@ -39,7 +39,7 @@ namespace Obverel.Services.Email.Incoming.EmailRetriever.Retrievers.Pop
             return count > _emailIndexer;
         }
 
-        public async Task<Common.Email> GetNextEmail()
+        public async Task<Email> GetNextEmail()
         {
             try
             {
@@ -91,7 +91,7 @@ namespace Obverel.Services.Email.Incoming.EmailRetriever.Retrievers.Pop
             }
         }
 
-        public async Task MarkEmailAsProcessed(Common.Email email)
+        public async Task MarkEmailAsProcessed(Email email)
         {
             _logger.LogEntry();
             _logger.LogIncomingValues(new { email });

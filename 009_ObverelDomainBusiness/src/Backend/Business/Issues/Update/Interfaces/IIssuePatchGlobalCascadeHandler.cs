@@ -2,7 +2,6 @@ using Obverel.Domain.Business.Issues.Update.Interfaces;
 using Obverel.Domain.Business.Users.Interfaces;
 using Obverel.Domain.Models.Issue.History.IssueNextActionHistory;
 using Obverel.Domain.Models.Issue.Update;
-using Obverel.Domain.Models.NextActions;
 using System.Collections.Generic;
 using System.Threading.Tasks;
 

@@ -1,9 +1,7 @@
-using Obverel.Domain.Business.Notifications.Models;
 using Obverel.Domain.Business.Users.Interfaces;
 using Obverel.Domain.Models;
 using Obverel.Domain.Models.Issue;
 using Obverel.Domain.Models.Issue.Update;
-using Obverel.Domain.Models.Notifications;
 using System.Collections.Generic;
 using System.Threading;
 using System.Threading.Tasks;

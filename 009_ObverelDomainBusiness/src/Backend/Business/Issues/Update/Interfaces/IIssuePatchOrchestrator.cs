@@ -2,6 +2,7 @@ using Obverel.Domain.Business.Users.Interfaces;
 using Obverel.Domain.Models.Issue.Update;
 using System.Threading;
 using System.Threading.Tasks;
+using Obverel.Domain.Models.Issue;
 
 namespace Obverel.Domain.Business.Issues.Update.Interfaces
 {

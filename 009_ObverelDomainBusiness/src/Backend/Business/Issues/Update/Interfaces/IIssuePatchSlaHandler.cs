@@ -1,7 +1,6 @@
 using Obverel.Domain.Business.Issues.Update.Interfaces;
 using Obverel.Domain.Models.Issue;
 using Obverel.Domain.Models.Issue.Update;
-using Obverel.Domain.Models.NextActions;
 using System.Collections.Generic;
 using System.Threading.Tasks;
 

@@ -6,6 +6,7 @@ using Obverel.Domain.Business.Licensing.Interfaces;
 using Obverel.Domain.Business.Web.Interfaces;
 using Obverel.Domain.Common.Interactors;
 using Obverel.Domain.DataAccess.Repository.Authentication.Interfaces;
+using Obverel.Domain.Business.Authorization;
 
 namespace Obverel.Domain.Business.Authentication.UserSessions.Orchestrators;
 

@@ -39,6 +39,6 @@ public interface IUserInteractor : IUserDefinedFieldsPermissions
     Task<MfaSettings?> GetMfaSettings(int userNumber);
     Task UpdateLoginHistoryForUser(string userId, bool wasLoginSuccessful);
     Task ArchiveLoginHistoryAndSetLastLoginDateForUser(string userId);
-    Task<(bool ShowExpirationWarning, string UserGuid, int PasswordExpirationSetting, bool IsSelfUpdate)>
+    Task<(bool IsEnabled, string SessionId, int PasswordExpirationDaysRemaining, bool ShouldWarnUserOfPasswordExpirationCanReset)>
         GetPasswordExpirationWarningDetails(string userId);
 }

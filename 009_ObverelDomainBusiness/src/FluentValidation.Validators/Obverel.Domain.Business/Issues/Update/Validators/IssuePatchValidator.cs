@@ -1,34 +1,19 @@
 using FluentValidation;
 using Obverel.Domain.Business.FluentValidationUtilities.CustomValidators;
-using Obverel.Domain.Business.Forms.CreatedFormData.Coordinators.Repository;
 using Obverel.Domain.Business.Issues.Interfaces;
-using Obverel.Domain.Business.Issues.Interfaces.Create.Repository;
 using Obverel.Domain.Business.Issues.Update.Models;
 using Obverel.Domain.Business.Patch;
-using Obverel.Domain.Business.LocationData;
-using Obverel.Domain.Business.LocationData.Interfaces.Repository;
-using Obverel.Domain.Business.QueueData;
-using Obverel.Domain.Business.QueueData.Interfaces.Repository;
-using Obverel.Domain.Business.TreeData;
-using Obverel.Domain.Business.TreeData.Interfaces.Repository;
 using Obverel.Domain.Business.Users;
-using Obverel.Domain.Business.Users.FrequentlyUsed.Interfaces;
-using Obverel.Domain.Business.Users.FrequentlyUsed.Interfaces.Repository;
 using Obverel.Domain.Business.Users.Interfaces;
-using Obverel.Domain.Business.Users.Interfaces.Repository;
 using Obverel.Domain.DataAccess.Repository.Interfaces;
 using Obverel.Domain.Models;
-using Obverel.Domain.Models.Admin.SLAs;
-using Obverel.Domain.Models.Admin.UserManagers;
 using Obverel.Domain.Models.Authorization;
 using Obverel.Domain.Models.Issue;
 using Obverel.Domain.Models.Issue.Create;
 using Obverel.Domain.Models.Issue.Update;
 using Obverel.Domain.Models.IssueForm;
-using Obverel.Domain.Models.LocationData;
 using Obverel.Domain.Models.Patch;
 using Obverel.Domain.Transactions;
-using Obverel.Domain.Transactions.Interfaces;
 
 namespace Obverel.Domain.Business.Issues.Update.Validators
 {

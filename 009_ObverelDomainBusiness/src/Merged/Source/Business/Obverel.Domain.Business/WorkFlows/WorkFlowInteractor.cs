@@ -5,13 +5,7 @@ using Obverel.Domain.Business.WorkFlows.Interfaces;
 using Obverel.Domain.DataAccess.Repository.Interfaces;
 using Obverel.Domain.Models;
 using Obverel.Domain.Models.Authorization;
-using Obverel.Domain.Models.Cache;
-using Obverel.Domain.Models.Cache.Keys;
-using Obverel.Domain.Models.Cached;
-using Obverel.Domain.Models.Cached.Enums;
 using Obverel.Domain.Models.Filters;
-using Obverel.Domain.Models.Workflow;
-using Obverel.Domain.Models.Workflow.Enums;
 using Microsoft.Extensions.Logging;
 
 namespace Obverel.Domain.Business.WorkFlows

@@ -8,7 +8,6 @@ using Obverel.Domain.Business.Authorization.Interfaces;
 using Obverel.Domain.Business.FluentValidationUtilities.CustomValidators;
 using Obverel.Domain.Business.Projects.Interfaces;
 using Obverel.Domain.Common.ExtensionMethods;
-using Obverel.Domain.DataAccess.Repository.IssueCategories;
 using Obverel.Domain.DataAccess.Repository.Issues.Create.Interfaces;
 using Obverel.Domain.Models;
 using Obverel.Domain.Models.Authorization;

@@ -7,7 +7,6 @@ using Obverel.Domain.Business.Issues.History.Interfaces;
 using Obverel.Domain.Business.Issues.Interfaces;
 using Obverel.Domain.Business.Issues.TimeOpen;
 using Obverel.Domain.Business.Licensing.Interfaces;
-using Obverel.Domain.Common.Extensions.Dates;
 using Obverel.Domain.Common.Globals;
 using Obverel.Domain.DataAccess.Repository.Issues.History.Interfaces;
 using Obverel.Domain.Models;

@@ -4,7 +4,6 @@ using Obverel.Domain.Models.SLA.Severities;
 using System;
 using System.Collections.Generic;
 using Obverel.Domain.Business.FluentValidationUtilities.CustomValidators;
-using Obverel.Domain.Business.FluentValidationUtilities.Constants;
 
 namespace Obverel.Domain.Business.SLA.Validators;
 

@@ -98,7 +98,7 @@ public class IssueAttachmentEntitySpecificClaimsAuthorizer : IIssueAttachmentEnt
 
     public async Task<EntityType> GetEntityType()
     {
-        return EntityType.ISSUE_ATTACHMENT;
+        return EntityType.IssueAttachment;
     }
 
     private async Task<bool> CanUserViewIssueAttachment(IUserIds initiatingUser, PrivateableQueriedAttachment targetIssueAttachment)

@@ -29,7 +29,7 @@ public class IssueEntitySpecificClaimsAuthorizer(
 
     public async Task<EntityType> GetEntityType()
     {
-        return EntityType.ISSUE;
+        return EntityType.Issue;
     }
 
     public async Task<bool> AuthorizeUnauthenticated(EntityClaim claim, string entityId, Guid unauthenticatedAccessId)

@@ -15,12 +15,12 @@ public class JwtService(IDateTimeProvider dateTimeProvider, ILogger<JwtService> 
     private readonly IDateTimeProvider _dateTimeProvider = dateTimeProvider;
     private readonly ILogger<JwtService> _logger = logger;
 
-    public (string Token, DateTimeOffset ExpiredAt) CreateToken(int expirationInMinutes, string userName, string sessionId, string signingKey)
+    public (string token, DateTimeOffset expirationUTC) CreateToken(int expirationInMinutes, string userName, string sessionId, string signingKey)
     {
         return CreateToken(expirationInMinutes, userName, sessionId, Convert.FromBase64String(signingKey));
     }
 
-    public (string Token, DateTimeOffset ExpiredAt) CreateToken(int expirationInMinutes, string userName, string sessionId, byte[] signingKey)
+    public (string token, DateTimeOffset expirationUTC) CreateToken(int expirationInMinutes, string userName, string sessionId, byte[] signingKey)
     {
         var now = _dateTimeProvider.GetNow();
         var expired_at = now.AddMinutes(expirationInMinutes);

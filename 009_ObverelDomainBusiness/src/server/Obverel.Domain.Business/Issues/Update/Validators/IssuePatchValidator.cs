@@ -1,36 +1,24 @@
 using FluentValidation;
 using FluentValidation.Results;
 using Obverel.Domain.Business.FluentValidationUtilities.CustomValidators;
-using Obverel.Domain.Business.Issues.ExtendedFields;
-using Obverel.Domain.Business.Issues.Update.PatchHandlers;
 using Obverel.Domain.Business.Patch;
-using Obverel.Domain.Business.ServiceAttributes.Issues;
 using Obverel.Domain.Business.Users.Interfaces;
-using Obverel.Domain.DataAccess.Contracts;
-using Obverel.Domain.DataAccess.Interfaces.Authorization;
-using Obverel.Domain.DataAccess.Repository.Features.Interfaces;
 using Obverel.Domain.DataAccess.Repository.Issues.Create;
 using Obverel.Domain.DataAccess.Repository.Issues.Create.Interfaces;
 using Obverel.Domain.DataAccess.Repository.Issues.Update;
-using Obverel.Domain.DataAccess.Repository.Issues.User;
 using Obverel.Domain.DataAccess.Repository.Issues.UserDefined.Interfaces;
 using Obverel.Domain.DataAccess.Repository.Organizations.Interfaces;
-using Obverel.Domain.DataAccess.Repository.People.Interfaces;
-using Obverel.Domain.DataAccess.Repository.Tenant.Interfaces;
 using Obverel.Domain.Encoding;
 using Obverel.Domain.Models;
 using Obverel.Domain.Models.Authorization;
 using Obverel.Domain.Models.Filters.FieldFilters;
-using Obverel.Domain.Models.FluentValidation;
 using Obverel.Domain.Models.Issue.Update;
-using Obverel.Domain.Models.Issues.Update;
 using Obverel.Domain.Models.Organization;
-using Obverel.Domain.Models.People;
-using Obverel.Domain.Models.Tenant.Settings;
 using Obverel.Domain.Models.Translation;
 using Obverel.Domain.Models.User;
 using Obverel.Domain.Models.UserDefinedFields;
 using Obverel.Domain.Models.UserDefinedFields.Issue;
+using Obverel.Domain.Models.Issue;
 
 namespace Obverel.Domain.Business.Issues.Update.Validators;
 

@@ -131,18 +131,18 @@ public class OrganizationImportRepository(IDbConnection connection, ILogger<Orga
 
         var udf = org.Udf.ToList();
 
-        dto.OrgUDef1 = udf.GetTextValueForDatabaseOperation(UdfAbstractionExtensions.OrganizationUdfKeys.Udf1);
-        dto.OrgUDef2 = udf.GetTextValueForDatabaseOperation(UdfAbstractionExtensions.OrganizationUdfKeys.Udf2);
-        dto.OrgUDef3 = udf.GetTextValueForDatabaseOperation(UdfAbstractionExtensions.OrganizationUdfKeys.Udf3);
-        dto.OrgUDef4 = udf.GetTextValueForDatabaseOperation(UdfAbstractionExtensions.OrganizationUdfKeys.Udf4);
-        dto.OrgUDef5 = udf.GetTextValueForDatabaseOperation(UdfAbstractionExtensions.OrganizationUdfKeys.Udf5);
-        dto.OrgUDefDate1 = udf.GetDateValueForDatabaseOperation(UdfAbstractionExtensions.OrganizationUdfKeys.Udf6);
-        dto.OrgUDefDate2 = udf.GetDateValueForDatabaseOperation(UdfAbstractionExtensions.OrganizationUdfKeys.Udf7);
-        dto.OrgUDefID1 = udf.GetListValueForDatabaseOperation(UdfAbstractionExtensions.OrganizationUdfKeys.List8);
-        dto.OrgUDefID2 = udf.GetListValueForDatabaseOperation(UdfAbstractionExtensions.OrganizationUdfKeys.List9);
-        dto.OrgUDefID3 = udf.GetListValueForDatabaseOperation(UdfAbstractionExtensions.OrganizationUdfKeys.List10);
-        dto.OrgUDefID4 = udf.GetListValueForDatabaseOperation(UdfAbstractionExtensions.OrganizationUdfKeys.List11);
-        dto.OrgUDefID5 = udf.GetListValueForDatabaseOperation(UdfAbstractionExtensions.OrganizationUdfKeys.List12);
+        dto.OrgUDef1 = udf.GetTextValueForDatabaseOperation((int)OrganizationUdfMapping.UdfId.Text1);
+        dto.OrgUDef2 = udf.GetTextValueForDatabaseOperation((int)OrganizationUdfMapping.UdfId.Text2);
+        dto.OrgUDef3 = udf.GetTextValueForDatabaseOperation((int)OrganizationUdfMapping.UdfId.Text3);
+        dto.OrgUDef4 = udf.GetTextValueForDatabaseOperation((int)OrganizationUdfMapping.UdfId.Text4);
+        dto.OrgUDef5 = udf.GetTextValueForDatabaseOperation((int)OrganizationUdfMapping.UdfId.Text5);
+        dto.OrgUDefDate1 = udf.GetDateValueForDatabaseOperation((int)OrganizationUdfMapping.UdfId.Date1);
+        dto.OrgUDefDate2 = udf.GetDateValueForDatabaseOperation((int)OrganizationUdfMapping.UdfId.Date2);
+        dto.OrgUDefID1 = udf.GetListValueForDatabaseOperation((int)OrganizationUdfMapping.UdfId.List1);
+        dto.OrgUDefID2 = udf.GetListValueForDatabaseOperation((int)OrganizationUdfMapping.UdfId.List2);
+        dto.OrgUDefID3 = udf.GetListValueForDatabaseOperation((int)OrganizationUdfMapping.UdfId.List3);
+        dto.OrgUDefID4 = udf.GetListValueForDatabaseOperation((int)OrganizationUdfMapping.UdfId.List4);
+        dto.OrgUDefID5 = udf.GetListValueForDatabaseOperation((int)OrganizationUdfMapping.UdfId.List5);
 
         return dto;
     }

@@ -14,7 +14,7 @@ using Obverel.Domain.Encoding;
 using Obverel.Domain.Models;
 using Obverel.Domain.Models.Filters;
 using Obverel.Domain.Models.IssueTypes;
-using Microsoft.Extensions.Logging;
+using global::Microsoft.Extensions.Logging;
 using SqlKata;
 
 public class IssueTypeRepository : DapperRepository, IIssueTypeRepository, IActivatable

@@ -12,7 +12,7 @@ using Obverel.Domain.Encoding;
 using Obverel.Domain.Models;
 using Obverel.Domain.Models.Filters;
 using Obverel.Domain.Models.KnowledgeBase;
-using Microsoft.Extensions.Logging;
+using global::Microsoft.Extensions.Logging;
 using SqlKata;
 
 public class KnowledgeBaseRepository : DapperRepository, IKnowledgeBaseRepository

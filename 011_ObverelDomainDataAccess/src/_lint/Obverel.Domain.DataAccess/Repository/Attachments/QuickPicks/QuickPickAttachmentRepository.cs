@@ -1,3 +1,5 @@
+using Dapper;
+using SqlKata;
 using System.Data;
 using Obverel.Domain.DataAccess.ExtensionMethods;
 using Obverel.Domain.DataAccess.Models.Attachments;

@@ -3,7 +3,7 @@ using Obverel.Domain.DataAccess.ExtensionMethods;
 using Obverel.Domain.DataAccess.QueryBuilder;
 using Obverel.Domain.DataAccess.QueryBuilder.Organizations;
 using Obverel.Domain.DataAccess.Repository.Interfaces;
-using Obverel.Domain.Encoding.LegacyEncoding;
+using Obverel.Domain.Encoding;
 using Obverel.Domain.Models;
 using Obverel.Domain.Models.Filters;
 using Obverel.Domain.Models.Filters.FieldFilters;

@@ -96,11 +96,11 @@ public class ScheduledIssueAssetRepository(
 
         _userAndOrgVisibilityWrapper.AppendUserAndOrgVisibilityTablesToQuery(query, contextUser);
         query.LeftJoin("OrganizationsUsersCanView AS oucv",
-            "oucv." + nameof(OrganizationsUserCanViewModel.OrganizationId), 
+            "oucv.OrganizationId", 
             "AI.OrganizationID", 
             "=");
         query.LeftJoin("UsersUserCanView AS uucv",
-            "uucv." + nameof(UsersUserCanViewModel.UserId), 
+            "uucv.UserId", 
             "AI.UserID", 
             "=");
         query.Where(q => 

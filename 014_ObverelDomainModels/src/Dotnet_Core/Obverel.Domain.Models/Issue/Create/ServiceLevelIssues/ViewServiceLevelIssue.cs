@@ -1,5 +1,4 @@
 using Iid = System.Int32;
-using Obverel.Domain.Models.Configuration.Agreements;
 using System;
 
 namespace Obverel.Domain.Models.Issue.Create.ServiceLevelIssues 

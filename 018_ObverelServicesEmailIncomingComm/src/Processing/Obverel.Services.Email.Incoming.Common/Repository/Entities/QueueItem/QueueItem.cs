@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using Dapper.Contrib.Extensions;
 using Obverel.Domain.Common.Infrastructure;
-using Obverel.Domain.Models;
 
 namespace Obverel.Services.Email.Incoming.Common;
 

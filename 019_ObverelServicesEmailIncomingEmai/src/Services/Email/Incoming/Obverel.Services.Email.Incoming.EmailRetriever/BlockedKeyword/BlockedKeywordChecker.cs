@@ -40,7 +40,7 @@ public class BlockedKeywordChecker : IBlockedKeywordChecker
             : new List<string>();
     }
 
-    public async Task<IEnumerable<string>> ContainsBlockedKeyword(Email? emailToCheck)
+    public async Task<IEnumerable<string>> ContainsBlockedKeyword(Retrievers.Email? emailToCheck)
     {
         _logger.LogEntry();
         _logger.LogIncomingValues(new { emailToCheck });

@@ -6,7 +6,6 @@ using Obverel.Domain.Models.Issue.History.IssueAssignmentHistory;
 using Obverel.Domain.Models.Issue.History.IssueAuditHistory;
 using Obverel.Domain.Models.Issue.History.IssueNextActionHistory;
 using Obverel.Domain.Models.Issue.History.IssueSubstatusHistory;
-using Obverel.Domain.Models.Issue.History.IssueTaskHistory;
 using System.Threading.Tasks;
 
 namespace Obverel.Domain.Business.Issues.Create.Wrappers.Interfaces

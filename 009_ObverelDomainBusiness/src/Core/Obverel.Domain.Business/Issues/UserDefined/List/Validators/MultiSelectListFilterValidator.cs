@@ -1,6 +1,5 @@
 using FluentValidation;
 using Obverel.Domain.Business.Users;
-using Obverel.Domain.Encoding.Interfaces;
 using Obverel.Domain.Models.Filters.FieldFilters;
 using Obverel.Domain.Models.Issue.UserDefined.List;
 

@@ -50,7 +50,7 @@ namespace Obverel.Domain.DataAccess.Repository.Issues.UserDefined.List
 
         public async Task<IEnumerable<ExistingListItem>> GetSelectedListItems(int fieldId, int entityId)
         {
-            var query = GetSelectedItemsBaseQuery(new() { Type = Models.Filters.FieldFilters.IntMatchType.Equals, Values = [fieldId] }, entityId)
+            var query = GetSelectedItemsBaseQuery(new() { Type = Obverel.Domain.Models.Filters.FieldFilters.IntMatchType.Equals, Values = [fieldId] }, entityId)
                 .Select("ud1.{UDListID AS Id, UDFieldsID AS FieldId, DisplayName, DisplayOrder, Active, ReferenceNbr AS ReferenceNumber, CreatedBy, CreatedDate, ModifiedBy, ModifiedDate}")
                 .OrderBy("ud1.DisplayOrder", "ud1.DisplayName");
 
@@ -146,7 +146,7 @@ namespace Obverel.Domain.DataAccess.Repository.Issues.UserDefined.List
             return query;
         }
 
-        private static Query GetSelectedItemsBaseQuery(Models.Filters.FieldFilters.IntFilter fieldIdFilter, int entityId)
+        private static Query GetSelectedItemsBaseQuery(Obverel.Domain.Models.Filters.FieldFilters.IntFilter fieldIdFilter, int entityId)
         {
             return new Query("UDFields AS u")
 

@@ -2,7 +2,7 @@ using System.Data;
 using Dapper;
 using Obverel.Domain.DataAccess.ExtensionMethods;
 using Obverel.Domain.DataAccess.Repository.Issues.History.Interfaces;
-using Obverel.Domain.Encoding.LegacyEncoding;
+using static Obverel.Domain.Encoding.LegacyEncoding;
 using Obverel.Domain.Models;
 using Obverel.Domain.Models.Filters;
 using Obverel.Domain.Models.Issue.History.IssueAssignmentHistory;

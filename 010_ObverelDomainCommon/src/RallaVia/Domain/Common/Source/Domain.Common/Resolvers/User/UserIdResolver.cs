@@ -70,7 +70,7 @@ namespace Obverel.Domain.Common.Resolvers.User
             (
                 () => GenerateResolvableUserSetWithUserIdsResolved(resolvableUsers, cloneWithResolvedUserIdAction),
                 Globals.Globals.TraceEventID.DomainCommonTraceEvent,
-                eventType: TraceEventType.Verbose
+                traceEventType: TraceEventType.Verbose
                 //Parameters are used synchronously (ie not transferred to or used on another thread) and don't need to be cloned
             );
         }

@@ -1,0 +1,9 @@
+using Obverel.Domain.Business.Common.Interfaces;
+namespace Obverel.Domain.Business.AutoAssignment.Interfaces;
+
+/// <summary>
+/// The interactor's operations: switching an entry on or off.
+/// </summary>
+public interface IAutoAssignmentInteractor : IActiveToggle
+{
+}

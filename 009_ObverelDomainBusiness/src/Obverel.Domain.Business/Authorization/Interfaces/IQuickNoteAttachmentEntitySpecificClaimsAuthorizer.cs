@@ -1,0 +1,5 @@
+namespace Obverel.Domain.Business.Authorization.Interfaces;
+
+public interface IQuickNoteAttachmentEntitySpecificClaimsAuthorizer : IEntitySpecificClaimsAuthorizer
+{
+}

@@ -1,0 +1,5 @@
+namespace Obverel.Domain.DataAccess.Repository.Issues.UserDefined.List.Interfaces;
+
+public interface IIssueTemplateMultiSelectListRepository : IMultiSelectListRepository
+{
+}

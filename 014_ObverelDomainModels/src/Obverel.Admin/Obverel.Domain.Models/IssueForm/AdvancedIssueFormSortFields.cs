@@ -1,0 +1,8 @@
+namespace Obverel.Domain.Models.IssueForm;
+
+public enum AdvancedIssueFormSortFields
+{
+    Id,
+    Name,
+    Active
+}

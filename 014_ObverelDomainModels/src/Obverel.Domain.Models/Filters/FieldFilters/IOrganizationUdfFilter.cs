@@ -1,0 +1,6 @@
+namespace Obverel.Domain.Models.Filters.FieldFilters
+{
+    public interface IOrganizationUdfFilter : IUdfFilter
+    {
+    }
+}

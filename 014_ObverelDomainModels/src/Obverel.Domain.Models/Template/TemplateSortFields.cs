@@ -1,0 +1,9 @@
+namespace Obverel.Domain.Models.Template;
+
+public enum TemplateSortFields
+{
+    Iid,
+    Id,
+    PrimaryOrganizationId,
+    DisplayName
+}

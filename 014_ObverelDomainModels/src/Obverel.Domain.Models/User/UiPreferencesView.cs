@@ -1,0 +1,6 @@
+namespace Obverel.Domain.Models.User;
+
+public class UiPreferencesView : UiPreferences
+{
+    public int UserIid { get; set; }
+}

@@ -1,0 +1,24 @@
+namespace Obverel.Domain.Models.Location
+{
+    public class CreateLocation
+    {
+        public string Id { get; set; }
+        public string Name { get; set; }
+        public string Address1 { get; set; }
+        public string Address2 { get; set; }
+        public string City { get; set; }
+        public string State { get; set; }
+        public string Zip { get; set; }
+        public string Country { get; set; }
+        public string Phone { get; set; }
+        public string Phone2 { get; set; }
+        public string Fax { get; set; }
+        public string Email { get; set; }
+        public string ContactPerson { get; set; }
+        public int? RegionId { get; set; }
+        public int? OrganizationId { get; set; }
+        public string Udf1 { get; set; }
+        public string Udf2 { get; set; }
+        public string Udf3 { get; set; }
+    }
+}

@@ -1,0 +1,8 @@
+using Obverel.Domain.Models.Filters.FieldFilters;
+
+namespace Obverel.Domain.Models.Location
+{
+    public interface ILocationUdfFilter : IUdfFilter
+    {
+    }
+}

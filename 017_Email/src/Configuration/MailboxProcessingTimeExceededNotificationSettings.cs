@@ -1,0 +1,9 @@
+using System.Xml.Serialization;
+
+namespace Obverel.Services.Email.Common.Configuration
+{
+    [XmlType("MailboxProcessingTimeExceededNotificationSettings")]
+    public class MailboxProcessingTimeExceededNotificationSettings
+    {
+    }
+}
