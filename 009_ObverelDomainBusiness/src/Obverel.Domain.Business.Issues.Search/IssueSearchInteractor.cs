@@ -8,6 +8,7 @@ using Obverel.Domain.Common.Translation.Interfaces;
 using Obverel.Domain.DataAccess.Repository.Interfaces;
 using Obverel.Domain.DataAccess.Repository.Issues.Assets.Interfaces;
 using Obverel.Domain.DataAccess.Repository.Substatuses.Interfaces;
+using ISubstatusRulesRepository = Obverel.Domain.DataAccess.Repository.Substatuses.Interfaces.ISubstatusRulesRepository;
 using Obverel.Domain.Models;
 using Obverel.Domain.Models.Asset;
 using Obverel.Domain.Models.Authorization;

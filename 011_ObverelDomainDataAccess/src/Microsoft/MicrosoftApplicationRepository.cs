@@ -3,7 +3,6 @@ using Dapper;
 using Obverel.Domain.Common.Interactors;
 using Obverel.Domain.DataAccess.ExtensionMethods;
 using Obverel.Domain.DataAccess.Repository.Microsoft.Interfaces;
-using Obverel.Domain.DataAccess.SqlKataCustoms;
 using Obverel.Domain.Models;
 using Obverel.Domain.Models.Microsoft;
 using Microsoft.Extensions.Logging;
@@ -111,9 +110,9 @@ public class MicrosoftApplicationRepository : DapperRepository, IMicrosoftApplic
     {
         Filter = new MicrosoftApplicationFilter
         {
-            Id = new Models.Filters.FieldFilters.GuidFilter
+            Id = new Obverel.Domain.Models.Filters.FieldFilters.GuidFilter
             {
-                Type = Models.Filters.FieldFilters.GuidMatchType.Is,
+                Type = Obverel.Domain.Models.Filters.FieldFilters.GuidMatchType.Is,
                 Values = new List<Guid>() { id }
             }
         }

@@ -1,5 +1,4 @@
 using Obverel.Domain.Common.Infrastructure;
-using Obverel.Domain.Models;
 
 namespace Obverel.Services.Email.Incoming.MessageProcessor
 {

@@ -12,7 +12,7 @@ namespace Obverel.API.Core.IoC
         public static void Start()
         {
             var container = UnityConfiguration.GetConfiguredContainer();
-            var controllers = typeof(UsersController).Assembly.GetTypes()
+            var controllers = typeof(BaseController).Assembly.GetTypes()
                                             .Where(x => x.IsSubclassOf(typeof(BaseController)) && !x.IsAbstract)
                                             .ToList();
 

@@ -9,7 +9,7 @@ namespace Obverel.Domain.Business.Licensing;
 
 /// <summary>
 /// Reads and writes the application parameters (the [Parameters] table), through the cached repository
-/// unless the caller asks to bypass the cache.
+/// unless the caller asks not to use the cache. Reading never creates a parameter: a missing one gives the default.
 /// </summary>
 public class ApplicationParameterInteractor : IApplicationParameterInteractor
 {
@@ -27,34 +27,34 @@ public class ApplicationParameterInteractor : IApplicationParameterInteractor
             .GroupBy(p => p.Name, StringComparer.OrdinalIgnoreCase)
             .ToDictionary(g => g.Key, g => g.First().Value, StringComparer.OrdinalIgnoreCase);
 
-    public TValue GetConvertedApplicationParameterValueOrDefault<TValue>(string parameterName, Utilities.TryParseFunc<TValue> parameterValueTryParser, TValue defaultValue, bool shouldBypassCache = false)
+    public TValue GetConvertedApplicationParameterValueOrDefault<TValue>(string parameterName, Utilities.TryParseFunc<TValue> parameterValueTryParser, TValue defaultValue, bool useCache = true)
     {
-        var value = GetApplicationParameterValueOrDefaultAsString(parameterName, null, shouldBypassCache);
+        var value = GetApplicationParameterValueOrDefaultAsString(parameterName, null, useCache);
         return value != null && parameterValueTryParser(value.Trim(), out var parsed) ? parsed : defaultValue;
     }
 
-    public string? GetApplicationParameterValueOrDefaultAsString(Globals.ApplicationParameter parameter, string? defaultValue = null, bool shouldBypassCache = false) =>
-        GetApplicationParameterValueOrDefaultAsString(parameter.ToString(), defaultValue, shouldBypassCache);
+    public string? GetApplicationParameterValueOrDefaultAsString(Globals.ApplicationParameter parameter, string? defaultValue = null, bool useCache = true, bool createIfParameterDoesntExist = false) =>
+        GetApplicationParameterValueOrDefaultAsString(parameter.ToString(), defaultValue, useCache);
 
-    public string? GetApplicationParameterValueOrDefaultAsString(string parameterName, string? defaultValue = null, bool shouldBypassCache = false) =>
-        Repository(shouldBypassCache).GetParameterValueAsStringSync(parameterName, defaultValue) ?? defaultValue;
+    public string? GetApplicationParameterValueOrDefaultAsString(string parameterName, string? defaultValue = null, bool useCache = true) =>
+        Repository(useCache).GetParameterValueAsStringSync(parameterName, defaultValue) ?? defaultValue;
 
-    public bool GetApplicationParameterValueOrDefaultAsBoolean(string parameterName, bool defaultValue = false, bool shouldBypassCache = false) =>
-        GetConvertedApplicationParameterValueOrDefault<bool>(parameterName, TryParseBoolean, defaultValue, shouldBypassCache);
+    public bool GetApplicationParameterValueOrDefaultAsBoolean(string parameterName, bool defaultValue = false, bool useCache = true) =>
+        GetConvertedApplicationParameterValueOrDefault<bool>(parameterName, TryParseBoolean, defaultValue, useCache);
 
-    public bool GetApplicationParameterValueOrDefaultAsBoolean(Globals.ApplicationParameter parameter, bool defaultValue = false, bool shouldBypassCache = false) =>
-        GetApplicationParameterValueOrDefaultAsBoolean(parameter.ToString(), defaultValue, shouldBypassCache);
+    public bool GetApplicationParameterValueOrDefaultAsBoolean(Globals.ApplicationParameter parameter, bool defaultValue = false, bool useCache = true, bool createIfParameterDoesntExist = false) =>
+        GetApplicationParameterValueOrDefaultAsBoolean(parameter.ToString(), defaultValue, useCache);
 
-    public int GetApplicationParameterValueOrDefaultAsInt32(string parameterName, int defaultValue = 0, bool shouldBypassCache = false) =>
-        GetConvertedApplicationParameterValueOrDefault<int>(parameterName, int.TryParse, defaultValue, shouldBypassCache);
+    public int GetApplicationParameterValueOrDefaultAsInt32(string parameterName, int defaultValue = 0, bool useCache = true) =>
+        GetConvertedApplicationParameterValueOrDefault<int>(parameterName, int.TryParse, defaultValue, useCache);
 
-    public int GetApplicationParameterValueOrDefaultAsInt32(Globals.ApplicationParameter parameter, int defaultValue = 0, bool shouldBypassCache = false) =>
-        GetApplicationParameterValueOrDefaultAsInt32(parameter.ToString(), defaultValue, shouldBypassCache);
+    public int GetApplicationParameterValueOrDefaultAsInt32(Globals.ApplicationParameter parameter, int defaultValue = 0, bool useCache = true) =>
+        GetApplicationParameterValueOrDefaultAsInt32(parameter.ToString(), defaultValue, useCache);
 
-    public double GetApplicationParameterValueOrDefaultAsDouble(string parameterName, double defaultValue = 0, bool shouldBypassCache = false) =>
+    public double GetApplicationParameterValueOrDefaultAsDouble(string parameterName, double defaultValue = 0, bool useCache = true) =>
         GetConvertedApplicationParameterValueOrDefault<double>(parameterName,
             (string value, out double parsed) => double.TryParse(value, NumberStyles.Float, CultureInfo.InvariantCulture, out parsed),
-            defaultValue, shouldBypassCache);
+            defaultValue, useCache);
 
     public void SetApplicationParameter(Globals.ApplicationParameter parameter, string value, string initiatingUserId) =>
         _parametersRepository.SetApplicationParameterSync(parameter, value, initiatingUserId);
@@ -63,8 +63,8 @@ public class ApplicationParameterInteractor : IApplicationParameterInteractor
 
     public Task<int> GetRemainingAgentLicenseCount() => _parametersRepository.GetRemainingAgentLicenseCount();
 
-    private IParametersRepositorySync Repository(bool shouldBypassCache) =>
-        shouldBypassCache ? _parametersRepository : _cachedParametersRepository;
+    private IParametersRepositorySync Repository(bool useCache) =>
+        useCache ? _cachedParametersRepository : _parametersRepository;
 
     /// <summary>Parameters hold booleans as True/False, 1/0 or Y/N.</summary>
     private static bool TryParseBoolean(string value, out bool parsed)

@@ -1,7 +1,6 @@
 using System.Data;
 using Obverel.Domain.DataAccess.QueryBuilder;
 using Obverel.Domain.DataAccess.Repository.Interfaces;
-using Obverel.Domain.DataAccess.Sql;
 using Obverel.Domain.Encoding;
 using Obverel.Domain.Models;
 using Obverel.Domain.Models.Organization;

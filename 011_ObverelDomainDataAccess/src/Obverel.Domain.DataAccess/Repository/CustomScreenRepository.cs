@@ -138,7 +138,7 @@ namespace Obverel.Domain.DataAccess.Repository
                 )
                 .Join("CustomScreenFieldDefinitions as csf", "csf.CustomScreenFieldDefinitionID", "csfd.CustomScreenFieldId", "=", "inner join")
                 .WhereIn("csfd.CustomScreenID", formIds);
-            var (sql, parms) = Compile(SqlQuery).Deconstruct();
+            var (sql, parms) = Compile(SqlQuery);
             return await _connection.QueryAsync<ViewIssueFormField>(sql, parms);
         }
 

@@ -1,5 +1,4 @@
 using Dapper;
-using Obverel.Domain.DataAccess.Constants.Query;
 using Obverel.Domain.DataAccess.Infrastructure.Interfaces;
 using Obverel.Domain.Encoding;
 using static Obverel.Domain.Encoding.LegacyEncoding;

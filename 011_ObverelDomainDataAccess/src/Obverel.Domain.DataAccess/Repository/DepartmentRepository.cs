@@ -1,7 +1,5 @@
 using Dapper;
-using Obverel.Domain.DataAccess.Common;
 using Obverel.Domain.DataAccess.ExtensionMethods;
-using Obverel.Domain.DataAccess.Models.Queries;
 using Obverel.Domain.DataAccess.Repository.Common.Interfaces;
 using Obverel.Domain.DataAccess.Repository.Interfaces;
 using Obverel.Domain.Encoding;

@@ -770,7 +770,7 @@ public class UserRepository : DapperRepository, IUserRepository, IExistingActive
             );
 
         return await _cacheInteractor.GetOrSetByTag(
-            getDataToCache: async () => await _connection.ExecuteScalarAsync<int>(query.Sql, query.NamedBindings) > 0,
+            generator: async () => await _connection.ExecuteScalarAsync<int>(query.Sql, query.NamedBindings) > 0,
             tags: new[] { "Users", "Users_Get", $"Users_DoesExistInActiveState_IId_{userNumber}" });
     }
 
@@ -1017,7 +1017,7 @@ public class UserRepository : DapperRepository, IUserRepository, IExistingActive
                     );
 
         return await _cacheInteractor.GetOrSetByTag(
-            getDataToCache: async () => await _connection.QueryFirstOrDefaultAsync<UserInfoForClaimCheck>(query.Sql, query.NamedBindings),
+            generator: async () => await _connection.QueryFirstOrDefaultAsync<UserInfoForClaimCheck>(query.Sql, query.NamedBindings),
             tags: new[] { $"Users_{nameof(GetUserInfoForClaimCheck)}_id_{id}", "Users", "Users_Get" });
     }
 
@@ -1827,7 +1827,7 @@ public class UserRepository : DapperRepository, IUserRepository, IExistingActive
         var applicationFeatureState = await _cachedParametersRepository.GetApplicationFeatureState();
 
         return await _cacheInteractor.GetOrSetByTag(
-            getDataToCache: async () => (await _connection.QueryAsync<UserWithOldUdfModel>(compiledQuery.Sql, compiledQuery.NamedBindings))
+            generator: async () => (await _connection.QueryAsync<UserWithOldUdfModel>(compiledQuery.Sql, compiledQuery.NamedBindings))
                 .Select(found => UserRepository.ValidateAndDecode(found, udfs, applicationFeatureState)),
 
             tags: new[]
@@ -1944,7 +1944,7 @@ public class UserRepository : DapperRepository, IUserRepository, IExistingActive
         );
 
         return await _cacheInteractor.GetOrSetByTag(
-            getDataToCache: async () => await _connection.ExecuteScalarAsync<int>(query.Sql, query.NamedBindings) > 0,
+            generator: async () => await _connection.ExecuteScalarAsync<int>(query.Sql, query.NamedBindings) > 0,
             tags: new[] { "Users", "Users_Get", $"Users_Exist_id_{id}" });
     }
 
@@ -1959,7 +1959,7 @@ public class UserRepository : DapperRepository, IUserRepository, IExistingActive
         );
 
         return await _cacheInteractor.GetOrSetByTag(
-            getDataToCache: async () => await _connection.ExecuteScalarAsync<int>(query.Sql, query.NamedBindings) > 0,
+            generator: async () => await _connection.ExecuteScalarAsync<int>(query.Sql, query.NamedBindings) > 0,
             tags: new[] { "Users", "Users_Get", $"Users_DoesExistInActiveState_id_{id}" });
     }
 

@@ -30,7 +30,7 @@ public class OAuthProviderRepository(IDbConnection connection, ILogger<OAuthProv
     public async Task<OAuthProviderRow?> GetById(Guid id)
     {
         var queryDefinition = new Query(_oAuthProvidersTableName).Select();
-        AddFilters(new OAuthProviderFilter { Id = new() { Type = Models.Filters.FieldFilters.GuidMatchType.MatchAny, Values = [id] } }, queryDefinition);
+        AddFilters(new OAuthProviderFilter { Id = new() { Type = Obverel.Domain.Models.Filters.FieldFilters.GuidMatchType.MatchAny, Values = [id] } }, queryDefinition);
 
         var sqlResult = Compile(queryDefinition);
 

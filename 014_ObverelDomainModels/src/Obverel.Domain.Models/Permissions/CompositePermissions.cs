@@ -32,6 +32,12 @@ namespace Obverel.Domain.Models.Permissions
             Permission.CanViewTasks | 
             Permission.CanEditTasks),
 
+        AgentPermissions = AgentOnlyPermissions | NextActionPermissions | TaskPermissions,
+
+        GrandfatheredTaskFilteredAgentPermissions = AgentOnlyPermissions | NextActionPermissions,
+
+        SystemAdministratorPermissions = AllPermissions & ~PermissionsToRemoveFromTrueAdmin & ~PermissionsNotAutomaticallyAssignedToSysAdmin,
+
         AllPermissions = long.MaxValue
     }
 }

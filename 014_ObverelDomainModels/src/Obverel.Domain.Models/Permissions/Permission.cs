@@ -67,5 +67,22 @@ namespace Obverel.Domain.Models.Permissions
         CanUseApi = 576460752303423488,
         CanUseQuickNotes = 1152921504606846976,
         CanDoPrivateAttachments = 2305843009213693952,
+
+        // Names the licensing rules (part 013) use. Publishing to the knowledge base takes two bits this version
+        // leaves free; the task permissions go by the names below; the others grant nothing in this version.
+        PublishToKB = 35184372088832,
+        PublishToKBGlobal = 4611686018427387904,
+        TaskExtendedA = CanAssignTasks,
+        TaskExtendedB = CanBeAssignedTasks,
+        TaskExtendedC = CanViewTasks,
+        TaskExtendedD = CanEditTasks,
+        Events = CanViewCalendar,
+        TaskCalendarEvents = None,
+        Log = None,
+        LogReply = None,
+        RelatedTaskRelation = None,
+        RelatedTaskGlobalUpdate = None,
+        ProfileNotification = None,
+        TaskEmailNotification = None,
     }
 }

@@ -4,5 +4,6 @@ public enum UserType
 {
 	Unknown = 0,
 	Agent = 1,
-	EndUser = 2
+	EndUser = 2,
+	NonAgent = EndUser
 }

@@ -1,6 +1,5 @@
 using Obverel.Domain.Business.Users.Interfaces;
 using Obverel.Domain.Common.Infrastructure;
-using Obverel.Domain.Models;
 
 namespace Obverel.Services.Email.Incoming.MessageProcessor
 {

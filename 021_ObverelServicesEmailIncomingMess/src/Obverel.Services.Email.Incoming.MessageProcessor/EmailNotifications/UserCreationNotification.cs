@@ -3,7 +3,7 @@ using System.Threading.Tasks;
 using Obverel.Domain.Business.Licensing.Interfaces;
 using Obverel.Domain.DataAccess.Models.Legacy.Users;
 using Obverel.Domain.DataAccess.Repository.Legacy.Email.Interfaces;
-using Obverel.Domain.Licensing.Common.Infrastructure.LicensingPermissions;
+using static Obverel.Domain.Licensing.Common.Infrastructure.LicensingPermissions;
 using Obverel.Services.Email.Common.ExtensionMethods;
 using Microsoft.Extensions.Logging;
 

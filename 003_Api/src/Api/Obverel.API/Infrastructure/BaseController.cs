@@ -7,7 +7,6 @@ using System.Runtime.CompilerServices;
 using System.Threading.Tasks;
 using System.Web.Http;
 using ObveRel.API.Core;
-using Obverel.Domain.Common.Diagnostics;
 using Obverel.Domain.Common.ExtensionMethods;
 using Obverel.Domain.Common.Globals;
 using Obverel.Domain.Common.Validation;

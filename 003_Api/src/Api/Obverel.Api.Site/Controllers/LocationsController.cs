@@ -39,7 +39,7 @@ namespace Obverel.API.Controllers
         [RequestLoggingFilter]
         [MethodSummary(ResourceString.GetLocationForLocationIDAsync)]
         [MethodImplementationNotes(ResourceTextFile.GetLocationForLocationIDAsync)]
-        [ParameterDescription("locationID", ResourceString.GetLocationForLocationIDAsync_ParameterDescription_locationID)]
+        [ParameterDescription("locationID", ResourceString.GetLocationForLocationIdAsyncParameterDescriptionLocationId)]
         public async Task<ReadLocationDTO> GetLocationForLocationIDAsync(String locationID)
         {
             try

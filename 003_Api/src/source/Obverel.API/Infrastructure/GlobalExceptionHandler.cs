@@ -1,4 +1,3 @@
-using Obverel.API.Business.Layer.Models;
 using Obverel.Domain.Common.Validation;
 using System;
 using System.Net;

@@ -160,7 +160,6 @@ namespace Obverel.API.Core.IoC
 
             unityContainer.AddScoped<IDepartmentBusinessLayerOperationsAsync>(GenerateBusinessOperationsInjectionFactory<Department, ReadDepartmentDTO, DepartmentOperations>(businessOperationsDependencyContainer => new DepartmentOperations(businessOperationsDependencyContainer)));
 
-            unityContainer.AddScoped<IIssueBusinessLayerOperationsAsync>(GenerateBusinessOperationsInjectionFactory<Issue, IssueDTOBase, IssueOperations>(businessOperationsDependencyContainer => new IssueOperations(businessOperationsDependencyContainer)));
 
             unityContainer.AddScoped<IIssueTypeBusinessLayerOperationsAsync>(GenerateBusinessOperationsInjectionFactory<IssueType, ReadIssueTypeDTO, IssueTypeOperations>(businessOperationsDependencyContainer => new IssueTypeOperations(businessOperationsDependencyContainer)));
 
@@ -426,7 +425,6 @@ namespace Obverel.API.Core.IoC
             RegisterBusinessOperationsDependencyContainerType<Cause, ReadCauseDTO>(unityContainer, (dataModelBuilderDependencyContainer, x) => new CauseDataModelBuilder(dataModelBuilderDependencyContainer, x.GetRequiredService<IMapper>()));
             RegisterBusinessOperationsDependencyContainerType<Class, ReadClassDTO>(unityContainer, (dataModelBuilderDependencyContainer, x) => new ClassDataModelBuilder(dataModelBuilderDependencyContainer, x.GetRequiredService<IMapper>()));
             RegisterBusinessOperationsDependencyContainerType<Department, ReadDepartmentDTO>(unityContainer, (dataModelBuilderDependencyContainer, x) => new DepartmentDataModelBuilder(dataModelBuilderDependencyContainer, x.GetRequiredService<IMapper>()));
-            RegisterBusinessOperationsDependencyContainerType<Issue, IssueDTOBase>(unityContainer, (dataModelBuilderDependencyContainer, x) => new IssueDataModelBuilder(dataModelBuilderDependencyContainer, x.GetRequiredService<IMapper>()));
             RegisterBusinessOperationsDependencyContainerType<IssueType, ReadIssueTypeDTO>(unityContainer, (dataModelBuilderDependencyContainer, x) => new IssueTypeDataModelBuilder(dataModelBuilderDependencyContainer, x.GetRequiredService<IMapper>()));
             RegisterBusinessOperationsDependencyContainerType<IssueSubType, ReadIssueSubTypeDTO>(unityContainer, (dataModelBuilderDependencyContainer, x) => new IssueSubTypeDataModelBuilder(dataModelBuilderDependencyContainer, x.GetRequiredService<IMapper>()));
             RegisterBusinessOperationsDependencyContainerType<IssueSubType2, ReadIssueSubType2DTO>(unityContainer, (dataModelBuilderDependencyContainer, x) => new IssueSubType2DataModelBuilder(dataModelBuilderDependencyContainer, x.GetRequiredService<IMapper>()));

@@ -124,7 +124,7 @@ namespace Obverel.Domain.Business.ActiveDirectory.Dispatchers
             Throw.IfIsNull(userSpecificationSetToImport, $"The {nameof(UserSpecificationSet)} instance for the import operation was null.");
 
             _tracingInteractor.WriteTraceEvent("Executing ImportUserSpecificationSetAsync with {0} UserSpecification instances.",
-                                               Common.Globals.Globals.TraceEventID.InfoDatabase, TraceEventType.Verbose,
+                                               Domain.Common.Globals.Globals.TraceEventID.InfoDatabase, TraceEventType.Verbose,
                                                new object[] { userSpecificationSetToImport!.Count });
 
             await _tracingInteractor.ExecuteFuncWithBeforeAndAfterTraceStepsAsync(async () =>
@@ -133,7 +133,7 @@ namespace Obverel.Domain.Business.ActiveDirectory.Dispatchers
                                                                                         new ResolverDependencyContainer(userSpecificationSetToImport));
                                                                                        return true;
                                                                                    },
-                                                                                   Common.Globals.Globals.TraceEventID.InfoDatabase,
+                                                                                   Domain.Common.Globals.Globals.TraceEventID.InfoDatabase,
                                                                                    false,
                                                                                    TraceEventType.Verbose,
                                                                                    "",

@@ -1,6 +1,5 @@
 using Obverel.Domain.Business.Authentication.ExtensionMethods;
 using Obverel.Domain.Business.Authentication.Passwords.Interfaces;
-using Obverel.Domain.Business.Licensing.Interfaces;
 using Obverel.Domain.Business.Passwords.Interfaces;
 using Obverel.Domain.Common.Globals;
 using Obverel.Domain.Common.Interactors;
@@ -16,23 +15,23 @@ namespace Obverel.Domain.Business.Authentication.Passwords;
 /// </summary>
 public class PasswordManager : IPasswordManager
 {
-    private readonly IUserPasswordRepository _userPasswordRepository;
-    private readonly IUserRepository _userRepository;
     private readonly IPasswordHasherFactory _passwordHasherFactory;
-    private readonly IApplicationParameterInteractor _applicationParameterInteractor;
-    private readonly IDateInteractor _dateInteractor;
+    private readonly ITracingInteractor _tracingInteractor;
+    private readonly IUserPasswordRepository _userPasswordRepository;
+    private readonly ICachedParametersRepository _cachedParametersRepository;
+    private readonly IUserRepository _userRepository;
 
-    public PasswordManager(IUserPasswordRepository userPasswordRepository,
-        IUserRepository userRepository,
-        IPasswordHasherFactory passwordHasherFactory,
-        IApplicationParameterInteractor applicationParameterInteractor,
-        IDateInteractor dateInteractor)
+    public PasswordManager(IPasswordHasherFactory passwordHasherFactory,
+        ITracingInteractor tracingInteractor,
+        IUserPasswordRepository userPasswordRepository,
+        ICachedParametersRepository cachedParametersRepository,
+        IUserRepository userRepository)
     {
-        _userPasswordRepository = userPasswordRepository;
-        _userRepository = userRepository;
         _passwordHasherFactory = passwordHasherFactory;
-        _applicationParameterInteractor = applicationParameterInteractor;
-        _dateInteractor = dateInteractor;
+        _tracingInteractor = tracingInteractor;
+        _userPasswordRepository = userPasswordRepository;
+        _cachedParametersRepository = cachedParametersRepository;
+        _userRepository = userRepository;
     }
 
     public async Task<bool> ValidatePassword(int userNbr, string rawPassword)
@@ -58,7 +57,7 @@ public class PasswordManager : IPasswordManager
             Salt = hashedPassword.Salt,
             WorkFactor = hashedPassword.WorkFactor,
             HasherId = hashedPassword.HasherId,
-            CreatedDate = _dateInteractor.GetNow(),
+            CreatedDate = DateTime.Now,
             IsPasswordExpirationForced = false
         });
     }
@@ -74,7 +73,7 @@ public class PasswordManager : IPasswordManager
             return PasswordExpirationStatus.NotSet;
         }
 
-        var maximumAgeInDays = _applicationParameterInteractor.GetApplicationParameterValueOrDefaultAsInt32(Globals.ApplicationParameter.PasswordMaximumAgeDays);
+        var maximumAgeInDays = _cachedParametersRepository.GetParameterValueAsIntSync(Globals.ApplicationParameter.PasswordMaximumAgeDays);
         var isTooOld = maximumAgeInDays > 0 && AgeInDays(current) > maximumAgeInDays;
 
         return current.IsPasswordExpirationForced || isTooOld ? PasswordExpirationStatus.Expired : PasswordExpirationStatus.Set;
@@ -92,9 +91,24 @@ public class PasswordManager : IPasswordManager
     private static ViewUserPassword? GetCurrent(IEnumerable<ViewUserPassword> passwords) =>
         passwords?.OrderByDescending(password => password.CreatedDate).FirstOrDefault();
 
-    private bool Matches(string rawPassword, ViewUserPassword password) =>
-        !string.IsNullOrEmpty(rawPassword) && password.Hash != null &&
-        _passwordHasherFactory.GetHasherForVersion(password.HasherId).VerifyPasswordMatches(rawPassword, password.ToHashedPassword());
+    private bool Matches(string rawPassword, ViewUserPassword password)
+    {
+        if (string.IsNullOrEmpty(rawPassword) || password.Hash == null)
+        {
+            return false;
+        }
 
-    private int AgeInDays(ViewUserPassword password) => (int)(_dateInteractor.GetNow() - password.CreatedDate).TotalDays;
+        try
+        {
+            return _passwordHasherFactory.GetHasherForVersion(password.HasherId).VerifyPasswordMatches(rawPassword, password.ToHashedPassword());
+        }
+        catch (NotImplementedException e)
+        {
+            // A password stored by a hasher this version does not carry never matches.
+            _tracingInteractor.WriteExceptionEvent(e);
+            return false;
+        }
+    }
+
+    private static int AgeInDays(ViewUserPassword password) => (int)(DateTime.Now - password.CreatedDate).TotalDays;
 }

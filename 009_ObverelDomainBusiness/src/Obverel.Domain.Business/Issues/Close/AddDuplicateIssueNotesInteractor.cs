@@ -66,7 +66,7 @@ namespace Obverel.Domain.Business.Issues.Close
             catch (Exception exc)
             {
                 _logger.LogError(exc, "Error occurred while adding duplication notes on issues");
-                return new ServiceLayerResponse().AddInfo("An error occurred while adding duplication notes on issues");
+                return new ServiceLayerResponse().AddInfo<Failure>("An error occurred while adding duplication notes on issues");
             }
         }
     }

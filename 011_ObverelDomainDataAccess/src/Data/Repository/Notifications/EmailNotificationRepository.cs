@@ -26,7 +26,7 @@ public class EmailNotificationRepository(IDbConnection connection, ILogger<Email
             IssueNbr = emailNotification.IssueNbr,
             EmailProcessingSessionUid = emailNotification.EmailProcessingSessionUid
         },
-        returningIdentity: true);
+        returnId: true);
 
         var sql = Compile(queryDefinition);
 

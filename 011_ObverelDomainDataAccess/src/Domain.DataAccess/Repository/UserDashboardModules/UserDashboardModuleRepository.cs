@@ -69,9 +69,9 @@ namespace Obverel.Domain.DataAccess.Repository.UserDashboardModules
 
         private static Query AddFilters(Query query, UserDashboardModuleFilter filter) =>
             query.DefaultIntFilter(filter.Id, "UDM.UserDashboardModuleID", filter.IsOr)
-                .DefaultIntFilter(filter.UserID, $"UDM.{nameof(filter.UserID)}", filter.IsOr)
+                .DefaultStringFilter(filter.UserID, $"UDM.{nameof(filter.UserID)}", filter.IsOr)
                 .DefaultIntFilter(filter.DashboardModuleID, $"UDM.{nameof(filter.DashboardModuleID)}", filter.IsOr)
-                .DefaultStringFilter(filter.Side, $"UDM.{nameof(filter.Side)}", filter.IsOr)
+                .DefaultIntFilter(filter.Side, $"UDM.{nameof(filter.Side)}", filter.IsOr)
                 .DefaultIntFilter(filter.DisplayOrder, $"UDM.{nameof(filter.DisplayOrder)}", filter.IsOr)
                 .DefaultBooleanFilter(filter.Expanded, $"UDM.{nameof(filter.Expanded)}", filter.IsOr)
                 .DefaultBooleanFilter(filter.ShouldDisplayDataTable, $"UDM.{nameof(filter.ShouldDisplayDataTable)}", filter.IsOr)

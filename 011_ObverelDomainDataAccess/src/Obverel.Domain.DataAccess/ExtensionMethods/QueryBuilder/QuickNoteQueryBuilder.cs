@@ -86,8 +86,8 @@ internal static class QuickNoteQueryBuilder
                 userAlias + ".UserID")
             .MultiColumnOrStringFilter(
                 filter.UserIdOrDisplayName,
-                new ColumnAndEncoder(userAlias + ".DisplayName", LegacyEncoding.HtmlEncoderExcludingApostropheAndIncludingBrackets.Encode),
-                new ColumnAndEncoder(userAlias + ".UserID"));
+                [new ColumnAndEncoder(userAlias + ".DisplayName", LegacyEncoding.HtmlEncoderExcludingApostropheAndIncludingBrackets.Encode),
+                new ColumnAndEncoder(userAlias + ".UserID")]);
     }
 
     public static Query AddShareFilters(this Query query, QuickNoteShareWithGroupFilter filter)
@@ -112,8 +112,8 @@ internal static class QuickNoteQueryBuilder
                 groupAlias + ".UserID")
             .MultiColumnOrStringFilter(
                 filter.GroupIdOrDisplayName,
-                new ColumnAndEncoder(groupAlias + ".DisplayName", LegacyEncoding.HtmlEncoderExcludingApostropheAndIncludingBrackets.Encode),
-                new ColumnAndEncoder(groupAlias + ".UserID"));
+                [new ColumnAndEncoder(groupAlias + ".DisplayName", LegacyEncoding.HtmlEncoderExcludingApostropheAndIncludingBrackets.Encode),
+                new ColumnAndEncoder(groupAlias + ".UserID")]);
     }
 
     public static Query AddFilters(this Query queryDefinition, QuickNoteShareFilter filter)

@@ -73,8 +73,8 @@ public static class UserQueryBuilder
             .SelectRaw(
                 $"IIF(LEN(COALESCE(U.SystemUser, '')) = 0, 0, 1) AS IsSystemUser"
             )
-            .WithModifiedByUserNumber("U.ModifiedBy")
-            .WithCreatedByUserNumber("U.CreatedBy");
+            .WithModifiedByUserNumber("U.ModifiedBy", "ModifiedByUserNumber")
+            .WithCreatedByUserNumber("U.CreatedBy", "CreatedByUserNumber");
     }
 
     public static Query GetBaseQueryWithoutSelect(

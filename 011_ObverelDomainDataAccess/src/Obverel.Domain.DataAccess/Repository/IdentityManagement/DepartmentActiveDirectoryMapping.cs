@@ -21,7 +21,7 @@ namespace Obverel.Domain.DataAccess.Repository.IdentityManagement
             if (string.IsNullOrWhiteSpace(templateTextValue))
                 throw new ArgumentNullException(nameof(templateTextValue));
 
-            var organizationId = Utilities.TryParse(templateRawValue, int.TryParse)
+            var organizationId = Utilities.TryParse<int>(templateRawValue, int.TryParse)
                 ?? throw new InvalidCastException("The 'templateRawValue' cannot be converted to an integer OrganizationId.");
             DepartmentId = organizationId;
             DepartmentName = templateTextValue;

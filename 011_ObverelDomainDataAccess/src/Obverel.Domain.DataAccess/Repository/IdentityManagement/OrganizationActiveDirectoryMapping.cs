@@ -20,7 +20,7 @@ namespace Obverel.Domain.DataAccess.Repository.IdentityManagement
             if (string.IsNullOrWhiteSpace(templateTextValue))
                 throw new ArgumentNullException(nameof(templateTextValue));
 
-            var organizationId = Utilities.TryParse(templateRawValue, int.TryParse)
+            var organizationId = Utilities.TryParse<int>(templateRawValue, int.TryParse)
                 ?? throw new InvalidCastException("The 'templateRawValue' cannot be converted to an integer OrganizationId.");
             OrganizationId = organizationId;
             OrganizationName = templateTextValue;

@@ -1,5 +1,4 @@
 using Dapper;
-using Obverel.Domain.DataAccess.Extensions;
 using Obverel.Domain.DataAccess.ExtensionMethods;
 using Obverel.Domain.DataAccess.Infrastructure;
 using Obverel.Domain.DataAccess.Models.Projects;

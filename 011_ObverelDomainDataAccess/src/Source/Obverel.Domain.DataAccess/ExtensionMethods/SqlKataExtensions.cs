@@ -726,7 +726,7 @@ internal static class SqlKataExtensions
         };
 
     public static Query DefaultEnumFilter<TEnum>(this Query query, EnumFilter<TEnum>? filter, string columnName,
-        Func<TEnum, string>? mapper = null, bool isOr = false) where TEnum : Enum
+        Func<TEnum, string>? mapper, bool isOr = false) where TEnum : Enum
     {
         if (filter is null || !filter.Values!.Any())
         {

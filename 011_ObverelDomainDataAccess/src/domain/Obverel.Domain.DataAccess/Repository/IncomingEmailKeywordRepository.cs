@@ -14,7 +14,7 @@ namespace Obverel.Domain.DataAccess.Repository
             await QueryFirstOrDefaultAsync<IncomingEmailKeyword>(
                 "SELECT KeywordID AS [Id], Keyword FROM IEM_Keywords WHERE KeywordID = @KeywordId",
                 new { KeywordId = id },
-                type: CommandType.Text
+                commandType: CommandType.Text
             );
     }
 }

@@ -89,7 +89,7 @@ namespace Obverel.Domain.DataAccess.Repository
             return await ExecuteQuery<QueueItemAttachment>(
                 _sqlToGetAttachments,
                 new { ids },
-                type: CommandType.Text
+                commandType: CommandType.Text
             );
         }
 
@@ -116,7 +116,7 @@ namespace Obverel.Domain.DataAccess.Repository
             return await QueryFirstOrDefaultAsync<IncomingMessageQueueAndStatus>(
                 queryData.Sql,
                 queryData.NamedBindings,
-                type: CommandType.Text
+                commandType: CommandType.Text
             );
         }
 
@@ -127,7 +127,7 @@ namespace Obverel.Domain.DataAccess.Repository
             return await ExecuteScalar<long>(
                 _sqlToCountFilteredIncomingMessageQueueItems,
                 queueLogFilteringData,
-                type: CommandType.Text
+                commandType: CommandType.Text
             );
         }
 
@@ -138,7 +138,7 @@ namespace Obverel.Domain.DataAccess.Repository
             return await ExecuteScalar<long>(
                 _sqlToCountStatusesForQueueItem,
                 new { id },
-                type: CommandType.Text
+                commandType: CommandType.Text
             );
         }
 
@@ -150,7 +150,7 @@ namespace Obverel.Domain.DataAccess.Repository
             {
                 await transactionManager.PerformActionInTransactionAsync(async () =>
                 {
-                    await ExecuteNonQuery(_sqlToInsertRetry, new { id }, type: CommandType.Text);
+                    await ExecuteNonQuery(_sqlToInsertRetry, new { id }, commandType: CommandType.Text);
                 });
             }
             catch
@@ -199,7 +199,7 @@ namespace Obverel.Domain.DataAccess.Repository
                         page,
                         pageSize,
                     },
-                    type: CommandType.Text
+                    commandType: CommandType.Text
                 )
             ).Select(MapFromDatabase);
 

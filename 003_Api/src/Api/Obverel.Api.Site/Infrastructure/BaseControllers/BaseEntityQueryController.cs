@@ -11,6 +11,7 @@ namespace Obverel.API.Controllers
     using Obverel.DataModels.DTOs;
     using Obverel.Domain.Common.Utilities;
     using Data.Models.Infrastructure;
+    using Obverel.API.Infrastructure;
     using Microsoft.Extensions.Logging;
 
     /// <summary>

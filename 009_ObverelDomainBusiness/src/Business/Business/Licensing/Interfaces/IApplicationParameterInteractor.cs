@@ -6,14 +6,14 @@ namespace Obverel.Domain.Business.Licensing.Interfaces;
 
 public interface IApplicationParameterInteractor
 {
-    TValue GetConvertedApplicationParameterValueOrDefault<TValue>(string parameterName, Utilities.TryParseFunc<TValue> parameterValueTryParser, TValue defaultValue, bool shouldBypassCache = false);
-    string? GetApplicationParameterValueOrDefaultAsString(Globals.ApplicationParameter parameter, string? defaultValue = null, bool shouldBypassCache = false);
-    string? GetApplicationParameterValueOrDefaultAsString(string parameterName, string? defaultValue = null, bool shouldBypassCache = false);
-    bool GetApplicationParameterValueOrDefaultAsBoolean(string parameterName, bool defaultValue = false, bool shouldBypassCache = false);
-    bool GetApplicationParameterValueOrDefaultAsBoolean(Globals.ApplicationParameter parameter, bool defaultValue = false, bool shouldBypassCache = false);
-    int GetApplicationParameterValueOrDefaultAsInt32(string parameterName, int defaultValue = 0, bool shouldBypassCache = false);
-    int GetApplicationParameterValueOrDefaultAsInt32(Globals.ApplicationParameter parameter, int defaultValue = 0, bool shouldBypassCache = false);
-    double GetApplicationParameterValueOrDefaultAsDouble(string parameterName, double defaultValue = 0, bool shouldBypassCache = false);
+    TValue GetConvertedApplicationParameterValueOrDefault<TValue>(string parameterName, Utilities.TryParseFunc<TValue> parameterValueTryParser, TValue defaultValue, bool useCache = true);
+    string? GetApplicationParameterValueOrDefaultAsString(Globals.ApplicationParameter parameter, string? defaultValue = null, bool useCache = true, bool createIfParameterDoesntExist = false);
+    string? GetApplicationParameterValueOrDefaultAsString(string parameterName, string? defaultValue = null, bool useCache = true);
+    bool GetApplicationParameterValueOrDefaultAsBoolean(string parameterName, bool defaultValue = false, bool useCache = true);
+    bool GetApplicationParameterValueOrDefaultAsBoolean(Globals.ApplicationParameter parameter, bool defaultValue = false, bool useCache = true, bool createIfParameterDoesntExist = false);
+    int GetApplicationParameterValueOrDefaultAsInt32(string parameterName, int defaultValue = 0, bool useCache = true);
+    int GetApplicationParameterValueOrDefaultAsInt32(Globals.ApplicationParameter parameter, int defaultValue = 0, bool useCache = true);
+    double GetApplicationParameterValueOrDefaultAsDouble(string parameterName, double defaultValue = 0, bool useCache = true);
     IReadOnlyDictionary<string, string> CurrentlyDefinedApplicationParameters { get; }
 
     void SetApplicationParameter(Globals.ApplicationParameter parameter, string value, string initiatingUserId);

@@ -100,7 +100,7 @@ namespace Obverel.Domain.DataAccess.Repository.Issues.History
 						assignedDate = history.AssignedDate ?? DateTime.Now,
 						assignedBy = history.AssignedById ?? initiatingUserId
 					},
-					returnKey: true);
+					returnId: true);
 
 			var sqlResult = Compile(query);
 

@@ -14,9 +14,6 @@ using Obverel.Domain.Models.Asset;
 using Obverel.Domain.Models.Extensions;
 using Obverel.Domain.Models.Filters;
 using Obverel.Domain.Models.Visibility;
-using Obverel.Domain.Translators;
-using Obverel.Domain.Transactions.ExtensionMethods;
-using Obverel.Domain.Transactions.Runner.Interfaces;
 
 namespace Obverel.Domain.DataAccess.Repository.Issues.Assets
 {

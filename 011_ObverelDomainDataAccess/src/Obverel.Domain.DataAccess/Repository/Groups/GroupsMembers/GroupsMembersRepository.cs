@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.Data;
 using System.Threading.Tasks;
 using Dapper;
+using Obverel.Domain.DataAccess.ExtensionMethods;
 using Obverel.Domain.DataAccess.Repository.Groups.GroupsMembers.Interfaces;
 using Obverel.Domain.Models.Group.GroupsMembers;
 using Microsoft.Extensions.Logging;

@@ -7,7 +7,6 @@ using AutoMapper;
 using Dapper;
 using Obverel.Domain.Common.ExtensionMethods;
 using Obverel.Domain.DataAccess.ExtensionMethods;
-using Obverel.Domain.DataAccess.Interfaces;
 using Obverel.Domain.DataAccess.Repository.Interfaces;
 using Obverel.Domain.DataAccess.Repository.Issues.Tasks.Interfaces;
 using Obverel.Domain.Models;

@@ -1,7 +1,6 @@
 using Dapper;
 using Obverel.Domain.DataAccess.ExtensionMethods;
 using Obverel.Domain.DataAccess.Models.Issues;
-using Obverel.Domain.DataAccess.Models.Sql;
 using Obverel.Domain.DataAccess.Repository.Issues.UserDefined.Interfaces;
 using Obverel.Domain.Encoding;
 using Obverel.Domain.Models;

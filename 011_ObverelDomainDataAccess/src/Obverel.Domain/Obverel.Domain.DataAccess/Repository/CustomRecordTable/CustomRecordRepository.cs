@@ -1,5 +1,4 @@
 using Dapper;
-using Obverel.Domain.DataAccess.Extensions.Dapper;
 using Obverel.Domain.DataAccess.ExtensionMethods;
 using Obverel.Domain.DataAccess.Repository.CustomRecordTables.Interfaces;
 using Obverel.Domain.Encoding;

@@ -1,3 +1,4 @@
+using Dapper;
 using System.Data;
 using Obverel.Domain.DataAccess.Repository.Attachments.Interfaces;
 using Microsoft.Extensions.Logging;

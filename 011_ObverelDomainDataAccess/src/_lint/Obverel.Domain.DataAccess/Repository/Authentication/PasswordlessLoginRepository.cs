@@ -1,3 +1,5 @@
+using Dapper;
+using SqlKata;
 using System.Data;
 using Obverel.Domain.Common.Interactors;
 using Obverel.Domain.DataAccess.Repository.Authentication.Interfaces;

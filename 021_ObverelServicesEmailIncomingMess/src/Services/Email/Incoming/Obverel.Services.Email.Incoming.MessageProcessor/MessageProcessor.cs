@@ -1,7 +1,7 @@
 using Obverel.Domain.Business.Licensing.Interfaces;
 using Obverel.Domain.DataAccess.Models.Legacy.Users;
 using Obverel.Domain.DataAccess.Repository.Legacy.Email.Interfaces;
-using Obverel.Domain.Licensing.Common.Infrastructure.LicensingPermissions;
+using static Obverel.Domain.Licensing.Common.Infrastructure.LicensingPermissions;
 using Obverel.Domain.Transactions;
 using Obverel.Services.Email.Common.ExtensionMethods;
 using Obverel.Services.Email.Incoming.Common;

@@ -4,7 +4,6 @@ using Obverel.Domain.DataAccess.Repository.Legacy.Email.Interfaces;
 using Obverel.Domain.Licensing.Common.Infrastructure;
 using Obverel.Services.Email.Incoming.MessageProcessor.Repositories;
 using Obverel.Services.Email.Incoming.MessageProcessor.Repositories.Interfaces;
-using Obverel.Domain.Models;
 using Microsoft.Extensions.Logging;
 using System.Globalization;
 

@@ -86,7 +86,7 @@ public class IssueTypeRepository : DapperRepository, IIssueTypeRepository, IActi
                 TrakTip = LegacyEncoding.StringAsDoubledApostropheHtml.Encode(issueType.Tooltip),
                 Inactive = issueType.IsActive == null ? (bool?)null : !(issueType.IsActive ?? true),
             },
-            returnIdentityValue: true);
+            returnId: true);
 
         var result = Compile(query);
         return await _connection.ExecuteScalarAsync<int>(result.Sql, result.NamedBindings);

@@ -869,11 +869,11 @@ namespace Obverel.Domain.DataAccess.Repository.Organizations
             // direct copy from spOrgUDefDef_SelectPaged as to not introduce new errors
             
             var udfListQuery = UdfHardCodedListQueryBuilder
-                .GenerateUdfListQuery(originTable: "Organizations", startUdfList: 8)
-                .AddUdfListUnion(originTable: "Organizations", udfListId: 9)
-                .AddUdfListUnion(originTable: "Organizations", udfListId: 10)
-                .AddUdfListUnion(originTable: "Organizations", udfListId: 11)
-                .AddUdfListUnion(originTable: "Organizations", udfListId: 12);
+                .GenerateUdfListQuery("Organizations", 8, 8)
+                .AddUdfListUnion("Organizations", 9, 8)
+                .AddUdfListUnion("Organizations", 10, 8)
+                .AddUdfListUnion("Organizations", 11, 8)
+                .AddUdfListUnion("Organizations", 12, 8);
 
             var udfListQueryCompiled = new SqlServerCompiler().Compile(udfListQuery);
 

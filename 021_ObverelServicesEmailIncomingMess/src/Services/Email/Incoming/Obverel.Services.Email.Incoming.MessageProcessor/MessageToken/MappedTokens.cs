@@ -1,5 +1,4 @@
 using Obverel.Domain.Business.Users.Interfaces;
-using Obverel.Domain.Models;
 using System.Collections.Generic;
 
 namespace Obverel.Services.Email.Incoming.MessageProcessor.MessageToken;

@@ -2,13 +2,11 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
-using Obverel.Common;
 using Obverel.Domain.Business.Licensing.Interfaces;
 using Obverel.Domain.Business.Users.Factories.Interfaces;
 using Obverel.Domain.Business.Users.Interfaces;
 using Obverel.Domain.DataAccess.Repository.Legacy.Email.Interfaces;
-using Obverel.Domain.Licensing.Common.Infrastructure.LicensingPermissions;
-using Obverel.Domain.Models;
+using static Obverel.Domain.Licensing.Common.Infrastructure.LicensingPermissions;
 using Obverel.Services.Email.Common.ExtensionMethods;
 using Obverel.Services.Email.Incoming.MessageProcessor.Repositories.Interfaces;
 using Obverel.Domain.Common.Infrastructure;
@@ -71,7 +69,7 @@ namespace Obverel.Services.Email.Incoming.MessageProcessor.MessageToken
             , newAssignedTo: mappedTokens.NewAssignedTo
             , newPriorityId: mappedTokens.NewPriorityId
             , newNextActionedTo: mappedTokens.NewNextActionedTo
-            , newUserDefinedFields: mappedTokens.NewUserDefinedFields
+            , newAdditionalUserDefinedFields: mappedTokens.NewUserDefinedFields
             , newShouldClose: mappedTokens.NewShouldClose
             , newLocationIid: mappedTokens.NewLocationIid
             );
@@ -148,7 +146,7 @@ namespace Obverel.Services.Email.Incoming.MessageProcessor.MessageToken
 
             return subStatusToken != null && _applicationLicenseInteractor.DoesUserHavePermission(submittingUserId, UserPermissions.CanUpdateSubStatus) 
                 ? await _subStatusRepository.FindByName(subStatusToken.Value)
-                : Optional.NoValue;
+                : Optional<int?>.NoValue;
         }
 
         private async Task<Optional<int?>> GetPriorityFromTokens(IEnumerable<Token> tokens, IList<TokenDefinition> tokenDefinitions, String submittingUserId)
@@ -157,7 +155,7 @@ namespace Obverel.Services.Email.Incoming.MessageProcessor.MessageToken
 
             return priorityToken != null && _applicationLicenseInteractor.DoesUserHavePermission(submittingUserId, UserPermissions.CanChangePriority) 
                 ? (await _priorityRepository.FindByName(priorityToken.Value))?.Id 
-                : (Optional<int?>)Optional.NoValue;
+                : Optional<int?>.NoValue;
         }
 
         private async Task<Optional<IUserIds>> GetAssignedToFromTokens(IEnumerable<Token> tokens, IList<TokenDefinition> tokenDefinitions, String submittingUserId)
@@ -168,7 +166,7 @@ namespace Obverel.Services.Email.Incoming.MessageProcessor.MessageToken
             if (userCanUpdateAssignedTo)
               userCanUpdateAssignedTo = await _userRepository.Exists(assignedToToken.Value);
 
-            return userCanUpdateAssignedTo && _applicationLicenseInteractor.DoesUserHavePermission(assignedToToken.Value, UserPermissions.CanBeAssignedIssues) ? new Optional<IUserIds>(_userIdsFactory.Create(assignedToToken.Value)) : Optional.NoValue;
+            return userCanUpdateAssignedTo && _applicationLicenseInteractor.DoesUserHavePermission(assignedToToken.Value, UserPermissions.CanBeAssignedIssues) ? new Optional<IUserIds>(_userIdsFactory.Create(assignedToToken.Value)) : Optional<IUserIds>.NoValue;
         }
 
         private async Task<Optional<IUserIds>> GetNextActionToFromTokens(IEnumerable<Token> tokens, IList<TokenDefinition> tokenDefinitions, String submittingUserId)
@@ -179,7 +177,7 @@ namespace Obverel.Services.Email.Incoming.MessageProcessor.MessageToken
             if (userCanUpdateNextActionTo)
               userCanUpdateNextActionTo = await _userRepository.Exists(nextActionToken.Value);
 
-            return userCanUpdateNextActionTo && _applicationLicenseInteractor.DoesUserHavePermission(nextActionToken.Value, UserPermissions.CanHaveResponsibility) ? new Optional<IUserIds>(_userIdsFactory.Create(nextActionToken.Value)) : Optional.NoValue;
+            return userCanUpdateNextActionTo && _applicationLicenseInteractor.DoesUserHavePermission(nextActionToken.Value, UserPermissions.CanHaveResponsibility) ? new Optional<IUserIds>(_userIdsFactory.Create(nextActionToken.Value)) : Optional<IUserIds>.NoValue;
         }
 
         private async Task<Optional<Int32?>> GetLocationIdFromTokens(IEnumerable<Token> tokens, IList<TokenDefinition> tokenDefinitions)
@@ -190,7 +188,7 @@ namespace Obverel.Services.Email.Incoming.MessageProcessor.MessageToken
             if (userCanUpdateLocation)
                 userCanUpdateLocation = await _parametersRepository.AreLocationsEnabled();
 
-            return userCanUpdateLocation ? (await _locationRepository.FindById(locationIdToken.Value))?.Iid : (Optional<int?>)Optional.NoValue;
+            return userCanUpdateLocation ? (await _locationRepository.FindById(locationIdToken.Value))?.Iid : Optional<int?>.NoValue;
         }
 
         private async Task<Optional<Boolean>> GetShouldCloseFromTokens(IEnumerable<Token> tokens, IList<TokenDefinition> tokenDefinitions, IssueStatus status, String initiatingUserId, String submittingUserId)

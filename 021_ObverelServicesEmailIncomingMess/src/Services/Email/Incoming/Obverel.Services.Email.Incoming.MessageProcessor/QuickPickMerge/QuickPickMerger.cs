@@ -4,7 +4,7 @@ using Obverel.Domain.Business.Users.Factories.Interfaces;
 using Obverel.Domain.Business.Users.Interfaces;
 using Obverel.Domain.DataAccess.Repository.Legacy.Email.Interfaces;
 using Obverel.Domain.Encoding;
-using Obverel.Domain.Encoding.LegacyEncoding;
+using static Obverel.Domain.Encoding.LegacyEncoding;
 using Obverel.Domain.Licensing.Common.Infrastructure;
 using Obverel.Domain.Models;
 using Obverel.Services.Email.Common;

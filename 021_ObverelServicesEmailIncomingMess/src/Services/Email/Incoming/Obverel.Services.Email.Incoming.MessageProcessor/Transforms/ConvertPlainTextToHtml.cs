@@ -1,4 +1,4 @@
-using Obverel.Domain.Encoding.LegacyEncoding;
+using static Obverel.Domain.Encoding.LegacyEncoding;
 using System;
 
 namespace Obverel.Services.Email.Incoming.MessageProcessor.Transforms

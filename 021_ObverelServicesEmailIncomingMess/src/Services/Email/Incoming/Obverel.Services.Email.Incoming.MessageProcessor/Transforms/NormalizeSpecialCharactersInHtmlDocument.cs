@@ -1,5 +1,5 @@
 using HtmlAgilityPack;
-using Obverel.Domain.Encoding.LegacyEncoding;
+using static Obverel.Domain.Encoding.LegacyEncoding;
 using Obverel.Services.Email.Common.ExtensionMethods;
 
 namespace Obverel.Services.Email.Incoming.MessageProcessor.Transforms

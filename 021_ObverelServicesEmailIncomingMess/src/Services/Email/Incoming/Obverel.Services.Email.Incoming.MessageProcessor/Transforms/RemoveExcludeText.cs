@@ -1,6 +1,6 @@
 using System.Text.RegularExpressions;
 using HtmlAgilityPack;
-using Obverel.Domain.Encoding.LegacyEncoding;
+using static Obverel.Domain.Encoding.LegacyEncoding;
 using Obverel.Services.Email.Common.ExtensionMethods;
 using Obverel.Services.Email.Incoming.MessageProcessor.Repositories.Interfaces;
 

@@ -1,3 +1,4 @@
+using Dapper;
 using Obverel.Domain.DataAccess.Models.AssetManagement;
 using Obverel.Domain.DataAccess.Repository.AssetManagement.interfaces;
 using Microsoft.Extensions.Logging;
