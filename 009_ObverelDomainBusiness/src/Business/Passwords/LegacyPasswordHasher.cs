@@ -5,6 +5,8 @@ using System.Text;
 
 namespace Obverel.Domain.Business.Passwords
 {
+    using Encoding = System.Text.Encoding;
+
    using Encryption;
 
    // The empty byte array isn't used but it needs to meet the parameter restrictions

@@ -84,9 +84,9 @@ namespace Obverel.Domain.Business.ActiveDirectory
                     Values = new List<string>() { domainName }
                 },
                 IsActive = true,
-                Sorts = new List<Models.Filters.Sort<LdapSettingsSortOptions>>()
+                Sorts = new List<Domain.Models.Filters.Sort<LdapSettingsSortOptions>>()
                 {
-                    new Models.Filters.Sort<LdapSettingsSortOptions>(LdapSettingsSortOptions.SearchOrder, Models.Filters.SortDirection.Ascending)
+                    new Domain.Models.Filters.Sort<LdapSettingsSortOptions>(LdapSettingsSortOptions.SearchOrder, Domain.Models.Filters.SortDirection.Ascending)
                 }
             });
             
@@ -108,7 +108,7 @@ namespace Obverel.Domain.Business.ActiveDirectory
                 }
             }
 
-            throw new NoConnectionEstablished(_noConnectionEstablished);
+            throw new NoServerAvailableException(_noConnectionEstablished);
         }
 
         public async Task<LdapSettings> GetFirstConnectedServerBasedOnSearchOrder()
@@ -116,9 +116,9 @@ namespace Obverel.Domain.Business.ActiveDirectory
             var connectedServers = await Search(new LdapSettingsFilter()
             {
                 IsActive = true,
-                Sorts = new List<Models.Filters.Sort<LdapSettingsSortOptions>>()
+                Sorts = new List<Domain.Models.Filters.Sort<LdapSettingsSortOptions>>()
                 {
-                    new Models.Filters.Sort<LdapSettingsSortOptions>(LdapSettingsSortOptions.SearchOrder, Models.Filters.SortDirection.Ascending)
+                    new Domain.Models.Filters.Sort<LdapSettingsSortOptions>(LdapSettingsSortOptions.SearchOrder, Domain.Models.Filters.SortDirection.Ascending)
                 }
             });
 
@@ -137,7 +137,7 @@ namespace Obverel.Domain.Business.ActiveDirectory
                 }
             }
 
-            throw new NoConnectionEstablished(_noConnectionEstablished);
+            throw new NoServerAvailableException(_noConnectionEstablished);
         }
 
         private Dictionary<string, Dictionary<string, ViewActiveDirectoryImportMapping>> GetObveRelToADMappings(int serverId)

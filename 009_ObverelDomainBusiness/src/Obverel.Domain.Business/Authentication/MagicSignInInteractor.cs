@@ -231,7 +231,7 @@ public class MagicSignInInteractor : IMagicSignInInteractor
                             Contents = _fileSystemWrapper.GetFileBytes(magicFooterImagePath)
                         }
                     }
-                });
+                }, CancellationToken.None);
 
             if (!result.IsSuccessfulResult)
             {

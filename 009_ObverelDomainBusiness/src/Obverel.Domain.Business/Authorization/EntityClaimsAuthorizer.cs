@@ -13,6 +13,7 @@ using Obverel.Domain.DataAccess.Repository.Issues.UserDefined.Interfaces;
 using Obverel.Domain.DataAccess.Repository.QuickNote.Interfaces;
 using Obverel.Domain.DataAccess.Repository.SavedSearch.Interfaces;
 using Obverel.Domain.Licensing.Common.Infrastructure;
+using static Obverel.Domain.Licensing.Common.Infrastructure.LicensingPermissions;
 using Obverel.Domain.Models.Asset;
 using Obverel.Domain.Models.Authorization;
 using Obverel.Domain.Models.Filters;

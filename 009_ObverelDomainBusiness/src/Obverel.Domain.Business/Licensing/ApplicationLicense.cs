@@ -409,7 +409,7 @@ namespace Obverel.Domain.Business.Licensing
         /// </returns>
         public ApplicationUserPermissions GetApplicationUserPermissionsForUserID(string userID)
         {
-            ApplicationUserPermissions applicationUserPermissions = ApplicationUserPermissionsInteractor.GetApplicationUserPermissionsForUserID(_decodedLicenseKeyModel, userID, isExtraLicenseCheckEnabled: false, DatabaseConnectionString);
+            ApplicationUserPermissions applicationUserPermissions = ApplicationUserPermissionsInteractor.GetApplicationUserPermissionsForUserID(_decodedLicenseKeyModel, userID, shouldDisregardActiveStatus: false, DatabaseConnectionString);
 
             return applicationUserPermissions;
         }
@@ -675,7 +675,7 @@ namespace Obverel.Domain.Business.Licensing
             GetDecodedLicenseKeyModelPropertyValueOrDefault(licenseKeyModel => licenseKeyModel.IsSupportSurveyModuleEnabled, false);
 
         public LicensingGlobals.ApplicationLicenseModels LicenseModel =>
-            _decodedLicenseKeyModel.IsProductivityModelEnabled ? LicensingGlobals.ApplicationLicenseModels.Team : LicensingGlobals.ApplicationLicenseModels.Support;
+            _decodedLicenseKeyModel.IsProductivityModelEnabled ? LicensingGlobals.ApplicationLicenseModels.Productivity : LicensingGlobals.ApplicationLicenseModels.Support;
 
         public string LicenseModelTextDescription => IsProductivityModelEnabled ? "Team" : "Support";
 
@@ -752,7 +752,7 @@ namespace Obverel.Domain.Business.Licensing
 
         public static readonly IImmutableDictionary<string, Func<IApplicationLicense, bool>> ExtraFeatureNames = new Dictionary<string, Func<IApplicationLicense, bool>>
         {
-            { "IsPremiseDeployment", atsl => atsl.DeploymentEnvironment is LicensingGlobals.DeploymentEnvironments.InOffice },
+            { "IsPremiseDeployment", atsl => atsl.DeploymentEnvironment is LicensingGlobals.DeploymentEnvironments.Premise },
 
             { "IsCloudDeployment", atsl => atsl.DeploymentEnvironment is LicensingGlobals.DeploymentEnvironments.Cloud },
 

@@ -8,6 +8,8 @@ using System.Threading.Tasks;
 
 namespace Obverel.Domain.Business.SecureStorage
 {
+    using Encoding = System.Text.Encoding;
+
     public class SecureData(ISecureKeyStorage secureKeyStorage, IProtectedDataRepository protectedDataRepository) : ISecureStorage
     {
         private ISecureKeyStorage _secureKeyStorage = secureKeyStorage;

@@ -6,7 +6,7 @@ using Obverel.Domain.Business.Licensing.Interfaces;
 using Obverel.Domain.Common.Translation.Interfaces;
 using Obverel.Domain.DataAccess;
 using Obverel.Domain.DataAccess.Repository.SpecialFunctions.interfaces;
-using Obverel.Domain.Encoding.LegacyEncoding;
+using static Obverel.Domain.Encoding.LegacyEncoding;
 using static Obverel.Domain.Common.ExtensionMethods.ExtensionMethods;
 using ApplicationParameter = Obverel.Domain.Common.Globals.Globals.ApplicationParameter;
 

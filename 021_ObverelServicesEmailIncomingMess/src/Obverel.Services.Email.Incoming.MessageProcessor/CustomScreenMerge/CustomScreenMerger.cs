@@ -25,7 +25,7 @@ public class CustomScreenMerger : ICustomScreenMerger
         _logger.LogIncomingValues(new { issue });
         var definitions = await _customScreenRepository.GetCustomScreen(issue.IssueTypeId);
         var result = issue.CloneWith(
-            priorityId: DoesCustomScreenHavePriority(definitions) ? issue.PriorityId : 0);
+            newPriorityId: DoesCustomScreenHavePriority(definitions) ? issue.PriorityId : 0);
         _logger.LogOutgoingValues(new { });
         _logger.LogExit();
         return result;

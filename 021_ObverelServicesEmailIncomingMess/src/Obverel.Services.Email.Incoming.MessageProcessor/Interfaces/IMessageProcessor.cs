@@ -6,5 +6,5 @@ public interface IMessageProcessor
     /// Process a single queue item
     /// </summary>
     /// <returns>Tuple of Status (string), IssueNbr (int)</returns>
-    Task<(string, int)> ProcessSingleMessage(QueueItem queueItem);
+    Task<(string resultMessage, int issueNbr)> ProcessSingleMessage(QueueItem queueItem);
 }

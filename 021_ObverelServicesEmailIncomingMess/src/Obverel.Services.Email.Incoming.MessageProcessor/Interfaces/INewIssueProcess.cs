@@ -4,6 +4,6 @@ namespace Obverel.Services.Email.Incoming.MessageProcessor;
 
 public interface INewIssueProcess
 {
-    Task<(int? issueNbr, bool issueIsClosed)> CreateNewIssueFromMessage(QueueItem queueItem,
+    Task<(int? NewIssueNbr, bool IssueShouldClose)> CreateNewIssueFromMessage(QueueItem queueItem,
         MailboxSettings mailboxSettings, IemUser? submittingIemUser);
 }

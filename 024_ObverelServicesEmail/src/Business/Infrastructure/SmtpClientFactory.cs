@@ -11,9 +11,20 @@ namespace Obverel.Services.Email.Outgoing.Business.Infrastructure
     /// </summary>
     public class SmtpClientFactory : ISmtpClientFactory
     {
+        private readonly IProtocolLogger _protocolLogger;
+
+        /// <summary>
+        /// Creates the factory, handing the registered protocol logger (if any) to the clients it creates.
+        /// </summary>
+        public SmtpClientFactory(IProtocolLogger protocolLogger = null)
+        {
+            _protocolLogger = protocolLogger;
+        }
+
         /// <inheritdoc />
         public ISmtpClient CreateClient(IProtocolLogger protocolLogger = null)
         {
+            protocolLogger ??= _protocolLogger;
             return protocolLogger == null ? new SmtpClient() : new SmtpClient(protocolLogger);
         }
     }

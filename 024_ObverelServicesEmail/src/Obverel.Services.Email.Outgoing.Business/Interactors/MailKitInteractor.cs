@@ -9,6 +9,7 @@ using Obverel.Services.Email.Common.Configuration;
 using Obverel.Services.Email.Common.Exceptions;
 using Obverel.Services.Email.Common.Models;
 using Obverel.Services.Email.Common.Utilities;
+using Obverel.Services.Email.Incoming.EmailRetriever.Retrievers;
 using Obverel.Services.Email.Incoming.EmailRetriever.Retrievers.Exceptions;
 using Obverel.Services.Email.Outgoing.Business.Containers;
 using Obverel.Services.Email.Outgoing.Business.Exceptions;
@@ -59,7 +60,7 @@ public class MailKitInteractor : Obverel.Domain.Business.OutgoingEmail.Interface
 
         this._secureStorage = secureStorage ?? throw new ArgumentNullException(nameof(secureStorage));
         this._outgoingDataOperations = outgoingDataOperations ?? throw new ArgumentNullException(nameof(outgoingDataOperations));
-        this._oAuthProvider = (oAuthProviderFactory ?? throw new ArgumentNullException(nameof(oAuthProviderFactory))).GetOAuthProvider(Obverel.Domain.Models.AuthenticationProvider.ProviderType.Gmail);
+        this._oAuthProvider = (oAuthProviderFactory ?? throw new ArgumentNullException(nameof(oAuthProviderFactory))).GetOAuthProvider(Obverel.Domain.Models.AuthenticationProvider.ProviderType.Google);
 
         this._smtpClientFactory = smtpClientFactory ?? throw new ArgumentNullException(nameof(smtpClientFactory));
 
@@ -543,7 +544,7 @@ public class MailKitInteractor : Obverel.Domain.Business.OutgoingEmail.Interface
         }
         else
         {
-            smtpOperationResultCode = SmtpResultCode.UnknownError;
+            smtpOperationResultCode = SmtpResultCode.GeneralException;
             errorMessage = simplifiedErrorMessage = exception.GetAllExceptionMessages();
         }
 

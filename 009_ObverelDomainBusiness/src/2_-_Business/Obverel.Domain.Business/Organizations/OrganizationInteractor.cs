@@ -5,14 +5,13 @@ using Obverel.Domain.Business.Organizations.Interfaces;
 using Obverel.Domain.Business.Users.Interfaces;
 using Obverel.Domain.Business.UserDefinedFields;
 using Obverel.Domain.DataAccess.Repository.Interfaces;
-using Obverel.Domain.LoggingAdapter;
 using Obverel.Domain.Models;
 using Obverel.Domain.Models.Authorization;
 using Obverel.Domain.Models.Organization;
 using Obverel.Domain.Models.UserDefinedFields;
 using Obverel.Domain.Models.User;
 using Obverel.Domain.Business.Licensing.Interfaces;
-using Obverel.Domain.Licensing.Common.Infrastructure.LicensingPermissions;
+using static Obverel.Domain.Licensing.Common.Infrastructure.LicensingPermissions;
 using Microsoft.Extensions.Logging;
 
 namespace Obverel.Domain.Business.Organizations;

@@ -2,7 +2,6 @@ using System;
 using System.Threading.Tasks;
 using Obverel.Domain.Business.Assets.Interfaces;
 using Obverel.Domain.Business.Authorization.Interfaces;
-using Obverel.Domain.Business.Localization.Interfaces;
 using Obverel.Domain.Business.Users.Interfaces;
 using Obverel.Domain.Common.Globals;
 using Obverel.Domain.Common.Translation.Interfaces;

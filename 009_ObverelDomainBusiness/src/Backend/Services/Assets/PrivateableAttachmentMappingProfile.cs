@@ -1,7 +1,5 @@
 using AutoMapper;
-using Obverel.Domain.Business.Attachments.Models;
 using Obverel.Domain.DataAccess.Models.Attachments;
-using Obverel.Domain.DataAccess.Models.Views;
 using Obverel.Domain.Models;
 using Obverel.Domain.Models.Attachments;
 

@@ -14,6 +14,7 @@ using Obverel.Domain.Models.Department;
 using Obverel.Domain.Models.Filters.FieldFilters;
 using Obverel.Domain.Models.Group;
 using Obverel.Domain.Models.User;
+using Group = Obverel.Domain.Models.Group.Group;
 
 namespace Obverel.Domain.Business.Groups.Validators
 {

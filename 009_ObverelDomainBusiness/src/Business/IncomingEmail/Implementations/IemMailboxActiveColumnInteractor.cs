@@ -9,10 +9,7 @@ using Obverel.Domain.DataAccess.Repository.IncomingEmail.Interfaces;
 using Obverel.Domain.DataAccess.Repository.Interfaces;
 using Obverel.Domain.Models;
 using Obverel.Domain.Models.Authorization;
-using Obverel.Domain.Models.IncomingEmail;
-using Obverel.Domain.Models.IncomingEmail.IemMailbox;
 using Obverel.Domain.Models.Licensing;
-using Obverel.Domain.Models.ViewModels;
 using Microsoft.Extensions.Logging;
 
 namespace Obverel.Domain.Business.IncomingEmail

@@ -81,7 +81,7 @@ namespace Obverel.Domain.Business.ActiveDirectory.MappingProfiles
 				default,
 				Domain.Common.Globals.Globals.KnownSystemUsers.ActiveDirectoryImportProcess.ToString(),
 				default,
-				(int)UserModule.SupportedAuthentiationTypes.ActiveDirectory,
+				(int)UserAuthenticationType.Ad,
 				resolvableActiveDirectoryUser.SearchResultContainer.Domain,
 				resolvableActiveDirectoryUser.SearchResultContainer.ObjectSid,
 				resolvableActiveDirectoryUser.SearchResultContainer.ObjectSid,

@@ -6,8 +6,8 @@ namespace Obverel.Domain.Business.Assets.Interfaces {
         Task<ServiceLayerResponse<byte[]>> GetTrakPc(IUserIds initiatingUser);
         Task<ServiceLayerResponse<byte[]>> GetTrakMac(IUserIds initiatingUser);
         Task<ServiceLayerResponse<byte[]>> GetLegacyTrakPc(IUserIds initiatingUser);
-        Task<ServiceLayerResponse<(byte[], string)>> GetLegacyScanPc(IUserIds initiatingUser);
-        Task<ServiceLayerResponse<(byte[], string)>> GetScanPc(IUserIds initiatingUser);
-        Task<ServiceLayerResponse<(byte[], string)>> GetScanMac(IUserIds initiatingUser);
+        Task<ServiceLayerResponse<(byte[] fileContent, string fileName)>> GetLegacyScanPc(IUserIds initiatingUser);
+        Task<ServiceLayerResponse<(byte[] fileContent, string fileName)>> GetScanPc(IUserIds initiatingUser);
+        Task<ServiceLayerResponse<(byte[] fileContent, string fileName)>> GetScanMac(IUserIds initiatingUser);
     }
 }

@@ -87,7 +87,7 @@ namespace Obverel.Domain.Business.Authentication.Interactors
                     return ValidationResult.Invalid;
                 }
                 var token1 = new JwtBuilder()
-                    .WithJsonSerializer(new JsonNetSerializer())
+                    .WithSerializer(new JsonNetSerializer())
                     .WithAlgorithm(new HMACSHA384Algorithm())
                     .WithSecret(Convert.FromBase64String(signingKey))
                     .WithDateTimeProvider(_dateTimeProvider)

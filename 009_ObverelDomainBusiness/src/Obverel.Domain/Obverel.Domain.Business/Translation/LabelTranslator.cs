@@ -2,14 +2,14 @@ using Obverel.Domain.Business.Licensing.Interfaces;
 using Obverel.Domain.Common.ExtensionMethods;
 using Obverel.Domain.Common.Globals;
 using Obverel.Domain.Common.Translation.Interfaces;
-using Obverel.Domain.Encoding.LegacyEncoding;
+using static Obverel.Domain.Encoding.LegacyEncoding;
 using Obverel.Domain.DataAccess.Models.SpecialFunctions;
 using Obverel.Domain.DataAccess.Repository.SpecialFunctions.interfaces;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text.RegularExpressions;
 using System.Threading.Tasks;
-using Obverel.Domain.Common.Globals.Globals;
+using static Obverel.Domain.Common.Globals.Globals;
 
 namespace Obverel.Domain.Business.Translation
 {

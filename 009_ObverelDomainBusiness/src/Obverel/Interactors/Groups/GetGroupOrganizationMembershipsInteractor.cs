@@ -4,7 +4,7 @@ using Obverel.Domain.Business.Groups.Interfaces;
 using Obverel.Domain.Business.Licensing.Interfaces;
 using Obverel.Domain.Business.Users.Interfaces;
 using Obverel.Domain.DataAccess.Repository.Interfaces;
-using Obverel.Domain.Licensing.Common.Infrastructure.LicensingPermissions;
+using static Obverel.Domain.Licensing.Common.Infrastructure.LicensingPermissions;
 using Obverel.Domain.Models;
 using Obverel.Domain.Models.Authorization;
 using Obverel.Domain.Models.Organization;

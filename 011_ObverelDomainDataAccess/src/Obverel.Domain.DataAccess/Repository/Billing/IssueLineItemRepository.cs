@@ -29,7 +29,7 @@ public class IssueLineItemRepository : DapperRepository, IIssueLineItemRepositor
 		var compiled = base.Compile(query);
 
 		return await _connection
-			.QueryPagedResourceAsync(compiled, Transform, cancellationToken);
+			.QueryPagedResourceAsync<PagedViewIssueLineItem, ViewIssueLineItem>(compiled, Transform, cancellationToken);
 	}
 
 	private static Query BaseQuery()

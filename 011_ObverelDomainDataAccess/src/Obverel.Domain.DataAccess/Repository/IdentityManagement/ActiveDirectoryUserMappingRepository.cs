@@ -24,7 +24,7 @@ namespace Obverel.Domain.DataAccess.Repository.IdentityManagement
 
         public async Task<Paged<ViewActiveDirectoryUserMapping>> Search(ActiveDirectoryUserMappingFilter filter)
         {
-            return await _connection.QueryPagedResourceAsync(Compile(GetBaseQuery(filter).AddPaging(filter, _sortMappings)), Transform);
+            return await _connection.QueryPagedResourceAsync<PagedActiveDirectoryUserMappings, ViewActiveDirectoryUserMapping>(Compile(GetBaseQuery(filter).AddPaging(filter, _sortMappings)), Transform);
         }
 
         private static SqlKata.Query GetBaseQuery(ActiveDirectoryUserMappingFilter filter)

@@ -23,7 +23,7 @@ namespace Obverel.Domain.DataAccess.Repository.IdentityManagement
 
         public Task<Paged<LdapSettings>> Search(LdapSettingsFilter filter)
         {
-            return _connection.QueryPagedResourceAsync(
+            return _connection.QueryPagedResourceAsync<PagedLdapSettings, LdapSettings>(
                 Compile(GetBaseQuery(filter).AddPaging(filter, _sortMappings)),
                 Transform);
         }

@@ -7,21 +7,19 @@ using System.Threading.Tasks;
 using Dapper;
 using Dapper.Contrib.Extensions;
 using HtmlAgilityPack;
-using Obverel.Domain.Common.Utils;
 using Obverel.Domain.Licensing.Common;
 using Obverel.Services.Email.Incoming.Common;
 using Obverel.Services.Email.Incoming.MessageProcessor.Repositories.Interfaces;
-using Obverel.Services.Email.Incoming.MessageProcessor.Services;
 using Microsoft.Extensions.Logging;
 using MessageTokenFieldsToUpdate = Obverel.Services.Email.Incoming.MessageProcessor.MessageToken.FieldsToUpdate;
 using SqlKata.Compilers;
 using Obverel.Services.Email.Common.ExtensionMethods;
 using System.Security.Cryptography;
 using System.Text;
-using NewIssueType = Obverel.Services.Email.Incoming.MessageProcessor.Models.Issue.NewIssue;
-using ExistingIssueType = Obverel.Services.Email.Incoming.MessageProcessor.Models.Issue.ExistingIssue;
-using SubstatusRuleResultType = Obverel.Services.Email.Incoming.MessageProcessor.Models.Issue.SubstatusRuleResult;
-using NoteType = Obverel.Services.Email.Incoming.MessageProcessor.Models.Issue.Note;
+using NewIssueType = Obverel.Services.Email.Incoming.MessageProcessor.NewIssue;
+using ExistingIssueType = Obverel.Services.Email.Incoming.MessageProcessor.ExistingIssue;
+using SubstatusRuleResultType = Obverel.Services.Email.Incoming.MessageProcessor.Repositories.SubstatusRuleResult;
+using NoteType = Obverel.Services.Email.Incoming.MessageProcessor.Note;
 
 namespace Obverel.Services.Email.Incoming.MessageProcessor.Repositories;
 

@@ -48,6 +48,7 @@ using System.Data;
 using System.Runtime.Caching;
 using System.Collections.Specialized;
 using LegacyEmail = Obverel.Domain.DataAccess.Repository.Legacy.Email.Interfaces;
+using IssueAttachmentRepository = Obverel.Domain.DataAccess.Repository.Attachments.Issues.IssueAttachmentRepository;
 
 namespace Obverel.Services.Email.Outgoing.DependencyInjection
 {

@@ -1,5 +1,6 @@
 using Obverel.Domain.Business.OutgoingEmail.Models;
 using Microsoft.Graph;
+using Microsoft.Graph.Models;
 
 namespace Obverel.Services.Email.Outgoing.Business.Interactors.Interfaces;
 

@@ -1,5 +1,6 @@
 using Obverel.Domain.Business.OutgoingEmail.Models;
 using Obverel.Services.Email.Common.Models;
+using Obverel.Services.Email.Incoming.EmailRetriever.Retrievers;
 using MailKit.Net.Smtp;
 using MimeKit;
 

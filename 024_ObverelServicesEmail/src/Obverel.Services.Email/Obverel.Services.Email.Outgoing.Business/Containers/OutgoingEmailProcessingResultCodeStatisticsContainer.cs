@@ -8,6 +8,10 @@ public class OutgoingEmailProcessingResultCodeStatisticsContainer
     private readonly int _countOfOutgoingEmailMessagesProcessedForSiteWithFailureResultCode;
     private readonly int _countOfOutgoingEmailMessagesForSiteWithNotProcessedResultCode;
 
+    public OutgoingEmailProcessingResultCodeStatisticsContainer(string siteName) : this(siteName, 0, 0, 0, 0)
+    {
+    }
+
     public OutgoingEmailProcessingResultCodeStatisticsContainer(string siteName, int countOfTotalOutgoingEmailMessagesProcessedForSite, int countOfOutgoingEmailMessagesProcessedForSiteWithSuccessfulResultCode, int countOfOutgoingEmailMessagesProcessedForSiteWithFailureResultCode, int countOfOutgoingEmailMessagesForSiteWithNotProcessedResultCode)
     {
         _siteName = siteName;

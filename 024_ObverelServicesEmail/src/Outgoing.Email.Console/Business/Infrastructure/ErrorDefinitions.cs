@@ -48,55 +48,55 @@ namespace Obverel.Services.Email.Outgoing.Business.Infrastructure
                 {
                     { typeof(ObjectDisposedException), new OutgoingEmailExceptionContainer(
                         Globals.SmtpObjectDisposedExceptionMessage,
-                        SmtpResultCode.ObjectDisposedExceptionErrorResult,
+                        SmtpResultCode.ObjectDisposedException,
                         GenerateExceptionMessageForMailProcessingException) },
                     { typeof(ServiceNotConnectedException), new OutgoingEmailExceptionContainer(
                         Globals.SmtpServiceNotConnectedExceptionMessage,
-                        SmtpResultCode.ServiceNotConnectedExceptionErrorResult,
+                        SmtpResultCode.ServiceNotConnectedException,
                         GenerateExceptionMessageForMailProcessingException) },
                     { typeof(ServiceNotAuthenticatedException), new OutgoingEmailExceptionContainer(
                         Globals.SmtpServiceNotAuthenticatedExceptionMessage,
-                        SmtpResultCode.ServiceNotAuthenticatedExceptionErrorResult,
+                        SmtpResultCode.ServiceNotAuthenticatedException,
                         GenerateExceptionMessageForMailProcessingException) },
                     { typeof(InvalidOperationException), new OutgoingEmailExceptionContainer(
                         Globals.SmtpInvalidOperationExceptionMessage,
-                        SmtpResultCode.InvalidOperationExceptionErrorResult,
+                        SmtpResultCode.InvalidOperationException,
                         GenerateExceptionMessageForMailProcessingException) },
                     { typeof(NotSupportedException), new OutgoingEmailExceptionContainer(
                         Globals.SmtpNotSupportedExceptionMessage,
-                        SmtpResultCode.NotSupportedExceptionErrorResult,
+                        SmtpResultCode.NotSupportedException,
                         GenerateExceptionMessageForMailProcessingException) },
                     { typeof(OperationCanceledException), new OutgoingEmailExceptionContainer(
                         Globals.SmtpOperationCanceledExceptionMessage,
-                        SmtpResultCode.OperationCanceledExceptionErrorResult,
+                        SmtpResultCode.OperationCanceled,
                         GenerateExceptionMessageForMailProcessingException) },
                     { typeof(IOException), new OutgoingEmailExceptionContainer(
                         Globals.SmtpIOExceptionMessage,
-                        SmtpResultCode.IOExceptionErrorResult,
+                        SmtpResultCode.IOException,
                         GenerateExceptionMessageForMailProcessingException) },
                     { typeof(SmtpCommandException), new OutgoingEmailExceptionContainer(
                         Globals.SmtpCommandExceptionMessage,
-                        SmtpResultCode.SmtpCommandExceptionErrorResult,
+                        SmtpResultCode.SmtpCommandException,
                         GenerateExceptionMessageForMailProcessingException) },
                     { typeof(InvalidMailAddressFormatException), new OutgoingEmailExceptionContainer(
                         Globals.SmtpInvalidMailAddressFormatExceptionMessage,
-                        SmtpResultCode.InvalidMailAddressFormatExceptionErrorResult,
+                        SmtpResultCode.InvalidMailAddressFormat,
                         GenerateExceptionMessageForMailProcessingException) },
                     { typeof(SocketException), new OutgoingEmailExceptionContainer(
                         Globals.SmtpSocketExceptionMessage,
-                        SmtpResultCode.SocketExceptionErrorResult,
+                        SmtpResultCode.SocketException,
                         GenerateExceptionMessageForMailProcessingException) },
                     { typeof(ArgumentOutOfRangeException), new OutgoingEmailExceptionContainer(
                         Globals.SmtpPortOutOfRangeExceptionMessage,
-                        SmtpResultCode.PortOutOfRangeExceptionErrorResult,
+                        SmtpResultCode.ArgumentOutOfRangeException,
                         GenerateExceptionMessageForMailProcessingException) },
                     { typeof(AuthenticationException), new OutgoingEmailExceptionContainer(
                         Globals.SmtpAuthenticationExceptionMessage,
-                        SmtpResultCode.AuthenticationExceptionErrorResult,
+                        SmtpResultCode.AuthenticationException,
                         GenerateExceptionMessageForMailProcessingException) },
                     { typeof(ArgumentNullException), new OutgoingEmailExceptionContainer(
                         Globals.SmtpArgumentNullExceptionMessage,
-                        SmtpResultCode.ArgumentNullExceptionErrorResult,
+                        SmtpResultCode.ArgumentNullException,
                         GenerateExceptionMessageForMailProcessingException) },
                 });
     }

@@ -74,7 +74,7 @@ namespace Obverel.Services.Email.Outgoing.Business.Interactors
             var server = await _outgoingDataOperations.RetrieveOutgoingMailServer();
 
             if (server != null)
-                server.ContentTransferEncoding = _applicationContentEncoding;
+                server.ContentTransferEncoding = (MimeKitContentEncoding)_applicationContentEncoding;
 
             return server;
         }

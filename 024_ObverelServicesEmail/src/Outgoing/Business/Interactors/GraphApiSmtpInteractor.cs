@@ -14,6 +14,8 @@ using static Obverel.Services.Email.Outgoing.Business.Infrastructure.ErrorDefini
 using Obverel.Services.Email.Outgoing.Business.Interactors.Interfaces;
 using Microsoft.Extensions.Logging;
 using Microsoft.Graph;
+using Microsoft.Graph.Models;
+using Microsoft.Graph.Models.ODataErrors;
 
 namespace Obverel.Services.Email.Outgoing.Business.Interactors;
 
@@ -32,19 +34,19 @@ public class GraphApiSmtpInteractor : ISmtpInteractor, IGraphApiSmtpInteractor
         _siteToProcess        = siteToProcess;
     }
 
-    public Microsoft.Graph.Message GenerateMessageForSending(OutgoingEmailServer mailServer, OutgoingEmailMessage emailMessage)
+    public Microsoft.Graph.Models.Message GenerateMessageForSending(OutgoingEmailServer mailServer, OutgoingEmailMessage emailMessage)
     {
-        Microsoft.Graph.Message message = new()
+        Microsoft.Graph.Models.Message message = new()
         {
-            ToRecipients      = CreateAddressListFromString(emailMessage.ToEmailAddress).ToArray(),
+            ToRecipients      = CreateAddressListFromString(emailMessage.ToEmailAddress).ToList(),
             HasAttachments    = emailMessage.Attachments.Any(),
-            Attachments       = new MessageAttachmentsCollectionPage(),
+            Attachments       = new List<Microsoft.Graph.Models.Attachment>(),
             Subject           = emailMessage.Subject,
             Body              = new ItemBody { Content = emailMessage.MessageBody, ContentType = mailServer.ShouldUseHTMLEmailBodyFormatting ? BodyType.Html : BodyType.Text },
             CreatedDateTime   = DateTimeOffset.UtcNow,
             Importance        = emailMessage.IsHighPriority ? Importance.High : Importance.Normal,
         };
-        if (mailServer.MailSenderIdentifierType == MailSenderIdentifierType.MessageSenderAddress)
+        if (mailServer.MailSenderIdentifierType == MailSenderIdentifierType.PrincipalOrObjectId)
         {
             Recipient from = new() { EmailAddress = new EmailAddress { Name = emailMessage.EmailSenderName, Address = emailMessage.EmailSenderAddress } };
             message.From   = from;
@@ -104,7 +106,7 @@ public class GraphApiSmtpInteractor : ISmtpInteractor, IGraphApiSmtpInteractor
 
         IGraphApiInteractor graphApiInteractor = _graphApiFactory.GetGraphApiInteractorForApplicationId(mailServer.Office365ApplicationId);
         string              graphApiUserId     = "";
-        if (mailServer.MailSenderIdentifierType == MailSenderIdentifierType.MailboxEmailAddress)
+        if (mailServer.MailSenderIdentifierType == MailSenderIdentifierType.Email)
         {
             graphApiUserId = mailServer.MailSenderEmailAddress;
             _logger.LogTrace("using email address as userId ({userId}) for {siteName} - {mailbox}", graphApiUserId, _siteToProcess.Name, mailServer.MailServerID);
@@ -117,17 +119,17 @@ public class GraphApiSmtpInteractor : ISmtpInteractor, IGraphApiSmtpInteractor
                 graphApiUserId = await graphApiInteractor.GetUserIdByMailAddress(mailServer.MailSenderEmailAddress);
                 _logger.LogTrace("Found userId ({userId}) for {siteName} - {mailbox}", graphApiUserId, _siteToProcess.Name, mailServer.MailServerID);
             }
-            catch (ServiceException graphException)
+            catch (ODataError graphException)
             {
                 string detailedExceptionMessage = graphException.GetAllExceptionMessages();
                 _logger.LogError(graphException, "{siteName} - ({mailbox}) Problem occurred getting user", _siteToProcess.Name, mailServer.MailServerID);
 
-                return emailBatch.Select(e => new SentOutgoingEmailResultCodeContainer(e.MessageID, SmtpResultCode.GraphApiError, graphException.Error.Code, detailedExceptionMessage)).ToList();
+                return emailBatch.Select(e => new SentOutgoingEmailResultCodeContainer(e.MessageID, SmtpResultCode.MicrosoftGraphApiServiceException, graphException.Error.Code, detailedExceptionMessage)).ToList();
             }
             catch (Exception exception)
             {
                 _logger.LogError(exception, "{siteName} - ({mailbox}) Problem occurred getting user", _siteToProcess.Name, mailServer.MailServerID);
-                return emailBatch.Select(e => new SentOutgoingEmailResultCodeContainer(e.MessageID, SmtpResultCode.GraphApiError, exception.Message, exception.Message)).ToList();
+                return emailBatch.Select(e => new SentOutgoingEmailResultCodeContainer(e.MessageID, SmtpResultCode.MicrosoftGraphApiServiceException, exception.Message, exception.Message)).ToList();
             }
         }
 
@@ -150,10 +152,10 @@ public class GraphApiSmtpInteractor : ISmtpInteractor, IGraphApiSmtpInteractor
                     SentOutgoingEmailResultCodeContainer sendResult = await SendSingleMessage(graphApiInteractor, graphApiUserId, mailServer, message, cancellationToken);
                     return sendResult;
                 }
-                catch (ServiceException graphException)
+                catch (ODataError graphException)
                 {
                     _logger.LogError(graphException, "{siteName} - ({mailbox}) Problem sending message for messageId: {messageId}", _siteToProcess.Name, mailServer.MailServerID, message.MessageID);
-                    return new SentOutgoingEmailResultCodeContainer(message.MessageID, SmtpResultCode.GraphApiError, graphException.Error.Code, graphException.Error.Message);
+                    return new SentOutgoingEmailResultCodeContainer(message.MessageID, SmtpResultCode.MicrosoftGraphApiServiceException, graphException.Error.Code, graphException.Error.Message);
                 }
                 catch (Exception outgoingEmailException)
                 {
@@ -177,9 +179,9 @@ public class GraphApiSmtpInteractor : ISmtpInteractor, IGraphApiSmtpInteractor
             return new SentOutgoingEmailResultCodeContainer(emailMessage.MessageID, null, string.Empty, string.Empty);
         }
 
-        bool ignoreFromAddress = mailServer.MailSenderIdentifierType == MailSenderIdentifierType.MailboxEmailAddress;
+        bool ignoreFromAddress = mailServer.MailSenderIdentifierType == MailSenderIdentifierType.Email;
 
-        Microsoft.Graph.Message message = GenerateMessageForSending(mailServer, emailMessage);
+        Microsoft.Graph.Models.Message message = GenerateMessageForSending(mailServer, emailMessage);
         if (!DoesMimeMessageHaveValidFormatForSending(message, ignoreFromAddress))
         {
             throw new InvalidMailAddressFormatException();
@@ -189,7 +191,7 @@ public class GraphApiSmtpInteractor : ISmtpInteractor, IGraphApiSmtpInteractor
         return new SentOutgoingEmailResultCodeContainer(emailMessage.MessageID, SmtpResultCode.Success, string.Empty, string.Empty);
     }
 
-    private static bool DoesMimeMessageHaveValidFormatForSending(Microsoft.Graph.Message message, bool ignoreFromAddress)
+    private static bool DoesMimeMessageHaveValidFormatForSending(Microsoft.Graph.Models.Message message, bool ignoreFromAddress)
     {
         var mailboxAddressList = new List<Recipient>(message.ToRecipients);
 
@@ -229,7 +231,7 @@ public class GraphApiSmtpInteractor : ISmtpInteractor, IGraphApiSmtpInteractor
         }
         else
         {
-            smtpResultCode = SmtpResultCode.OtherSmtpError;
+            smtpResultCode = SmtpResultCode.GeneralException;
             errorMessage   = errorCode = exception.GetAllExceptionMessages();
         }
 

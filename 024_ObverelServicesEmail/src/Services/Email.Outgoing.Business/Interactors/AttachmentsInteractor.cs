@@ -51,8 +51,8 @@ namespace Obverel.Services.Email.Outgoing.Business.Interactors
         {
             return sourceType switch
             {
-                Globals.AttachmentType.Email => _attachmentIOWrapper.GetAttachmentFolderPath(),
-                Globals.AttachmentType.Knowledgebase => _attachmentIOWrapper.GetKBAttachmentFolderPath(),
+                Globals.AttachmentType.Issue => _attachmentIOWrapper.GetAttachmentFolderPath(),
+                Globals.AttachmentType.KnowledgeBase => _attachmentIOWrapper.GetKBAttachmentFolderPath(),
                 Globals.AttachmentType.ScheduledReport => _attachmentIOWrapper.GetScheduledReportsFolderPath(),
                 Globals.AttachmentType.Survey => _attachmentIOWrapper.GetSurveyAttachmentFolderPath(),
                 Globals.AttachmentType.None => null,

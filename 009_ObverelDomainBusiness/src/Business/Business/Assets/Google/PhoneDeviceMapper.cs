@@ -36,9 +36,9 @@ public class PhoneDeviceMapper : Profile
          .ForMember(dest => dest.MacAddress, config => config.MapFrom(src => src.WifiMacAddress))
          .ForMember(dest => dest.IpAddress, config => config.Ignore())
          .ForMember(dest => dest.OnHold, config => config.Ignore())
-         .ForMember(dest => dest.AssetTag, config => config.MapFrom(src => src.ETag)
-                                                           .AddTransform(src => src.Replace("\"", "")
-                                                                                   .TruncateIfLengthGreaterThanMaximum(50)))
+         .ForMember(dest => dest.AssetTag, config => { config.MapFrom(src => src.ETag);
+                                                       config.AddTransform(src => src.Replace("\"", "")
+                                                                                   .TruncateIfLengthGreaterThanMaximum(50)); })
          .ForMember(dest => dest.Manufacturer, config => config.MapFrom(src => src.Manufacturer))
          .ForMember(dest => dest.Model, config => config.MapFrom(src => src.Model))
          .ForMember(dest => dest.SerialNumber, config => config.MapFrom(src => src.SerialNumber))

@@ -48,27 +48,27 @@ namespace Obverel.Domain.Business.Users.Validators
 
             RuleFor(u => u.AuthenticationType)
                 .FeatureStateMustMeetCondition(applicationParameterInteractor, feature => feature.IsActiveDirectoryEnabled, "Active Directory is enabled")
-                .When(s => s.AuthenticationType != (int)UserAuthTypes.Obverel);
+                .When(s => s.AuthenticationType != (int)UserAuthenticationType.Obverel);
 
             RuleFor(u => u.AuthenticationUserId)
                 .NotEmpty()
                 .WithMessage("Authentication Source/UserId are both required for non-obverel authenticated users.")
-                .When(s => s.AuthenticationType != (int)UserAuthTypes.Obverel);
+                .When(s => s.AuthenticationType != (int)UserAuthenticationType.Obverel);
 
             RuleFor(u => u.AuthenticationSource)
                 .NotEmpty()
                 .WithMessage("Authentication Source/UserId are both required for non-obverel authenticated users.")
-                .When(s => s.AuthenticationType != (int)UserAuthTypes.Obverel);
+                .When(s => s.AuthenticationType != (int)UserAuthenticationType.Obverel);
 
             RuleFor(u => u.AuthenticationUserId)
                 .Empty()
                 .WithMessage("Authentication Source/UserId are not allowed for obverel authenticated users.")
-                .When(s => s.AuthenticationType == (int)UserAuthTypes.Obverel);
+                .When(s => s.AuthenticationType == (int)UserAuthenticationType.Obverel);
 
             RuleFor(u => u.AuthenticationSource)
                 .Empty()
                 .WithMessage("Authentication Source/UserId are not allowed for obverel authenticated users.")
-                .When(s => s.AuthenticationType == (int)UserAuthTypes.Obverel);
+                .When(s => s.AuthenticationType == (int)UserAuthenticationType.Obverel);
 
 
             RuleFor(u => u.IsAgent)

@@ -100,6 +100,10 @@ internal static partial class SearchResultContainerFactory
                                           domain);
     }
 
+    /// <summary>Every text property of the directory entry (the properties that user fields can be mapped from).</summary>
+    private static IReadOnlyDictionary<AccessedActiveDirectoryProperties.Text, string> GetUdfPropertyDictionary(ResultPropertyCollection userEntryProperties) =>
+        Enum.GetValues<AccessedActiveDirectoryProperties.Text>().ToDictionary(key => key, key => userEntryProperties.GetPropertyAsString(key));
+
     private static string? GetPrimaryGroupSid(int? primaryGroupId, byte[]? userSidBytes)
     {
         if (primaryGroupId != null)

@@ -24,7 +24,7 @@ namespace Obverel.Domain.Business.ActiveDirectory.Interactors
 		{
 			try
 			{
-				using var directoryConnection = new DirectoryEntry(server, username, password, security);
+				using var directoryConnection = new DirectoryEntry(server, username, password, (AuthenticationTypes)security);
 				if (directoryConnection.Properties.Count <= 0) return false;
 
 				ConnectToServerOrThrowException(directoryConnection);

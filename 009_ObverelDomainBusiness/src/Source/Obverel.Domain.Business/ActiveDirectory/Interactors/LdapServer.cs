@@ -92,7 +92,7 @@ namespace Obverel.Domain.Business.ActiveDirectory.Interactors
 		private DirectoryEntry GenerateDirectoryConnection(string directoryServerPath)
 		{
 			return new DirectoryEntry(directoryServerPath, _activeDirectoryUserId, _activeDirectoryUserPassword,
-				_activeDirectorySecuritySettings);
+				(AuthenticationTypes)_activeDirectorySecuritySettings);
 		}
 
 		private DirectoryEntry GetActiveDirectoryServerConnection(string? alternateServerPath)

@@ -3,6 +3,8 @@ using Obverel.Domain.SecureStorage.Interfaces;
 
 namespace Obverel.Domain.Business.Encryption
 {
+    using Encoding = System.Text.Encoding;
+
     public class ObverelEncoder : IEncrypter
     {
         public int Id => 0;

@@ -19,7 +19,7 @@ namespace Obverel.Domain.DataAccess.Repository.IdentityManagement
     {
         public ActiveDirectoryImportMappingRepository(IDbConnection connection, ILogger<ActiveDirectoryImportMappingRepository> logger) : base(connection, logger) { }
 
-        public async Task<Paged<ViewActiveDirectoryImportMapping>> Search(ActiveDirectoryImportMappingFilter filter) => await _connection.QueryPagedResourceAsync(
+        public async Task<Paged<ViewActiveDirectoryImportMapping>> Search(ActiveDirectoryImportMappingFilter filter) => await _connection.QueryPagedResourceAsync<PagedActiveDirectoryImportMappings, ViewActiveDirectoryImportMapping>(
             Compile(GetBaseQuery(filter).AddPaging(filter, _sortMappings)),
             Transform
         );

@@ -17,7 +17,7 @@ namespace Obverel.Domain.DataAccess.Repository.IdentityManagement
     public class ActiveDirectoryScheduledImportRepository : DapperRepository, IActiveDirectoryScheduledImportRepository
     {
         public ActiveDirectoryScheduledImportRepository(IDbConnection connection, ILogger<ActiveDirectoryScheduledImportRepository> logger) : base(connection, logger) { }
-        public async Task<Paged<ViewActiveDirectoryScheduledImport>> Search(ActiveDirectoryScheduledImportFilter filter) => await _connection.QueryPagedResourceAsync(
+        public async Task<Paged<ViewActiveDirectoryScheduledImport>> Search(ActiveDirectoryScheduledImportFilter filter) => await _connection.QueryPagedResourceAsync<PagedActiveDirectoryScheduledImports, ViewActiveDirectoryScheduledImport>(
             Compile(GetBaseQuery(filter).AddPaging(filter)),
             Transform
         );

@@ -17,7 +17,7 @@ namespace Obverel.Domain.DataAccess.Repository.IdentityManagement
     {
         public ActiveDirectoryUserAttributeRepository(IDbConnection connection, ILogger<ActiveDirectoryUserAttributeRepository> logger) : base(connection, logger) { }
 
-        public async Task<Paged<ViewActiveDirectoryUserAttribute>> Search(ActiveDirectoryUserAttributeFilter filter) => await _connection.QueryPagedResourceAsync(
+        public async Task<Paged<ViewActiveDirectoryUserAttribute>> Search(ActiveDirectoryUserAttributeFilter filter) => await _connection.QueryPagedResourceAsync<PagedActiveDirectoryUserAttributes, ViewActiveDirectoryUserAttribute>(
             Compile(GetBaseQuery(filter).AddPaging(filter)),
             Transform
         );

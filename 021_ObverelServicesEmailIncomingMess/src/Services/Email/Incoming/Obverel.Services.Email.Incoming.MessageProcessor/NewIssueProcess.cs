@@ -1,8 +1,5 @@
 using Obverel.Domain.DataAccess.Models.Legacy.Users;
-using Obverel.Domain.DataAccess.Repository.Interfaces;
 using Obverel.Domain.DataAccess.Repository.Legacy.Email.Interfaces;
-using Obverel.Domain.Models.Filters.FieldFilters;
-using Obverel.Domain.Models.Location;
 using Obverel.Services.Email.Common.ExtensionMethods;
 using Obverel.Services.Email.Incoming.Common;
 using Obverel.Services.Email.Incoming.MessageProcessor.CustomScreenMerge;
@@ -30,7 +27,7 @@ namespace Obverel.Services.Email.Incoming.MessageProcessor
         private readonly ISlaRepository _slaRepository;
         private readonly ICustomScreenMerger _customScreenMerger;
         private readonly IUserIdsFactory _userIdsFactory;
-        private readonly ILocationsRepository _locationsRepository;
+        private readonly ILocationRepository _locationsRepository;
 
         private readonly ILogger<NewIssueProcess> _logger;
 
@@ -47,7 +44,7 @@ namespace Obverel.Services.Email.Incoming.MessageProcessor
             ISlaRepository slaRepository,
             ICustomScreenMerger customScreenMerger,
             IUserIdsFactory userIdsFactory,
-            ILocationsRepository locationsRepository,
+            ILocationRepository locationsRepository,
             ILogger<NewIssueProcess> logger)
         {
             _logger = logger ?? throw new ArgumentNullException(nameof(logger));
@@ -115,7 +112,7 @@ namespace Obverel.Services.Email.Incoming.MessageProcessor
             issue = await _quickPickMerger.Merge(issue, quickPick, queueItem.Subject);
             issue = await _customScreenMerger.Merge(issue);
             issue = issue.CloneWith(
-                description: await _messageBodyProcessor.GetMessagePreamble(mailboxSettings, queueItem)
+                newDescription: await _messageBodyProcessor.GetMessagePreamble(mailboxSettings, queueItem)
                              + issue.Description
             );
 
@@ -128,37 +125,34 @@ namespace Obverel.Services.Email.Incoming.MessageProcessor
 
         private async Task<NewIssue> CreateNewIssueFromMessageAndDefaultSettings(QueueItem queueItem, MailboxSettings mailboxSettings, IemUser submittingIemUser)
         {
-            var location =  (await _locationsRepository.Search(new LocationFilter()
-            {
-                Id = StringFilter.MatchAny(submittingIemUser.LocationID),
-            }))?.Items?.FirstOrDefault();
+            var location =  await _locationsRepository.FindById(submittingIemUser.LocationID);
             
             int? defaultClassId = await RetrieveDefaultClass(_parametersRepository, mailboxSettings);
             
             
             return new NewIssue(
-                ProjectId: null,
-                Status: IssueStatus.Open,
-                ClassId: defaultClassId,
-                IssueTypeId: null,
-                Subject: queueItem.Subject,
-                Description: await _messageBodyProcessor.ProcessHtml(queueItem),
-                QuickPickId: null,
-                IssueTypeTreeId: null,
-                PriorityId: 1,
-                SeverityId: 0,
-                UrgencyId: 0,
-                ImpactId: 0, 
-                TimeLock: null,
-                PriorityOverride: 0,
-                DefaultPriorityId: await _parametersRepository.GetDefaultPriority(),
-                CustomQualifierKey: null,
-                SubmittedBy: _userIdsFactory.Create(submittingIemUser.Id),
-                AssignedTo: mailboxSettings.DefaultAssignedToId,
-                MovedTo: default,
-                AllowEmailResponses: default,
-                OrganizationId: submittingIemUser.PrimaryOrganizationId,
-                SupportingOrganizationId: location?.Iid
+                issueNbr: null,
+                status: IssueStatus.Open,
+                subStatusId: null,
+                classId: defaultClassId,
+                subject: queueItem.Subject,
+                description: await _messageBodyProcessor.ProcessHtml(queueItem),
+                quickPickId: null,
+                severityId: 0,
+                issueTypeId: 0,
+                subType1Id: null,
+                subType2Id: null,
+                subType3Id: null,
+                subType4Id: null,
+                assignedTo: null,
+                priorityId: await _parametersRepository.GetDefaultPriority(),
+                nextActionedTo: null,
+                submittedBy: _userIdsFactory.Create(submittingIemUser.Id),
+                defaultAssignedTo: mailboxSettings.DefaultAssignedToId,
+                userDefinedFields: null,
+                shouldClose: false,
+                organizationId: submittingIemUser.PrimaryOrganizationId,
+                locationIid: location?.Iid
             );
         }
 

@@ -1,5 +1,6 @@
 using FluentValidation;
 using FluentValidation.Results;
+using Obverel.Domain.Business.FluentValidationUtilities.CustomValidators;
 using Obverel.Domain.Business.IssueHub.Interfaces;
 using Obverel.Domain.Business.Licensing;
 using Obverel.Domain.Business.Licensing.Interfaces;

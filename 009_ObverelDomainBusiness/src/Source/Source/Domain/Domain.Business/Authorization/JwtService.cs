@@ -56,7 +56,7 @@ public class JwtService(IDateTimeProvider dateTimeProvider, ILogger<JwtService> 
             }
 
             var json = new JwtBuilder()
-                .WithJsonSerializer(new JsonNetSerializer())
+                .WithSerializer(new JsonNetSerializer())
                 .WithAlgorithm(new HMACSHA384Algorithm()) // symmetric
                 .WithSecret(Convert.FromBase64String(signingKey))
                 .WithDateTimeProvider(_dateTimeProvider)

@@ -36,7 +36,7 @@ public class SavedSearchAssetRepository(
         query = query.AddPaging(rootFilter);
         
         var compiled = Compile(query);
-        var records = await _connection.QueryPagedResourceAsync(compiled, DecodeAndFilterPagedSqlResultData);
+        var records = await _connection.QueryPagedResourceAsync<PagedQueriedAsset, ViewAsset>(compiled, DecodeAndFilterPagedSqlResultData);
         return new Paged<ViewAsset>(records.TotalItems, records.Items);
     }
     
@@ -52,7 +52,7 @@ public class SavedSearchAssetRepository(
         query = query.AddPaging(rootFilter);
 
         var compiled = Compile(query);
-        var records = await _connection.QueryPagedResourceAsync(compiled, DecodeAndFilterPagedSqlResultData);
+        var records = await _connection.QueryPagedResourceAsync<PagedQueriedAsset, ViewAsset>(compiled, DecodeAndFilterPagedSqlResultData);
         return new Paged<ViewAsset>(records.TotalItems, records.Items);
     }
 

@@ -32,7 +32,7 @@ namespace Obverel.Domain.DataAccess.Repository.Causes
                 .AddPaging(filter, sortMappings);
 
             var compiledResult = Compile(query);
-            return await _connection.QueryPagedResourceAsync(compiledResult, CauseDecodeTransform);
+            return await _connection.QueryPagedResourceAsync<PagedQueriedCause, ViewCause>(compiledResult, CauseDecodeTransform);
         }
 
         public async Task<int> Create(CreateCause cause, string initiatingUserId)

@@ -57,7 +57,7 @@ namespace Obverel.Domain.DataAccess.Repository.Classes
                 .AddAdvancedFilter(filter.Filter, AddFilters)
                 .AddPaging(filter, sortMappings));
 
-            return await _connection.QueryPagedResourceAsync(query, IssueClassDecodeTransform);
+            return await _connection.QueryPagedResourceAsync<PagedClasses, ViewClass>(query, IssueClassDecodeTransform);
         }
 
         public async Task<int> Create(CreateClass issueClass, string initiatingUserId)

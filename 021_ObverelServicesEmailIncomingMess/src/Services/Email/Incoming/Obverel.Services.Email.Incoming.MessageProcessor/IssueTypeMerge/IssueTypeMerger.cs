@@ -37,11 +37,11 @@ namespace Obverel.Services.Email.Incoming.MessageProcessor.IssueTypeMerge
             _logger.LogIncomingValues(new { issue, issueType });
             var newIssue = issue;
             var returnValue =  newIssue.CloneWith(
-                    issueTypeId: issueType.IssueTypeId,
-                    subType1Id: issueType.SubType1Id.GetValueOrDefault(),
-                    subType2Id: issueType.SubType2Id.GetValueOrDefault(),
-                    subType3Id: issueType.SubType3Id.GetValueOrDefault(),
-                    subType4Id: issueType.SubType4Id.GetValueOrDefault()
+                    newIssueTypeId: issueType.IssueTypeId,
+                    newSubType1Id: issueType.SubType1Id.GetValueOrDefault(),
+                    newSubType2Id: issueType.SubType2Id.GetValueOrDefault(),
+                    newSubType3Id: issueType.SubType3Id.GetValueOrDefault(),
+                    newSubType4Id: issueType.SubType4Id.GetValueOrDefault()
                     );
 
             _logger.LogOutgoingValues(new {returnValue});

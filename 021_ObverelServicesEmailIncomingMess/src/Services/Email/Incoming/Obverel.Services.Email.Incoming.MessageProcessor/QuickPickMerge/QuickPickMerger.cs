@@ -62,22 +62,22 @@ public class QuickPickMerger : IQuickPickMerger
 		QuickPick quickPick)
 	{
 		return issue.CloneWith(
-			subStatusId: quickPick.SubStatusId > 0 ? quickPick.SubStatusId : issue.SubStatusId,
-			classId: quickPick.ClassId > 0 ? quickPick.ClassId : issue.ClassId,
-			subject: subject,
-			description: description,
-			quickPickId: quickPick.Id,
-			severityId: quickPick.SeverityId,
-			issueTypeId: quickPick.IssueTypeId > 0 ? quickPick.IssueTypeId : 0,
-			subType1Id: quickPick.SubType1Id > 0 ? quickPick.SubType1Id : 0,
-			subType2Id: quickPick.SubType2Id > 0 ? quickPick.SubType2Id : 0,
-			subType3Id: quickPick.SubType3Id > 0 ? quickPick.SubType3Id : 0,
-			subType4Id: quickPick.SubType4Id > 0 ? quickPick.SubType4Id : 0,
-			assignedTo: assignedTo,
-			priorityId: quickPick.PriorityId > 0 ? quickPick.PriorityId : issue.PriorityId,
-			nextActionedTo: nextActionedTo,
-			organizationId: (quickPick.OrganizationId is not null && quickPick.OrganizationId > 0) ? quickPick.OrganizationId.Value : issue.OrganizationId,
-			locationIid: quickPick.LocationIid > 0 ? quickPick.LocationIid : issue.LocationIid);
+			newSubStatusId: quickPick.SubStatusId > 0 ? quickPick.SubStatusId : issue.SubStatusId,
+			newClassId: quickPick.ClassId > 0 ? quickPick.ClassId : issue.ClassId,
+			newSubject: subject,
+			newDescription: description,
+			newQuickPickId: quickPick.Id,
+			newSeverityId: quickPick.SeverityId,
+			newIssueTypeId: quickPick.IssueTypeId > 0 ? quickPick.IssueTypeId : 0,
+			newSubType1Id: quickPick.SubType1Id > 0 ? quickPick.SubType1Id : 0,
+			newSubType2Id: quickPick.SubType2Id > 0 ? quickPick.SubType2Id : 0,
+			newSubType3Id: quickPick.SubType3Id > 0 ? quickPick.SubType3Id : 0,
+			newSubType4Id: quickPick.SubType4Id > 0 ? quickPick.SubType4Id : 0,
+			newAssignedTo: assignedTo,
+			newPriorityId: quickPick.PriorityId > 0 ? quickPick.PriorityId : issue.PriorityId,
+			newNextActionedTo: nextActionedTo,
+			newOrganizationId: (quickPick.OrganizationId is not null && quickPick.OrganizationId > 0) ? quickPick.OrganizationId.Value : issue.OrganizationId,
+			newLocationIid: quickPick.LocationIid > 0 ? quickPick.LocationIid : issue.LocationIid);
 	}
 
 	private async Task<string?> GenerateDescription(NewIssue issue, QuickPick quickPick, string messageSubject)

@@ -145,7 +145,7 @@ namespace Obverel.Services.Email.Outgoing.Business.Interactors
         {
             try
             {
-                var oAuthProviders = await _oAuthProviderRepository.Get(new OAuthProviderFilter { Id = new() { Type = Domain.Models.Filters.FieldFilters.GuidMatchType.Equal, Values = new() { oAuthProviderId } } });
+                var oAuthProviders = await _oAuthProviderRepository.Get(new OAuthProviderFilter { Id = new() { Type = Domain.Models.Filters.FieldFilters.GuidMatchType.MatchAny, Values = new() { oAuthProviderId } } });
                 if (oAuthProviders is not null && oAuthProviders.Any())
                 {
                     var oAuthProvider = oAuthProviders.Single();
@@ -166,7 +166,7 @@ namespace Obverel.Services.Email.Outgoing.Business.Interactors
 
         private static int? EvaluateReturnCode(Domain.Business.OutgoingEmail.Models.SmtpResultCode? resultCode)
         {
-            return resultCode is null or Domain.Business.OutgoingEmail.Models.SmtpResultCode.NOTPROCESSED ? null : (int)resultCode;
+            return resultCode is null ? null : (int)resultCode;
         }
 
         public async Task RemoveProcessedMessagesPastDaysToRetain(int daysToRetain)

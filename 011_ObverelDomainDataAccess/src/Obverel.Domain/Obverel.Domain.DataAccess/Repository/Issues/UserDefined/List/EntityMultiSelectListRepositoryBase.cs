@@ -44,7 +44,7 @@ namespace Obverel.Domain.DataAccess.Repository.Issues.UserDefined.List
         {
             var sqlResult = Compile(GetBaseQuery(filter).Sort(filter.Sorts).AddPaging(filter));
 
-            return await _connection.QueryPagedResourceAsync(sqlResult, p => p);
+            return await _connection.QueryPagedResourceAsync<MultiSelectListItem>(sqlResult, p => p);
         }
 
         public async Task<IEnumerable<ExistingListItem>> GetSelectedListItems(int fieldId, int entityId)
@@ -87,7 +87,7 @@ namespace Obverel.Domain.DataAccess.Repository.Issues.UserDefined.List
 
             var sqlResult = Compile(query.AddPaging(filter).Sort(filter.Sorts));
 
-            return await _connection.QueryPagedResourceAsync(sqlResult, p => p);
+            return await _connection.QueryPagedResourceAsync<ExistingListItem>(sqlResult, p => p);
         }
 
         public async Task<int?> SetSelectedItems(int entityId, int udFieldId, ICollection<int> selectedListItemIds)

@@ -45,7 +45,7 @@ namespace Obverel.Domain.DataAccess.Repository.Issues.UserDefined.List
 
             var sqlResult = Compile(query);
 
-            return await _connection.QueryPagedResourceAsync(sqlResult, p => p);
+            return await _connection.QueryPagedResourceAsync<MultiSelectListItem>(sqlResult, p => p);
         }
 
         public async Task<IEnumerable<ExistingListItem>> GetSelectedListItems(int fieldId, int entityId)
@@ -92,7 +92,7 @@ namespace Obverel.Domain.DataAccess.Repository.Issues.UserDefined.List
                     )
                 );
 
-            return await _connection.QueryPagedResourceAsync(
+            return await _connection.QueryPagedResourceAsync<ExistingListItem>(
                 sqlResult,
                 p => p
                 );

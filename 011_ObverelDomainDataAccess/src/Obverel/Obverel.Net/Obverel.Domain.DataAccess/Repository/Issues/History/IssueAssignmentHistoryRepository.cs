@@ -16,7 +16,7 @@ public class IssueAssignmentHistoryRepository(
     ILogger<IssueAssignmentHistoryRepository> logger) : DapperRepository(connection, logger), IIssueAssignmentHistoryRepository
 {
     public async Task<Paged<ViewAssignmentHistory?>> Search(IssueAssignmentHistoryRootFilter filter)
-        => await _connection.QueryPagedResourceAsync(
+        => await _connection.QueryPagedResourceAsync<PagedAssignmentHistory, ViewAssignmentHistory>(
             Compile(GetBaseQuery()
                 .AddAdvancedFilter(filter.Filter, AddFilters)
                 .AddPaging(filter)),
