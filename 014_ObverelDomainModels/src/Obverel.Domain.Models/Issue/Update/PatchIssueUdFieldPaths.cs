@@ -14,6 +14,24 @@ namespace Obverel.Domain.Models.Issue.Update
         YesNo,
         Hyperlink,
         AssociatedIssue,
-        MultiSelect
+        MultiSelect,
+
+        // Names the other parts use for this enum.
+        IndexedDates,
+        IndexedNumbers,
+        IndexedYesNos,
+        TextField,
+        UdfAssociatedIssues,
+        UdfFieldValueBoolean,
+        UdfFieldValueChecklist,
+        UdfFieldValueCurrency,
+        UdfFieldValueDate,
+        UdfFieldValueDecimal,
+        UdfFieldValueEmail,
+        UdfFieldValueNumeric,
+        UdfFieldValueSelect,
+        UdfFieldValueString,
+        UdfFieldValueText,
+        UdfMultiSelectList,
     }
 }
