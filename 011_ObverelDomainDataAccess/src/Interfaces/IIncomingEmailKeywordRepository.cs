@@ -1,6 +1,5 @@
 using Dapper;
 using Obverel.Domain.DataAccess.Models;
-using Obverel.Domain.Models.Locations;
 
 using SqlKata;
 using SqlKata.Execution;

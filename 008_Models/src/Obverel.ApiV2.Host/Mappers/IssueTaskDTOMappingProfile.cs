@@ -4,7 +4,6 @@ using Obverel.ApiV2.Site.Models.DTO;
 using Obverel.ApiV2.Site.Models.DTO.FieldFilters;
 using Obverel.ApiV2.Site.Models.DTO.Issues.ReferenceFilters;
 using Obverel.ApiV2.Site.Models.DTO.Issues.Tasks;
-using Obverel.ApiV2.Site.Models.DTO.ReferenceFilters;
 using Obverel.Domain.Models.Filters;
 using Obverel.Domain.Models.Filters.FieldFilters;
 using Obverel.Domain.Models.Issue.Tasks;

@@ -11,7 +11,6 @@ using Obverel.Domain.Common.ExtensionMethods;
 using Obverel.Domain.Models;
 using Obverel.Domain.Models.Group;
 using Obverel.Domain.Models.Filters.FieldFilters;
-using Obverel.Domain.Models.Filters.Sorting;
 using Microsoft.AspNetCore.Http;
 using Microsoft.AspNetCore.Mvc;
 using Swashbuckle.AspNetCore.Annotations;

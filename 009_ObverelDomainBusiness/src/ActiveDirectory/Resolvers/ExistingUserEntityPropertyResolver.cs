@@ -44,30 +44,30 @@ namespace Obverel.Domain.Business.ActiveDirectory.Resolvers
             if (userEntity == null)
             {
                 return resolvableActiveDirectoryUser.CloneWithResolvedExistingUserEntityProperties(
-                    userIsActive: null,
-                    timeZone: null,
-                    shouldHonorDaylightSavingTime: null,
+                    isActiveInObverel: null,
+                    timeZoneId: null,
+                    isTimeZoneDltHonored: null,
                     homePageId: null,
-                    redirectAfterIssueSubmitAction: null,
+                    redirectToUrl: null,
                     listFormat: null,
-                    shouldBeUsingCheckExistsMethod: false,
-                    resultWasFoundInExternalSystem: false,
+                    isExistingUser: false,
+                    isAuthenticatedAgainstObverel: false,
                     userType: resolvableActiveDirectoryUser.UserType,
-                    canUserBeReactivated: canUserBeReactivated
+                    canReactivateInactiveUser: canUserBeReactivated
                 );
             }
 
             return resolvableActiveDirectoryUser.CloneWithResolvedExistingUserEntityProperties(
-                userIsActive: userEntity.IsActive,
-                timeZone: userEntity.TimeZone,
-                shouldHonorDaylightSavingTime: userEntity.ShouldHonorDaylightSavingsTime,
+                isActiveInObverel: userEntity.IsActive,
+                timeZoneId: userEntity.TimeZone,
+                isTimeZoneDltHonored: userEntity.ShouldHonorDaylightSavingsTime,
                 homePageId: (int)userEntity.HomePage,
-                redirectAfterIssueSubmitAction: userEntity.RedirectAfterIssueSubmit.GetString(),
+                redirectToUrl: userEntity.RedirectAfterIssueSubmit.ToString(),
                 listFormat: userEntity.ListFormat,
-                shouldBeUsingCheckExistsMethod: true,
-                resultWasFoundInExternalSystem: userEntity.AuthenticationType == (int)UserAuthenticationType.ActiveDirectory,
+                isExistingUser: true,
+                isAuthenticatedAgainstObverel: userEntity.AuthenticationType == (int)UserAuthenticationType.Obverel,
                 userType: userEntity.IsAgent == true ? UserType.Agent : UserType.EndUser,
-                canUserBeReactivated: canUserBeReactivated
+                canReactivateInactiveUser: canUserBeReactivated
             );
         }
 
@@ -156,9 +156,9 @@ namespace Obverel.Domain.Business.ActiveDirectory.Resolvers
             );
 
             return new ActiveDirectoryResolutionContainer(
-                activeDirectoryConfigurations: activeDirectoryResolutionContainer,
-               resolvableUserSet: _newResolvableUserSetWithResolvedExistingUserEntityProperties,
-               errorsEncountered: _newErrorSet
+                activeDirectoryResolutionContainer,
+               _newResolvableUserSetWithResolvedExistingUserEntityProperties,
+               _newErrorSet
             );
         }
 
@@ -171,15 +171,15 @@ namespace Obverel.Domain.Business.ActiveDirectory.Resolvers
         )
         {
             return await resolverDependencyContainer.TracingInteractor.ExecuteFuncWithBeforeAndAfterTraceStepsAsync(
-                func: async () =>
+                async () =>
                 {
                     return await GenerateNewContainerWithResolvedExistingUserEntityPropertiesAsync(
                         resolverDependencyContainer.ActiveDirectoryResolutionContainer
                     );
                 },
-                traceID: (Globals.TraceEventID)EventIdEnum.ActiveDirectory_ResolveADUserLogicSteps_StandardTraceID,
-                shouldExposeToUser: false,
-                type: TraceEventType.Verbose
+                Globals.TraceEventID.ActiveDirectory,
+                false,
+                TraceEventType.Verbose
             );
         }
 

@@ -41,7 +41,7 @@ namespace Obverel.Domain.Business.ActiveDirectory.Resolvers
             var _homePageMapping = mappings.ResolveOneThatMatchesUser(user);
 
             return user.CloneWithResolvedHomePageId(
-                resolvedHomePageId: _homePageMapping is not null
+                homePageId: _homePageMapping is not null
                     ? GetHomePageOrDefault(_homePageMapping.HomePageId)
                     : _defaultHomePageId
             );
@@ -65,17 +65,17 @@ namespace Obverel.Domain.Business.ActiveDirectory.Resolvers
         )
         {
             return resolverDependencyContainer.TracingInteractor.ExecuteFuncWithBeforeAndAfterTraceSteps(
-               func: () =>
+               () =>
                {
                    return new ActiveDirectoryResolutionContainer(
-                       activeDirectoryConfigurations: resolverDependencyContainer.ActiveDirectoryResolutionContainer,
-                       resolvableUserSet: ResolveUserSet(resolverDependencyContainer.ActiveDirectoryResolutionContainer),
-                       errorsEncountered: null
+                       resolverDependencyContainer.ActiveDirectoryResolutionContainer,
+                       ResolveUserSet(resolverDependencyContainer.ActiveDirectoryResolutionContainer),
+                       null
                    );
                },
-               traceID: (Globals.TraceEventID)EventIdEnum.ActiveDirectory_ResolveADUserLogicSteps_StandardTraceID,
-               shouldExposeToUser: false,
-               type: TraceEventType.Verbose
+               Globals.TraceEventID.ActiveDirectory,
+               false,
+               TraceEventType.Verbose
             );
         }
 

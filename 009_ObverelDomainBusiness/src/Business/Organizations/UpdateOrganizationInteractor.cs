@@ -5,7 +5,6 @@ using Obverel.Domain.Business.FluentValidationUtilities;
 using Obverel.Domain.Business.Organizations.Interfaces;
 using Obverel.Domain.Common.ExtensionMethods;
 using Obverel.Domain.DataAccess.Repository.Interfaces;
-using Obverel.Domain.DataAccess.Services;
 using Obverel.Domain.Models;
 using Obverel.Domain.Models.Authorization;
 using Obverel.Domain.Models.Filters.FieldFilters;

@@ -1,6 +1,5 @@
 using FluentValidation;
 using Obverel.Domain.DataAccess.Repository.Interfaces;
-using Obverel.Domain.Models.Enums;
 using Obverel.Domain.Models;
 using Obverel.Domain.Models.Group;
 using Obverel.Domain.Models.Organization;

@@ -10,8 +10,6 @@ using Obverel.Domain.Models;
 using Obverel.Domain.Models.Authorization;
 using Obverel.Domain.Models.Classes;
 using Obverel.Domain.Models.Filters.FieldFilters;
-using Obverel.Domain.Models.Generics.Base;
-using Obverel.Domain.Models.Utilities;
 using Microsoft.Extensions.Logging;
 
 namespace Obverel.Domain.Business.Classes

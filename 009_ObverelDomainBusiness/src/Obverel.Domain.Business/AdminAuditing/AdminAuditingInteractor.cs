@@ -16,7 +16,6 @@ using Obverel.Domain.DataAccess.Repository.Interfaces;
 using Obverel.Domain.Models;
 using Obverel.Domain.Models.AdminAuditing;
 using Obverel.Domain.Models.Authorization;
-using Obverel.Domain.Models.Constants;
 using Microsoft.Extensions.Logging;
 
 namespace Obverel.Domain.Business.AdminAuditing

@@ -11,9 +11,6 @@ using System.Threading.Tasks;
 
 
 using Obverel.Domain.Models.Attachments;
-using Obverel.Domain.Models.Common;
-using Obverel.Domain.DataAccess.MsSql.Context;
-using Obverel.Domain.DataAccess.MsSql.RawSql.Executors.AdminEntities.Interfaces;
 using Obverel.Domain.DataAccess.Models.Base;
 
 

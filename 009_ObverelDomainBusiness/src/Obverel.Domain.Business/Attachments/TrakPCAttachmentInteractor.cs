@@ -4,7 +4,6 @@ using Obverel.Domain.Business.Attachments.Interfaces;
 using Obverel.Domain.Business.Licensing.Interfaces;
 using Obverel.Domain.Models;
 using Obverel.Domain.Models.Attachments;
-using Obverel.Domain.Models.Common;
 using Microsoft.Extensions.Logging;
 using System;
 using System.Collections.Generic;
@@ -32,7 +31,7 @@ namespace Obverel.Domain.Business.Attachments {
             throw new NotSupportedException("TrakPC Attachments are not stored in the database");
         }
 
-        public override Task<(byte[] content, string fileName)> GetThumbnailForAttachment(int attachmentId) {
+        public override Task<(byte[] Content, string FileName)> GetThumbnailForAttachment(int attachmentId) {
             throw new NotSupportedException("TrakPC Attachments are not stored in the database");
         }
 

@@ -34,7 +34,7 @@ namespace Obverel.Domain.Business.Attachments {
             return _attachmentRepository.InsertAndSaveAsync(attachment);
         }
 
-        public override async Task<(byte[] content, string fileName)> GetThumbnailForAttachment(int attachmentId) {
+        public override async Task<(byte[] Content, string FileName)> GetThumbnailForAttachment(int attachmentId) {
             if (attachmentId <= 0) {
                 return (null, null);
             }

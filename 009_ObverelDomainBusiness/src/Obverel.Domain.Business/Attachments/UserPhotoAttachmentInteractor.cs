@@ -7,14 +7,11 @@ using Microsoft.Extensions.Logging;
 using Obverel.Domain.Business.Attachments.Interfaces;
 using Obverel.Domain.Business.Licensing.Interfaces;
 using Obverel.Domain.Models.Attachments;
-using Obverel.Domain.Models.Common;
 using Obverel.Domain.Models;
 using Obverel.Domain.DataAccess.Models.Users;
 using System.IO;
 using Obverel.Domain.DataAccess.Models.Base;
 using System.Data;
-using Obverel.Domain.DataAccess.MsSql.Context;
-using Obverel.Domain.DataAccess.MsSql.RawSql.Executors.AdminEntities.Interfaces;
 
 namespace Obverel.Domain.Business.Attachments {
     public class UserPhotoAttachmentInteractor : AttachmentInteractorBase, IGenericAttachmentInteractor<UserPhotoAttachment> {
@@ -48,7 +45,7 @@ namespace Obverel.Domain.Business.Attachments {
             await _userRepository.UpdateAndSaveAsync(attachment);
         }
 
-        public override Task<(byte[] content, string fileName)> GetThumbnailForAttachment(int attachmentId) {
+        public override Task<(byte[] Content, string FileName)> GetThumbnailForAttachment(int attachmentId) {
             throw new NotSupportedException("User Photo Attachments do not have an ID");
         }
 

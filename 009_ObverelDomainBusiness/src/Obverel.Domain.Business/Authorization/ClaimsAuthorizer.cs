@@ -311,7 +311,7 @@ namespace Obverel.Domain.Business.Authorization
                 case AuthorizationClaim.IssueCreate:
                     return initiatingUser != null;
                 case AuthorizationClaim.AgentListsGet:
-                    return initiatingUser.AuthenticationType == UserAuthenticationType.WebSite;
+                    return (UserAuthenticationType)initiatingUser.AuthenticationType == UserAuthenticationType.Obverel;
                 case AuthorizationClaim.CustomFormPublish:
                     return _licenseInteractor.DoesUserHavePermission(initiatingUser.Id, LicensingPermissions.UserPermissions.CustomFormView) &&
                            _licenseInteractor.DoesUserHavePermission(initiatingUser.Id, LicensingPermissions.UserPermissions.CustomFormDesign);
@@ -411,7 +411,7 @@ namespace Obverel.Domain.Business.Authorization
                 case AuthorizationClaim.ApiSettingsUpdate:
                     return IsSysAdmin(initiatingUser.Id);
                 case AuthorizationClaim.SecureStorageProviderSysHealthModule:
-                    return IsSysAdmin(initiatingUser.Id) && _applicationLicense.DeploymentEnvironment != DeploymentEnvironment.Hosted;
+                    return IsSysAdmin(initiatingUser.Id) && _applicationLicense.DeploymentEnvironment != LicensingGlobals.DeploymentEnvironments.Cloud;
                 case AuthorizationClaim.SystemSettingExport:
                 case AuthorizationClaim.SlaList:
                     return IsSysTrueOrReadOnlyAdmin(initiatingUser.Id);

@@ -559,7 +559,7 @@ namespace Obverel.Domain.Business.Authorization
                 return false;
 
             var user = await _userRepository.GetById(targetUserId);
-            if (user?.AuthenticationType != AuthenticationType.Application)
+            if ((UserAuthenticationType?)user?.AuthenticationType != UserAuthenticationType.Obverel)
                 return false;
 
             // Resolve by SysAdmins and Users who specifically have User/ManageUsers permission

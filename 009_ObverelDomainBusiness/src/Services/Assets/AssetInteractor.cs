@@ -27,7 +27,7 @@ namespace Obverel.Domain.Business.Assets
         private readonly IAssetRepository _assetRepository;
         private readonly IValidator<AdvancedRootFilter<AssetFilter, AssetSortOptions>> _assetRootFilterValidator;
         private readonly IContextUserInteractor _contextUserInteractor;
-        private readonly Common.Translation.Interfaces.ILabelTranslator _labelTranslator;
+        private readonly ILabelTranslator _labelTranslator;
 
         public AssetInteractor(IClaimsAuthorizer claimsAuthorizer, IAssetAuditRepository assetAuditRepository, ILogger<AssetInteractor> logger,
             IAssetRepository assetRepository, IValidator<AdvancedRootFilter<AssetFilter, AssetSortOptions>> assetRootFilterValidator, IApplicationParameterInteractor parameterInteractor, 

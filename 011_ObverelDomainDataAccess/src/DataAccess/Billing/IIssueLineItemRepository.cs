@@ -1,5 +1,4 @@
 using Obverel.Domain.Models.Billing;
-using Obverel.Domain.Models.Paging;
 using Obverel.Domain.Models;
 
 namespace Obverel.Domain.DataAccess.Repository.Billing;

@@ -1,5 +1,4 @@
 using Dapper;
-using Obverel.Domain.Common.Actors;
 using Obverel.Domain.DataAccess.Models;
 using Obverel.Domain.DataAccess.Repository.Interfaces;
 using Microsoft.Extensions.Logging;

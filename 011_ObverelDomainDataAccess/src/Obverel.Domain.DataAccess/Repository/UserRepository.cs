@@ -12,7 +12,6 @@ using Obverel.Domain.Models.Filters.FieldFilters;
 using Obverel.Domain.Models.Licensing;
 using Obverel.Domain.Models.Mfa;
 using Obverel.Domain.Models.Organization;
-using Obverel.Domain.Models.Paging;
 using Obverel.Domain.Models.Permissions;
 using Obverel.Domain.Models.User;
 using Obverel.Domain.Models.User.Filters;

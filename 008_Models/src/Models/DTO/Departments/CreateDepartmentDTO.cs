@@ -1,5 +1,5 @@
 namespace Obverel.ApiV2.Site.Models.DTO.Departments;
-using System.ComponentModel.DataAnnotations;
+using global::System.ComponentModel.DataAnnotations;
 using Swashbuckle.AspNetCore.Annotations;
 
 [SwaggerSchema("__Create_Model", Required = [nameof(Name)])]

@@ -1,7 +1,7 @@
 namespace Obverel.ApiV2.Site.Models.DTO.Departments;
 
-using System;
-using System.ComponentModel.DataAnnotations;
+using global::System;
+using global::System.ComponentModel.DataAnnotations;
 using Obverel.ApiV2.Site.Models.Interfaces;
 using Swashbuckle.AspNetCore.Annotations;
 

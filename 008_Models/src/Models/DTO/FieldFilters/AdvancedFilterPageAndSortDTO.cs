@@ -1,6 +1,6 @@
 namespace Obverel.ApiV2.Site.Models.DTO.FieldFilters;
 
-using System;
+using global::System;
 using Obverel.ApiV2.Site.Models.DTO.FieldFilters;
 using Swashbuckle.AspNetCore.Annotations;
 

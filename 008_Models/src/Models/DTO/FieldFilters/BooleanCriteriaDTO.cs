@@ -1,6 +1,6 @@
 namespace Obverel.ApiV2.Site.Models.DTO.FieldFilters;
 
-using System;
+using global::System;
 using Swashbuckle.AspNetCore.Annotations;
 
 [SwaggerSchema(Description = "__Criteria", Required = [nameof(BooleanCriteriaDTO.Type)])]

@@ -1,7 +1,7 @@
 namespace Obverel.ApiV2.Site.Models.DTO.FieldFilters;
 
-using System;
-using System.Collections.Generic;
+using global::System;
+using global::System.Collections.Generic;
 using Swashbuckle.AspNetCore.Annotations;
 
 [SwaggerSchema(Description = "__Criteria", Required = [nameof(DateTimeCriteriaDTO.Type)])]

@@ -1,7 +1,7 @@
 namespace Obverel.ApiV2.Site.Models.DTO.FieldFilters;
 
-using System;
-using System.Collections.Generic;
+using global::System;
+using global::System.Collections.Generic;
 using Obverel.Domain.Models.Filters.FieldFilters;
 using Swashbuckle.AspNetCore.Annotations;
 

@@ -1,6 +1,6 @@
 namespace Obverel.ApiV2.Site.Models.DTO.FieldFilters;
 
-using System.Collections.Generic;
+using global::System.Collections.Generic;
 using Obverel.Domain.Models.Filters.FieldFilters;
 using Swashbuckle.AspNetCore.Annotations;
 

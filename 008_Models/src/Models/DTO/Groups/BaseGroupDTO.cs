@@ -1,6 +1,6 @@
 namespace Obverel.ApiV2.Site.Models.DTO.Groups;
-using System.Collections.Generic;
-using System.ComponentModel.DataAnnotations;
+using global::System.Collections.Generic;
+using global::System.ComponentModel.DataAnnotations;
 using Swashbuckle.AspNetCore.Annotations;
 
 public class BaseGroupDTO {

@@ -1,6 +1,6 @@
 namespace Obverel.ApiV2.Site.Models.DTO.Groups;
 
-using System.ComponentModel.DataAnnotations;
+using global::System.ComponentModel.DataAnnotations;
 using Swashbuckle.AspNetCore.Annotations;
 
 [SwaggerSchema("__Create_Model", Required = [nameof(Name), nameof(PrimaryOrganizationIid)])]

@@ -1,6 +1,6 @@
 namespace Obverel.ApiV2.Site.Models.DTO.Groups;
-using System;
-using System.ComponentModel.DataAnnotations;
+using global::System;
+using global::System.ComponentModel.DataAnnotations;
 using Obverel.ApiV2.Site.Models.Interfaces;
 using Swashbuckle.AspNetCore.Annotations;
 

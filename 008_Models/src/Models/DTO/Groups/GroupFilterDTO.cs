@@ -1,5 +1,5 @@
 namespace Obverel.ApiV2.Site.Models.DTO.Groups;
-using System;
+using global::System;
 using Obverel.ApiV2.Site.Models.DTO.FieldFilters;
 using Obverel.ApiV2.Site.Models.Interfaces;
 using Swashbuckle.AspNetCore.Annotations;

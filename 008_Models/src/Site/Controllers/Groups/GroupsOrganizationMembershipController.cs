@@ -1,6 +1,5 @@
 using AutoMapper;
 using Obverel.ApiV2.Core.Authentication;
-using Obverel.ApiV2.Core.Interfaces;
 using Obverel.ApiV2.Site.Extensions.Attributes;
 using Obverel.ApiV2.Site.Models;
 using Obverel.ApiV2.Site.Models.DTO.Groups;

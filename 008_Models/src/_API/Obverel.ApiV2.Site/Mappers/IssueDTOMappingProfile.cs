@@ -8,7 +8,6 @@ using Obverel.Domain.Common.Exceptions;
 using Obverel.Domain.Models;
 using Obverel.Domain.Models.Filters.FieldFilters; // Added for FieldFilter Domain Models
 using Obverel.Domain.Models.Issue; // Added for AdvancedIssueFilter
-using Obverel.Domain.SecureStorage.Models;
 using NuGet.Packaging;
 using System;
 

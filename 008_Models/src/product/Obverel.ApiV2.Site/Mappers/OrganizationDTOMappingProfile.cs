@@ -2,10 +2,8 @@ using AutoMapper;
 using Obverel.ApiV2.Site.Models.DTO.Organizations;
 using Obverel.ApiV2.Site.Models.DTO.Organizations.Udfs;
 using Obverel.ApiV2.Site.Models.DTO.UserDefinedFields.Values;
-using Obverel.ApiV2.Site.Models.DTO.UserGroups;
 using Obverel.Domain.Models.Organization;
 using Obverel.Domain.Models.UserDefinedFields;
-using Obverel.Domain.Models.UserGroup;
 
 namespace Obverel.ApiV2.Site.Mappers;
 

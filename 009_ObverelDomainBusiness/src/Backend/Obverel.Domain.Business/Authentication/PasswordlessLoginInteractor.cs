@@ -94,7 +94,7 @@ public class PasswordlessLoginInteractor : IPasswordlessLoginInteractor
             }
 
             var user = await _userRepository.GetById(userId);
-            if (user is { IsSystemUser: false, CanLogin: true, IsActive: true, AuthenticationType: UserAuthenticationType.LOCAL })
+            if (user is { IsSystemUser: false, CanLogin: true, IsActive: true, AuthenticationType: (int)UserAuthenticationType.Obverel })
             {
                 var redirectUrl = await SetUserAsAuthenticated(user, isMobile);
 

@@ -8,8 +8,6 @@ using Obverel.Domain.Models.Export;
 using Obverel.Domain.Business.Attachments;
 using Obverel.Domain.Business.EntityImports.Exporting.Interfaces;
 using Obverel.Domain.Business.EntityImports.Exporting.Models;
-using Obverel.Domain.Business.EntityImports.Exporting.Models.Attributes;
-using Obverel.Domain.Business.EntityImports.Exporting.Resolvers;
 using Obverel.Domain.Business.EntityImports.Importing.Exceptions;
 using Obverel.Domain.Business.EntityImports.Importing.Interfaces;
 
@@ -119,93 +117,39 @@ namespace Obverel.Domain.Business.EntityImports
         /// <param name="referenceDataColumns">Optional columns to display reference data to the user during import.</param>
         /// <param name="columns">Optional column definitions to complement custom attributes.</param>
         /// <returns>The export file bytes or an error response.</returns>
-        public async Task<ServiceLayerResponse<byte[]>> GenerateExportTemplate<T>(
+        public Task<ServiceLayerResponse<byte[]>> GenerateExportTemplate<T>(
             ExportType type,
             IEnumerable<InstructionRow>? instructions,
             IEnumerable<ReferenceDataColumn>? referenceDataColumns,
             IEnumerable<ColumnDefinition>? columns = null)
         {
             var result = new ServiceLayerResponse<byte[]>();
-            string? list;
-
-            // Get a list of string columncaptions from columns
-            var captions = columns is not null ? columns.Where(a => a.Hidden == false).Select(a => a.Caption ?? "").ToList() : typeof(T).GetProperties(BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance)
-            .Select(p => p.GetCustomAttribute<ExportColumnAttribute>()?.Caption ?? p.GetCustomAttribute<NameAttribute>()?.Names[0])
-            .OfType<string>()
-            .ToList();
-
-            // Get column aliases
-            var columnAliases = typeof(T).GetProperties(BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance)
-                .Select(p => new
-                {
-                    Property = p,
-                    ExportAttribute = p.GetCustomAttribute<ExportColumnAttribute>(),
-                    UploadAttribute = p.GetCustomAttribute<UploadColumnAttribute>(),
-                    DisplayAttribute = p.GetCustomAttribute<DisplayNameAttribute>()
-                })
-                .Where(p => p.ExportAttribute != null || p.UploadAttribute != null || p.DisplayAttribute != null)
-                .Select(p => new
-                {
-                    Caption = p.ExportAttribute?.Caption ?? p.DisplayAttribute?.DisplayName,
-                    UploadAlias = p.UploadAttribute?.Alias
-                })
-                .Where(p => !string.IsNullOrWhiteSpace(p.UploadAlias) && !string.IsNullOrWhiteSpace(p.Caption))
-                .ToDictionary(p => p.Caption, p => p.UploadAlias);
-
-            // Filter captions based on included actions
-            if (columns != null)
-            {
-                // Parse SearchMode properties to OperationSecurity handles.
-                var onCreateLabel = _cachedParametersRepository.GetParameterValueByParameterType<OperationSecurityLabel>(OperationSecurityLabel.OnCreate);
-                var onSearchLabel = _cachedParametersRepository.GetParameterValueByParameterType<OperationSecurityLabel>(OperationSecurityLabel.OnSearch);
-
-                columns = columns
-                    .Where(a => !a.Hidden)
-                    .Select(a =>
-                    {
-                    if (a.ValidOnCreate?.Equals(onCreateLabel.ParameterValue, StringComparison.OrdinalIgnoreCase) == true)
-                    {
-                        a.ValidOnCreate = onCreateLabel.OperationSecurityHandle;
-                    }
-                    if (a.ValidOnSearch?.Equals(onSearchLabel.ParameterValue, StringComparison.OrdinalIgnoreCase) == true)
-                    {
-                        a.ValidOnSearch = onSearchLabel.OperationSecurityHandle;
-                    }
-                    return a;
-                });
-            }
-
+            instructions ??= [];
+            referenceDataColumns ??= [];
 
             // Generate Export File
             switch (type)
             {
-                case ExportType.XLSX:
-                    if (columns is not null)
-                    {
-                        result.Data = (await _excelExporter.GenerateExportTemplate<T>(columns, instructions, referenceDataColumns));
-                    }
-                    else
-                    {
-                        result.Data = (await _excelExporter.GenerateExportTemplate<T>(instructions, referenceDataColumns));
-                    }
-                    return result;
-                case ExportType.CSV:
-                    // Get the CSV content
-                    if (columns is not null)
-                    {
-                        result.Data = await _csvExporter.GenerateExportTemplate<T>(columns, instructions, referenceDataColumns);
-                    }
-                    else
-                    {
-                        result.Data = await _csvExporter.GenerateExportTemplate<T>(instructions, referenceDataColumns);
-                    }
-                    result.Data = await _csvExporter.GenerateExportTemplate<T>(instructions, referenceDataColumns, columnAliases);
-                    return result;
+                case ExportType.Excel2007:
+                    result.Data = _excelExporter.GetExportFileContentsForImport<T>(instructions, referenceDataColumns, columns: columns);
+                    return Task.FromResult(result);
+                case ExportType.Csv:
+                    result.Data = _csvExporter.ConvertDataToCsvContentForImport<T>(instructions, referenceDataColumns, columns);
+                    return Task.FromResult(result);
             }
 
             result.AddInfo<Error>("Unable to generate export.");
-            return result;
+            return Task.FromResult(result);
         }
+
+        /// <summary>
+        /// Generates an export template file holding the property names of <typeparamref name="T"/> as column headers.
+        /// </summary>
+        public ServiceLayerResponse<byte[]> GenerateExportTemplate<T>(ExportType type)
+        {
+            return GenerateExportTemplate<T>(type, null, null).GetAwaiter().GetResult();
+        }
+
         public static void FormatImportRowNumbers(ServiceLayerResponse response)
         {
             foreach (var info in response.Information)

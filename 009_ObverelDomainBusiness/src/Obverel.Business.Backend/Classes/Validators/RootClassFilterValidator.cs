@@ -1,3 +1,4 @@
+using FluentValidation;
 using Obverel.Domain.Models.Classes;
 
 namespace Obverel.Domain.Business.Classes.Validators

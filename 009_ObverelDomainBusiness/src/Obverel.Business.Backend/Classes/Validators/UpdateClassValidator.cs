@@ -1,3 +1,4 @@
+using FluentValidation;
 using Obverel.Domain.Business.FluentValidationUtilities.CustomValidators;
 using Obverel.Domain.DataAccess.Repository.Classes.Interfaces;
 using Obverel.Domain.Models.Classes;

@@ -10,6 +10,7 @@ using Obverel.Domain.Business.Licensing.Interfaces;
 using Obverel.Domain.DataAccess.Models.Base;
 using Obverel.Domain.Models;
 using Obverel.Domain.Models.Attachments;
+using AttachmentBase = Obverel.Domain.Models.Attachments.AttachmentBase;
 using Microsoft.Extensions.Logging;
 using SixLabors.ImageSharp;
 

@@ -1,10 +1,10 @@
 namespace Obverel.Domain.Business.Attachments.Interfaces;
 
 public interface IAttachmentInteractor {
-    Task<(byte[], string)> GetAttachmentPreview(
+    Task<(byte[] image, string fileName)> GetAttachmentPreview(
         string fileNameOnDisk, string originalFileName);
     
-    Task<(bool isValid, string errorMessage)> ValidateAndSaveAttachment(
+    Task<(bool isValid, string reason)> ValidateAndSaveAttachment(
         FileAttachment attachment, Func<string, Task> saveFunc);
 
     Task<FileSaveResult> SaveEmbeddedImage(FileAttachment file);

@@ -6,7 +6,7 @@ namespace Obverel.Domain.Business.Attachments.Interfaces;
 public interface IGenericAttachmentInteractor<AttachmentType> {
     Task<FileSaveResult> SaveEmbeddedImage(FileAttachment file);
 
-    Task<(byte[], string)> GetThumbnailForAttachment(int attachmentId);
+    Task<(byte[] Content, string FileName)> GetThumbnailForAttachment(int attachmentId);
 
     Task<string> GetAttachmentFileName(int attachmentId);
 

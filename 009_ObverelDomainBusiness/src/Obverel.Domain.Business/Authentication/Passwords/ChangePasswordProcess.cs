@@ -297,9 +297,9 @@ namespace Obverel.Domain.Business.Authentication.Passwords
         {
             return GetUsersAuthenticationType(user) switch
             {
-                UserAuthenticationType.Active_Directory => await ValidateAdPassword(user, changePasswordModel.DomainId, changePasswordModel.CurrentPassword),
+                UserAuthenticationType.Ad => await ValidateAdPassword(user, changePasswordModel.DomainId, changePasswordModel.CurrentPassword),
                 UserAuthenticationType.Obverel => await ValidateObverelPassword(user, changePasswordModel.CurrentPassword),
-                UserAuthenticationType.Single_Sign_On => [],
+                UserAuthenticationType.Adfs => [],
                 _ => await ValidateObverelPassword(user, changePasswordModel.CurrentPassword)
             };
         }

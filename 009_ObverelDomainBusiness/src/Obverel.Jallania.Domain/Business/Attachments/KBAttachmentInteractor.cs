@@ -38,7 +38,7 @@ public class KBAttachmentInteractor(
         return _attachmentRepository.InsertAndSaveAsync(kbAttachment);
     }
 
-    public override async Task<(byte[] thumbnail, string originalFileName)> GetThumbnailForAttachment(int attachmentId)
+    public override async Task<(byte[] Content, string FileName)> GetThumbnailForAttachment(int attachmentId)
     {
         var result = ((byte[]?)null, (string?)null);
 

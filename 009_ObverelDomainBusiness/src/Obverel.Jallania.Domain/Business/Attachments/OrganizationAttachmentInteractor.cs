@@ -40,7 +40,7 @@ public class OrganizationAttachmentInteractor(
         return _attachmentRepository.InsertAndSaveAsync(organizationAttachment);
     }
 
-    public override async Task<(byte[] thumbnail, string originalFileName)> GetThumbnailForAttachment(int attachmentId)
+    public override async Task<(byte[] Content, string FileName)> GetThumbnailForAttachment(int attachmentId)
     {
         var result = ((byte[]?)null, (string?)null);
 

@@ -39,7 +39,7 @@ public class ProjectAttachmentInteractor(
         return _attachmentRepository.InsertAndSaveAsync(projectAttachment);
     }
 
-    public override async Task<(byte[] thumbnail, string originalFileName)> GetThumbnailForAttachment(int attachmentId)
+    public override async Task<(byte[] Content, string FileName)> GetThumbnailForAttachment(int attachmentId)
     {
         var result = ((byte[]?)null, (string?)null);
 

@@ -63,7 +63,7 @@ namespace Obverel.Domain.Business.Groups
             return _groupRepository.GetFilteredGroupsIdAndNameWithExclusions(partialGroupName, groupIdsToExclude);
         }
 
-        protected override Task<Paged<GroupFilter, Models.Group.Group>> CallRepositoryGetPaged(GroupFilter filter, string initiatingUserId)
+        protected override Task<Paged<Models.Group.Group>> CallRepositoryGetPaged(GroupFilter filter, string initiatingUserId)
         {
             return _groupRepository.GetPaged(filter);
         }

@@ -951,7 +951,7 @@ namespace Obverel.Domain.Business.Users
                     result.AddInfo<Unauthorized>("You do not have permission to create agent users.");
                 }
 
-                if (userToCreate.AuthenticationType != UserAuthenticationType.Obverelauth)
+                if (userToCreate.AuthenticationType != (int)UserAuthenticationType.Obverel)
                 {
                     result.AddInfo<Unauthorized>(
                         "You do not have permission to create non obverel-authenticated users.");

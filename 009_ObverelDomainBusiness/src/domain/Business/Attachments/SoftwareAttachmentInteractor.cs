@@ -38,7 +38,7 @@ namespace Obverel.Domain.Business.Attachments
             return _attachmentRepository.InsertAndSaveAsync(attachment);
         }
 
-        public override async Task<(byte[], string?)> GetThumbnailForAttachment(int attachmentId)
+        public override async Task<(byte[] Content, string FileName)> GetThumbnailForAttachment(int attachmentId)
         {
             (byte[], string?) previewResponse = (null, null);
 

@@ -2,13 +2,11 @@ using System.Data;
 using Dapper;
 using Obverel.Domain.DataAccess.Repository.Common.Interfaces;
 using Obverel.Domain.DataAccess.Repository.SoftwareLicensesSearchResults.Interfaces;
-using Obverel.Domain.Models.Workgroups;
 using Microsoft.Extensions.Logging;
 using SqlKata;
 using System.Threading.Tasks;
 using Obverel.Domain.DataAccess.ExtensionMethods;
 using Obverel.Domain.Models;
-using Obverel.Domain.Models.SoftwareLicensesSearchResults;
 
 namespace Obverel.Domain.DataAccess.Repository.SoftwareLicensesSearchResults
 {

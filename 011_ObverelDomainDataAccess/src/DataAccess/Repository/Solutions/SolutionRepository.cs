@@ -6,7 +6,6 @@ using Dapper;
 using Obverel.Domain.DataAccess.Repository.Solutions.Interfaces;
 using Obverel.Domain.Models;
 using Obverel.Domain.Models.Solutions;
-using Obverel.Domain.Models.Users;
 using Microsoft.Extensions.Logging;
 using Obverel.Domain.DataAccess.ExtensionMethods;
 using Obverel.Domain.Encoding;

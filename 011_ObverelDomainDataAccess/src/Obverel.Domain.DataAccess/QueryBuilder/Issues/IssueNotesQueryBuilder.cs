@@ -1,5 +1,4 @@
 using Obverel.Domain.DataAccess.ExtensionMethods;
-using Obverel.Domain.Models.Issues;
 using SqlKata;
 
 namespace Obverel.Domain.DataAccess.QueryBuilder.Issues;

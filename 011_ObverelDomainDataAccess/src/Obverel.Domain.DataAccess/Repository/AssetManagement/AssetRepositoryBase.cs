@@ -9,7 +9,6 @@ using System.Data;
 using SqlKata;
 using Obverel.Domain.Common.ExtensionMethods;
 using Obverel.Domain.DataAccess.Models.Assets;
-using Obverel.Domain.Models.Asset.Enum;
 using Obverel.Domain.DataAccess.Repository.Visibility.Interfaces;
 using Obverel.Domain.Models.Visibility;
 

@@ -6,7 +6,6 @@ using Obverel.Domain.Encoding;
 using Obverel.Domain.Models;
 using Obverel.Domain.Models.Billing;
 using Obverel.Domain.Models.User;
-using Obverel.Domain.Models.Verification;
 using Microsoft.Extensions.Logging;
 using SqlKata;
 

@@ -4,7 +4,6 @@ using Obverel.Domain.DataAccess.Models.Attachments;
 using Obverel.Domain.DataAccess.QueryBuilder;
 using Obverel.Domain.DataAccess.Repository.QuickNote.Interfaces;
 using Obverel.Domain.Models.QuickNote;
-using Obverel.Domain.Models.QuickNote.Attachments;
 using Microsoft.Extensions.Logging;
 using SqlKata;
 using System.Data;

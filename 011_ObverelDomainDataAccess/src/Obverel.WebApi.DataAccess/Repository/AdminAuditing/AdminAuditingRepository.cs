@@ -1,7 +1,6 @@
 using Obverel.Domain.DataAccess.ExtensionMethods;
 using Obverel.Domain.DataAccess.Repository.AdminAuditing.Interfaces;
 using Obverel.Domain.Models.AdminAuditing;
-using Obverel.Domain.Models.AdminAuditing.ExtensionMethods;
 using Obverel.Domain.Models.Filters.FieldFilters;
 using Obverel.Domain.Models;
 using Microsoft.Extensions.Logging;
@@ -9,7 +8,6 @@ using System.Collections.Generic;
 using System.Data;
 using System.Threading.Tasks;
 using Dapper;
-using Obverel.Domain.Models.AdminAuditing.ParameterModels;
 using static Dapper.SqlMapper;
 using SqlKata;
 

@@ -2,7 +2,6 @@ using Dapper;
 using Obverel.Domain.DataAccess;
 using Obverel.Domain.Models.Menus;
 using Obverel.Domain.DataAccess.Repository.Menus.interfaces;
-using Obverel.Domain.Models.Shared;
 using Microsoft.Extensions.Logging;
 using System.Data;
 

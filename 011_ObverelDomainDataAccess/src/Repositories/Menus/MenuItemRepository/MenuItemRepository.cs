@@ -3,7 +3,6 @@ using Obverel.Domain.DataAccess.Repository.Common.Interfaces;
 using Obverel.Domain.DataAccess.Repository.Menus.interfaces;
 using Obverel.Domain.Encoding;
 using Obverel.Domain.Models.Restrictions;
-using Obverel.Domain.Models.Shared;
 using Obverel.Domain.Models.Menus;
 using Microsoft.Extensions.Logging;
 using System.Data;

@@ -176,7 +176,7 @@ namespace Obverel.Services.Email.Outgoing.DependencyInjection
                             .AddScoped<IUserAndGroupTypesRepository, UserAndGroupTypesRepository>(sp => new UserAndGroupTypesRepository(sp.GetRequiredService<IDbConnection>(),
                                                                                 oldContainer.GetRequiredService<ILogger<UserAndGroupTypesRepository>>()))
                             .AddScoped<ILicenseComplianceDetailsInteractor, LicenseComplianceDetailsInteractor>()
-                            .AddScoped<IProtocolLogger>(_ => oldContainer.GetRequiredService<IProtocolLogger>())
+                            .AddScoped<IProtocolLogger>(_ => oldContainer.GetService<IProtocolLogger>())
                             .AddScoped<ITracingInteractor>(_ => oldContainer.GetRequiredService<ITracingInteractor>())
                             .AddScoped<IFileSystemWrapper, FileSystemWrapper>()
                             .AddScoped<IDateInteractor, DateInteractor>()
@@ -192,6 +192,8 @@ namespace Obverel.Services.Email.Outgoing.DependencyInjection
                                                                                  sp.GetRequiredService<ICacheInteractor>()))
                             .AddScoped<IUserInfoCaching, UserInfoCaching>()
                             .AddScoped<ISiteSpecificProcessInteractor, SiteSpecificProcessInteractor>()
+                            .AddSingleton(oldContainer.GetRequiredService<ILoggerFactory>())
+                            .AddSingleton(typeof(ILogger<>), typeof(Logger<>))
                             .AddSingleton(siteToProcess)
                             .BuildServiceProvider();
         }

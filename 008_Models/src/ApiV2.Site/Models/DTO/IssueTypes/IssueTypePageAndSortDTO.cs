@@ -1,4 +1,3 @@
-using Obverel.ApiV2.Site.Models.Base.Enums;
 using Swashbuckle.AspNetCore.Annotations;
 
 namespace Obverel.ApiV2.Site.Models.DTO.IssueTypes;

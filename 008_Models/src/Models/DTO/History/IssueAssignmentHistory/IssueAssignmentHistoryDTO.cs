@@ -1,6 +1,6 @@
 namespace Obverel.ApiV2.Site.Models.DTO.History.IssueAssignmentHistory;
 
-using System;
+using global::System;
 using Swashbuckle.AspNetCore.Annotations;
 
 [SwaggerSchema(Description = "__Readonly_Model", Required = new[] { nameof(Iid), nameof(Id), nameof(IssueIid), nameof(AssignedToId), nameof(AssignedDate), nameof(AssignedById), nameof(AutoAssignType) })]

@@ -1,6 +1,6 @@
 namespace Obverel.ApiV2.Site.Models.DTO.History.IssueAuditHistory;
 
-using System;
+using global::System;
 using Swashbuckle.AspNetCore.Annotations;
 
 [SwaggerSchema(Description = "__Readonly_Model", Required = new[] { nameof(Iid), nameof(Id), nameof(IssueIid), nameof(Type), nameof(OldValue), nameof(NewValue), nameof(ModifiedByUser), nameof(ModifiedDate) })]

@@ -1,4 +1,3 @@
-using Obverel.ApiV2.Site.Models.Common.Contracts;
 using Swashbuckle.AspNetCore.Annotations;
 
 namespace Obverel.ApiV2.Site.Models.DTO.Organizations.Contracts

@@ -1,9 +1,6 @@
 using FluentValidation;
 using Obverel.Domain.Business.Attachments;
-using Obverel.Domain.Business.Utilities;
-using Obverel.Domain.Business.Utilities.Mime.Interfaces;
 using Obverel.Domain.Models;
-using Obverel.Domain.Models.Attachment;
 using Obverel.Domain.Models.Department;
 
 namespace Obverel.Domain.Business.Departments.Validators

@@ -149,7 +149,7 @@ namespace Obverel.Domain.Business.Departments.Import
         return new ServiceLayerResponse<byte[]>().AddInfo(new Unauthorized("User is not authorized to export Department Import Template"));
       }
 
-      return await _entityImportInteractor.CreateTemplate<Models.Department.CreateDepartment>(type);
+      return _entityImportInteractor.GenerateExportTemplate<Models.Department.CreateDepartment>(type);
     }
   }
 }

@@ -46,7 +46,7 @@ namespace Obverel.Domain.Business.ActiveDirectory.Resolvers
             }
             
             return user.CloneWithAdditionalErrors(
-                new ErrorContainer(_timeZoneNotFoundError)
+                new[] { new ErrorContainer(_timeZoneNotFoundError) }
             );
         }
 

@@ -9,7 +9,6 @@ using Obverel.Domain.DataAccess.Repository.IdentityManagement.Interfaces;
 using static Obverel.Domain.Encoding.LegacyEncoding;
 using Obverel.Domain.Models;
 using Obverel.Domain.Models.IdentityManagement;
-using Obverel.Domain.Models.Sorting;
 using Microsoft.Extensions.Logging;
 using SqlKata;
 

@@ -3,7 +3,6 @@ using Obverel.Domain.DataAccess.ExtensionMethods;
 using Obverel.Domain.DataAccess.Repository.Issues.History.Interfaces;
 using Obverel.Domain.Encoding;
 using Obverel.Domain.Models;
-using Obverel.Domain.Models.Common;
 using Obverel.Domain.Models.Filters;
 using Obverel.Domain.Models.Issue.History.IssueNextActionHistory;
 using Microsoft.Extensions.Logging;

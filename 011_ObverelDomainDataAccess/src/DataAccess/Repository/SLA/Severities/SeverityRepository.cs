@@ -6,7 +6,6 @@ using Dapper;
 using Obverel.Domain.DataAccess.Repository.SLA.Interfaces;
 using Obverel.Domain.Models;
 using Obverel.Domain.Models.SLA.Severities;
-using Obverel.Domain.Models.Users;
 using Microsoft.Extensions.Logging;
 using Obverel.Domain.DataAccess.ExtensionMethods;
 using Obverel.Domain.Encoding;

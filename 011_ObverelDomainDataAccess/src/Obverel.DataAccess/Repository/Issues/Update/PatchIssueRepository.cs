@@ -1,7 +1,6 @@
 using Dapper;
 using Obverel.Domain.DataAccess.Repository.Issues.Update.Interfaces;
 using Obverel.Domain.Models;
-using Obverel.Domain.Models.Common;
 using Obverel.Domain.Models.Issue.Update;
 using Obverel.Domain.Models.UserDefinedFields;
 using Microsoft.Extensions.Logging;

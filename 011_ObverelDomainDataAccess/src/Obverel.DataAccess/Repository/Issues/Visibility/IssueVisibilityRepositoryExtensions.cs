@@ -1,4 +1,3 @@
-using Obverel.Domain.Common.Utils;
 using Obverel.Domain.Models.Issue;
 using Obverel.Domain.Models.Permissions;
 using Obverel.Domain.Models.Issue.Visibility;

@@ -1,6 +1,5 @@
 using Obverel.Domain.Models;
 using Obverel.Domain.Models.IdentityManagement;
-using Obverel.Domain.Models.IdentityManagement.LDAPQuery;
 using System.Collections.Generic;
 using System.Threading.Tasks;
 

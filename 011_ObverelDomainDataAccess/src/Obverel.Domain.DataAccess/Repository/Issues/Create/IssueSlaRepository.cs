@@ -1,10 +1,7 @@
 using Dapper;
-using Obverel.Domain.Common.Enums.Issues.Create;
-using Obverel.Domain.Common.Enums.SLA.ServiceLevels;
 using Obverel.Domain.DataAccess.ExtensionMethods;
 using Obverel.Domain.DataAccess.Repository.Issues.Create.Interfaces;
 using Obverel.Domain.DataAccess.Repository.SLA.ServiceLevels;
-using Obverel.Domain.Models.Assets;
 using Obverel.Domain.Models.Issue.Create.ServiceLevelIssues;
 using Obverel.Domain.Models.SLA.ServiceLevelAgreements;
 using Microsoft.Extensions.Logging;

@@ -4,7 +4,6 @@ using Obverel.Domain.DataAccess.Repository.Issues.History.Interfaces;
 using Obverel.Domain.Encoding;
 using Obverel.Domain.Models;
 using Obverel.Domain.Models.Issue.History.IssueSubstatusHistory;
-using Obverel.Domain.Models.Issue.TransactionalFiles;
 using Microsoft.Extensions.Logging;
 using SqlKata;
 using System;

@@ -5,7 +5,6 @@ using System;
 using Obverel.Domain.Models.Issue.Visibility;
 using Obverel.Domain.DataAccess.ExtensionMethods;
 using Obverel.Domain.Models.Permissions;
-using Obverel.Domain.Models.SqlKata;
 using System.Collections.Generic;
 using Obverel.Domain.Models;
 using Obverel.Domain.Models.Extensions;

@@ -8,7 +8,6 @@ using System.Linq;
 using System.Text.Encodings.Web;
 using System.Threading.Tasks;
 using Dapper;
-using Obverel.Domain.Common.Extensions;
 using Obverel.Domain.DataAccess.ExtensionMethods;
 using Obverel.Domain.DataAccess.Repository.Authentication.Interfaces;
 using Obverel.Domain.Models;

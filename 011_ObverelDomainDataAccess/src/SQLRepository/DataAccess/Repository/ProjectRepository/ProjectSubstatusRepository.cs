@@ -3,7 +3,6 @@ using Obverel.Domain.DataAccess.Repository.ProjectSubstatusRepository.Interfaces
 using Dapper;
 using Obverel.Domain.Models.Projects;
 using Microsoft.Extensions.Logging;
-using Obverel.Domain.Models.Conditionals;
 
 
 using System.Data;

@@ -1,5 +1,4 @@
 using System.ComponentModel.DataAnnotations;
-using Obverel.Domain.Models.RestrictedCategories;
 using Swashbuckle.AspNetCore.Annotations;
 
 namespace Obverel.ApiV2.Site.Models.DTO.Issues.Tasks;

@@ -1,5 +1,3 @@
-using Obverel.ApiV2.Site.Models.DTO.SortOptions;
-using Obverel.Domain.Common.SortOption;
 using Swashbuckle.AspNetCore.Annotations;
 
 namespace Obverel.ApiV2.Site.Models.DTO.Causes

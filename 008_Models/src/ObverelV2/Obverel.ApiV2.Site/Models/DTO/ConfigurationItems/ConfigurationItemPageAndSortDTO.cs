@@ -1,7 +1,5 @@
 using Obverel.ApiV2.Site.Models.DTO.FieldFilters;
-using Obverel.ApiV2.Site.Models.DTO.SortOptions;
 using Obverel.ApiV2.Site.Models.Interfaces;
-using Obverel.Domain.Common.SortOption;
 using Swashbuckle.AspNetCore.Annotations;
 
 namespace Obverel.ApiV2.Site.Models.DTO.ConfigurationItems

@@ -1,4 +1,3 @@
-using Obverel.ApiV2.Site.Models.DTO.SortOptions;
 using Swashbuckle.AspNetCore.Annotations;
 
 namespace Obverel.ApiV2.Site.Models.DTO.CustomRecordTables

@@ -10,6 +10,7 @@ using Obverel.Domain.DataAccess.Repository.Interfaces;
 using Obverel.Domain.DataAccess.Repository.Regions.Import.Interface;
 using Obverel.Domain.Models;
 using Obverel.Domain.Models.Authorization;
+using Obverel.Domain.Models.Export;
 using Obverel.Domain.Models.Region;
 using Microsoft.Extensions.Logging;
 
@@ -121,5 +122,21 @@ public class RegionImportInteractor : IRegionImportInteractor
     }
 
     return response;
+  }
+
+  public async Task<ServiceLayerResponse<byte[]>> ExportTemplate(IUserIds initiatingUser, ExportType type)
+  {
+    var state = await _cachedParametersRepository.GetApplicationFeatureState();
+    if (!state.IsRegionsEnabled)
+    {
+      return new ServiceLayerResponse<byte[]>().AddInfo<Conflict>("Regions are disabled");
+    }
+
+    if (!await _claimsAuthorizer.Authorize(AuthorizationClaim.ImportRegions, initiatingUser))
+    {
+      return new ServiceLayerResponse<byte[]>().AddInfo<Unauthorized>("User is not authorized to export Region Import Template");
+    }
+
+    return _entityImportInteractor.GenerateExportTemplate<CreateRegion>(type);
   }
 }

@@ -13,7 +13,6 @@ using Obverel.Domain.DataAccess.Repository.SubStatus.Interfaces;
 using Obverel.Domain.DataAccess.Repository.Subtypes.Interfaces;
 using Obverel.Domain.DataAccess.Repository.Tasks.Interfaces;
 using Obverel.Domain.Models.Department;
-using Obverel.Domain.Models.Filters.AdvancedTypeFilters;
 using Obverel.Domain.Models.Filters.FieldFilters;
 using Obverel.Domain.Models.Location;
 using Obverel.Domain.Models.Organization.ServiceContracts;

@@ -9,7 +9,6 @@ using Obverel.Domain.Models.Filters;
 using Obverel.Domain.Models.Filters.FieldFilters;
 using Obverel.Domain.Models.Menus;
 using Obverel.Domain.Models.Organization;
-using Obverel.Domain.Models.ServiceLevel;
 using Obverel.Domain.Models.User;
 using Obverel.Domain.Models.UserDefinedFields;
 using Microsoft.Extensions.Logging;

@@ -1,6 +1,5 @@
 using Obverel.Domain.Models.Issue.Create;
 using Obverel.Domain.Models.Issue.UserDefined.IssueData;
-using Obverel.Domain.Models.Issue.UserDefined.IssueData.Base;
 
 namespace Obverel.Domain.DataAccess.Repository.Issues.UserDefined.IssueData.Interfaces;
 

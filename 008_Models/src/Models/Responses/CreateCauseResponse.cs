@@ -1,0 +1,4 @@
+namespace Obverel.ApiV2.Site.Models;
+
+/// <summary>Swagger schema of a response carrying CauseDTO.</summary>
+public class CreateCauseResponse : ApiResponse<DTO.Causes.CauseDTO> { }

@@ -1,0 +1,4 @@
+namespace Obverel.ApiV2.Site.Models;
+
+/// <summary>Swagger schema of a response carrying GroupDTO.</summary>
+public class CreateGroupResponse : ApiResponse<DTO.Groups.GroupDTO> { }

@@ -1,0 +1,4 @@
+namespace Obverel.ApiV2.Site.Models;
+
+/// <summary>Swagger schema of a response carrying ClassDTO.</summary>
+public class SingleClassResponse : ApiResponse<DTO.Classes.ClassDTO> { }

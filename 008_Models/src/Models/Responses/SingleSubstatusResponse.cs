@@ -1,0 +1,4 @@
+namespace Obverel.ApiV2.Site.Models;
+
+/// <summary>Swagger schema of a response carrying SubstatusDTO.</summary>
+public class SingleSubstatusResponse : ApiResponse<DTO.SubStatus.SubstatusDTO> { }

@@ -1,0 +1,4 @@
+namespace Obverel.ApiV2.Site.Models;
+
+/// <summary>Swagger schema of a response carrying SubtypeDTO.</summary>
+public class SingleSubtypeResponse : ApiResponse<DTO.Subtypes.SubtypeDTO> { }

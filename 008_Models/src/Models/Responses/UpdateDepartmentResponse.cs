@@ -1,0 +1,4 @@
+namespace Obverel.ApiV2.Site.Models;
+
+/// <summary>Swagger schema of a response carrying DepartmentDTO.</summary>
+public class UpdateDepartmentResponse : ApiResponse<DTO.Departments.DepartmentDTO> { }

@@ -1,0 +1,4 @@
+namespace Obverel.ApiV2.Site.Models;
+
+/// <summary>Swagger schema of a response carrying ServiceLevelAgreementDTO.</summary>
+public class UpdateServiceLevelAgreementResponse : ApiResponse<DTO.ServiceLevelAgreements.ServiceLevelAgreementDTO> { }

@@ -1,0 +1,7 @@
+using Obverel.Domain.Business.Common.Interfaces;
+
+namespace Obverel.Domain.Business.Departments.Interfaces;
+
+public interface IUpdateDepartmentInteractor : IActiveToggle
+{
+}

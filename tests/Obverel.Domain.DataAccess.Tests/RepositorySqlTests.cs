@@ -1,0 +1,100 @@
+using System.Data;
+using Microsoft.Extensions.Logging.Abstractions;
+using Obverel.Domain.DataAccess.Models.Attachments;
+using Obverel.Domain.DataAccess.Repository.Attachments.Issues;
+using Obverel.Domain.DataAccess.Repository.Issues.UserDefined;
+using Obverel.Domain.DataAccess.Repository.Legacy.Email;
+using Obverel.Domain.DataAccess.Repository.Organizations;
+using Obverel.Domain.Models.Filters;
+using Obverel.Domain.Models.Filters.FieldFilters;
+using Obverel.Domain.Models.Organization;
+using Xunit;
+
+namespace Obverel.Domain.DataAccess.Tests;
+
+/// <summary>
+/// The SQL Server text that the repositories compose from filters (SqlKata through the repositories' own compiler),
+/// and one call of each kind (query, insert, stored procedure), run against a recording connection.
+/// </summary>
+public class RepositorySqlTests
+{
+    private readonly FakeConnection _db = new();
+
+    [Fact]
+    public async Task Query_FiltersByIdAndMapsTheRow()
+    {
+        _db.Results.Enqueue(FakeConnection.Rows([("Id", 7), ("EntityId", 12), ("OrigFileName", "a.txt"), ("IsPrivate", true)]));
+        var repository = new IssueAttachmentRepository(_db, NullLogger<IssueAttachmentRepository>.Instance);
+
+        var attachment = await repository.GetAttachment(new PrivateableAttachmentFilter { AttachmentId = 7 });
+
+        Assert.Contains("FROM [Attachments] AS [a]", _db.Last.CommandText);
+        Assert.Contains("[a].[AttachmentId] = @p0", _db.Last.CommandText);
+        Assert.Equal(7, _db.Last["p0"]);
+        Assert.Equal((7, 12, "a.txt", true), (attachment.Id, attachment.EntityId, attachment.OrigFileName, attachment.IsPrivate));
+    }
+
+    [Fact]
+    public async Task PagedSearch_AppliesUdfFilterSortAndPage()
+    {
+        var repository = new OrganizationRepository(_db, NullLogger<OrganizationRepository>.Instance);
+        var filter = new OrganizationFilter
+        {
+            PageNumber = 3,
+            PageSize = 10,
+            Sorts = [new Sort<OrganizationSortOptions>(OrganizationSortOptions.Name, SortDirection.Descending)],
+            Udfs = [new UdfFilter<List<string>, StringMatchType> { Id = 2, Filter = new StringFilter { Type = StringMatchType.List, Values = ["O'Neil"] } }],
+        };
+
+        var page = await repository.GetPaged(filter);
+
+        var sql = _db.Last.CommandText;
+        Assert.Empty(page.Items);
+        Assert.Contains("[O].[OrgUDef2] IN (@p", sql);
+        Assert.Contains("O''Neil", _db.Last.Values);
+        Assert.Contains("ORDER BY [Name] DESC", sql);
+        Assert.Contains("OFFSET @p", sql);
+        Assert.Contains("20", _db.Last.Values);
+    }
+
+    [Fact]
+    public async Task Insert_ReturnsTheNewIdentity()
+    {
+        _db.Results.Enqueue(42);
+        var repository = new IssueAttachmentRepository(_db, NullLogger<IssueAttachmentRepository>.Instance);
+
+        var id = await repository.Create(new CreatePrivateableAttachment { EntityId = 12, FileName = "f.bin", OrigFileName = "a.txt", FileSize = 5, IsPrivate = true }, "jdoe");
+
+        Assert.Equal(42, id);
+        Assert.StartsWith("INSERT INTO [Attachments] ([IssueNbr], [FileName], [OrigFileName], [CreatedBy]", _db.Last.CommandText);
+        Assert.Contains("scope_identity()", _db.Last.CommandText, StringComparison.OrdinalIgnoreCase);
+        Assert.Contains("jdoe", _db.Last.Values);
+    }
+
+    [Fact]
+    public async Task StoredProcedure_CopiesTemplateMembershipsAsTheIemUser()
+    {
+        _db.Results.Enqueue("IEM");
+        var repository = new DapperUserRepository(_db, NullLogger<DapperUserRepository>.Instance);
+
+        await repository.CreateUserFromTemplate("jdoe", "tmpl", "J", "Doe", "J Doe", "j@x.test", 3);
+
+        var procedure = _db.Last;
+        Assert.Equal((CommandType.StoredProcedure, "spUserSelfServiceOrgMembershipCopy"), (procedure.CommandType, procedure.CommandText));
+        Assert.Equal(("jdoe", "tmpl", "IEM"), (procedure["userId"], procedure["templateId"], procedure["initiatingUserId"]));
+    }
+
+    [Fact]
+    public async Task Delete_IsAuditedWithTheInitiatingUser()
+    {
+        var repository = new UserDefinedFieldsRepository(_db, NullLogger<UserDefinedFieldsRepository>.Instance);
+
+        await repository.DeleteListData(5, "admin");
+
+        var sql = _db.Last.CommandText;
+        Assert.Contains("DELETE FROM [UDListData]", sql);
+        Assert.Contains("OUTPUT 'UDListData' AS ChangedTable, DELETED.UDListID AS RowKey INTO @rowKeysDeleted", sql);
+        Assert.Contains("EXECUTE spAdminAuditHistory_SetInitiatingUserIdForDeletes @initiatingUserId, @rowKeysDeleted", sql);
+        Assert.Equal("admin", _db.Last["initiatingUserId"]);
+    }
+}
