@@ -32,7 +32,7 @@ public class AutoAssignmentInteractor : IAutoAssignmentInteractor, IActiveToggle
         try
         {
             if (await _claimsAuthorizer.Authorize(
-                    Models.Authorization.AuthorizationClaim.UpdateAutoAssignments,
+                    Models.Authorization.AuthorizationClaim.Automation_AutoAssignmentRules_Edit,
                     initiatingUser) != true)
             {
                 return response.AddInfo<Unauthorized>("User is not authorized to update Auto Assignments");

@@ -1,5 +1,7 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
+using System.Threading;
 using System.Threading.Tasks;
 
 namespace Obverel.Services.Email.Common.ExtensionMethods;
@@ -18,5 +20,26 @@ public static class EnumerableExtensions
         }
 
         return results;
+    }
+
+    /// <summary>
+    /// Runs an asynchronous body for each element, at most <paramref name="maxDegreeOfParallelism"/> at a time, and returns the results in order.
+    /// </summary>
+    public static async Task<IEnumerable<TResult>> ForEachAsync<TSource, TResult>(this IEnumerable<TSource> source, int maxDegreeOfParallelism, Func<TSource, Task<TResult>> body)
+    {
+        using var throttler = new SemaphoreSlim(Math.Max(1, maxDegreeOfParallelism));
+
+        return await Task.WhenAll(source.Select(async item =>
+        {
+            await throttler.WaitAsync();
+            try
+            {
+                return await body(item);
+            }
+            finally
+            {
+                throttler.Release();
+            }
+        }));
     }
 }

@@ -295,7 +295,7 @@ namespace Obverel.Domain.Business.IssueHub
                 if (tab.Id.HasValue
                     && !(
                         await _restrictionsRepository.DoesUserHaveAccessToRestrictedEntity(userId,
-                            RestrictedEntityType.IssueHubView,
+                            RestrictedEntityType.IssueHubTab,
                             tab.Id.ToString())))
                 {
                     tabs.Add(tab.Id.Value);
@@ -316,7 +316,7 @@ namespace Obverel.Domain.Business.IssueHub
 
             var customTabs =
                 (await _restrictionsRepository.GetRestrictionsByRestrictedEntityType(
-                    RestrictedEntityType.IssueHubView))
+                    RestrictedEntityType.IssueHubTab))
                 .Where(sw => sw.WithWhom != "Organization" ||
                              sw.WithWhomID != user.PrimaryOrganizationId.ToString())
                 .Select(sw => Guid.TryParse(sw.ItemID, out var outGuid) ? outGuid : Guid.Empty)
@@ -516,7 +516,7 @@ namespace Obverel.Domain.Business.IssueHub
             var tabs = await _issueHubTabsRepository.GetAllTabs();
 
             var activeCustomTabs = tabs.Where(a => a.IsActive && !a.IsSystem).ToList();
-            var tabRestrictions = await _restrictionsRepository.GetRestrictionsByRestrictedEntityType(RestrictedEntityType.IssueHubView);
+            var tabRestrictions = await _restrictionsRepository.GetRestrictionsByRestrictedEntityType(RestrictedEntityType.IssueHubTab);
 
             return activeCustomTabs.Where(t => tabRestrictions.Any(tr =>
             {

@@ -138,13 +138,13 @@ namespace Obverel.Domain.Business.Projects
             {
                 return new ProjectVisibilityFilter
                 {
-                    QueryOperator = Models.Filters.LogicalOperator.OR,
+                    QueryOperator = Models.Filters.LogicalOperator.Or,
                     IsOpen = new BooleanFilter { Type = Models.Filters.FieldFilters.BooleanMatchType.Equal_To },
                     NestedFilters =
                     [
                         new ProjectVisibilityFilter
                         {
-                            QueryOperator = Models.Filters.LogicalOperator.AND,
+                            QueryOperator = Models.Filters.LogicalOperator.And,
                             OrganizationIid = new IntFilter { Type = Models.Filters.FieldFilters.IntMatchType.Equal_To, Values = [primaryOrgId] },
                             ProjectMemberIids = new IntFilter { Type = Models.Filters.FieldFilters.IntMatchType.Equal_To, Values = membershipList },
                             ManagerIid = new IntFilter { Type = Models.Filters.FieldFilters.IntMatchType.Equal_To, Values = [initiatingUser.Iid] }
@@ -157,18 +157,18 @@ namespace Obverel.Domain.Business.Projects
             {
                 return new ProjectVisibilityFilter
                 {
-                    QueryOperator = Models.Filters.LogicalOperator.OR,
+                    QueryOperator = Models.Filters.LogicalOperator.Or,
                     IsOpen = new BooleanFilter { Type = Models.Filters.FieldFilters.BooleanMatchType.Equal_To },
                     NestedFilters =
                     [
                         new ProjectVisibilityFilter
                         {
-                            QueryOperator = Models.Filters.LogicalOperator.AND,
+                            QueryOperator = Models.Filters.LogicalOperator.And,
                             NestedFilters =
                             [
                                 new ProjectVisibilityFilter
                                 {
-                                    QueryOperator = Models.Filters.LogicalOperator.OR,
+                                    QueryOperator = Models.Filters.LogicalOperator.Or,
                                     IsExclusiveToProjectMembers = new BooleanFilter { Type = Models.Filters.FieldFilters.BooleanMatchType.Not_Equal_To },
                                     OrganizationIid = new IntFilter { Type = Models.Filters.FieldFilters.IntMatchType.Equal_To, Values = [primaryOrgId] },
                                 }
@@ -188,13 +188,13 @@ namespace Obverel.Domain.Business.Projects
             {
                 return new ProjectVisibilityFilter
                 {
-                    QueryOperator = Models.Filters.LogicalOperator.OR,
+                    QueryOperator = Models.Filters.LogicalOperator.Or,
                     IsOpen = new BooleanFilter { Type = Models.Filters.FieldFilters.BooleanMatchType.Equal_To },
                     NestedFilters =
                     [
                         new ProjectVisibilityFilter
                         {
-                            QueryOperator = Models.Filters.LogicalOperator.AND,
+                            QueryOperator = Models.Filters.LogicalOperator.And,
                             IsExclusiveToProjectMembers = new BooleanFilter { Type = Models.Filters.FieldFilters.BooleanMatchType.Not_Equal_To },
                             ProjectMemberIids = new IntFilter { Type = Models.Filters.FieldFilters.IntMatchType.Equal_To, Values = membershipList },
                             ManagerIid = new IntFilter { Type = Models.Filters.FieldFilters.IntMatchType.Equal_To, Values = [initiatingUser.Iid] }
@@ -205,7 +205,7 @@ namespace Obverel.Domain.Business.Projects
 
             return new ProjectVisibilityFilter
             {
-                QueryOperator = Models.Filters.LogicalOperator.OR,
+                QueryOperator = Models.Filters.LogicalOperator.Or,
                 ProjectMemberIids = new IntFilter { Type = Models.Filters.FieldFilters.IntMatchType.Equal_To, Values = membershipList },
                 ManagerIid = new IntFilter { Type = Models.Filters.FieldFilters.IntMatchType.Equal_To, Values = [initiatingUser.Iid] }
             };

@@ -89,8 +89,8 @@ namespace Obverel.Domain.Business.Translation
         private readonly Dictionary<EntityType, string> _entityTypeToTokenMapping = new()
         {
             [EntityType.Issue] = "{relevant.issue.id}",
-            [EntityType.Menu] = "{relevant.menu.id}",
-            [EntityType.Theme] = "{relevant.theme.id}",
+            [EntityType.MenuOption] = "{relevant.menu.id}",
+            [EntityType.ColorTheme] = "{relevant.theme.id}",
             [EntityType.SpecialFunctionTable] = "{relevant.specialfunctiontable.id}"
         };
 
@@ -165,14 +165,14 @@ namespace Obverel.Domain.Business.Translation
                         builder.Add("{relevant.user.name}", displayName ?? userIds.Id);
                         break;
 
-                    case EntityType.Note:
+                    case EntityType.Issue_Note:
                         var issue = await _issueRepository.GetIssueForNote(int.Parse(entityId));
                         builder.Add("{relevant.note.id}", entityId);
                         builder.Add("{relevant.issue.id}", issue.IssueNumber.ToString());
                         builder.Add("{relevant.issue.isOpen}", issue.IsOpen.ToString());
                         break;
 
-                    case EntityType.ScheduledReport:
+                    case EntityType.ReportWriter_ScheduledReport:
                         var scheduledReport = await _reportsRepository.GetScheduledReportDefinition(int.Parse(entityId));
                         builder.Add("{relevant.scheduledReport.id}", entityId);
                         builder.Add("{relevant.scheduledReport.name}", scheduledReport.Name);
@@ -261,7 +261,7 @@ namespace Obverel.Domain.Business.Translation
                         builder.Add("{relevant.priority.name}", priority.Name);
                         break;
 
-                    case EntityType.Solution:
+                    case EntityType.ExistingSolution:
                         var solutionFilter = new SolutionRootFilter()
                         {
                             Filter = new SolutionFilter()
@@ -280,106 +280,106 @@ namespace Obverel.Domain.Business.Translation
                         builder.Add("{relevant.substatus.name}", substatus.Name);
                         break;
 
-                    case EntityType.AssetSoftwareLicenseType:
+                    case EntityType.AssetManagement_LicenseType:
                         var assetSoftwareLicenseType = await _assetSoftwareRepository.GetLicenseType(int.Parse(entityId));
                         builder.Add("{relevant.assetManagement.licenseType.id}", entityId);
                         builder.Add("{relevant.assetManagement.licenseType.name}", assetSoftwareLicenseType.Name);
                         break;
 
-                    case EntityType.AssetSoftwareCompany:
+                    case EntityType.AssetManagement_SoftwareCompany:
                         var assetSoftwareCompany = await _assetSoftwareRepository.GetSoftwareCompany(int.Parse(entityId));
                         builder.Add("{relevant.assetManagement.softwareCompany.id}", entityId);
                         builder.Add("{relevant.assetManagement.softwareCompany.name}", assetSoftwareCompany.Name);
                         break;
 
-                    case EntityType.AssetSoftwareRegistry:
+                    case EntityType.AssetManagement_SoftwareRegistry:
                         var assetSoftwareRegistry = await _assetSoftwareRepository.GetSoftwareRegistry(int.Parse(entityId));
                         builder.Add("{relevant.assetManagement.softwareRegistry.id}", entityId);
                         builder.Add("{relevant.assetManagement.softwareRegistry.name}", assetSoftwareRegistry.Name);
                         break;
 
-                    case EntityType.AssetSoftwareTitle:
+                    case EntityType.AssetManagement_SoftwareTitle:
                         var assetSoftwareTitle = await _assetSoftwareRepository.GetSoftwareTitle(int.Parse(entityId));
                         builder.Add("{relevant.assetManagement.softwareTitle.id}", entityId);
                         builder.Add("{relevant.assetManagement.softwareTitle.name}", assetSoftwareTitle.Name);
                         break;
 
-                    case EntityType.AssetSoftwarePurchase:
+                    case EntityType.AssetManagement_SoftwarePurchase:
                         var softwarePurchase = await _assetSoftwareRepository.GetSoftwarePurchase(int.Parse(entityId));
                         builder.Add("{relevant.assetManagement.softwarePurchase.id}", entityId);
                         builder.Add("{relevant.assetManagement.softwareTitle.name}", softwarePurchase.TitleName);
                         break;
 
-                    case EntityType.AssetProductService:
+                    case EntityType.Billing_ProductService:
                         var product = await _billingRepository.GetProductServiceById(int.Parse(entityId));
                         builder.Add("{relevant.product.id}", entityId);
                         builder.Add("{relevant.product.name}", product?.Name ?? "");
                         break;
 
-                    case EntityType.AssetCustomerOrganization:
+                    case EntityType.Billing_CustomerOrganization:
                         builder.Add("{relevant.customerorganization.id}", entityId);
                         break;
 
-                    case EntityType.AssetType:
+                    case EntityType.AssetManagement_AssetType:
                         var assetType = await _assetLookupsRepository.GetAssetType(int.Parse(entityId));
                         builder.Add("{relevant.assetManagement.assetType.id}", entityId);
                         builder.Add("{relevant.assetManagement.assetType.name}", assetType.Name);
                         break;
 
-                    case EntityType.AssetValueList:
+                    case EntityType.AssetManagement_ValueList:
                         await _assetLookupsRepository.GetAssetTypeValueList(int.Parse(entityId));
                         builder.Add("{relevant.assetManagement.valueList.id}", entityId);
                         break;
 
-                    case EntityType.AssetStatus:
+                    case EntityType.AssetManagement_AssetStatus:
                         var assetStatus = await _assetLookupsRepository.GetAssetStatus(int.Parse(entityId));
                         builder.Add("{relevant.assetManagement.assetStatus.id}", entityId);
                         builder.Add("{relevant.assetManagement.assetStatus.name}", assetStatus.Name);
                         break;
 
-                    case EntityType.AssetLocation:
+                    case EntityType.AssetManagement_Location:
                         var assetLocation = await _assetLookupsRepository.GetAssetLocation(int.Parse(entityId));
                         builder.Add("{relevant.assetManagement.location.id}", entityId);
                         builder.Add("{relevant.assetManagement.location.name}", assetLocation.Name);
                         break;
 
-                    case EntityType.AssetManufacturer:
+                    case EntityType.AssetManagement_Manufacturer:
                         var manufacturer = await _assetLookupsRepository.GetManufacturer(int.Parse(entityId));
                         builder.Add("{relevant.assetManagement.manufacturer.id}", entityId);
                         builder.Add("{relevant.assetManagement.manufacturer.name}", manufacturer.Name);
                         break;
 
-                    case EntityType.AssetOperatingSystem:
+                    case EntityType.AssetManagement_OperatingSystem:
                         var operatingSystem = await _assetLookupsRepository.GetOperatingSystem(int.Parse(entityId));
                         builder.Add("{relevant.assetManagement.operatingSystem.id}", entityId);
                         builder.Add("{relevant.assetManagement.operatingSystem.name}", operatingSystem.Name);
                         break;
 
-                    case EntityType.AssetApprovalStatus:
+                    case EntityType.AssetManagement_ApprovalStatus:
                         var approvalStatus = await _assetLookupsRepository.GetApprovalStatus(int.Parse(entityId));
                         builder.Add("{relevant.assetManagement.approvalStatus.id}", entityId);
                         builder.Add("{relevant.assetManagement.approvalStatus.name}", approvalStatus.Name);
                         break;
 
-                    case EntityType.AssetVendor:
+                    case EntityType.AssetManagement_Vendor:
                         var vendor = await _assetLookupsRepository.GetVendor(int.Parse(entityId));
                         builder.Add("{relevant.assetManagement.vendor.id}", entityId);
                         builder.Add("{relevant.assetManagement.vendor.name}", vendor.Name);
                         break;
 
-                    case EntityType.AssetManagementAsset:
+                    case EntityType.AssetManagement_Asset:
                         var asset = await _assetManagementRepository.GetAsset(int.Parse(entityId));
                         builder.Add("{relevant.assetManagement.asset.id}", entityId);
                         builder.Add("{relevant.assetManagement.asset.name}", asset.Name);
                         break;
 
-                    case EntityType.ActiveDirectorySettings:
+                    case EntityType.ActiveDirectoryServer:
                         var adParameter = await _adParametersRepository.GetById(int.Parse(entityId));
                         builder.Add("{relevant.activedirectory.server.id}", entityId);
                         builder.Add("{relevant.activedirectory.server}", adParameter?.Server ?? "");
                         break;
 
-                    case EntityType.AuthenticationProvider:
+                    case EntityType.OAuth:
                         var provider = await _authenticationProvidersRepository.GetById(Guid.Parse(entityId));
                         builder.Add("{relevant.oauth.id}", entityId);
                         builder.Add("{relevant.oauth.name}", provider.Name);
@@ -395,7 +395,7 @@ namespace Obverel.Domain.Business.Translation
                         builder.Add("{relevant.incomingemail.keyword.name}", keyword?.Keyword ?? "");
                         break;
 
-                    case EntityType.IncomingEmailExcludeText:
+                    case EntityType.IncomingEmailExcludetext:
                         builder.Add("{relevant.incomingemail.excludetext.id}", entityId);
                         break;
 
@@ -470,31 +470,31 @@ namespace Obverel.Domain.Business.Translation
                         builder.Add("{relevant.organization.name}", organization?.Name ?? "");
                         break;
 
-                    case EntityType.OrganizationUdf1:
+                    case EntityType.Organization_Udf1_Option:
                         var orgUdf1Option = await _organizationRepository.GetUdfListOneOptionById(int.Parse(entityId));
                         builder.Add("{relevant.organization.udf1.option.id}", entityId);
                         builder.Add("{relevant.organization.udf1.option.text}", orgUdf1Option?.DisplayText ?? "");
                         break;
 
-                    case EntityType.OrganizationUdf2:
+                    case EntityType.Organization_Udf2_Option:
                         orgUdf1Option = await _organizationRepository.GetUdfListTwoOptionById(int.Parse(entityId));
                         builder.Add("{relevant.organization.udf2.option.id}", entityId);
                         builder.Add("{relevant.organization.udf2.option.text}", orgUdf1Option?.DisplayText ?? "");
                         break;
 
-                    case EntityType.OrganizationUdf3:
+                    case EntityType.Organization_Udf3_Option:
                         orgUdf1Option = await _organizationRepository.GetUdfListThreeOptionById(int.Parse(entityId));
                         builder.Add("{relevant.organization.udf3.option.id}", entityId);
                         builder.Add("{relevant.organization.udf3.option.text}", orgUdf1Option?.DisplayText ?? "");
                         break;
 
-                    case EntityType.OrganizationUdf4:
+                    case EntityType.Organization_Udf4_Option:
                         orgUdf1Option = await _organizationRepository.GetUdfListFourOptionById(int.Parse(entityId));
                         builder.Add("{relevant.organization.udf4.option.id}", entityId);
                         builder.Add("{relevant.organization.udf4.option.text}", orgUdf1Option?.DisplayText ?? "");
                         break;
 
-                    case EntityType.OrganizationUdf5:
+                    case EntityType.Organization_Udf5_Option:
                         orgUdf1Option = await _organizationRepository.GetUdfListFiveOptionById(int.Parse(entityId));
                         builder.Add("{relevant.organization.udf5.option.id}", entityId);
                         builder.Add("{relevant.organization.udf5.option.text}", orgUdf1Option?.DisplayText ?? "");
@@ -510,19 +510,19 @@ namespace Obverel.Domain.Business.Translation
                         builder.Add("{relevant.department.name}", department?.Name ?? "");
                         break;
 
-                    case EntityType.UserUdf1:
+                    case EntityType.User_Udf1_Option:
                         var userUdf1Option = await _userRepository.GetUdfListOneOptionById(int.Parse(entityId));
                         builder.Add("{relevant.user.udf1.option.id}", entityId);
                         builder.Add("{relevant.user.udf1.option.text}", userUdf1Option?.DisplayText ?? "");
                         break;
 
-                    case EntityType.UserUdf2:
+                    case EntityType.User_Udf2_Option:
                         userUdf1Option = await _userRepository.GetUdfListTwoOptionById(int.Parse(entityId));
                         builder.Add("{relevant.user.udf2.option.id}", entityId);
                         builder.Add("{relevant.user.udf2.option.text}", userUdf1Option?.DisplayText ?? "");
                         break;
 
-                    case EntityType.UserUdf3:
+                    case EntityType.User_Udf3_Option:
                         userUdf1Option = await _userRepository.GetUdfListThreeOptionById(int.Parse(entityId));
                         builder.Add("{relevant.user.udf3.option.id}", entityId);
                         builder.Add("{relevant.user.udf3.option.text}", userUdf1Option?.DisplayText ?? "");

@@ -36,5 +36,21 @@ namespace Obverel.Domain.Models.Issue
         Pseudo_SubmitWithNextaction = 31,
         Pseudo_AssignOrNextActionWithNote = 32,
         Pseudo_SubstatusWithNote = 33,
+
+        // Names the other parts use for this enum.
+        NewNote,
+        Status,
+        StatusAndNoteAdded,
+        StatusOnly,
+        Assignment,
+        AssignmentAndNoteAdded,
+        AssignmentOnly,
+        GlobalIssueClosed,
+        GlobalNoteAndAssignToAndNextAction,
+        GlobalNoteAndAssignToOrNextAction,
+        GlobalNoteAndNextAction,
+        GlobalNote,
+        GlobalAssignToOrNextAction,
+        GlobalNextAction,
     }
 }

@@ -4,5 +4,8 @@ namespace Obverel.Domain.Models.KnowledgeBase
     {
         Id,
         Name,
+
+        // Names the other parts use for this enum.
+        DisplayOrder,
     }
 }

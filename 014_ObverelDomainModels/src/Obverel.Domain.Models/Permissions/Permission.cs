@@ -84,5 +84,18 @@ namespace Obverel.Domain.Models.Permissions
         RelatedTaskGlobalUpdate = None,
         ProfileNotification = None,
         TaskEmailNotification = None,
+
+        // Names the issue form and issue hub (part 009) use for the bits above.
+        ViewIssueAssignment = CanViewAssignmentInfo,
+        UseProject = CanViewProjects,
+        UdfView = CanViewPrivateFields,
+        ViewAssignedOrOrganizationIssues = CanViewMyIssues,
+        ViewIssues = CanBeAssignedTo,
+        ViewEnteredIssues = CanSubmitForOthers,
+        UseTaskManagement = CanViewTasks,
+        AssignIssuesOrMarkComplete = CanAssign,
+        RunIssuesReport = CanViewReports,
+        RunCustomIssuesReport = CanDesignReports,
+        RunFollowUp100Report = CanRunManagementReports,
     }
 }

@@ -4,6 +4,9 @@ namespace Obverel.Domain.Models.QuickNote
     {
         None = 0,
         Issue = 1,
-        KnowledgeBase = 2
+        KnowledgeBase = 2,
+
+        // Names the other parts use for this enum.
+        NoQuickNoteType,
     }
 }

@@ -2,5 +2,8 @@ namespace Obverel.Domain.Models.Restrictions;
 
 public enum RestrictionSortOptions
 {
-    ItemId
+    ItemId,
+
+    // Names the other parts use for this enum.
+    Restriction,
 }

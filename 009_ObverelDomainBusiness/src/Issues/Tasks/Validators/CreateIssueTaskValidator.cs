@@ -85,7 +85,7 @@ public class CreateIssueTaskValidator : AbstractValidator<CreateIssueTask>
                         RuleFor(t => t.Response)
                             .Must(ResponseIsNoneOrCancelled)
                             .WithMessage(t =>
-                                $"Response of '{t.Response.GetDescription()}' is not valid.  Response must either be '{TaskResponse.None.GetDescription()}' or '{TaskResponse.Cancelled.GetDescription()}'.");
+                                $"Response of '{t.Response.GetDescription()}' is not valid.  Response must either be '{TaskResponse.None.GetDescription()}' or '{TaskResponse.Cancel.GetDescription()}'.");
 
                         RuleFor(t => t.TimeNoteIid)
                             .DoesExist(noteRepository)
@@ -179,6 +179,6 @@ public class CreateIssueTaskValidator : AbstractValidator<CreateIssueTask>
 
     private static bool ResponseIsNoneOrCancelled(TaskResponse taskResponse)
     {
-        return taskResponse is TaskResponse.None or TaskResponse.Cancelled;
+        return taskResponse is TaskResponse.None or TaskResponse.Cancel;
     }
 }

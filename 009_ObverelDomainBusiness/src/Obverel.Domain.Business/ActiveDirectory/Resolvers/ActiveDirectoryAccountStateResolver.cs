@@ -112,6 +112,6 @@ namespace Obverel.Domain.Business.ActiveDirectory.Resolvers
 
         public static IActiveDirectoryResolutionContainer Resolve(IResolverDependencyContainer resolverDependencyContainer) =>
             resolverDependencyContainer.TracingInteractor.ExecuteFuncWithBeforeAndAfterTraceSteps(
-                () => new ActiveDirectoryResolutionContainer(resolverDependencyContainer.ActiveDirectoryResolutionContainer, resolverDependencyContainer.ActiveDirectoryResolutionContainer.ResolveActiveDirectoryAccountStates()));
+                () => new ActiveDirectoryResolutionContainer(resolverDependencyContainer.ActiveDirectoryResolutionContainer, resolverDependencyContainer.ActiveDirectoryResolutionContainer.ResolveActiveDirectoryAccountStates()), Domain.Common.Globals.Globals.TraceEventID.ActiveDirectory);
     }
 }

@@ -36,7 +36,7 @@ namespace Obverel.Domain.Business.ActiveDirectory.Resolvers
 
         public async Task<IActiveDirectoryResolutionContainer> ResolveAsync(IResolverDependencyContainer resolverDependencyContainer) =>
             await resolverDependencyContainer.TracingInteractor.ExecuteFuncWithBeforeAndAfterTraceStepsAsync(async () =>
-                await ResolveDepartmentForAllUsersAsync(resolverDependencyContainer));
+                await ResolveDepartmentForAllUsersAsync(resolverDependencyContainer), Domain.Common.Globals.Globals.TraceEventID.ActiveDirectory);
 
         #endregion
 

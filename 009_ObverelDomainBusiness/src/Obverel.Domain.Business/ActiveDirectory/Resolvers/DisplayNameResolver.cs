@@ -40,7 +40,7 @@ namespace Obverel.Domain.Business.ActiveDirectory.Resolvers
             var configuredDisplayNameFormat = await GetConfiguredDisplayNameFormatAsync();
             
             return resolverDependencyContainer.TracingInteractor.ExecuteFuncWithBeforeAndAfterTraceSteps(
-                () => new ActiveDirectoryResolutionContainer(resolverDependencyContainer.ActiveDirectoryResolutionContainer, resolverDependencyContainer.ActiveDirectoryResolutionContainer.ResolvableUserSet.ResolveDisplayNames(configuredDisplayNameFormat)));
+                () => new ActiveDirectoryResolutionContainer(resolverDependencyContainer.ActiveDirectoryResolutionContainer, resolverDependencyContainer.ActiveDirectoryResolutionContainer.ResolvableUserSet.ResolveDisplayNames(configuredDisplayNameFormat)), Domain.Common.Globals.Globals.TraceEventID.ActiveDirectory);
         }
 
         #endregion

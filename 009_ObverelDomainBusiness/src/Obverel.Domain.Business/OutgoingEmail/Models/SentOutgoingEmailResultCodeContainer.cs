@@ -7,7 +7,7 @@ namespace Obverel.Domain.Business.OutgoingEmail.Models
         private readonly string _errorMessage;
         private readonly string _simplifiedErrorMessage;
 
-        public SentOutgoingEmailResultCodeContainer(int messageID, SmtpResultCode? smtpOperationResultCode, string errorMessage, string simplifiedErrorMessage)
+        public SentOutgoingEmailResultCodeContainer(int messageID, SmtpResultCode? smtpOperationResultCode = null, string errorMessage = null, string simplifiedErrorMessage = null)
         {
             _messageID = messageID;
             _smtpOperationResultCode = smtpOperationResultCode;

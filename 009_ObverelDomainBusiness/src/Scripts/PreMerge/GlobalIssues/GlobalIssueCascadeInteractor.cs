@@ -53,7 +53,7 @@ public class GlobalIssueCascadeInteractor(
         IUserIds initiatingUser)
     {
         if (!await claimsAuthorizer.AreFeaturesRequiredByClaimEnabled(AuthorizationClaim
-                .GlobalIssues))
+                .Issue_GlobalCascade_OnChange))
         {
             return new ServiceLayerResponse().AddInfo(new Unauthorized(), "Global Issues are not enabled.");
         }

@@ -3,5 +3,8 @@ namespace Obverel.Domain.Models.Dependencies
     public enum DependentEntityType
     {
         UdfListItem,
+
+        // Names the other parts use for this enum.
+        ReadOnly,
     }
 }

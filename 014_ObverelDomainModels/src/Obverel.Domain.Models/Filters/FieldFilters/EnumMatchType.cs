@@ -2,6 +2,12 @@ namespace Obverel.Domain.Models.Filters.FieldFilters
 {
     public enum EnumMatchType : int
     {
-        MatchAny = 0
+        MatchAny = 0,
+
+        // Names the other parts use for this enum.
+        Equals,
+        All,
+        In,
+        EQUAL_TO,
     }
 }

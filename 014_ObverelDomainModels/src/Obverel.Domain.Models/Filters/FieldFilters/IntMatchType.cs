@@ -43,5 +43,7 @@ namespace Obverel.Domain.Models.Filters.FieldFilters
         One,
         OneOf,
         Range,
+        Equals,
+        Equal_To,
     }
 }

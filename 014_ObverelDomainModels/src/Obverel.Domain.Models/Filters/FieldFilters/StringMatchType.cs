@@ -4,5 +4,14 @@ namespace Obverel.Domain.Models.Filters.FieldFilters
     {
         Contains,
         MatchAny,
+
+        // Names the other parts use for this enum.
+        IsInList,
+        StartsWith,
+        ExactMatchCaseInsensitive,
+        Equal_To,
+        In,
+        Is,
+        Equal,
     }
 }

@@ -5,3 +5,6 @@ using Swashbuckle.AspNetCore.Annotations;
 
 [SwaggerSchema("__AdvancedFilter_PageAndSort")]
 public class IssueAuditHistoryPageAndSortDTO : AdvancedFilterPageAndSortDTO<IssueAuditHistoryFilterDTO, IssueAuditHistorySortOptionsDTO> { }
+
+[SwaggerSchema("__AdvancedFilter")]
+public class AdvancedAuditHistoryFilterDTO : IssueAuditHistoryPageAndSortDTO { }

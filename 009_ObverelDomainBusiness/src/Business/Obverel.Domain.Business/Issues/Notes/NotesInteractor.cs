@@ -77,7 +77,7 @@ public class NotesInteractor : INotesInteractor
                 return response;
 
             //authorization
-            if (!await _entityClaimsAuthorizer.Authorize(EntityType.ISSUE, EntityClaim.READ, filter.IssueNumber.ToString(), initiatingUser))
+            if (!await _entityClaimsAuthorizer.Authorize(EntityType.Issue, EntityClaim.READ, filter.IssueNumber.ToString(), initiatingUser))
             {
                 return response.AddInfo<Unauthorized>($"User is unable to view this {_issueLabel}.");
             }
@@ -87,7 +87,7 @@ public class NotesInteractor : INotesInteractor
             {
                 filter.IsPrivate = new BooleanFilter()
                 {
-                    Type = BooleanMatchType.IS_FALSE
+                    Type = BooleanMatchType.IsFalse
                 };
             }
 

@@ -344,7 +344,7 @@ namespace Obverel.Domain.Business.IssueHub
             // 4608 = (AppUsrPerms.ApplyPropertyValue + AppUsrPerms.AllDepartments)
             //  -> These parameters have no real value to our app, so we use them for administrative purposes.
             var currentUserPermissions = _applicationLicenseInteractor.GetApplicationUserPermissionsForUserID(requestingUserId);
-            return (currentUserPermissions.Permissions & 4608) != 0;
+            return ((long)currentUserPermissions.Permissions & 4608) != 0;
         }
     }
 }

@@ -178,7 +178,7 @@ public class CreateIssueTaskInteractor : ICreateIssueTaskInteractor
 
     private async Task UpdateTaskModelBasedOnResponseAndAssignedTo(CreateIssueTaskData taskData, DateTime currentDateTime, int initiatingUserIid)
     {
-        if (taskData.Response == TaskResponse.Cancelled)
+        if (taskData.Response == TaskResponse.Cancel)
         {
             taskData.CompletedDate = currentDateTime;
             taskData.CompletedByUserIid = initiatingUserIid;
@@ -216,7 +216,7 @@ public class CreateIssueTaskInteractor : ICreateIssueTaskInteractor
 
     private async Task SendTaskCanceledNotificationsIfNeeded(IUserIds initiatingUser, ViewIssueTask? newTask)
     {
-        if (newTask.Response == TaskResponse.Cancelled)
+        if (newTask.Response == TaskResponse.Cancel)
         {
             await _issueTasksRepository.SendTaskCancelledNotifications(initiatingUser.Id, newTask.IssueNumber, newTask.Iid);
         }

@@ -61,7 +61,7 @@ public partial class IssuePatchValidator : AbstractValidator<PatchIssueRequest>
             })
                 .WithMessage($"{{PropertyValue}} is not a valid {PatchIssueFieldPaths.Subtype1}.")
                 .When(x => x.Value != null, ApplyConditionTo.CurrentValidator)
-                .UserCanSeeEntityWithMessage(parent._restrictionsRepository, RestrictedEntityType.IssueSubtype1s, $"{{PropertyValue}} is not a valid {PatchIssueFieldPaths.Subtype1}.")
+                .UserCanSeeEntityWithMessage(parent._restrictionsRepository, RestrictedEntityType.SubType1, $"{{PropertyValue}} is not a valid {PatchIssueFieldPaths.Subtype1}.")
                 .When(x => x.Value != null, ApplyConditionTo.CurrentValidator);
         }
     }
@@ -81,7 +81,7 @@ public partial class IssuePatchValidator : AbstractValidator<PatchIssueRequest>
                     => await parent._issueCreateRepositoryWrapper.DoesIssueTypeExist(issueTypeIid),
                     $"{{PropertyValue}} is not a valid {PatchIssueFieldPaths.IssueType}.")
                 .When(x => x.IntValue != 0, ApplyConditionTo.CurrentValidator)
-                .UserCanSeeEntityWithMessage(parent._restrictionsRepository, RestrictedEntityType.IssueIssueTypes, $"{{PropertyValue}} is not a valid {PatchIssueFieldPaths.IssueType}.")
+                .UserCanSeeEntityWithMessage(parent._restrictionsRepository, RestrictedEntityType.IssueType, $"{{PropertyValue}} is not a valid {PatchIssueFieldPaths.IssueType}.")
                 .When(x => x.IntValue != 0, ApplyConditionTo.CurrentValidator);
         }
     }
@@ -110,7 +110,7 @@ public partial class IssuePatchValidator : AbstractValidator<PatchIssueRequest>
                 .MustAsync(async (PatchRequest patchRequest, int locationIid, ValidationContext<PatchRequest> context, CancellationToken token) =>
                 {
                     var initiatingUser = context.RootContextData["initiatingUser"] as IUserIds;
-                    return await parent._entityClaimsAuthorizer.Authorize(EntityType.Locations, EntityClaim.ViewLocations, locationIid.ToString(), initiatingUser);
+                    return await parent._entityClaimsAuthorizer.Authorize(EntityType.Location, EntityClaim.ViewLocations, locationIid.ToString(), initiatingUser);
                 })
                 .WithMessage($"{{PropertyValue}} is not a valid {PatchIssueFieldPaths.Location}.")
                 .When(x => x.IntValue != 0, ApplyConditionTo.CurrentValidator);

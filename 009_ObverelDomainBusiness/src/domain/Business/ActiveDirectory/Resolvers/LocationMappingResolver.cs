@@ -29,7 +29,7 @@ namespace Obverel.Domain.Business.ActiveDirectory.Resolvers
             return resolverDependencyContainer.TracingInteractor.ExecuteFuncWithBeforeAndAfterTraceSteps(() =>
                 resolvableActiveDirectoryUser != null &&
                 resolvableActiveDirectoryUser.SearchResultContainer != null &&
-                resolvableActiveDirectoryUser.SearchResultContainer.PhysicalDeliveryOfficeName != null);
+                resolvableActiveDirectoryUser.SearchResultContainer.PhysicalDeliveryOfficeName != null, Domain.Common.Globals.Globals.TraceEventID.ActiveDirectory);
         }
 
         private static MappedActiveDirectoryProperty<string> ResolveLocationMappingForResolvableActiveDirectoryUserUsingPhysicalDeliveryOfficeName(
@@ -48,7 +48,7 @@ namespace Obverel.Domain.Business.ActiveDirectory.Resolvers
 
                 // Return the location mapping since the location entity was resolved
                 return new MappedActiveDirectoryProperty<string>(resolvableActiveDirectoryUser.SearchResultContainer.PhysicalDeliveryOfficeName, locationEntity.Id);
-            });
+            }, Domain.Common.Globals.Globals.TraceEventID.ActiveDirectory);
         }
 
         private static ViewLocation ResolveLocationEntityForResolvableActiveDirectoryUserUsingPhysicalDeliveryOfficeName(
@@ -109,7 +109,7 @@ namespace Obverel.Domain.Business.ActiveDirectory.Resolvers
                 // First try PhysicalDeliveryOfficeName then by AD mapping
                 return ResolveLocationMappingForResolvableActiveDirectoryUserUsingPhysicalDeliveryOfficeName(resolverDependencyContainer, resolvableActiveDirectoryUser, allLocationEntities) ??
                     ResolveLocationEntityForResolvableActiveDirectoryUserUsingActiveDirectoryMapping(resolverDependencyContainer, resolvableActiveDirectoryUser, allLocationEntities);
-            });
+            }, Domain.Common.Globals.Globals.TraceEventID.ActiveDirectory);
         }
 
         private static ResolvableActiveDirectoryUser GenerateResolvableActiveDirectoryUserWithResolvedLocationId(
@@ -165,6 +165,49 @@ namespace Obverel.Domain.Business.ActiveDirectory.Resolvers
                     .Select(resolvableActiveDirectoryUser =>
                         GenerateResolvableActiveDirectoryUserWithResolvedLocationId(resolverDependencyContainer, resolvableActiveDirectoryUser, locationEntitySet))
                     .ToList();
+            }, Domain.Common.Globals.Globals.TraceEventID.ActiveDirectory, Domain.Common.Globals.Globals.TraceEventID.ActiveDirectory);
+        }
+
+        private static IEnumerable<ResolvableActiveDirectoryUser> GenerateResolvableActiveDirectoryUserSetWithoutLocationResolved(IResolverDependencyContainer resolverDependencyContainer)
+        {
+            return resolverDependencyContainer.TracingInteractor.ExecuteFuncWithBeforeAndAfterTraceSteps(() =>
+            {
+                return resolverDependencyContainer.ActiveDirectoryResolutionContainer.ResolvableUserSet.EmptyEnumerableIfNull().ToList();
+            }, Domain.Common.Globals.Globals.TraceEventID.ActiveDirectory);
+        }
+
+        private async Task<IEnumerable<ViewLocation>> RetrieveAllLocationEntitiesAsync(IResolverDependencyContainer resolverDependencyContainer)
+        {
+            return await resolverDependencyContainer.TracingInteractor.ExecuteFuncWithBeforeAndAfterTraceStepsAsync(async () => 
+                (await _locationRepository.Search(new LocationFilter()
+                {
+                    Sort = new Sort<LocationSortOptions>()
+                    {
+                        Direction = SortDirection.Ascending,
+                        Field = LocationSortOptions.Id
+                    }
+                })).Items ?? Enumerable.Empty<ViewLocation>().ToList(), Domain.Common.Globals.Globals.TraceEventID.ActiveDirectory);
+        }
+
+        private async Task<IEnumerable<ResolvableActiveDirectoryUser>> GenerateResolvableActiveDirectoryUserSetWithLocationResolvedAsync(IResolverDependencyContainer resolverDependencyContainer)
+        {
+            return await resolverDependencyContainer.TracingInteractor.ExecuteFuncWithBeforeAndAfterTraceStepsAsync(async () =>
+            {
+                // Query the full location set so it can be used to resolve almost all location entities and ids and so that the mapping container is as complete as possible.
+                var locationEntities = await RetrieveAllLocationEntitiesAsync(resolverDependencyContainer);
+                var locationEntitySet = locationEntities;
+
+                // Loop through each resolvableUser that was generated and try to find an associated location either:
+                // a. by matching the resolvableUser's PhysicalDeliveryOfficeName with a location's ID or name
+                // b. by searching for an LocationActiveDirectoryMapping strongly related to the resolvableUser's properties.
+                return resolverDependencyContainer
+                    .ActiveDirectoryResolutionContainer
+                    .ResolvableUserSet
+                    .EmptyEnumerableIfNull()
+                    .ToList()
+                    .Select(resolvableActiveDirectoryUser =>
+                        GenerateResolvableActiveDirectoryUserWithResolvedLocationId(resolverDependencyContainer, resolvableActiveDirectoryUser, locationEntitySet))
+                    .ToList();
             });
         }
 
@@ -183,7 +226,7 @@ namespace Obverel.Domain.Business.ActiveDirectory.Resolvers
 
                     // Next, return a new ActiveDirectoryResolutionContainer wrapping the resolutionContainer's properties and updated resolvableUserSet.
                     return new ActiveDirectoryResolutionContainer(resolverDependencyContainer.ActiveDirectoryResolutionContainer, resolvableUserSetExpression);
-                });
+                }, Domain.Common.Globals.Globals.TraceEventID.ActiveDirectory);
         }
     }
 }

@@ -82,7 +82,7 @@ namespace Obverel.Domain.Business.ActiveDirectory.Resolvers
                     () =>
                         GenerateNewContainerWithResolvedUserOrganizationMappings(
                             resolverDependencyContainer.ActiveDirectoryResolutionContainer
-                        )
+                        ), Domain.Common.Globals.Globals.TraceEventID.ActiveDirectory
                 );
     }
 }

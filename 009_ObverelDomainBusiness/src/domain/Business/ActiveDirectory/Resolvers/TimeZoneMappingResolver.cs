@@ -80,7 +80,7 @@ namespace Obverel.Domain.Business.ActiveDirectory.Resolvers
                     () => new ActiveDirectoryResolutionContainer(
                         resolverDependencyContainer.ActiveDirectoryResolutionContainer,
                         ResolveUserSet(resolverDependencyContainer.ActiveDirectoryResolutionContainer)
-                    )
+                    ), Domain.Common.Globals.Globals.TraceEventID.ActiveDirectory
                 );
     }
 }

@@ -79,7 +79,7 @@ namespace Obverel.Domain.Business.ActiveDirectory.Resolvers
                     () => new ActiveDirectoryResolutionContainer(
                         resolverDependencyContainer.ActiveDirectoryResolutionContainer,
                         ResolveUserDefinedFieldValues(resolverDependencyContainer.ActiveDirectoryResolutionContainer)
-                    )
+                    ), Domain.Common.Globals.Globals.TraceEventID.ActiveDirectory
                 );
         }
     }

@@ -64,7 +64,7 @@ namespace Obverel.Domain.Business.ActiveDirectory.Resolvers
                         (
                             resolverDependencyContainer.ActiveDirectoryResolutionContainer,
                             resolverDependencyContainer.ActiveDirectoryResolutionContainer.ResolveUsers()
-                        )
+                        ), Domain.Common.Globals.Globals.TraceEventID.ActiveDirectory
                 );
     }
 }

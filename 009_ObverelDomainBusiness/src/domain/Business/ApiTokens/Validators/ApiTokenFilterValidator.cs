@@ -1,5 +1,4 @@
 using FluentValidation;
-using Obverel.Domain.Business.FluentValidationUtilities.Validators.Filters;
 using Obverel.Domain.Models.Api;
 using Obverel.Domain.Models.Filters.FieldFilters;
 

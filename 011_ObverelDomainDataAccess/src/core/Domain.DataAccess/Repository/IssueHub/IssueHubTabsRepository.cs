@@ -14,7 +14,6 @@ using System;
 using System.Collections.Generic;
 using System.Data;
 using System.Linq;
-using IssueHubTabModel = Obverel.Domain.Models.IssueHub.IssueHubTab;
 using IssueHubTabDataModel = Obverel.Domain.DataAccess.Models.IssueHub.IssueHubTab;
 using System.Threading.Tasks;
 

@@ -13,6 +13,9 @@ namespace Obverel.Domain.Models.Issue.UserDefined.List
         CreatedBy,
         CreatedDate,
         ModifiedBy,
-        ModifiedDate
+        ModifiedDate,
+
+        // Names the other parts use for this enum.
+        Hierarchy,
     }
 }

@@ -17,5 +17,10 @@ public enum UdfListItemSortOption
     CreatedDate,
     ModifiedByUserName,
     ModifiedByUserId,
-    ModifiedDate
+    ModifiedDate,
+
+    // Names the other parts use for this enum.
+    ParentField,
+    Hierarchy,
+    DisplayName,
 }
