@@ -24,8 +24,8 @@ public class MicrosoftApplicationRepository : DapperRepository, IMicrosoftApplic
 
     private static readonly IDictionary<MicrosoftApplicationSortOptions, SortMapping> _sortMappings = new Dictionary<MicrosoftApplicationSortOptions, SortMapping>
     {
-        [MicrosoftApplicationSortOptions.Certificate_Expiry] = "CertificateExpirationUtc",
-        [MicrosoftApplicationSortOptions.Auth_Method] = new SortMapping { SortValue = "AuthMethod", Invert = true }
+        [MicrosoftApplicationSortOptions.CertificateExpiration] = "CertificateExpirationUtc",
+        [MicrosoftApplicationSortOptions.AuthMethod] = new SortMapping { SortValue = "AuthMethod", Invert = true }
     };
 
     private readonly IDateInteractor _dateInteractor;

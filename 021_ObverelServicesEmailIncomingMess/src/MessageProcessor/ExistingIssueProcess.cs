@@ -146,10 +146,10 @@ namespace Obverel.Services.Email.Incoming.MessageProcessor
                 var doesCurrentNextActionedToUserExist = issue.NextActionedToIid.Equals(fieldsToUpdate?.NextActionedTo);
 
                 var updateIssuePayload = await _issueRepository.GetApplicableSubstatusRule(initiatingUserId, issue,
-                     doesCurrentAssignedUserExist, doesCurrentNextActionedToUserExist);
+                     doesCurrentAssignedUserExist, doesCurrentNextActionedToUserExist, withNote: true);
                 if (updateIssuePayload != null && updateIssuePayload.SubstatusID != issue?.SubStatusId)
                 {
-                    await _issueRepository.ApplyUpdateIssueSubstatusRules(issue.IssueNbr, updateIssuePayload.SubstatusID);
+                    await _issueRepository.ApplyUpdateIssueSubstatusRules(issue.IssueNbr, updateIssuePayload.SubstatusID, withNote: true);
                 }
             }
         }

@@ -73,9 +73,9 @@ namespace Obverel.ApiV2.Core.Attachments
 
         private string GetBasePath()
         {
-            if (_featureFlags.IsFlagSet(Alternate_User_Files_Path))
+            if (_featureFlags.IsFlagSet(DETACHED_FILES_PATH))
             {
-                var directoryInfo = new DirectoryInfo(_featureFlags.GetFlagValue(Alternate_User_Files_Path));
+                var directoryInfo = new DirectoryInfo(_featureFlags.GetFlagValue(DETACHED_FILES_PATH));
 
                 return directoryInfo.FullName;
             }

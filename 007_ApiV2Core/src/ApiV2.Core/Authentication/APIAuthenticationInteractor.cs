@@ -53,7 +53,7 @@ namespace Obverel.ApiV2.Core.Authentication
                        .SetData(new AuthenticationResult
                        {
                          Token = tokenData.token,
-                         Expiration = tokenData.expiration.UtcDateTime
+                         Expiration = tokenData.expirationUTC.UtcDateTime
                        });
           }
           else

@@ -55,7 +55,7 @@ namespace Obverel.ApiV2.Site.Mappers
         {
             return value switch
             {
-                CustomRecordsSortOptionsDTO.Iid => CustomRecordSortOptions.Iid,
+                CustomRecordsSortOptionsDTO.Iid => CustomRecordSortOptions.Id,
                 CustomRecordsSortOptionsDTO.Field1 => CustomRecordSortOptions.Field1,
                 CustomRecordsSortOptionsDTO.Field2 => CustomRecordSortOptions.Field2,
                 CustomRecordsSortOptionsDTO.Field3 => CustomRecordSortOptions.Field3,
@@ -110,7 +110,7 @@ namespace Obverel.ApiV2.Site.Mappers
                 CustomRecordsSortOptionsDTO.CreatedDate => CustomRecordSortOptions.CreatedDate,
                 CustomRecordsSortOptionsDTO.ModifiedByUserIid => CustomRecordSortOptions.ModifiedByUserIid,
                 CustomRecordsSortOptionsDTO.ModifiedDate => CustomRecordSortOptions.ModifiedDate,
-                _ => CustomRecordSortOptions.Iid
+                _ => CustomRecordSortOptions.Id
             };
         }
     }

@@ -19,16 +19,19 @@ namespace Obverel.ApiV2.Site.Mappers
         {
             CreateMap<CreateLocationDTO, CreateLocation>()
                 //custom mapper properties:
-                .ForMember(o => o.PhoneOne, opt => opt.MapFrom(s=>s.PhoneOne))
-                .ForMember(o => o.PhoneTwo, opt => opt.MapFrom(s => s.PhoneTwo))
-                .ForMember(o => o.RegionIid, opt => opt.MapFrom(s => s.RegionIid))
-                .ForMember(o => o.OrganizationIid, opt => opt.MapFrom(s => s.OrganizationIid));
+                .ForMember(o => o.Address1, opt => opt.MapFrom(s => s.AddressLineOne))
+                .ForMember(o => o.Address2, opt => opt.MapFrom(s => s.AddressLineTwo))
+                .ForMember(o => o.Zip, opt => opt.MapFrom(s => s.PostalCode))
+                .ForMember(o => o.Phone, opt => opt.MapFrom(s=>s.PhoneOne))
+                .ForMember(o => o.Phone2, opt => opt.MapFrom(s => s.PhoneTwo))
+                .ForMember(o => o.RegionId, opt => opt.MapFrom(s => s.RegionIid))
+                .ForMember(o => o.OrganizationId, opt => opt.MapFrom(s => s.OrganizationIid));
 
 
             CreateMap<ViewLocation, LocationDTO>()
                 //custom mapper properties:
-                .ForMember(o => o.CreatedByUserNumber, opt => opt.MapFrom(s => s.CreatedByUserNumber))
-                .ForMember(o => o.ModifiedByUserNumber, opt => opt.MapFrom(s => s.ModifiedByUserNumber))
+                .ForMember(o => o.CreatedByUserIid, opt => opt.MapFrom(s => s.CreatedByUserNumber))
+                .ForMember(o => o.ModifiedByUserIid, opt => opt.MapFrom(s => s.ModifiedByUserNumber))
                 .ForMember(o => o.AddressLineOne, opt => opt.MapFrom(s => s.Address1))
                 .ForMember(o => o.AddressLineTwo, opt => opt.MapFrom(s => s.Address2))
                 .ForMember(o => o.PostalCode, opt => opt.MapFrom(s => s.Zip))
@@ -37,7 +40,7 @@ namespace Obverel.ApiV2.Site.Mappers
                 .ForMember(o => o.ModifiedDate, opt => opt.MapFrom(s => s.ModifiedDate))
                 .ForMember(o => o.RegionIid, opt => opt.MapFrom(s => s.RegionId))
                 .ForMember(o => o.OrganizationIid, opt => opt.MapFrom(s => s.OrganizationId))
-                .ForMember(o => o.UserDefinedFieldValues, opt => opt.MapFrom(s => MapUdfsFromViewLocation(s)));
+                .ForMember(o => o.Udfs, opt => opt.Ignore());
 
             CreateMap<UpdateLocation, UpdateLocationDTO>()
                 //custom mapper properties:
@@ -63,25 +66,37 @@ namespace Obverel.ApiV2.Site.Mappers
                 .ConvertUsing((src, foo, context) => LocationHelper.MapUdfFilters(src, context.Mapper));
 
             CreateMap<IEnumerable<UserDefinedFieldValue>, ReadonlyLocationUdfValuesDTO>()
-                .ForMember(opt => opt.TextUdfValues, opt => opt.MapFrom(s => s.OfType<TextUserDefinedFieldValue>()));
+                .ForMember(opt => opt.TextFields, opt => opt.MapFrom(s => s.OfType<TextUserDefinedFieldValue>()));
 
             CreateMap<LocationPageAndSortDTO, Sort<LocationModels.LocationSortOptions>>(MemberList.Destination)
-                .ForMember(opt => opt.SortOn, opt => opt.MapFrom(src => src.SortField))
+                .ForMember(opt => opt.Field, opt => opt.MapFrom(src => src.SortField))
                 .ForMember(opt => opt.Direction, opt => opt.MapFrom(src => src.SortDirection));
 
             CreateMap<LocationPageAndSortDTO, FilterBase<LocationModels.LocationSortOptions>>(MemberList.Destination)
                 .ForMember(opt => opt.Sort, opt => opt.MapFrom(src => src))
-                .ForMember(opt => opt.Page, opt => opt.MapFrom(src => src.PageNumber))
-                .ForMember(opt => opt.PageLength, opt => opt.MapFrom(src => src.PageSize))
+                .ForMember(opt => opt.PageNumber, opt => opt.MapFrom(src => src.PageNumber))
+                .ForMember(opt => opt.PageSize, opt => opt.MapFrom(src => src.PageSize))
                 .ForMember(opt => opt.Sorts, opt => opt.Ignore())
-                .ForMember(opt => opt.IncludeTotalCount, opt => opt.Ignore());
+                .ForMember(opt => opt.ReturnAll, opt => opt.Ignore());
             CreateMap<LocationPageAndSortDTO, LocationFilter>(MemberList.Destination)
-                .ForMember(o => o.LocationIId, opt => opt.Ignore())
-                .ForMember(o => o.Address1Field, opt => opt.Ignore())
-                .ForMember(o => o.Address2Field, opt => opt.Ignore())
-                .ForMember(o => o.NameField, opt => opt.Ignore())
-                .ForMember(o => o.ZipField, opt => opt.Ignore())
-                .ForMember(o => o.LastModifiedByUser, opt => opt.Ignore());
+                .ForMember(o => o.Iid, opt => opt.Ignore())
+                .ForMember(o => o.Address1, opt => opt.Ignore())
+                .ForMember(o => o.Address2, opt => opt.Ignore())
+                .ForMember(o => o.Name, opt => opt.Ignore())
+                .ForMember(o => o.Zip, opt => opt.Ignore())
+                .ForMember(o => o.ModifiedBy, opt => opt.Ignore());
+
+            CreateMap<LocationFilterDTO, LocationFilter>()
+                .IncludeBase<LocationPageAndSortDTO, FilterBase<LocationModels.LocationSortOptions>>()
+                .ForMember(o => o.Address1, opt => opt.MapFrom(s => s.AddressLineOne))
+                .ForMember(o => o.Address2, opt => opt.MapFrom(s => s.AddressLineTwo))
+                .ForMember(o => o.Zip, opt => opt.MapFrom(s => s.PostalCode))
+                .ForMember(o => o.Phone, opt => opt.MapFrom(s => s.PhoneOne))
+                .ForMember(o => o.Phone2, opt => opt.MapFrom(s => s.PhoneTwo))
+                .ForMember(o => o.RegionId, opt => opt.MapFrom(s => s.RegionIid))
+                .ForMember(o => o.OrganizationId, opt => opt.MapFrom(s => s.OrganizationIid))
+                .ForMember(o => o.CreatedByUserNumber, opt => opt.MapFrom(s => s.CreatedByUserIid))
+                .ForMember(o => o.ModifiedByUserNumber, opt => opt.MapFrom(s => s.ModifiedByUserIid));
 
         }
     }

@@ -1,5 +1,6 @@
 using AutoMapper;
 using Obverel.ApiV2.Site.Models;
+using Obverel.ApiV2.Site.Models.DTO;
 using Obverel.ApiV2.Site.Models.DTO.FieldFilters.UserDefinedFields;
 using Obverel.ApiV2.Site.Models.DTO.Organizations;
 using Obverel.ApiV2.Site.Models.DTO.Organizations.Udfs;
@@ -22,11 +23,11 @@ public partial class OrganizationDTOMappingProfile : Profile
     {
         this.CreateMap<IEnumerable<UdfDefinition>, OrganizationUdfDefinitionsDTO>()
             .ForMember(dest => dest.DateFields, opt =>
-                opt.MapFrom(src => src.Where(s => s.Type == UserDefinedFieldType.Date)))
+                opt.MapFrom(src => src.Where(s => s.Type == UdfType.Date)))
             .ForMember(dest => dest.ListFields, opt =>
                 opt.MapFrom(src => src.OfType<ListUdfDefinition>()))
             .ForMember(dest => dest.TextFields, opt =>
-                opt.MapFrom(src => src.Where(s => s.Type == UserDefinedFieldType.Text)));
+                opt.MapFrom(src => src.Where(s => s.Type == UdfType.Text)));
 
         this.CreateMap<WritableOrganizationUdfValuesDTO, IEnumerable<UserDefinedFieldValue>>()
             .ConstructUsing(src => MapUserDefinedFieldValues(src));

@@ -17,7 +17,7 @@ public class BlockWhenNotInDevelopmentAction : IAuthorizationFilter
 
     public void OnAuthorization(AuthorizationFilterContext context)
     {
-        if (!_featureFlags.IsFlagSet(Flags.Development))
+        if (!_featureFlags.IsFlagSet(Flags.FEATURE_INDEV))
         {
             context.Result = new NotFoundResult();
         }

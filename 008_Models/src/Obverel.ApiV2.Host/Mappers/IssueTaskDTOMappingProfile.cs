@@ -31,9 +31,9 @@ public partial class IssueTaskDTOMappingProfile : Profile
     }
     static SortDirection MapIssueTaskSortDirection(SortDirectionDTO source) => source switch
     {
-        SortDirectionDTO.Asc => SortDirection.Asc,
-        SortDirectionDTO.Desc => SortDirection.Desc,
-        _ => SortDirection.Asc,
+        SortDirectionDTO.Asc => SortDirection.Ascending,
+        SortDirectionDTO.Desc => SortDirection.Descending,
+        _ => SortDirection.Ascending,
     };
     static IssueTaskSortOptions MapIssueTaskSortOptions(IssueTaskSortOptionsDTO value) => value switch
     {

@@ -26,7 +26,7 @@ namespace Obverel.ApiV2.Site.Mappers
                 .ForMember(dest => dest.ReturnAll, opt => opt.Ignore());
             
             CreateMap<SortDirectionDTO, SortDirection>()
-                .ConvertUsing(value => value == SortDirectionDTO.Asc ? SortDirection.Asc : SortDirection.Desc);
+                .ConvertUsing(value => value == SortDirectionDTO.Asc ? SortDirection.Ascending : SortDirection.Descending);
             
             CreateMap<CauseSortOptionsDTO, CauseSortOptions>()
                 .ConvertUsing(value => MapCauseSortOptions(value));

@@ -72,9 +72,9 @@ namespace Obverel.ApiV2.Site.Mappers
                 case DTO.Departments.DepartmentSortOptionsDTO.ModifiedDate:
                     return Domain.Models.Department.DepartmentSortOptions.ModifiedDate;
                 case DTO.Departments.DepartmentSortOptionsDTO.CreatedByUserIid:
-                    return Domain.Models.Department.DepartmentSortOptions.CreatedByUserNumber;
+                    return Domain.Models.Department.DepartmentSortOptions.CreatedByUserIid;
                 case DTO.Departments.DepartmentSortOptionsDTO.ModifiedByUserIid:
-                    return Domain.Models.Department.DepartmentSortOptions.ModifiedByUserNumber;
+                    return Domain.Models.Department.DepartmentSortOptions.ModifiedByUserIid;
             }
             return Domain.Models.Department.DepartmentSortOptions.Id;
         }

@@ -53,10 +53,10 @@ public class TaskDTOMappingProfile : Profile
         TaskSortOptionsDTO.DisplayOrder => Domain.Models.Tasks.TaskSortOptions.DisplayOrder,
         TaskSortOptionsDTO.IsActive => Domain.Models.Tasks.TaskSortOptions.IsActive,
         TaskSortOptionsDTO.CreatedBy => Domain.Models.Tasks.TaskSortOptions.CreatedBy,
-        TaskSortOptionsDTO.CreatedByUserIid => Domain.Models.Tasks.TaskSortOptions.CreatedByUserId,
+        TaskSortOptionsDTO.CreatedByUserIid => Domain.Models.Tasks.TaskSortOptions.CreatedByUserIid,
         TaskSortOptionsDTO.CreatedDate => Domain.Models.Tasks.TaskSortOptions.CreatedDate,
         TaskSortOptionsDTO.ModifiedBy => Domain.Models.Tasks.TaskSortOptions.ModifiedBy,
-        TaskSortOptionsDTO.ModifiedByUserIid => Domain.Models.Tasks.TaskSortOptions.ModifiedByUserId,
+        TaskSortOptionsDTO.ModifiedByUserIid => Domain.Models.Tasks.TaskSortOptions.ModifiedByUserIid,
         TaskSortOptionsDTO.ModifiedDate => Domain.Models.Tasks.TaskSortOptions.ModifiedDate,
         _ => Domain.Models.Tasks.TaskSortOptions.Id
     };

@@ -14,6 +14,7 @@ using Obverel.Domain.Models.User;
 using Obverel.Domain.Models.User.Filters;
 using SortDirection = Obverel.Domain.Models.Filters.SortDirection;
 using System.Linq.Expressions;
+using Obverel.Domain.Models.UserDefinedFields;
 using UdfDefinition = Obverel.Domain.Models.UserDefinedFields.UdfDefinition;
 
 namespace Obverel.ApiV2.Site.Mappers;
@@ -30,7 +31,7 @@ public class UserDTOMappingProfile : Profile
             // DateFields
             .ForMember(dest => dest.DateFields,
                 opt => opt.MapFrom(src =>
-                    src.Where(s => s.Type == Domain.Models.UserDefinedFields.UserDefinedFieldType.Date)))
+                    src.Where(s => s.Type == Domain.Models.UserDefinedFields.UdfType.Date)))
             // ListFields
             .ForMember(dest => dest.ListFields,
                 opt => opt.MapFrom(src =>
@@ -38,7 +39,7 @@ public class UserDTOMappingProfile : Profile
             // TextFields
             .ForMember(dest => dest.TextFields,
                 opt => opt.MapFrom(src =>
-                    src.Where(s => s.Type == Domain.Models.UserDefinedFields.UserDefinedFieldType.Text)));
+                    src.Where(s => s.Type == Domain.Models.UserDefinedFields.UdfType.Text)));
 
         _ = CreateMap<GroupMembership, GroupMembershipDTO>()
             .ForMember(d => d.GroupIid, o => o.MapFrom(s => s.GroupNumber));
@@ -273,7 +274,7 @@ public class UserDTOMappingProfile : Profile
         _ = CreateMap<UserUdfFilterDTO, IEnumerable<IUserUdfFilter>>()
             .ConstructUsing((src, context) => UserHelpers.MapUdfFilters(src, context.Mapper));
 
-        _ = CreateMap<UserSortOptionsDTO, UserSortOptions>()
+        CreateMap<UserSortOptionsDTO, UserSortOptions>()
             .ConvertUsing(value => UserHelpers.MapSortOptions(value));
 
         _ = CreateMap<CreateUserDTO, CreateUser>()

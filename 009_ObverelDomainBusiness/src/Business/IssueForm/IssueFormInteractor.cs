@@ -86,7 +86,7 @@ namespace Obverel.Domain.Business.IssueForm
                 {
                     Filter = new AdvancedIssueFormFilter()
                     {
-                        Id = new IntFilter(issueFormIid)
+                        Id = issueFormIid
                     }
                 };
 

@@ -26,7 +26,7 @@ public class ProfileChangeNotification(IEmailNotificationRepository emailReposit
 
         if (!string.IsNullOrWhiteSpace(reasonForUpdate) &&
             parameterRepository.GetApplicationParameterValueOrDefaultAsBoolean(
-                Common.Globals.Globals.ApplicationParameter.ChangeProfileNotifyUser))
+                global::Obverel.Domain.Common.Globals.Globals.ApplicationParameter.ChangeProfileNotifyUser))
             await SendMessageToEmailsAsync(userId,
                 uniqueEmailList,
                 labelTranslator.TranslateLabels(EmailMessages.ProfileChangeSubject.Replace("{0}", reasonForUpdate)),

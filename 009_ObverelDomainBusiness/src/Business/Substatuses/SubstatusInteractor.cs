@@ -6,6 +6,7 @@ using Obverel.Domain.Business.Users.Interfaces;
 using Obverel.Domain.DataAccess.Repository.Interfaces;
 using Obverel.Domain.DataAccess.Repository.SubStatus.Interfaces;
 using Obverel.Domain.Models;
+using Obverel.Domain.Models.Authorization;
 using Obverel.Domain.Models.Filters.FieldFilters;
 using Obverel.Domain.Models.Substatuses;
 using Microsoft.Extensions.Logging;
@@ -57,7 +58,7 @@ namespace Obverel.Domain.Business.Substatuses
                 await response.AddValidationAsync(_createSubstatusValidator,substatus);
                 if (response.IsSuccess)
                 {
-                    var authorized = await _authorizer.Authorize(AuthorizationClaims.CanCreateSubstatus, initiatingUser);
+                    var authorized = await _authorizer.Authorize(AuthorizationClaim.Substatuses_Add, initiatingUser);
                     if (!authorized)
                     { return response.AddInfo<Unauthorized>("User is not authorized to create Substatuses"); }
 
@@ -92,7 +93,7 @@ namespace Obverel.Domain.Business.Substatuses
         public async Task<PagedServiceLayerResponse<ViewSubstatus>> Search(SubstatusRootFilter filter, IUserIds initiatingUser)
         {
             var response = new PagedServiceLayerResponse<ViewSubstatus>()
-                .SetData([]);
+                .SetData(new List<ViewSubstatus>());
             try
             {
                 var appState = await _cachedParametersRepository.GetApplicationFeatureState();
@@ -106,7 +107,7 @@ namespace Obverel.Domain.Business.Substatuses
 
                 if (response.IsSuccess)
                 {
-                    var authorized = await _authorizer.Authorize(AuthorizationClaims.CanViewSubstatus, initiatingUser);
+                    var authorized = await _authorizer.Authorize(AuthorizationClaim.Substatuses_List, initiatingUser);
                     if (!authorized)
                     { return response.AddInfo<Unauthorized>("User is not authorized to view Substatuses"); }
 
@@ -141,7 +142,7 @@ namespace Obverel.Domain.Business.Substatuses
                 await response.AddValidationAsync(_updateSubstatusValidator, substatus);
                 if (response.IsSuccess)
                 {
-                    var authorized = await _authorizer.Authorize(AuthorizationClaims.CanCreateSubstatus, initiatingUser);
+                    var authorized = await _authorizer.Authorize(AuthorizationClaim.Substatuses_Add, initiatingUser);
                     if (!authorized)
                     { return response.AddInfo<Unauthorized>("User is not authorized to update Substatuses"); }
 
@@ -183,7 +184,7 @@ namespace Obverel.Domain.Business.Substatuses
                 {
                     return response.AddInfo<Conflict>("Substatuses are disabled");
                 }
-                var authorized = await _authorizer.Authorize(AuthorizationClaims.CanDeleteSubstatus, initiatingUser);
+                var authorized = await _authorizer.Authorize(AuthorizationClaim.Substatuses_Delete, initiatingUser);
                 if (!authorized)
                 { return response.AddInfo<Unauthorized>("User is not authorized to delete Substatuses"); }
 

@@ -39,8 +39,8 @@ namespace Obverel.Domain.Business.Attachments {
             foreach (var file in files) {
                 try {
                     var fileValidationResult = ValidateAttachmentInput(file);
-                    if (!fileValidationResult.Validity) {
-                        saveResult.Add((false, fileValidationResult.ValidationMessage));
+                    if (!fileValidationResult.IsValid) {
+                        saveResult.Add((false, fileValidationResult.ErrorMessage));
                         continue;
                     } 
                     await SaveSurveyAttachment(file, surveyId, responseId, itemId, currentUserId);

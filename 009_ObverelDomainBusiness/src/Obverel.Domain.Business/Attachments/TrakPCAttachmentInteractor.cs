@@ -47,14 +47,14 @@ namespace Obverel.Domain.Business.Attachments {
             foreach (var attachment in savedAttachments) {
                 try {
                     var fileValidationResult = ValidateAttachmentInput(attachment);
-                    if (!fileValidationResult.Validity) {
-                        response.AddInfo(fileValidationResult.ValidationMessage);
+                    if (!fileValidationResult.IsValid) {
+                        response.AddInfo<Failure>(fileValidationResult.ErrorMessage);
                         continue;
                     }
                     var onDiskFileName = await SaveTrakPCAttachment(attachment.FileName, attachment.Content);
                     fileNames.Add(onDiskFileName);
                 } catch(Exception err) {
-                    response.AddInfo("Saving the User Photo (" + attachment.FileName + ") failed");
+                    response.AddInfo<Failure>("Saving the User Photo (" + attachment.FileName + ") failed");
                     LogAdapter.Error(Logger, err);
                 }
             }

@@ -55,15 +55,15 @@ namespace Obverel.Domain.Business.Attachments {
             foreach (var attachment in files.Where(a => a != null)) {
                 try {
                     var fileValidationResult = ValidateAttachmentInput(attachment);
-                    if (!fileValidationResult.Validity) {
-                        response.AddInfo(fileValidationResult.ValidationMessage);
+                    if (!fileValidationResult.IsValid) {
+                        response.AddInfo<Failure>(fileValidationResult.ErrorMessage);
                         continue;
                     } 
                     var onDiskFileName = await SaveUserPhotoAttachment(currentUserId, attachmentInput.EntityId, attachment.FileName, attachment.Content, attachment.FileSize);
                     fileNames.Add(onDiskFileName);
                 }
                 catch (Exception err) {
-                    response.AddInfo("Saving the User Photo (" + attachment.FileName + ") failed");
+                    response.AddInfo<Failure>("Saving the User Photo (" + attachment.FileName + ") failed");
                     LogAdapter.Error(Logger, err);
                 }
             }

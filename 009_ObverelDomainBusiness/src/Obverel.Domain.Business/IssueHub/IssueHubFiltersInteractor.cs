@@ -3,6 +3,7 @@ using Obverel.Domain.DataAccess.Models.IssueHub;
 using Obverel.Domain.DataAccess.Repository.IssueHub.Interfaces;
 using Obverel.Domain.Models.Issue;
 using Obverel.Domain.Models.IssueHub;
+using Obverel.Domain.Models.UserDefinedFields;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
@@ -81,27 +82,27 @@ namespace Obverel.Domain.Business.IssueHub
         {
             if (sourceIssueHubFilter.IsUdf)
             {
-                switch ((UDFKeyValues)udfKeyIds[sourceIssueHubFilter.UdfOrColumnId])
+                switch ((UdfType)udfKeyIds[sourceIssueHubFilter.UdfOrColumnId])
                 {
-                    case UDFKeyValues.SingleLine:
+                    case UdfType.Text:
                         AddStringUdfIssueHubFilterToIssueFilter(sourceIssueHubFilter, targetIssueHubIssueFilter);
                         break;
-                    case UDFKeyValues.List:
+                    case UdfType.List:
                         AddListUdfIssueHubFilterToIssueFilter(sourceIssueHubFilter, targetIssueHubIssueFilter);
                         break;
-                    case UDFKeyValues.Date:
+                    case UdfType.Date:
                         AddDateUdfIssueHubFilterToIssueFilter(sourceIssueHubFilter, targetIssueHubIssueFilter);
                         break;
-                    case UDFKeyValues.Currency:
+                    case UdfType.Decimal:
                         AddDecimalUdfIssueHubFilterToIssueFilter(sourceIssueHubFilter, targetIssueHubIssueFilter);
                         break;
-                    case UDFKeyValues.Number:
+                    case UdfType.Number:
                         AddNumberUdfIssueHubFilterToIssueFilter(sourceIssueHubFilter, targetIssueHubIssueFilter);
                         break;
-                    case UDFKeyValues.YesNo:
+                    case UdfType.YesNo:
                         AddYesNoUdfIssueHubFilterToIssueFilter(sourceIssueHubFilter, targetIssueHubIssueFilter);
                         break;
-                    case UDFKeyValues.Link:
+                    case UdfType.Hyperlink:
                         AddHyperlinkUdfIssueHubFilterToIssueFilter(sourceIssueHubFilter, targetIssueHubIssueFilter);
                         break;
                 }
@@ -147,7 +148,7 @@ namespace Obverel.Domain.Business.IssueHub
             {
                 UdFieldsId = sourceIssueHubFilter.UdfOrColumnId,
                 StringFilter = sourceIssueHubFilter.StringValue,
-                UDFKeyId = (int)UDFKeyValues.SingleLine,
+                UDFKeyId = (int)UdfType.Text,
             });
         }
 
@@ -160,7 +161,7 @@ namespace Obverel.Domain.Business.IssueHub
             {
                 UdFieldsId = sourceIssueHubFilter.UdfOrColumnId,
                 StringFilter = sourceIssueHubFilter.StringValue,
-                UDFKeyId = (int)UDFKeyValues.List,
+                UDFKeyId = (int)UdfType.List,
             });
         }
 
@@ -178,7 +179,7 @@ namespace Obverel.Domain.Business.IssueHub
                     Start = sourceIssueHubFilter.StartDateValue,
                     End = sourceIssueHubFilter.EndDateValue
                 },
-                UDFKeyId = (int)UDFKeyValues.Date,
+                UDFKeyId = (int)UdfType.Date,
             });
         }
 
@@ -195,7 +196,7 @@ namespace Obverel.Domain.Business.IssueHub
                     Start = sourceIssueHubFilter.DoubleStartValue,
                     End = sourceIssueHubFilter.DoubleEndValue
                 },
-                UDFKeyId = (int)UDFKeyValues.Currency,
+                UDFKeyId = (int)UdfType.Decimal,
             });
         }
 
@@ -212,7 +213,7 @@ namespace Obverel.Domain.Business.IssueHub
                     Start = sourceIssueHubFilter.IntegerStartValue,
                     End = sourceIssueHubFilter.IntegerEndValue
                 },
-                UDFKeyId = (int)UDFKeyValues.Number,
+                UDFKeyId = (int)UdfType.Number,
             });
         }
 
@@ -225,7 +226,7 @@ namespace Obverel.Domain.Business.IssueHub
             {
                 UdFieldsId = sourceIssueHubFilter.UdfOrColumnId,
                 YesNoFilter = sourceIssueHubFilter.YesNoValue,
-                UDFKeyId = (int)UDFKeyValues.YesNo,
+                UDFKeyId = (int)UdfType.YesNo,
             });
         }
 
@@ -238,7 +239,7 @@ namespace Obverel.Domain.Business.IssueHub
             {
                 UdFieldsId = sourceIssueHubFilter.UdfOrColumnId,
                 StringFilter = sourceIssueHubFilter.StringValue,
-                UDFKeyId = (int)UDFKeyValues.Link,
+                UDFKeyId = (int)UdfType.Hyperlink,
             });
         }
 
@@ -473,23 +474,23 @@ namespace Obverel.Domain.Business.IssueHub
             UdfFilter udfFilter
         )
         {
-            switch ((UDFKeyValues)udfFilter.UDFKeyId)
+            switch ((UdfType)udfFilter.UDFKeyId)
             {
-                case UDFKeyValues.SingleLine:
-                case UDFKeyValues.List:
-                case UDFKeyValues.Link:
+                case UdfType.Text:
+                case UdfType.List:
+                case UdfType.Hyperlink:
                     AddStringFilterIfNeeded(filters, tabId, udfFilter.UdFieldsId, true, udfFilter.StringFilter);
                     break;
-                case UDFKeyValues.Currency:
+                case UdfType.Decimal:
                     AddDoubleFilterIfNeeded(filters, tabId, udfFilter.UdFieldsId, true, udfFilter.DoubleFilter);
                     break;
-                case UDFKeyValues.Date:
+                case UdfType.Date:
                     AddDateFilterIfNeeded(filters, tabId, udfFilter.UdFieldsId, true, udfFilter.DateFilter);
                     break;
-                case UDFKeyValues.Number:
+                case UdfType.Number:
                     AddIntegerRangeFilterIfNeeded(filters, tabId, udfFilter.UdFieldsId, true, udfFilter.IntegerRangeFilter);
                     break;
-                case UDFKeyValues.YesNo:
+                case UdfType.YesNo:
                     AddYesNoFilterIfNeeded(filters, tabId, udfFilter.UdFieldsId, true, udfFilter.YesNoFilter);
                     break;
             }

@@ -39,7 +39,7 @@ namespace Obverel.Domain.Business.Organizations
             var response = new ServiceLayerResponse<ExistingOrganization>();
             try
             {
-                if (await _claimsAuthorizer.Authorize(Models.Authorization.AuthorizationClaim.Create_Organizations, initiatingUser))
+                if (await _claimsAuthorizer.Authorize(Models.Authorization.AuthorizationClaim.Organizations_Add, initiatingUser))
                 {
                     response.Information.AddRange(await ValidateAsync(createOrganization));
                     return response.IsSuccess

@@ -124,7 +124,7 @@ public class CachedLabelTranslator : ICachedLabelTranslator
                         ("SpecialFunction4Label", specialFunctionLabels.Field4Label),
                         ("SpecialFunction5Label", specialFunctionLabels.Field5Label)
                     ])
-                    .ToDictionary(p => p.Key, p => p.Value);
+                    .ToDictionary(p => p.Item1, p => p.Item2);
             }
             catch (System.Exception)
             {
@@ -153,7 +153,7 @@ public class CachedLabelTranslator : ICachedLabelTranslator
                         ("SpecialFunction4Label", specialFunctionLabels.Field4Label),
                         ("SpecialFunction5Label", specialFunctionLabels.Field5Label)
                     ])
-                    .ToDictionary(p => p.Key, p => p.Value);
+                    .ToDictionary(p => p.Item1, p => p.Item2);
             });
     }
 

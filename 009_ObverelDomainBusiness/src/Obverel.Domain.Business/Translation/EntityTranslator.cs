@@ -23,6 +23,7 @@ using Obverel.Domain.Models.Organization;
 using Obverel.Domain.Models.Region;
 using Obverel.Domain.Models.User;
 using Obverel.Domain.Models.Group;
+using Group = Obverel.Domain.Models.Group.Group;
 using Obverel.Domain.Models.SLA.Severities;
 using Obverel.Domain.Models.SLA.ServiceLevels;
 using Obverel.Domain.Models.SLA.ServiceLevelAgreements;

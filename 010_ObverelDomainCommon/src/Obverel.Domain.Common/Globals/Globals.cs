@@ -377,7 +377,8 @@ namespace Obverel.Domain.Common.Globals
             VersionUpdateLastChecked,
             bAPIEnabled,
             bAPIInstalled,
-            iAPIV2TokenTimeoutInMinutes
+            iAPIV2TokenTimeoutInMinutes,
+            IssueDetailListSearchMaximumResults
         }
 
         /// <summary>

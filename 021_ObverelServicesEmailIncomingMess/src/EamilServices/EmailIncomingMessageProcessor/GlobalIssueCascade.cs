@@ -72,7 +72,7 @@ public class GlobalIssueCascade : IGlobalIssueCascade
                 PriorityId = (isGlobalPriorityOnChangeEnabled) ? fieldsToUpdate.PriorityId : null,
                 SubStatusId = (isGlobalSubstatusOnChangeEnabled) ? fieldsToUpdate.SubStatusId : null,
                 NextActionedTo = (isGlobalNextActionOnChangeEnabled) ? fieldsToUpdate.NextActionedTo : null,
-                UserDefinedFields = new()
+                UserDefinedFields = new List<KeyValuePair<int, string>>()
             };
 
             var fieldsToUpdateForChildIssue = u;

@@ -12,13 +12,13 @@ public static class GroupHelpers
         return sortOptions switch
         {
             GroupSortOptionsDTO.Id => GroupSortOptions.Id,
-            GroupSortOptionsDTO.Name => GroupSortOptions.Name,
+            GroupSortOptionsDTO.Name => GroupSortOptions.DisplayName,
             GroupSortOptionsDTO.IsActive => GroupSortOptions.IsActive,
             GroupSortOptionsDTO.IsRoundRobin => GroupSortOptions.IsRoundRobin,
-            GroupSortOptionsDTO.PrimaryOrganizationIid => GroupSortOptions.PrimaryOrganizationIid,
-            GroupSortOptionsDTO.Iid => GroupSortOptions.Iid,
+            GroupSortOptionsDTO.PrimaryOrganizationIid => GroupSortOptions.PrimaryOrganizationId,
+            GroupSortOptionsDTO.Iid => GroupSortOptions.GroupNumber,
             GroupSortOptionsDTO.IsAgentOnly => GroupSortOptions.IsAgentOnly,
-            _ => GroupSortOptions.Iid
+            _ => GroupSortOptions.GroupNumber
         };
     }
 
@@ -28,7 +28,7 @@ public static class GroupHelpers
     {
         return sortOptions switch
         {
-            GroupOrganizationMembershipSortOptions.Iid => OrganizationMembershipSortOptions.Iid,
+            GroupOrganizationMembershipSortOptions.Iid => OrganizationMembershipSortOptions.Id,
             GroupOrganizationMembershipSortOptions.Name => OrganizationMembershipSortOptions.Name
         };
     }
@@ -43,7 +43,7 @@ public static class GroupHelpers
     {
         return new Sort<OrganizationMembershipSortOptions>(
             MapSortOptions(filter.SortField),
-            filter.SortDirection
+            (SortDirection)filter.SortDirection
         );
     }
 }

@@ -47,7 +47,7 @@ namespace Obverel.ApiV2.Site.Extensions.SwaggerFilters
         public void Apply(OpenApiDocument swaggerDoc, Swashbuckle.AspNetCore.SwaggerGen.DocumentFilterContext context)
         {
             string developmentMessage = "";
-            if (_featureFlags.IsFlagSet(Flags.Development))
+            if (_featureFlags.IsFlagSet(Flags.FEATURE_INDEV))
             {
                 developmentMessage = "# DEVELOPMENT VERSION\n\n";
             }

@@ -133,19 +133,19 @@ namespace Obverel.ApiV2.Site.Mappers
 			switch (value)
 			{
 				case DTOs.SortDirectionDTO.Asc:
-					return SortDirection.Asc;
+					return SortDirection.Ascending;
 				case DTOs.SortDirectionDTO.Desc:
-					return SortDirection.Desc;
+					return SortDirection.Descending;
 				default:
-					return SortDirection.Asc;
+					return SortDirection.Ascending;
 			}
 		}
 		private static StringMatchType MapStringMatchType(DTOs.FieldFilters.StringMatchTypeDTO value)
         {
             return value switch
             {
-                DTOs.FieldFilters.StringMatchTypeDTO.MatchAny => StringMatchType.ContainsAny,
-                DTOs.FieldFilters.StringMatchTypeDTO.ContainsAny => StringMatchType.MatchAny,
+                DTOs.FieldFilters.StringMatchTypeDTO.MatchAny => StringMatchType.MatchAny,
+                DTOs.FieldFilters.StringMatchTypeDTO.Contains => StringMatchType.Contains,
                 _ => StringMatchType.MatchAny
             };
         }
@@ -239,9 +239,9 @@ namespace Obverel.ApiV2.Site.Mappers
         {
             return value switch
             {
-                DTOs.FieldFilters.BooleanMatchTypeDTO.MatchAny => BooleanMatchType.MatchAny,
+                DTOs.FieldFilters.BooleanMatchTypeDTO.IsTrue => BooleanMatchType.IsTrue,
                 DTOs.FieldFilters.BooleanMatchTypeDTO.IsFalse => BooleanMatchType.IsFalse,
-                _ => BooleanMatchType.MatchAny
+                _ => BooleanMatchType.IsTrue
             };
         }
 
@@ -258,8 +258,8 @@ namespace Obverel.ApiV2.Site.Mappers
         {
             return value switch
             {
-                DTOs.FieldFilters.EnumMatchTypeDTO.MatchAny => StringMatchType.ContainsAny,
-                _ => StringMatchType.ContainsAny
+                DTOs.FieldFilters.EnumMatchTypeDTO.MatchAny => StringMatchType.MatchAny,
+                _ => StringMatchType.MatchAny
             };
         }
 		private static string GetStringValueOfRedirectLink(DTOs.Users.Enums.RedirectAfterIssueSubmitDTO redirect)

@@ -29,11 +29,7 @@ namespace Obverel.ApiV2.Site.Mappers
             CreateMap<Obverel.Domain.Models.Issue.ViewIssue, Obverel.ApiV2.Site.Models.DTO.Issues.IssueDTO>()
                 .ForMember(dest => dest.TargetDate, opt => opt.MapFrom(src => src.TargetDate.ToNullableDateOnly()))
                 .ForMember(dest => dest.RequiredByDate, opt => opt.MapFrom(src => src.RequiredByDate.ToNullableDateOnly()))
-                .ForMember(dest => dest.IssueId, opt => opt.MapFrom(src => src.Iid))
-
-                // ASSIGNMENT TIME: Hours * 24 hours/day
-                .ForMember(dest => dest.AssignmentWorkTimeHours,
-                    opt => opt.MapFrom(src => src.LaborHours * (double)24))
+                .ForMember(dest => dest.Iid, opt => opt.MapFrom(src => src.Iid))
 
                 .ForMember(dest => dest.FirstResponseTime, opt => opt.MapFrom(src => src.FirstResponseTime.ToUtcDateTimeOffset()));
 
@@ -41,10 +37,10 @@ namespace Obverel.ApiV2.Site.Mappers
                     .ForMember(key => key.Value, opt => opt.MapFrom(src => DateOnly.FromDateTime(src.Value ?? DateTime.MinValue)));
 
             CreateMap<Obverel.Domain.Models.Issue.AssociatedIssueUdf, Obverel.ApiV2.Site.Models.DTO.Issues.Udfs.AssociatedIssueUdfDTO>()
-                    .ForMember(key => key.Values, opt => opt.MapFrom(u => u.Values));
+                    .ForMember(key => key.Value, opt => opt.MapFrom(u => u.Values));
 
             CreateMap<Obverel.Domain.Models.Issue.MultiSelectUdf, Obverel.ApiV2.Site.Models.DTO.Issues.Udfs.ListMultiSelectUdfDTO>()
-                    .ForMember(key => key.Values, opt => opt.MapFrom(u => u.Values));
+                    .ForMember(key => key.Value, opt => opt.MapFrom(u => u.Values));
             #endregion ViewIssue Mappings
 
             #region IssueFilterDTO -> AdvancedIssueFilter Mapping
@@ -75,6 +71,19 @@ namespace Obverel.ApiV2.Site.Mappers
                 .ForMember(dest => dest.EscalateDate, opt => opt.MapFrom(src => src.EscalateDate));
 
             #endregion IssueFilterDTO -> AdvancedIssueFilter Mapping
+
+            CreateMap<IssuePageAndSortDTO, Obverel.Domain.Models.Filters.Sort<AdvancedIssueSortOptions>>()
+                .ForMember(dest => dest.Field, opt => opt.MapFrom(src => src.SortField))
+                .ForMember(dest => dest.Direction, opt => opt.MapFrom(src => src.SortDirection));
+
+            CreateMap<AdvancedIssueFilterDTO, AdvancedIssueRootFilter>()
+                .ForMember(dest => dest.Sort, opt => opt.MapFrom(src => src))
+                .ForMember(dest => dest.Sorts, opt => opt.Ignore());
+
+            CreateMap<CloseDuplicateIssuesDTO, Obverel.Domain.Business.Issues.Close.Models.CloseDuplicateIssues>()
+                .ForMember(dest => dest.RequestingUser, opt => opt.Ignore());
+
+            CreateMap<PatchIssueDTO, PatchRequest>();
         }
     }
 }

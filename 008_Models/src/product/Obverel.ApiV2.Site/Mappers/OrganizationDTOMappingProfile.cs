@@ -51,9 +51,9 @@ public partial class OrganizationDTOMappingProfile : Profile
     {
         return value switch
         {
-            OrganizationSortOptionsDTO.Iid => OrganizationSortOptions.Iid,
+            OrganizationSortOptionsDTO.Iid => OrganizationSortOptions.Id,
             OrganizationSortOptionsDTO.Name => OrganizationSortOptions.Name,
-            _ => OrganizationSortOptions.Iid,
+            _ => OrganizationSortOptions.Id,
         };
     }
 }

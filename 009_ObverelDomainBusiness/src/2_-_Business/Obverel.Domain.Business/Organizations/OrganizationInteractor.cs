@@ -186,7 +186,7 @@ public class OrganizationInteractor : IOrganizationInteractor, IUserDefinedField
         try
         {
             var response = new PagedServiceLayerResponse<ListUdfOption>().SetData(Enumerable.Empty<ListUdfOption>());
-            filter.SetDefaultPagingIfNeeded(this._applicationParameterInteractor.GetApplicationParameterValueOrDefaultAsInt32("PageListSize", 0, verifyLicense: false));
+            filter.SetDefaultPagingIfNeeded(this._applicationParameterInteractor.GetApplicationParameterValueOrDefaultAsInt32("PageListSize", 0));
 
             await response.AddValidationAsync(_listUdfOptionFilterValidator, filter);
             if (response.IsAuthorizationError)
@@ -295,7 +295,7 @@ public class OrganizationInteractor : IOrganizationInteractor, IUserDefinedField
         try
         {
             var response = new PagedServiceLayerResponse<ExistingOrganization>().SetData(Enumerable.Empty<ExistingOrganization>());
-            filter.SetDefaultPagingIfNeeded(this._applicationParameterInteractor.GetApplicationParameterValueOrDefaultAsInt32("PageListSize", 0, verifyLicense: false));
+            filter.SetDefaultPagingIfNeeded(this._applicationParameterInteractor.GetApplicationParameterValueOrDefaultAsInt32("PageListSize", 0));
 
             await response.AddValidationAsync(_organizationValidator, filter);
             if (response.IsAuthorizationError)

@@ -87,7 +87,7 @@ namespace Obverel.Domain.Business.Assets
                 var trakPcFileBytes = GetTrakAssetFileBytes(fileNameOnDisk);
                 var serverURL = _applicationParameterInteractor.GetApplicationParameterValueOrDefaultAsString(Globals.ApplicationParameter.BASE_SERVER_NAME, null);
 
-                var encodedURL = Convert.ToBase64String(Encoding.UTF8.GetBytes(string.Format(parameterFormat, serverURL)));
+                var encodedURL = Convert.ToBase64String(System.Text.Encoding.UTF8.GetBytes(string.Format(parameterFormat, serverURL)));
                 var fileName = $"{baseFileName}-[{encodedURL}]{fileExtension}";
 
                 return new ServiceLayerResponse<(byte[] fileContent, string fileName)>().SetData((trakPcFileBytes, fileName));

@@ -141,7 +141,7 @@ public class IssueHubIssueUpdater : IIssueHubIssueUpdater
 
     private async Task ApplySubstatusRuleIfApplicableRuleIsFound(NewIssueValues issueValues, string currentUser, BasicIssue issue, bool assignedToChanged, bool nextActionChanged)
     {
-        var substatusRule = await _substatusRulesRepository.GetApplicableSubstatusRule(issue.IssueNumber, currentUser, issue.Substatus, assignedToChanged, nextActionChanged, false, closed: issueValues.ShouldCloseIssue);
+        var substatusRule = await _substatusRulesRepository.GetApplicableSubstatusRule(issue.IssueNumber, currentUser, issue.Substatus, assignedToChanged, nextActionChanged, false, issueClosed: issueValues.ShouldCloseIssue);
         if (ShouldApplySubstatusRule(substatusRule, issue))
         {
             await _substatusRulesRepository.ApplySubstatusRule(issue.IssueNumber, substatusRule.SubstatusID);

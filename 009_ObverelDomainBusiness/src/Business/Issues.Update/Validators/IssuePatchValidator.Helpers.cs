@@ -10,6 +10,8 @@ using Obverel.Domain.Models.Issue.Create;
 using Obverel.Domain.Models.Issue.Update;
 using Obverel.Domain.Models.Patch;
 using Obverel.Domain.Models.Restrictions;
+using Obverel.Domain.Models.Subtypes;
+using Obverel.Domain.Business.Patch;
 using Obverel.Domain.Models.Issue;
 using static Obverel.Domain.Business.FluentValidationUtilities.CustomValidators.ValidatorsForClaimsAuthorization;
 using static Obverel.Domain.Business.FluentValidationUtilities.CustomValidators.ValidatorsForEntities;
@@ -206,28 +208,24 @@ public partial class IssuePatchValidator : AbstractValidator<PatchIssueRequest>
 					.WithName("SubType4")
 					.DoesExistWithCustomMessage(
 						async (int subtype4Iid)
-							=> await parent.ExistsAndIsAccessible<ProductSubType4, Data.SubType4>
-									(subtype4Iid,
-										parent._issueTypeSubTypeRepository,
-										parent._subtype4UserRestrictionsRepository,
-										RestrictedEntityType.SubType4,
-										"")
+							=> await parent._issueCreateRepositoryWrapper.DoesSubtypeExist(subtype4Iid, SubtypeLevel.Subtype4)
 					,
 						$"{{PropertyValue}} is not a valid {PatchIssueFieldPaths.ProductSubType4Item}.")
 				.When(x => x.Value is not null, ApplyConditionTo.CurrentValidator)
 
-					.MustAsync(async (patchRequest, taskAssignedToIid, context, token) =>
+					.MustAsync(async (patchRequest, subtype4Iid, context, token) =>
 					{
-						var currentIssueSubtype4 = (await parent._issueRepository.GetIssueProductSubtype4(request.IssueNumber!))?.ProductSubType4?.ProductSubType4Id;
+						IUserIds initiatingUser = context.RootContextData["initiatingUser"] as IUserIds;
 
-						if (currentIssueSubtype4 != patchRequest.IntValue || !parent._issueAutomationManager.IsProductSubtype4Triggered)
-						{
-							return true;
-						}
+						int subtype3Iid = request.Operations
+							.FirstOrDefault(x =>
+								PatchHelpers.TryGetDefinition(x, PatchIssueRequest.Definitions, out var definition, out _)
+								&& definition.PatchType == "SubType3")
+							?.IntValue
+							?? (await parent._patchIssueWrappers.GetIssueFromCache(request.IssueNumber, initiatingUser))?.SubType3?.Iid
+							?? 0;
 
-						parent._issueAutomationManager.IsSecurityError(true);
-
-						return false;
+						return await parent._issueCreateRepositoryWrapper.DoesSubtypeHaveValidParent(subtype4Iid, subtype3Iid, SubtypeLevel.Subtype4);
 					})
 				.WithMessage($"{{PropertyValue}} is not a valid {PatchIssueFieldPaths.ProductSubType4Item}.")
 					.When(x => x.Value is not null, ApplyConditionTo.CurrentValidator)

@@ -47,7 +47,7 @@ public class IssueUdfListItemInteractor : IIssueUdfListItemInteractor
         {
             var response = new ServiceLayerResponse<bool>();
             
-            if (!await _claimsAuthorizer.Authorize((AuthorizationClaim)TableType.USERDEFINEDLISTITEM_MUTATE,
+            if (!await _claimsAuthorizer.Authorize(AuthorizationClaim.ManageUserDefinedFields,
                     initiatingUser))
                 return response.AddInfo<Unauthorized>("You do not have permission to edit user-defined list items.");
 
@@ -107,7 +107,7 @@ public class IssueUdfListItemInteractor : IIssueUdfListItemInteractor
 
         try
         {
-            if (!await _claimsAuthorizer.Authorize((AuthorizationClaim)TableType.USERDEFINEDLISTITEM_CREATE, initiatingUser))
+            if (!await _claimsAuthorizer.Authorize(AuthorizationClaim.ManageUserDefinedFields, initiatingUser))
                 return response.AddInfo<Unauthorized>("You do not have permission to create user-defined list items.");
             
             await response.AddValidationAsync(_createListItemValidator, listItem);

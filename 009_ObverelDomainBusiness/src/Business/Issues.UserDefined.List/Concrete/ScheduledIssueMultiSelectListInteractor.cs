@@ -14,7 +14,7 @@ namespace Obverel.Domain.Business.Issues.UserDefined.List;
 
 public class ScheduledIssueMultiSelectListInteractor : MultiSelectListInteractorBase<IScheduledIssueMultiSelectListRepository>, IScheduledIssueMultiSelectListInteractor
 {
-    protected override AuthorizationClaim RequiredClaim => (AuthorizationClaim)TableType.SCHEDULEDISSUEUDFL_MUTATE;
+    protected override AuthorizationClaim RequiredClaim => AuthorizationClaim.RecurringIssues_Edit;
 
     protected override string NameOfEntity => "scheduled {custom.label.issue.plural}";
 

@@ -33,7 +33,7 @@ namespace Obverel.Domain.Business.LegacyValidation
                 {
                     var effectiveLicenseCount = _countOfMaximumAgentsFromApplicationLicense - currentDefinedAgentCount;
                     return (_countOfAgentUsersToValidate <= effectiveLicenseCount) ? 0 : (_countOfAgentUsersToValidate - effectiveLicenseCount);
-                }
+                }, Obverel.Domain.Common.Globals.Globals.TraceEventID.RuleEvaluatorTracingEvent
             );
         }
 
@@ -43,7 +43,7 @@ namespace Obverel.Domain.Business.LegacyValidation
                 () => 
                 {
                     return _licenseModelTextDescriptionForLicenseModel;
-                }
+                }, Obverel.Domain.Common.Globals.Globals.TraceEventID.RuleEvaluatorTracingEvent
             );
         }
 
@@ -53,7 +53,7 @@ namespace Obverel.Domain.Business.LegacyValidation
                 () => 
                 {
                     return _countOfAgentUsersToValidate <= Math.Max(_countOfUnallocatedAgentLicenses , 0);
-                }
+                }, Obverel.Domain.Common.Globals.Globals.TraceEventID.RuleEvaluatorTracingEvent
             );
         }
 
@@ -65,7 +65,7 @@ namespace Obverel.Domain.Business.LegacyValidation
                     return _countOfUserModelInstancesMappedToExistingEntityUsersOfAgentUserType >= _countOfUserModelInstancesMappedToAgentUserType
                          ? (_countOfUserModelInstancesMappedToExistingEntityUsersOfAgentUserType - _countOfUserModelInstancesMappedToAgentUserType) 
                          : (_countOfUserModelInstancesMappedToAgentUserType - _countOfUserModelInstancesMappedToExistingEntityUsersOfAgentUserType);
-                }
+                }, Obverel.Domain.Common.Globals.Globals.TraceEventID.RuleEvaluatorTracingEvent
             );
         }
 
@@ -89,7 +89,7 @@ namespace Obverel.Domain.Business.LegacyValidation
                          examinedTotalAgentLicensingGapCount);
 
                     return new RuleEvaluatorResult(ruleComplianceValidationResult, ruleComplianceValidationErrorMessage);
-                }
+                }, Obverel.Domain.Common.Globals.Globals.TraceEventID.RuleEvaluatorTracingEvent
             );
         }
 
@@ -114,7 +114,7 @@ namespace Obverel.Domain.Business.LegacyValidation
                     return IsAgentLicensingCountValid() 
                         ? RuleEvaluationResultFactory.CreateRuleEvaluatorResultForUnbrokenRule()
                         : GenerateRuleEvaluatorResultForBrokenRule();
-                }
+                }, Obverel.Domain.Common.Globals.Globals.TraceEventID.RuleEvaluatorTracingEvent
             );
         }
     }

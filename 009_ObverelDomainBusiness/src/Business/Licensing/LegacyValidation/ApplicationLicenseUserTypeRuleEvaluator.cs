@@ -27,7 +27,7 @@ namespace Obverel.Domain.Business.LegacyValidation
                 {
                     return RuleEvaluationResultFactory.CreateRuleEvaluatorResultForBrokenRule(new ValidationResult(string.Format(_validationResultErrorMessageTemplateForBrokenLicensingRule, _applicationLicenseModel, _userTypeForNewEntityUser)),
                                                                                               string.Format(_errorContainerErrorMessageTemplateForBrokenLicensingRule, _applicationLicenseModel, _userTypeForNewEntityUser));
-                }
+                }, Obverel.Domain.Common.Globals.Globals.TraceEventID.RuleEvaluatorTracingEvent
             );
         }
 
@@ -44,7 +44,7 @@ namespace Obverel.Domain.Business.LegacyValidation
                                                             && userSpecification.UserType != _userTypeForNewEntityUser; }
                             )
                         == false;
-                }
+                }, Obverel.Domain.Common.Globals.Globals.TraceEventID.RuleEvaluatorTracingEvent
             );
         }
 
@@ -60,7 +60,7 @@ namespace Obverel.Domain.Business.LegacyValidation
                     return DoAllUserSpecificationInstancesNotMappedToAnExistingEntityUserHaveTheAppropriateUserType() 
                         ? RuleEvaluationResultFactory.CreateRuleEvaluatorResultForUnbrokenRule()
                         : GenerateRuleEvaluatorResultForBrokenRule();
-                }
+                }, Obverel.Domain.Common.Globals.Globals.TraceEventID.RuleEvaluatorTracingEvent
             );
         }
     }

@@ -53,7 +53,7 @@ namespace Obverel.Domain.Business.LegacyValidation
 
             return new DomainValidationResults(_isInvalid,
                                                validationErrorInstanceValidationResults,
-                                               Models.User.Errors.ErrorContainerFactory.FromExplicitSpecification(validationErrorSource : validationErrorSource, validationErrorMessage: GenerateValidationMessage(validationErrorInstanceValidationResults, customValidationErrorMessage)));
+                                               Models.User.Errors.ErrorContainerFactory.FromExplicitSpecification(source : validationErrorSource, message: GenerateValidationMessage(validationErrorInstanceValidationResults, customValidationErrorMessage)));
         }
 
         public static IDomainValidationResults FromSingleInvalidResult(ValidationResult invalidResult, string customValidationErrorMessage = null, [System.Runtime.CompilerServices.CallerMemberName] string validationErrorSource = null) 

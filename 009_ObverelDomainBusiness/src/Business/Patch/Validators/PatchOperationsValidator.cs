@@ -7,6 +7,7 @@ using Obverel.Domain.Models.Patch;
 namespace Obverel.Domain.Business.Patch.Validators
 {
    using Models;
+   using Models.Issue;
    using Models.Issue.Update;
 
    public class PatchOperationsValidator<T> : AbstractValidator<PatchRequest> where T : class, IPatch

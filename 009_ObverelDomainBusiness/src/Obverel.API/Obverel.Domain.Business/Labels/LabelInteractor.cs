@@ -21,7 +21,7 @@ namespace Obverel.Domain.Business.Labels
 			parametersDictionary.Add(
 				parameter.ToString(),
 				HtmlOnlyEncoder.Decode(_parameterInteractor
-					.GetApplicationParameterValueOrDefaultAsString(parameter, "", useLongTextParameters: false))
+					.GetApplicationParameterValueOrDefaultAsString(parameter, ""))
 			);
 		}
 

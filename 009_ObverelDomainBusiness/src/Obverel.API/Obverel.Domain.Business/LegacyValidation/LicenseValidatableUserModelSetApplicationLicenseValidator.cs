@@ -49,12 +49,12 @@ namespace Obverel.Domain.Business.LegacyValidation
 				var licenseValidatableUserModelList = (licenseValidatableUserModelSet.EmptyEnumerableIfNull() ?? Enumerable.Empty<ILicenseValidatableUserModel>()).ToList();
 
 				return new ApplicationLicenseAgentLicenseCountRuleEvaluator(
-					totalNumberOfActiveAgentUsersInLicenseValidatableUserModelSet: licenseValidatableUserModelList.Count(userSpecification => ((_applicationLicense.IsProductivityModelEnabled || userSpecification.UserType == UserType.Agent) && userSpecification.IsActive && userSpecification.ShouldBePersisted)),
-					totalNumberOfExistingActiveAgentUsersInLicenseValidatableUserModelSet: licenseValidatableUserModelList.Count(userSpecification => (userSpecification.IsActive && userSpecification.ShouldBePersisted && existingApplicationUserIdToUserTypeDictionary.ValueForKeyOrDefault(userSpecification.UserId, _unknownUserType) == UserType.Agent)),
+					countOfUserModelInstancesMappedToAgentUserType: licenseValidatableUserModelList.Count(userSpecification => ((_applicationLicense.IsProductivityModelEnabled || userSpecification.UserType == UserType.Agent) && userSpecification.IsActive && userSpecification.ShouldBePersisted)),
+					countOfUserModelInstancesMappedToExistingEntityUsersOfAgentUserType: licenseValidatableUserModelList.Count(userSpecification => (userSpecification.IsActive && userSpecification.ShouldBePersisted && existingApplicationUserIdToUserTypeDictionary.ValueForKeyOrDefault(userSpecification.UserId, _unknownUserType) == UserType.Agent)),
 					applicationLicense: _applicationLicense,
 					tracingInteractor: _tracingInteractor
 				);
-			}, Globals.TraceEventID.BusinessLogic, traceThreadStackCallDepth: false);
+			}, Globals.TraceEventID.BusinessLogic);
 		}
 
 		private IImmutableDictionary<string, UserType> GenerateImmutableDictionaryOfUserIdsMappedToUserTypesFromEntityUserSet(IEnumerable<Models.User.User> entityUserSet)
@@ -63,7 +63,7 @@ namespace Obverel.Domain.Business.LegacyValidation
 			{
 				return (entityUserSet ?? Enumerable.Empty<Models.User.User>())
 					.ToDictionary(keySelector: user => user.Id, elementSelector: user => user.IsAgent ? UserType.Agent : UserType.NonAgent, comparer: Globals.UserIdComparer)
-					.ToImmutableDictionary(comparer: Globals.UserIdComparer);
+					.ToImmutableDictionary(keyComparer: Globals.UserIdComparer);
 			}, Globals.TraceEventID.BusinessLogic, traceEventType: TraceEventType.Verbose);
 		}
 
@@ -119,9 +119,9 @@ namespace Obverel.Domain.Business.LegacyValidation
 				var brokenRuleEvaluatorResultList = ruleEvaluatorResultList.Where(x => x.IsRuleBroken).ToList();
 
 				return (brokenRuleEvaluatorResultList.Count > 0 ? DomainValidationResultsFactory.FromInvalidResults(
-					validationResults: brokenRuleEvaluatorResultList.Select(x => x.BrokenRuleValidationResult),
-					errorMessage: String.Join(" ", brokenRuleEvaluatorResultList.Select(x => x.BrokenRuleMessage)),
-					callingMethodName: nameof(ValidatelicenseValidatableUserModelSetAgainstLicensingRulesAsync)
+					validationResultset: brokenRuleEvaluatorResultList.Select(x => x.BrokenRuleValidationResult),
+					customValidationErrorMessage: String.Join(" ", brokenRuleEvaluatorResultList.Select(x => x.BrokenRuleMessage)),
+					validationErrorSource: nameof(ValidatelicenseValidatableUserModelSetAgainstLicensingRulesAsync)
 				) : DomainValidationResultsFactory.FromValidResults());
 			}, Globals.TraceEventID.BusinessLogic, traceEventType:TraceEventType.Verbose);
 
@@ -143,7 +143,7 @@ namespace Obverel.Domain.Business.LegacyValidation
 
 		public async Task<IDomainValidationResults> ValidateSetAsync(IEnumerable<ILicenseValidatableUserModel> setToBeValidated)
 		{
-			_tracingInteractor.WriteVerboseTraceEvent("Application License Summary:  {0}", Globals.TraceEventID.BusinessLogic, arguments: new[] { _applicationLicense.ToString() });
+			_tracingInteractor.WriteVerboseTraceEvent("Application License Summary:  {0}", Globals.TraceEventID.BusinessLogic, traceMessageArguments: new[] { _applicationLicense.ToString() });
 
 			var domainValidationResults = await _tracingInteractor.ExecuteFuncWithBeforeAndAfterTraceStepsAsync(async () =>
 			{

@@ -17,7 +17,7 @@ namespace Obverel.Domain.Business.LegacyValidation
 		{
 			var errors = new ErrorContainerSet(validationResults.Select(r => new ErrorContainer(r.ErrorMessage, nameof(GenerateUserSpecificationWithAdditionalErrors)) as IErrorContainer).ToList());
 
-			var userWithErrors = user.CloneWithErrors(errorContainerSet: errors, previouslyValidated: false);
+			var userWithErrors = user.CloneWithErrors(errors);
 
 			return userWithErrors;
 		}

@@ -102,7 +102,7 @@ namespace Obverel.Domain.Business.Issues.Create
             catch (Exception ex)
             {
                 _logger.LogError(ex, "An error occurred when creating Issue Tasks.");
-                response.AddInfo("An error occurred when creating Issue Tasks.");
+                response.AddInfo<Failure>("An error occurred when creating Issue Tasks.");
             }
 
             return response;
@@ -127,7 +127,7 @@ namespace Obverel.Domain.Business.Issues.Create
                 {
                     // Reassign the task to the person that the original task assignee has gone OOO for.
 
-                    Models.Automation.OutOfOffice.ViewOutOfOfficeRouting? oooRouting = await _outOfOfficeRepository.GetOutOfOfficeRouting(task.AssignedTo);
+                    global::Obverel.Domain.Models.Automation.OutOfOffice.ViewOutOfOfficeRouting? oooRouting = await _outOfOfficeRepository.GetOutOfOfficeRouting(task.AssignedTo);
 
                     if (oooRouting?.RouteAssignmentTo != null && !string.IsNullOrEmpty(oooRouting.RouteAssignmentTo.Id))
                     {

@@ -2,6 +2,7 @@ using System.Text.RegularExpressions;
 using Obverel.Domain.Business.Attachments.Interfaces;
 using Obverel.Domain.Business.Licensing.Interfaces;
 using Obverel.Domain.Common.Globals;
+using SixLabors.ImageSharp;
 using Microsoft.Extensions.Logging;
 
 namespace Obverel.Domain.Business.Attachments

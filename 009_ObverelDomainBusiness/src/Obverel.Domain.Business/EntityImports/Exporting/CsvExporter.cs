@@ -183,7 +183,7 @@ public class CsvExporter : ICsvExporter
 
     private static byte[] MarkAsUtf8Encoded(IEnumerable<byte> data)
     {
-        return Encoding.UTF8.GetPreamble().Concat(data).ToArray();
+        return System.Text.Encoding.UTF8.GetPreamble().Concat(data).ToArray();
     }
 
     private static void DapperQueryToStreamWriter(IEnumerable<IDictionary<string, object>> dapperQueryResults, CsvWriter csvWriter)

@@ -38,7 +38,7 @@ namespace Obverel.Domain.Business.Groups.Import
 
             try
             {
-                if (!await _claimsAuthorizer.Authorize(Models.Authorization.AuthorizationClaim.CanImportGroups, initiatingUser))
+                if (!await _claimsAuthorizer.Authorize(Models.Authorization.AuthorizationClaim.Groups_Import, initiatingUser))
                 {
                     return response.AddInfo<Unauthorized>("User is not authorized to import Groups");
                 }
@@ -81,7 +81,7 @@ namespace Obverel.Domain.Business.Groups.Import
 
             try
             {
-                if (!await _claimsAuthorizer.Authorize(Models.Authorization.AuthorizationClaim.CanImportGroups, initiatingUser))
+                if (!await _claimsAuthorizer.Authorize(Models.Authorization.AuthorizationClaim.Groups_Import, initiatingUser))
                 {
                     return response.AddInfo<Unauthorized>("User is not authorized to import Groups");
                 }
@@ -108,14 +108,14 @@ namespace Obverel.Domain.Business.Groups.Import
 
         public async Task<ServiceLayerResponse<byte[]>> ExportTemplate(IUserIds initiatingUser, ExportType type)
         {
-            List<ReferenceDataColumn> referenceDataColumns = type == ExportType.XLSX
+            List<ReferenceDataColumn> referenceDataColumns = type == ExportType.Excel2007
                 ? [.. await _groupImportReferenceDataProvider.GetReferenceDataColumns(initiatingUser)]
                 :
                 [];
 
             List<InstructionRow> instructions = GenerateImportInstructions();
 
-            return ImportTemplate.Generate<GroupForImport>(type, referenceDataColumns, instructions);
+            return await _entityImportInteractor.GenerateExportTemplate<GroupForImport>(type, instructions, referenceDataColumns);
         }
 
         private static List<InstructionRow> GenerateImportInstructions()

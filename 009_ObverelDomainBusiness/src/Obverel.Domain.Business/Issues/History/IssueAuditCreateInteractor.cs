@@ -50,7 +50,7 @@ public class IssueAuditCreateInteractor : IIssueAuditCreateInteractor
 
             if (requestContext.IssueIid <= 0 || request == null || initiatingUser == null || requestContext.FieldsToAudit == null)
             {
-                LogAdapter.Error(_logger, "Invalid audit request for issue: {IssueNbr}", requestContext.IssueIid);
+                LogAdapter.ErrorFormat(_logger, "Invalid audit request for issue: {IssueNbr}", requestContext.IssueIid);
                 return response.AddInfo<Error>("Invalid Request");
             }
 

@@ -42,7 +42,7 @@ public class IssueSlaInteractor(
                 return result.AddInfo<Notice>("SLA is not enabled.");
             
             // Check to see if this is an edit or a delete.
-            if (severityIid == 0 && request.Mode == ProcessIssueSlaMode.Remove)
+            if (severityIid == 0 && request.Mode == IssueMode.Remove)
             {
                 await _issueSlaRepository.RemoveServiceLevelIssue(issueIid);
                 return result.AddInfo<Success>("SLA removed successfully.");

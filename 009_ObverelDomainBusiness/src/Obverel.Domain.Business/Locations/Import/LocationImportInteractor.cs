@@ -206,17 +206,17 @@ namespace Obverel.Domain.Business.Locations.Import
                     Phone = "799-222-3333",
                     Email = "location.alpha@example.com",
                     ContactPerson = "Jane Smith",
-                    RegionId = "2",
+                    RegionId = 2,
                     Udf1 = "North Atlanta",
                     Udf2 = "Afternoon",
                     Udf3 = "Bay 2",
-                    OrganizationId = "3"
+                    OrganizationId = 3
                 };
                 exampleLocations.Add(exampleLocation1);
 
                 var referenceColumns = await _referenceDataProvider.GetReferenceDataColumns(initiatingUser);
 
-                return await _entityImportInteractor.Create(instructions, exampleLocations, referenceColumns, type);
+                return await _entityImportInteractor.GenerateExportTemplate<LocationForImport>(type, instructions, referenceColumns);
             }
             catch (Exception exception)
             {

@@ -10,6 +10,7 @@ using Obverel.Domain.Business.Licensing.Interfaces;
 using Obverel.Domain.Business.Users.Factories.Interfaces;
 using Obverel.Domain.Business.Users.Interfaces;
 using Obverel.Domain.Common.Globals;
+using Obverel.Domain.Common.Infrastructure;
 using Obverel.Domain.Common.Translation.Interfaces;
 using Obverel.Domain.DataAccess.Repository.Interfaces;
 using Obverel.Domain.DataAccess.Repository.Issues.GlobalIssues.Interfaces;
@@ -55,7 +56,7 @@ public class GlobalIssueCascadeInteractor(
         if (!await claimsAuthorizer.AreFeaturesRequiredByClaimEnabled(AuthorizationClaim
                 .Issue_GlobalCascade_OnChange))
         {
-            return new ServiceLayerResponse().AddInfo(new Unauthorized(), "Global Issues are not enabled.");
+            return new ServiceLayerResponse().AddInfo<Unauthorized>("Global Issues are not enabled.");
         }
 
         await labelTranslator.SetupTranslations();
@@ -86,7 +87,7 @@ public class GlobalIssueCascadeInteractor(
                 await noteRepository.CreateMany(notes, initiatingUser.Id, isRichTextEnabled);
             }
 
-            if (request.ShouldClose ?? false)
+            if (request.ShouldClose.Or(false))
             {
                 await globalIssuesRepository.CloseChildIssues(request.GlobalIssueNumber, initiatingUser.Id);
             }
@@ -141,7 +142,7 @@ public class GlobalIssueCascadeInteractor(
                 });
             }
 
-            await SendNotificationsToChildIssues(updatedIssues, ShouldCreateNote(request), request.ShouldClose ?? false,
+            await SendNotificationsToChildIssues(updatedIssues, ShouldCreateNote(request), request.ShouldClose.Or(false),
                 initiatingUser);
 
             foreach (var updatedIssue in updatedIssues)
@@ -155,7 +156,7 @@ public class GlobalIssueCascadeInteractor(
         catch (Exception e)
         {
             logger.LogError(e, "An error occurred cascading a global issue.");
-            return new ServiceLayerResponse().AddInfo(new Failure(), "An error occurred cascading a global issue.");
+            return new ServiceLayerResponse().AddInfo<Failure>("An error occurred cascading a global issue.");
         }
     }
 

@@ -185,6 +185,35 @@ namespace Obverel.Domain.Business
            where TResponse : ServiceLayerResponse<TResponseEntity>
             => serviceLayerResponse.AddInfo<Failure>("An unrecoverable error was encountered.") as TResponse;
 
+        // Forms of SetData, AddValidation and HandleException whose type arguments the callers' arguments determine.
+        public static ServiceLayerResponse<TEntity> SetData<TEntity>(this ServiceLayerResponse<TEntity> serviceLayerResponse, TEntity data)
+            where TEntity : struct
+        {
+            serviceLayerResponse.Data = data;
+            return serviceLayerResponse;
+        }
+
+        public static PagedServiceLayerResponse<TEntity> SetData<TEntity>(this PagedServiceLayerResponse<TEntity> serviceLayerResponse, IEnumerable<TEntity> data)
+        {
+            serviceLayerResponse.Data = data;
+            return serviceLayerResponse;
+        }
+
+        public static TResponse AddValidation<TResponse, TEntity>(this TResponse serviceLayerResponse, IValidator<TEntity> validator, TEntity entity)
+           where TResponse : ServiceLayerResponse
+        {
+            var result = validator.Validate(entity, options => options.IncludeRuleSets("default"));
+            serviceLayerResponse.Information.AddRange(result.ToValidationErrors());
+            return serviceLayerResponse;
+        }
+
+        public static TResponse HandleException<TResponse>(this TResponse serviceLayerResponse, Exception exception)
+           where TResponse : ServiceLayerResponse
+        {
+            serviceLayerResponse.Information.Add(new Failure { Description = "An unrecoverable error was encountered." });
+            return serviceLayerResponse;
+        }
+
         private static TResponse Validate<TResponse, TResponseEntity, TValidator, TEntity>(TResponse serviceLayerResponse, TValidator validator, TEntity entity, params string[] ruleSets)
         where TResponse : ServiceLayerResponse<TResponseEntity>
         where TValidator : IValidator<TEntity>

@@ -54,8 +54,8 @@ namespace Obverel.Domain.Business.QuickNote
             // We don't use a simple cast because we don't want to accidentally grant access to another entity type in the future.
             switch (quickNoteShareEntityType)
             {
-                case QuickNoteShareEntityType.Incident: return EntityType.Incident;
-                case QuickNoteShareEntityType.ServiceItem: return EntityType.ServiceItem;
+                case QuickNoteShareEntityType.User: return EntityType.QuickNoteUserShare;
+                case QuickNoteShareEntityType.Group: return EntityType.QuickNoteGroupShare;
                 default: throw new ArgumentException("Unknown Quick Note share entity type");
             }
         }

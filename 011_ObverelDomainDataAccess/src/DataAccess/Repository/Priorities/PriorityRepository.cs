@@ -38,7 +38,7 @@ public class PriorityRepository : DapperRepository, IPriorityRepository
         var baseQuery = GetBaseQuery();
         var sqlSortOptions = new Dictionary<PrioritySortOptions, string>
         {
-            {PrioritySortOptions.id, "Id"}
+            {PrioritySortOptions.Id, "Id"}
         };
 
         var compiled = Compile(baseQuery

@@ -23,7 +23,7 @@ namespace Obverel.Domain.DataAccess.Repository.Solutions
         public async Task<Paged<ViewSolution>> Search(SolutionRootFilter filter)
         {
 
-            Dictionary<SolutionSortOptions, string> sortMappings = new Dictionary<SolutionSortOptions, string> { { (SolutionSortOptions)SolutionSortOptions.id, "Id" } };
+            Dictionary<SolutionSortOptions, string> sortMappings = new Dictionary<SolutionSortOptions, string> { { (SolutionSortOptions)SolutionSortOptions.Id, "Id" } };
 
             Query query = GetBaseQuery()
                 .AddAdvancedFilter(filter.Filter, AddFilters)

@@ -70,13 +70,13 @@ public static class RestrictionsQueryBuilder
     {
         switch (entityType)
         {
-            case RestrictedEntityType.HubTab:
+            case RestrictedEntityType.IssueHubTab:
                 return query.IncludeEntityName("IssueHubTabs", "Id", "DisplayName", entityIdColumn);
             case RestrictedEntityType.IssueType:
                 return query.IncludeEntityName("IssueTypes", "IssueTypeId", "IssueType", entityIdColumn);
-            case RestrictedEntityType.Article:
+            case RestrictedEntityType.KBArticle:
                 return query.IncludeEntityName("KbArticles", "ArticleNbr", "articleTitle", entityIdColumn);
-            case RestrictedEntityType.Category:
+            case RestrictedEntityType.KBCategory:
                 return query.IncludeEntityName("KbCategories", "CategoryID", "Category", entityIdColumn);
             case RestrictedEntityType.SubType1:
                 return query.IncludeEntityName("IssueSubTypes", "IssueSubTypeID", "IssueSubType", entityIdColumn);

@@ -19,7 +19,7 @@ namespace Obverel.Domain.DataAccess.Repository.IdentityManagement
         private static readonly IDictionary<ActiveDirectoryUserMappingSortOptions, string> _sortMappings = new Dictionary<ActiveDirectoryUserMappingSortOptions, string>
         {
             { ActiveDirectoryUserMappingSortOptions.UserDefinedFieldName, "a.UDF" },
-            { ActiveDirectoryUserMappingSortOptions.ModifiedByUserId, "modified.UserId" }
+            { ActiveDirectoryUserMappingSortOptions.ModifiedBy, "modified.UserId" }
         };
 
         public async Task<Paged<ViewActiveDirectoryUserMapping>> Search(ActiveDirectoryUserMappingFilter filter)

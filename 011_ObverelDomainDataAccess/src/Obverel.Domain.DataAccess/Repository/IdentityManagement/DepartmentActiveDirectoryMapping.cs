@@ -16,7 +16,7 @@ namespace Obverel.Domain.DataAccess.Repository.IdentityManagement
             string templateGroup,
             string templateRawValue,
             string templateTextValue)
-            : base(templateAdParameterId, templateId, MappingType.Group, templateGroup, templateRawValue)
+            : base(templateAdParameterId, templateId, MappingType.Department, templateGroup, templateRawValue)
         {
             if (string.IsNullOrWhiteSpace(templateTextValue))
                 throw new ArgumentNullException(nameof(templateTextValue));

@@ -16,9 +16,9 @@ namespace Obverel.Domain.DataAccess.Repository.IdentityManagement
     {
         private static readonly IDictionary<LdapSettingsSortOptions, string> _sortMappings = new Dictionary<LdapSettingsSortOptions, string>
         {
-            { LdapSettingsSortOptions.LdapSettingsId, "a.ADParametersID" },
-            { LdapSettingsSortOptions.Active, "a.Active" },
-            { LdapSettingsSortOptions.ModifiedByUserId, "modified.UserId" }
+            { LdapSettingsSortOptions.Id, "a.ADParametersID" },
+            { LdapSettingsSortOptions.IsActive, "a.Active" },
+            { LdapSettingsSortOptions.ModifiedBy, "modified.UserId" }
         };
 
         public Task<Paged<LdapSettings>> Search(LdapSettingsFilter filter)

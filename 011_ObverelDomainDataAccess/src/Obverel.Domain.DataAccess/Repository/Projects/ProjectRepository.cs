@@ -27,12 +27,12 @@ public class ProjectRepository(IDbConnection connection, ILogger<ProjectReposito
 
     private static readonly IDictionary<ProjectSortOptions, string> _iidMapping = new Dictionary<ProjectSortOptions, string>
     {
-        { ProjectSortOptions.ProjectId,                 nameof(ViewProject.Id)},
+        { ProjectSortOptions.Id,                 nameof(ViewProject.Id)},
         { ProjectSortOptions.IsExclusiveToProjectMembers,           nameof(ProjectVisibilityFilter.IsExclusiveToProjectMembers)},
         { ProjectSortOptions.CategoryIid,           nameof(ViewProject.CategoryIid)},
         { ProjectSortOptions.LocationIid,           nameof(ViewProject.LocationIid)},
         { ProjectSortOptions.OrganizationIid,               nameof(ProjectVisibilityFilter.OrganizationIid)},
-        { ProjectSortOptions.ProjectManagerIid,           nameof(ProjectVisibilityFilter.ManagerIid) },
+        { ProjectSortOptions.ManagerIid,           nameof(ProjectVisibilityFilter.ManagerIid) },
         { ProjectSortOptions.IsOpen,           nameof(ProjectVisibilityFilter.IsOpen)},  
         { ProjectSortOptions.SubstatusIid,           nameof(ViewProject.SubstatusIid) }
     };

@@ -31,7 +31,7 @@ public class ServiceLevelAgreementRepository(
             .AddPaging(filter,
                 new Dictionary<ServiceLevelAgreementSortOptions, string>
                 {
-                    { ServiceLevelAgreementSortOptions.Idx, "Id" }
+                    { ServiceLevelAgreementSortOptions.Id, "Id" }
                 }));
 
 

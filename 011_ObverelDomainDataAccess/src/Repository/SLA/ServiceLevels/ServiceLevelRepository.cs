@@ -30,7 +30,7 @@ public class ServiceLevelRepository(
             .AddPaging(filter,
                 new Dictionary<ServiceLevelSortOptions, string>
                 {
-                    { ServiceLevelSortOptions.Idx, "Id" }
+                    { ServiceLevelSortOptions.Id, "Id" }
                 }));
 
         return await _connection.QueryPagedResourceAsync<PagedServiceLevels, ViewServiceLevel>(

@@ -47,6 +47,8 @@ public class PagedServiceLayerResponse<TEntity> : ServiceLayerResponse<IEnumerab
         return this;
     }
 
+    public new PagedServiceLayerResponse<TEntity> AddInfo<I>() where I : Information, new() => AddInfo<I>(null);
+
     public PagedServiceLayerResponse<TEntity> AddInfo(IEnumerable<Information> info)
     {
         Information.AddRange(info);

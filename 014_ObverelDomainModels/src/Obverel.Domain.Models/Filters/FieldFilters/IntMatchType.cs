@@ -45,5 +45,6 @@ namespace Obverel.Domain.Models.Filters.FieldFilters
         Range,
         Equals,
         Equal_To,
+        All,
     }
 }

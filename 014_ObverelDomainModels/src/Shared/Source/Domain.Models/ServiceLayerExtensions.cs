@@ -29,6 +29,9 @@ public static class ServiceLayerExtensions
         return slr;
     }
 
+    public static ServiceLayerResponse AddInfo<I>(this ServiceLayerResponse slr) where I : Information, new()
+        => slr.AddInfo<I>(null);
+
     public static ServiceLayerResponse AddInfo(this ServiceLayerResponse slr, System.Collections.Generic.IEnumerable<Information> info)
     {
         slr.Information.AddRange(info);

@@ -22,6 +22,8 @@ public class ServiceLayerResponse<T> : ServiceLayerResponse
         return this;
     }
 
+    public ServiceLayerResponse<T> AddInfo<I>() where I : Information, new() => AddInfo<I>(null);
+
     public ServiceLayerResponse<T> Merge(ServiceLayerResponse<T> other)
     {
         if (other != null)

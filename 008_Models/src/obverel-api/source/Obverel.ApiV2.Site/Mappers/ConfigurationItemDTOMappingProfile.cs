@@ -53,7 +53,6 @@ namespace Obverel.ApiV2.Site.Mappers
 
             CreateMap<UpdateConfigurationItemDTO, UpdateConfigurationItem>()
                 .ForMember(dst => dst.Id, opt => opt.Ignore())
-                .ForMember(dst => dst.Iid, opt => opt.Ignore())
                 .ForMember(dst => dst.Name, opt => opt.MapFrom(src => src.Name))
                 .ForMember(dst => dst.Type, opt => opt.MapFrom(src => src.Type))
                 .ForMember(dst => dst.Description, opt => opt.MapFrom(src => src.Description))

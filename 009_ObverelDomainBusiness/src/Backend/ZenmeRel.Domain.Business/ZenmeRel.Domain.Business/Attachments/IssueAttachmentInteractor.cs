@@ -68,7 +68,7 @@ public class IssueAttachmentInteractor(
             if (!await _claimsAuthorizer.Authorize(AuthorizationClaim.FILE_ATTACHMENT_ENABLED, initiatingUser))
                 return response.AddInfo<Unauthorized>("Attachments are not enabled for this site.");
 
-            if (!await _entityClaimsAuthorizer.Authorize(EntityType.ELEMENT_ISSUE, EntityClaim.FILE_MANAGER, attachmentInput.EntityId.ToString(), initiatingUser))
+            if (!await _entityClaimsAuthorizer.Authorize(EntityType.Issue, EntityClaim.FILE_MANAGER, attachmentInput.EntityId.ToString(), initiatingUser))
                 return response.AddInfo<Unauthorized>("User is not authorized to upload attachments on this issue.");
 
             if (attachmentInput.IsPrivate && !await _claimsAuthorizer.Authorize(AuthorizationClaim.CLIENT_WEB_USER_CLIENT_INTERACTOR_INTERNAL, initiatingUser))
@@ -140,7 +140,7 @@ public class IssueAttachmentInteractor(
             if (!await _claimsAuthorizer.Authorize(AuthorizationClaim.FILE_ATTACHMENT_ENABLED, initiatingUser))
                 return response.AddInfo<Unauthorized>("Attachments are not enabled for this site.");
 
-            if (!await _entityClaimsAuthorizer.Authorize(EntityType.ELEMENT_ISSUE, EntityClaim.FILE_MANAGER, entityId.ToString(), initiatingUser))
+            if (!await _entityClaimsAuthorizer.Authorize(EntityType.Issue, EntityClaim.FILE_MANAGER, entityId.ToString(), initiatingUser))
                 return response.AddInfo<Unauthorized>("User is not authorized to view attachments on this issue.");
             var attachmentFilter = new PrivateableAttachmentFilter
             {
@@ -208,7 +208,7 @@ public class IssueAttachmentInteractor(
             if (!await _claimsAuthorizer.Authorize(AuthorizationClaim.FILE_ATTACHMENT_ENABLED, initiatingUser))
                 return response.AddInfo<Unauthorized>("Attachments are not enabled for this site.");
 
-            if (!await _entityClaimsAuthorizer.Authorize(EntityType.ELEMENT_ISSUE, EntityClaim.FILE_MANAGER, entityId.ToString(), initiatingUser))
+            if (!await _entityClaimsAuthorizer.Authorize(EntityType.Issue, EntityClaim.FILE_MANAGER, entityId.ToString(), initiatingUser))
                 return response.AddInfo<Unauthorized>("User is not authorized to view attachments on this issue.");
 
             var unauthenticatedAccessIds = await _issueAttachmentRepository.GenerateUnauthenticatedAccessIdsForPublicAttachments(entityId, initiatingUser.Id);
@@ -255,7 +255,7 @@ public class IssueAttachmentInteractor(
             if (!await _claimsAuthorizer.Authorize(AuthorizationClaim.FILE_ATTACHMENT_ENABLED, initiatingUser))
                 return response.AddInfo<Unauthorized>("Attachments are not enabled for this site.");
 
-            if (!await _entityClaimsAuthorizer.Authorize(EntityType.ELEMENT_ATTACHMENT, EntityClaim.DELETE_ATTACHMENT, attachmentId.ToString(), initiatingUser))
+            if (!await _entityClaimsAuthorizer.Authorize(EntityType.IssueAttachment, EntityClaim.DELETE_ATTACHMENT, attachmentId.ToString(), initiatingUser))
                 return response.AddInfo<Unauthorized>("User is not authorized to delete this attachment.");
 
             var currentAttachment = await _issueAttachmentRepository.GetAttachment(new PrivateableAttachmentFilter
@@ -297,7 +297,7 @@ public class IssueAttachmentInteractor(
             if (!await _claimsAuthorizer.Authorize(AuthorizationClaim.FILE_ATTACHMENT_ENABLED, initiatingUser))
                 return response.AddInfo<Unauthorized>("Attachments are not enabled for this site.");
 
-            if (!await _entityClaimsAuthorizer.Authorize(EntityType.ELEMENT_ATTACHMENT, EntityClaim.SET_FILE_VISIBILITY, attachmentId.ToString(), initiatingUser))
+            if (!await _entityClaimsAuthorizer.Authorize(EntityType.IssueAttachment, EntityClaim.SET_FILE_VISIBILITY, attachmentId.ToString(), initiatingUser))
                 return response.AddInfo<Unauthorized>("User is not authorized to set attachment visibility.");
 
             var currentAttachment = await _issueAttachmentRepository.GetAttachment(new PrivateableAttachmentFilter
@@ -323,7 +323,7 @@ public class IssueAttachmentInteractor(
     {
         try
         {
-            if (unauthenticatedAccessId is null || !await _entityClaimsAuthorizer.AuthorizeUnauthenticated(EntityType.ELEMENT_ATTACHMENT, EntityClaim.VIEW_ATTACHMENT, attachmentId.ToString(), unauthenticatedAccessId.Value))
+            if (unauthenticatedAccessId is null || !await _entityClaimsAuthorizer.AuthorizeUnauthenticated(EntityType.IssueAttachment, EntityClaim.VIEW_ATTACHMENT, attachmentId.ToString(), unauthenticatedAccessId.Value))
             {
                 if (string.IsNullOrWhiteSpace(initiatingUser.Id))
                     return new ServiceLayerResponse<GetIssueAttachmentStreamResponse>(data: new GetIssueAttachmentStreamResponse
@@ -331,7 +331,7 @@ public class IssueAttachmentInteractor(
                         ShouldRedirectToLoginToRetry = true
                     });
 
-                if (!await _entityClaimsAuthorizer.Authorize(EntityType.ELEMENT_ATTACHMENT, EntityClaim.VIEW_ATTACHMENT, attachmentId.ToString(), initiatingUser))
+                if (!await _entityClaimsAuthorizer.Authorize(EntityType.IssueAttachment, EntityClaim.VIEW_ATTACHMENT, attachmentId.ToString(), initiatingUser))
                     return new ServiceLayerResponse<GetIssueAttachmentStreamResponse>().AddInfo<NotFound>();
             }
 
@@ -365,7 +365,7 @@ public class IssueAttachmentInteractor(
             if (!await _claimsAuthorizer.Authorize(AuthorizationClaim.FILE_ATTACHMENT_ENABLED, initiatingUser))
                 return response.AddInfo<Unauthorized>("Attachments are not enabled for this site.");
 
-            if (!await _entityClaimsAuthorizer.Authorize(EntityType.ELEMENT_ATTACHMENT, EntityClaim.VIEW_ATTACHMENT, attachmentId.ToString(), initiatingUser))
+            if (!await _entityClaimsAuthorizer.Authorize(EntityType.IssueAttachment, EntityClaim.VIEW_ATTACHMENT, attachmentId.ToString(), initiatingUser))
                 return response.AddInfo<Unauthorized>("User is not authorized to view the attachment preview.");
 
 

@@ -31,7 +31,7 @@ public partial class IssuePatchValidator : AbstractValidator<PatchIssueRequest>
                     {
                         Iid = new()
                         {
-                            Type = Models.Filters.FieldFilters.IntMatchType.All,
+                            Type = IntMatchType.All,
                             Values = [indexInt]
                         },
                         KeyId = new()
@@ -53,7 +53,7 @@ public partial class IssuePatchValidator : AbstractValidator<PatchIssueRequest>
                         {
                             Iid = new()
                             {
-                                Type = Models.Filters.FieldFilters.IntMatchType.All,
+                                Type = IntMatchType.All,
                                 Values = [indexInt]
                             },
                             KeyId = new()
@@ -87,7 +87,7 @@ public partial class IssuePatchValidator : AbstractValidator<PatchIssueRequest>
                     {
                         Iid = new()
                         {
-                            Type = Models.Filters.FieldFilters.IntMatchType.All,
+                            Type = IntMatchType.All,
                             Values = [indexInt]
                         },
                         KeyId = new()
@@ -109,7 +109,7 @@ public partial class IssuePatchValidator : AbstractValidator<PatchIssueRequest>
                         {
                             Iid = new()
                             {
-                                Type = Models.Filters.FieldFilters.IntMatchType.All,
+                                Type = IntMatchType.All,
                                 Values = [indexInt]
                             },
                             KeyId = new()
@@ -143,7 +143,7 @@ public partial class IssuePatchValidator : AbstractValidator<PatchIssueRequest>
                     {
                         Iid = new()
                         {
-                            Type = Models.Filters.FieldFilters.IntMatchType.All,
+                            Type = IntMatchType.All,
                             Values = [indexInt]
                         },
                         KeyId = new()
@@ -165,7 +165,7 @@ public partial class IssuePatchValidator : AbstractValidator<PatchIssueRequest>
                         {
                             Iid = new()
                             {
-                                Type = Models.Filters.FieldFilters.IntMatchType.All,
+                                Type = IntMatchType.All,
                                 Values = [indexInt]
                             },
                             KeyId = new()

@@ -62,7 +62,7 @@ public partial class IssuePatchValidator : AbstractValidator<PatchIssueRequest>
 					};
 
 					ViewUserDefinedField? udf = (await accessor.Search(request2)).Items.FirstOrDefault();
-					return udf == null || udf.IsPrivate is false || await parent._claimsAuthorizer.Authorize(Models.Authorization.AuthorizationClaim.ViewAndApplyPrivateUserDefinedFields, context.RootContextData["initiatingUser"] as IUserIds);
+					return udf == null || udf.IsPrivate is false || await parent._claimsAuthorizer.Authorize(global::Obverel.Domain.Models.Authorization.AuthorizationClaim.Issue_Edit_SetPrivateUserDefinedField, context.RootContextData["initiatingUser"] as IUserIds);
 				})
 				.WithMessage($"User is not authorized to edit this User Defined Associated Issues Field ({index}).")
 				.MustAsync(async (int x, CancellationToken cancellationToken) =>
@@ -118,7 +118,7 @@ public partial class IssuePatchValidator : AbstractValidator<PatchIssueRequest>
 
 
 					ViewUserDefinedField? udf = (await accessor.Search(request2)).Items.FirstOrDefault();
-					return udf == null || udf.IsPrivate is false || await parent._claimsAuthorizer.Authorize(Models.Authorization.AuthorizationClaim.ViewAndApplyPrivateUserDefinedFields, context.RootContextData["initiatingUser"] as IUserIds);
+					return udf == null || udf.IsPrivate is false || await parent._claimsAuthorizer.Authorize(global::Obverel.Domain.Models.Authorization.AuthorizationClaim.Issue_Edit_SetPrivateUserDefinedField, context.RootContextData["initiatingUser"] as IUserIds);
 				})
 				.WithMessage($"User is not authorized to edit this User Defined Multi-Select List Field ({index}).")
 				.MustAsync(async (PatchRequest request, int listIid, ValidationContext<PatchRequest> context, CancellationToken token) =>
@@ -143,11 +143,11 @@ public partial class IssuePatchValidator : AbstractValidator<PatchIssueRequest>
 				.GreaterThan(0)
 				.WithMessage($"{PatchIssueFieldPaths.Asset} must be a positive integer.")
 				.When(x => x.Op == PatchOperation.Replace, ApplyConditionTo.CurrentValidator)
-				.FeatureIsEnabled(async () => await parent._claimsAuthorizer.AreFeaturesRequiredByClaimEnabled(Models.Authorization.AuthorizationClaim.EditAssets), "Asset Management")
+				.FeatureIsEnabled(async () => await parent._claimsAuthorizer.AreFeaturesRequiredByClaimEnabled(global::Obverel.Domain.Models.Authorization.AuthorizationClaim.Issue_Edit_SetAsset), "Asset Management")
 				.WithName("Asset")
 				.MustAsync(async (PatchRequest request, int priorityIid, ValidationContext<PatchRequest> context, CancellationToken cancellationToken) =>
 				{
-					return await parent._claimsAuthorizer.Authorize(Models.Authorization.AuthorizationClaim.EditAssets, context.RootContextData["initiatingUser"] as IUserIds);
+					return await parent._claimsAuthorizer.Authorize(global::Obverel.Domain.Models.Authorization.AuthorizationClaim.Issue_Edit_SetAsset, context.RootContextData["initiatingUser"] as IUserIds);
 				})
 				.WithMessageAsync(async () =>
 				{
@@ -157,7 +157,7 @@ public partial class IssuePatchValidator : AbstractValidator<PatchIssueRequest>
 				.MustAsync(async (PatchRequest patchRequest, int assetIid, ValidationContext<PatchRequest> context, CancellationToken token) =>
 				{
 					IUserIds? initiatingUser = context.RootContextData["initiatingUser"] as IUserIds;
-					return await parent._entityClaimsAuthorizer.Authorize(Models.Translation.EntityType.Asset, Models.Authorization.EntityClaim.EditAsset, assetIid.ToString(), initiatingUser);
+					return await parent._entityClaimsAuthorizer.Authorize(global::Obverel.Domain.Models.Translation.EntityType.AssetManagement_Asset, global::Obverel.Domain.Models.Authorization.EntityClaim.Issue_Edit_SetAsset, assetIid.ToString(), initiatingUser);
 				})
 				.WithMessage($"{{PropertyValue}} is not a valid {PatchIssueFieldPaths.Asset}.")
 				.When(x => x.Op == PatchOperation.Replace && x.IntValue != 0, ApplyConditionTo.CurrentValidator);

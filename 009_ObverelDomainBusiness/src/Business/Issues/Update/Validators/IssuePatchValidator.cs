@@ -94,7 +94,7 @@ namespace Obverel.Domain.Business.Issues.Update.Validators
                     .Cascade(CascadeMode.Stop)
                     .GreaterThan(0)
                     .WithMessage($"{PatchIssueFieldPaths.UserDefinedFieldValue}/{PatchIssueUdFieldPaths.List} value must be a positive integer.")
-                    .When(x => x.Op == PatchOperation.Update && x.Value is not null, ApplyConditionTo.CurrentValidator)
+                    .When(x => x.Op == PatchOperation.Replace && x.Value is not null, ApplyConditionTo.CurrentValidator)
                     .MustAsync(async (request, value, context, token) =>
                     {
                         if (int.TryParse(index, out var fieldIid))
@@ -164,7 +164,7 @@ namespace Obverel.Domain.Business.Issues.Update.Validators
                         return result;
                     })
                     .WithMessage($"{{PropertyValue}} is not a valid {PatchIssueFieldPaths.UserDefinedFieldValue}/{PatchIssueUdFieldPaths.List} value.")
-                    .When(request => request.Op == PatchOperation.Update && request.Value is not null, ApplyConditionTo.CurrentValidator);
+                    .When(request => request.Op == PatchOperation.Replace && request.Value is not null, ApplyConditionTo.CurrentValidator);
             }
         }
     }

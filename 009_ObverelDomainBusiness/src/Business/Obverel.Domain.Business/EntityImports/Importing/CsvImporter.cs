@@ -62,7 +62,7 @@ namespace Obverel.Domain.Business.EntityImports.Importing
                     value: typeException.Text,
                     columnName: typeException.MemberMapData.Member?.Name,
                     row: typeException.Context?.Parser?.RawRow,
-                    raw: typeException.Context?.Parser?.RawRecord
+                    rawRecord: typeException.Context?.Parser?.RawRecord
                 );
             }
             catch (HeaderValidationException ex)
@@ -73,7 +73,7 @@ namespace Obverel.Domain.Business.EntityImports.Importing
                     value: null,
                     columnName: string.Join(", ", ex.InvalidHeaders.SelectMany(x => x.Names).ToList()),
                     row: null,
-                    raw: ex.Context?.Parser?.RawRecord
+                    rawRecord: ex.Context?.Parser?.RawRecord
                 );
             }
             catch (CsvHelperException ex)

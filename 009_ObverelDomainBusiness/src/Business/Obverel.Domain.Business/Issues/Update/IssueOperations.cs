@@ -46,7 +46,7 @@ namespace Obverel.Domain.Business.Issues.Update
                         var result = await _issueRepository.Search(filter, issueVisibility);
 
                         return result.Items.FirstOrDefault();
-                    }, expiration: 10000));
+                    }, cacheExpirationTimeInMilliseconds: 10000));
         }
     }
 }

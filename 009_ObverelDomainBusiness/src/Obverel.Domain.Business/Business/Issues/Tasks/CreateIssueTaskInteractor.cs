@@ -224,7 +224,7 @@ public class CreateIssueTaskInteractor : ICreateIssueTaskInteractor
 
     private async Task SendTaskAssignedNotificationsIfNeeded(IUserIds initiatingUser, bool shouldSuppressEmailNotifications, ViewIssueTask? newTask)
     {
-        if (newTask.AssignedToUser?.Iid > 0 && !shouldSuppressEmailNotifications && _cachedParametersRepository.GetParameterValueAsBoolSync(Common.Globals.Globals.ApplicationParameter.EmailTaskAssignedEnabled))
+        if (newTask.AssignedToUser?.Iid > 0 && !shouldSuppressEmailNotifications && _cachedParametersRepository.GetParameterValueAsBoolSync(global::Obverel.Domain.Common.Globals.Globals.ApplicationParameter.EmailTaskAssignedEnabled))
         {
             await _issueTasksRepository.SendTaskAssignedNotifications(initiatingUser.Id, newTask.IssueNumber, newTask.Iid);
         }
@@ -232,7 +232,7 @@ public class CreateIssueTaskInteractor : ICreateIssueTaskInteractor
 
     private async Task SendTaskCompletedNotificationsIfNeeded(IUserIds initiatingUser, bool shouldSuppressEmailNotifications, ViewIssueTask? newTask)
     {
-        if (newTask.CompletedByUser?.Iid > 0 && !shouldSuppressEmailNotifications && _cachedParametersRepository.GetParameterValueAsBoolSync(Common.Globals.Globals.ApplicationParameter.EmailTaskAssignedEnabled))
+        if (newTask.CompletedByUser?.Iid > 0 && !shouldSuppressEmailNotifications && _cachedParametersRepository.GetParameterValueAsBoolSync(global::Obverel.Domain.Common.Globals.Globals.ApplicationParameter.EmailTaskAssignedEnabled))
         {
             await _issueTasksRepository.SendTaskCompletedNotifications(initiatingUser.Id, newTask.IssueNumber, newTask.Iid);
         }

@@ -42,13 +42,13 @@ namespace Obverel.Domain.Business.Groups.Import.Validators
 
         private static async Task<bool> IsDepartmentsEnabled(ICachedParametersRepository cachedParametersRepository)
         {
-            Models.Parameter.ApplicationFeatureState applicationFeatureState = await cachedParametersRepository.GetApplicationFeatureState();
+            Models.ApplicationFeatureState applicationFeatureState = await cachedParametersRepository.GetApplicationFeatureState();
             return applicationFeatureState.IsDepartmentsEnabled;
         }
 
         private static async Task<bool> MustBeAgentOnlyWhenProductivityModeEnabled(IEnumerable<GroupForImport> groups, ICachedParametersRepository cachedParametersRepository)
         {
-            Models.Parameter.ApplicationFeatureState applicationFeatureState = await cachedParametersRepository.GetApplicationFeatureState();
+            Models.ApplicationFeatureState applicationFeatureState = await cachedParametersRepository.GetApplicationFeatureState();
 
             return !applicationFeatureState.IsProductivityMode ||
                    groups.All(group => group.IsAgentOnly);

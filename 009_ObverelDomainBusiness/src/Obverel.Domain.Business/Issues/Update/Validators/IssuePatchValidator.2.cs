@@ -43,16 +43,16 @@ public partial class IssuePatchValidator : AbstractValidator<PatchIssueRequest>
         { nameof(PatchIssueFieldPaths.CustomRecordField3), (definition, request, index) => new CustomRecordFieldValidator(this, PatchIssueFieldPaths.CustomRecordField3) },
         { nameof(PatchIssueFieldPaths.CustomRecordField4), (definition, request, index) => new CustomRecordFieldValidator(this, PatchIssueFieldPaths.CustomRecordField4) },
         { nameof(PatchIssueFieldPaths.CustomRecordField5), (definition, request, index) => new CustomRecordFieldValidator(this, PatchIssueFieldPaths.CustomRecordField5) },
-        { PatchIssueFieldPaths.UserDefinedField + "_" + PatchIssueUdFieldPaths.Text, (definition, request, index) => new UserDefinedTextValidator(this, index) },
-        { PatchIssueFieldPaths.UserDefinedField + "_" + PatchIssueUdFieldPaths.LargeText, (definition, request, index) => new UserDefinedLargeTextValidator(this, index) },
-        { PatchIssueFieldPaths.UserDefinedField + "_" + PatchIssueUdFieldPaths.List, (definition, request, index) => new UserDefinedListValidator(this, index) },
-        { PatchIssueFieldPaths.UserDefinedField + "_" + PatchIssueUdFieldPaths.Date, (definition, request, index) => new UserDefinedDateValidator(this, index) },
-        { PatchIssueFieldPaths.UserDefinedField + "_" + PatchIssueUdFieldPaths.Number, (definition, request, index) => new UserDefinedNumberValidator(this, index) },
-        { PatchIssueFieldPaths.UserDefinedField + "_" + PatchIssueUdFieldPaths.Decimal, (definition, request, index) => new UserDefinedDecimalValidator(this, index) },
-        { PatchIssueFieldPaths.UserDefinedField + "_" + PatchIssueUdFieldPaths.YesNo, (definition, request, index) => new UserDefinedYesNoValidator(this, index) },
-        { PatchIssueFieldPaths.UserDefinedField + "_" + PatchIssueUdFieldPaths.Hyperlink, (definition, request, index) => new UserDefinedHyperlinkValidator(this, index) },
-        { PatchIssueFieldPaths.UserDefinedField + "_" + PatchIssueUdFieldPaths.AssociatedIssue, (definition, request, index) => new UserDefinedAssociatedIssueValidator(this, index) },
-        { PatchIssueFieldPaths.UserDefinedField + "_" + PatchIssueUdFieldPaths.MultiSelect, (definition, request, index) => new UserDefinedMultiSelectValidator(this, index) },
+        { PatchIssueFieldPaths.UserDefined + "_" + PatchIssueUdFieldPaths.Text, (definition, request, index) => new UserDefinedTextValidator(this, index) },
+        { PatchIssueFieldPaths.UserDefined + "_" + PatchIssueUdFieldPaths.LargeText, (definition, request, index) => new UserDefinedLargeTextValidator(this, index) },
+        { PatchIssueFieldPaths.UserDefined + "_" + PatchIssueUdFieldPaths.List, (definition, request, index) => new UserDefinedListValidator(this, index) },
+        { PatchIssueFieldPaths.UserDefined + "_" + PatchIssueUdFieldPaths.Date, (definition, request, index) => new UserDefinedDateValidator(this, index) },
+        { PatchIssueFieldPaths.UserDefined + "_" + PatchIssueUdFieldPaths.Number, (definition, request, index) => new UserDefinedNumberValidator(this, index) },
+        { PatchIssueFieldPaths.UserDefined + "_" + PatchIssueUdFieldPaths.Decimal, (definition, request, index) => new UserDefinedDecimalValidator(this, index) },
+        { PatchIssueFieldPaths.UserDefined + "_" + PatchIssueUdFieldPaths.YesNo, (definition, request, index) => new UserDefinedYesNoValidator(this, index) },
+        { PatchIssueFieldPaths.UserDefined + "_" + PatchIssueUdFieldPaths.Hyperlink, (definition, request, index) => new UserDefinedHyperlinkValidator(this, index) },
+        { PatchIssueFieldPaths.UserDefined + "_" + PatchIssueUdFieldPaths.AssociatedIssue, (definition, request, index) => new UserDefinedAssociatedIssueValidator(this, index) },
+        { PatchIssueFieldPaths.UserDefined + "_" + PatchIssueUdFieldPaths.MultiSelect, (definition, request, index) => new UserDefinedMultiSelectValidator(this, index) },
         { nameof(PatchIssueFieldPaths.Asset), (definition, request, index) => new AssetValidator(this) },
         { nameof(PatchIssueFieldPaths.IsFirstCallResolution), (definition, request, index) => new FirstCallResolutionValidator(this, request) },
         { nameof(PatchIssueFieldPaths.FirstResponseTime), (definition, request, index) => new FirstResponseTimeValidator(this, request) },
@@ -91,7 +91,7 @@ public partial class IssuePatchValidator : AbstractValidator<PatchIssueRequest>
         };
         var requiredContextDependencyState = requiredContextDependency.ToDictionary(
             index => index,
-            index => request.Patches.First(x => x.Path == index).Value != null);
+            index => request.Operations.First(x => x.Path == index).Value != null);
         for (var priorIndex = 0; priorIndex < requiredContextDependency.Length; priorIndex++)
             if (requiredContextDependencyState[requiredContextDependency[priorIndex]])
                 for (var currentIndex = priorIndex + 1;
@@ -99,7 +99,7 @@ public partial class IssuePatchValidator : AbstractValidator<PatchIssueRequest>
                     currentIndex++)
                 {
                     var subsequentIndex = requiredContextDependency[currentIndex];
-                    if (!applicationState.DisplayIssuesSubtypes) break;
+                    if (!applicationState.IsSubTypes1Enabled) break;
                     if (requiredContextDependencyState[subsequentIndex] == false)
                     {
                         var priorDependency = requiredContextDependency[priorIndex];

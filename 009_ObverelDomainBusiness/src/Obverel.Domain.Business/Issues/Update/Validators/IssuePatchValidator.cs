@@ -70,7 +70,7 @@ public partial class IssuePatchValidator : AbstractValidator<PatchIssueRequest>
         ClassLevelCascadeMode = CascadeMode.Stop;
 
         RuleFor(request => request.IssueNumber)
-            .DoesExistWithCustomMessage(DoesIssueExists, "Issue with the specified Issue Number does not exist.");
+            .DoesExistWithCustomMessage(DoesIssueExist, "Issue with the specified Issue Number does not exist.");
 
 
         RuleForEach(request => request.Operations)

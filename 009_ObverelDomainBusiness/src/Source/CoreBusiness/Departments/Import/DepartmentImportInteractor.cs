@@ -4,6 +4,7 @@ using FluentValidation;
 using Obverel.Domain.Business.Attachments;
 using Obverel.Domain.Business.Authorization.Interfaces;
 using Obverel.Domain.Business.Departments.Import.Interfaces;
+using Obverel.Domain.Business.EntityImports;
 using Obverel.Domain.Business.EntityImports.Importing.Interfaces;
 using Obverel.Domain.Business.EntityImports.Models;
 using Obverel.Domain.Business.Users.Interfaces;

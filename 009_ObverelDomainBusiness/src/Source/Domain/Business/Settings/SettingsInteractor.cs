@@ -127,7 +127,7 @@ public class SettingsInteractor : ISettingsInteractor
 
 	public async Task<Dictionary<string, string>> GetSiteStyles()
 	{
-		return await _cachedParametersRepository.GetStyles(StyleOwnerType.Global, null);
+		return await _cachedParametersRepository.GetStyles(StyleOwnerType.Site, null);
 	}
 
 	private static string ConvertBooleanToString(bool value)

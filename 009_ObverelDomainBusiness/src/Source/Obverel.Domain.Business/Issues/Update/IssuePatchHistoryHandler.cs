@@ -16,7 +16,7 @@ public class IssuePatchHistoryHandler(
   {
     if (!IsNextActionPartOfRequest(fieldUpdates)) return;
 
-    var nextActionHistory = new IssueNextActionHistory.CreateNextActionHistory
+    var nextActionHistory = new global::Obverel.Domain.Models.Issue.History.IssueNextActionHistory.CreateNextActionHistory
     {
       IssueIid = issueNumber,
       AssignedDate = GetNextActionDateFromRequest(fieldUpdates),
@@ -31,7 +31,7 @@ public class IssuePatchHistoryHandler(
   {
     if (!IsSubstatusPartOfRequest(fieldUpdates)) return;
 
-    var substatusHistory = new IssueSubstatusHistory.SubstatusHistory
+    var substatusHistory = new global::Obverel.Domain.Models.Issue.History.IssueSubstatusHistory.SubstatusHistory
     {
       IssueIid = issueNumber,
       SubstatusIid = GetSubstatusFromRequest(fieldUpdates),

@@ -23,7 +23,7 @@ public class UpdateSubTypeValidator : AbstractValidator<UpdateSubtype>
         RuleFor(subType => subType.Level).IsInEnum().NotEmpty();
 
         RuleFor(subType => subType.Name)
-            .Length(minimum: 1, maximum: 50)
+            .Length(min: 1, max: 50)
             .NotNull()
             .DependentRules(() =>
             {

@@ -88,7 +88,7 @@ namespace Obverel.Domain.Business.ActiveDirectory.Resolvers
 
                 // Finally, return the ad mapping template group mapped to the location entity's ID
                 return new MappedActiveDirectoryProperty<string>(locationActiveDirectoryMapping.TemplateGroup, locationEntity.Id);
-            });
+            }, Domain.Common.Globals.Globals.TraceEventID.ActiveDirectory);
         }
 
         private static ViewLocation ResolveLocationFromMappingAndEntitySet(IEnumerable<ViewLocation> locationEntitySet, LocationActiveDirectoryMapping locationActiveDirectoryMapping)
@@ -122,50 +122,7 @@ namespace Obverel.Domain.Business.ActiveDirectory.Resolvers
                 // Resolve the most applicable location entity and ID since a location instance is found
                 var resolvedLocationEntityIdMappedPropertyContainer = ResolveLocationEntityForResolvableActiveDirectoryUser(resolverDependencyContainer, resolvableActiveDirectoryUser, locationEntitySet);
                 return resolvedLocationEntityIdMappedPropertyContainer != null ? resolvableActiveDirectoryUser.CloneWithResolvedLocationId(resolvedLocationEntityIdMappedPropertyContainer) : resolvableActiveDirectoryUser.Clone();
-            });
-        }
-
-        private static IEnumerable<ResolvableActiveDirectoryUser> GenerateResolvableActiveDirectoryUserSetWithoutLocationResolved(IResolverDependencyContainer resolverDependencyContainer)
-        {
-            return resolverDependencyContainer.TracingInteractor.ExecuteFuncWithBeforeAndAfterTraceSteps(() =>
-            {
-                return resolverDependencyContainer.ActiveDirectoryResolutionContainer.ResolvableUserSet.EmptyEnumerableIfNull().ToList();
-            });
-        }
-
-        private async Task<IEnumerable<ViewLocation>> RetrieveAllLocationEntitiesAsync(IResolverDependencyContainer resolverDependencyContainer)
-        {
-            return await resolverDependencyContainer.TracingInteractor.ExecuteFuncWithBeforeAndAfterTraceStepsAsync(async () => 
-                (await _locationRepository.Search(new LocationFilter()
-                {
-                    Sort = new Sort<LocationSortOptions>()
-                    {
-                        Direction = SortDirection.Ascending,
-                        Field = LocationSortOptions.Id
-                    }
-                })).Items ?? Enumerable.Empty<ViewLocation>().ToList());
-        }
-
-        private async Task<IEnumerable<ResolvableActiveDirectoryUser>> GenerateResolvableActiveDirectoryUserSetWithLocationResolvedAsync(IResolverDependencyContainer resolverDependencyContainer)
-        {
-            return await resolverDependencyContainer.TracingInteractor.ExecuteFuncWithBeforeAndAfterTraceStepsAsync(async () =>
-            {
-                // Query the full location set so it can be used to resolve almost all location entities and ids and so that the mapping container is as complete as possible.
-                var locationEntities = await RetrieveAllLocationEntitiesAsync(resolverDependencyContainer);
-                var locationEntitySet = locationEntities;
-
-                // Loop through each resolvableUser that was generated and try to find an associated location either:
-                // a. by matching the resolvableUser's PhysicalDeliveryOfficeName with a location's ID or name
-                // b. by searching for an LocationActiveDirectoryMapping strongly related to the resolvableUser's properties.
-                return resolverDependencyContainer
-                    .ActiveDirectoryResolutionContainer
-                    .ResolvableUserSet
-                    .EmptyEnumerableIfNull()
-                    .ToList()
-                    .Select(resolvableActiveDirectoryUser =>
-                        GenerateResolvableActiveDirectoryUserWithResolvedLocationId(resolverDependencyContainer, resolvableActiveDirectoryUser, locationEntitySet))
-                    .ToList();
-            }, Domain.Common.Globals.Globals.TraceEventID.ActiveDirectory, Domain.Common.Globals.Globals.TraceEventID.ActiveDirectory);
+            }, Domain.Common.Globals.Globals.TraceEventID.ActiveDirectory);
         }
 
         private static IEnumerable<ResolvableActiveDirectoryUser> GenerateResolvableActiveDirectoryUserSetWithoutLocationResolved(IResolverDependencyContainer resolverDependencyContainer)
@@ -208,7 +165,7 @@ namespace Obverel.Domain.Business.ActiveDirectory.Resolvers
                     .Select(resolvableActiveDirectoryUser =>
                         GenerateResolvableActiveDirectoryUserWithResolvedLocationId(resolverDependencyContainer, resolvableActiveDirectoryUser, locationEntitySet))
                     .ToList();
-            });
+            }, Domain.Common.Globals.Globals.TraceEventID.ActiveDirectory);
         }
 
         private static readonly string _traceMessageTemplateForResolveAsyncMethodCall = typeof(LocationActiveDirectoryMapping).Name + ".ResolveAsync Called with IsLocationFeatureEnabled = {0}";

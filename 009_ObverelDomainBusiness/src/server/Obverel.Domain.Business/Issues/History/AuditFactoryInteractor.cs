@@ -79,7 +79,7 @@ public class AuditFactoryInteractor : IAuditFactoryInteractor
                 "Error occurred while generating audits: Operation {Operation}, Issue: {IssueNbr}  ", 
                 "OperationType", 
                 "IssueIid");
-            return response.AddInfo("Error occurred while generating audits");
+            return response.AddInfo<Failure>("Error occurred while generating audits");
         }
     }
 

@@ -23,7 +23,7 @@ public class UdfListItemsRepository : DapperRepository, IUdfListItemsRepository
     {
         var sortColumnMappingDictionary = new Dictionary<UdfListItemSortOption, string>
         {
-            [UdfListItemSortOption.SortOrder] = "Id",
+            [UdfListItemSortOption.DisplayOrder] = "Id",
         };
 
         Query query = GetBaseQuery()

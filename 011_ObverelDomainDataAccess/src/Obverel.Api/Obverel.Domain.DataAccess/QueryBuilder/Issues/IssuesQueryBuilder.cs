@@ -308,14 +308,14 @@ public static class IssuesQueryBuilder
 
         switch (filter.Type)
         {
-            case CollectionMatchType.HasAllOf:
+            case CollectionMatchType.AllMatching:
                 cteBaseQuery.With(listMatchingCountCteName, listMatchingCountQuery);
                 query.When(isOr,
                     qOr => qOr.OrWhereSub(allMatchingSub, ">=", filter.Iid.Values.Count),
                     qAnd => qAnd.WhereSub(allMatchingSub, ">=", filter.Iid.Values.Count));
                 break;
 
-            case CollectionMatchType.HasAnyOf:
+            case CollectionMatchType.AtLeastOneMatching:
                 cteBaseQuery.With(listMatchingCountCteName, listMatchingCountQuery);
                 query.When(isOr,
                     qOr => qOr.OrWhereSub(allMatchingSub, ">", 0),
@@ -323,7 +323,7 @@ public static class IssuesQueryBuilder
                 );
                 break;
 
-            case CollectionMatchType.IsExactly:
+            case CollectionMatchType.OnlyMatching:
                 // So both lists have the same number of items, then this checks that both lists contain the
                 // same matches.
                 // First, we need a sub query that returns every issue number which has the same number of items as

@@ -19,14 +19,14 @@ public class ViewIssueTaskMappingProfile : Profile
             .ForMember(dest => dest.TaskType, opt => opt.MapFrom(
                 (src, dest) => EnumWithDescriptionParser<TaskType>.TryParse(src.TaskType, out var taskType)
                     ? taskType
-                    : TaskType.YesNoQuestion)
+                    : TaskType.YesNo)
             )
             // map the stored task response
             .ForMember(dest => dest.Response, opt => opt.MapFrom(
                 (src, dest) =>
                     EnumWithDescriptionParser<TaskResponse>.TryParse(src.Response, out var taskResponse)
                         ? taskResponse
-                        : TaskResponse.NoValue)
+                        : TaskResponse.None)
             )
             #region user
             // map the assigned to user

@@ -80,7 +80,7 @@ public class IssueSaveRepository(IDbConnection connection, ILogger<IssueSaveRepo
 						CustomRecordField5 = issueData.CustomRecordField5 ?? string.Empty,
 						ProductVersion = string.Empty,
 						TradingPartnerProcess = 0,
-						SubmissionMethod = SubmissionMethod.Api
+						SubmissionMethod = SubmissionMethod.API
 					},
 					true
 				)

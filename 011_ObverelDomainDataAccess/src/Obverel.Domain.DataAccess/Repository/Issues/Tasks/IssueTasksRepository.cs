@@ -341,11 +341,11 @@ namespace Obverel.Domain.DataAccess.Repository.Issues.Tasks
                     Direction = filter.Sort.Direction
                 });
             }
-            if (newSorts.All(s => s.Field != IssueTaskSortOptions.IssueTaskIid))
+            if (newSorts.All(s => s.Field != IssueTaskSortOptions.Iid))
             {
                 newSorts.Add(new Sort<IssueTaskSortOptions>()
                 {
-                    Field = IssueTaskSortOptions.IssueTaskIid,
+                    Field = IssueTaskSortOptions.Iid,
                     Direction = filter.Sort.Direction
                 });
             }

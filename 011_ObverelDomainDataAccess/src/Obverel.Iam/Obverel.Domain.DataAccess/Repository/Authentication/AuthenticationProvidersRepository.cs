@@ -34,11 +34,11 @@ namespace Obverel.Domain.DataAccess.Repository.Authentication
             [AuthenticationProviderSortOptions.ButtonTextColor] = "ButtonTextColor",
             [AuthenticationProviderSortOptions.ClientId] = "ClientId",
             [AuthenticationProviderSortOptions.ProviderType] = "ProviderType",
-            [AuthenticationProviderSortOptions.CreatedById] = "CreatedById",
-            [AuthenticationProviderSortOptions.CreatedByName] = "CreatedByName",
+            [AuthenticationProviderSortOptions.CreatedByUserId] = "CreatedById",
+            [AuthenticationProviderSortOptions.CreatedByUserName] = "CreatedByName",
             [AuthenticationProviderSortOptions.CreatedDate] = "CreatedDate",
-            [AuthenticationProviderSortOptions.ModifiedById] = "ModifiedById",
-            [AuthenticationProviderSortOptions.ModifiedByName] = "ModifiedByName",
+            [AuthenticationProviderSortOptions.ModifiedByUserId] = "ModifiedById",
+            [AuthenticationProviderSortOptions.ModifiedByUserName] = "ModifiedByName",
             [AuthenticationProviderSortOptions.ModifiedDate] = "ModifiedDate",
         };
 
@@ -60,7 +60,7 @@ namespace Obverel.Domain.DataAccess.Repository.Authentication
                 )
                 .LeftJoin(
                     "AuthenticationOAuthApplications as oIdApp", 
-                    j => j.WhereColumns("oIdApp.id", "=", "ap.ApplicationId").WhereRaw($"ap.ProviderType IN ({(int)ProviderType.GenericOidc}, {(int)ProviderType.OAuth})")
+                    j => j.WhereColumns("oIdApp.id", "=", "ap.ApplicationId").WhereRaw($"ap.ProviderType IN ({(int)ProviderType.GenericOidc}, {(int)ProviderType.Oauth})")
                 )
                 .Select(
                     "ap.{Id, Active as IsActive, ButtonName, Domain, ProviderType, ApplicationId, CreatedDate, ModifiedDate}"

@@ -126,7 +126,7 @@ namespace Obverel.Services.Email.Incoming.MessageProcessor
 
             if (existingIssue != null)
             {
-                if (existingIssue.Status == IssueStatus.Closed && !(_applicationLicenseInteractor.DoesUserHavePermission(initiatingUser.IemUser.Id, UserPermissions.ClosedOrResolvedIssueAdd)))
+                if (existingIssue.Status == IssueStatus.Closed && !(_applicationLicenseInteractor.DoesUserHavePermission(initiatingUser.IemUser.Id, UserPermissions.CanAddNoteAfterClose)))
                 {
                     var issueLabel = await _parametersRepository.GetIssueLabel();
                     throw new UserDoesNotHavePermissionException($"{issueLabel} #{existingIssue.IssueNbr} found, but the user ({initiatingUser.IemUser.Id}) does not have the permission to add a note to a closed {issueLabel.ToLower()}.");

@@ -91,7 +91,7 @@ namespace Obverel.Services.Email.Incoming.MessageProcessor
 
             if (findSlaToApplyResult?.SlaId > 0)
                 await _slaRepository.ApplySlaToIssue(
-                    existingIssueNumber: newIssueNbr!.Value,
+                    issueNbr: newIssueNbr!.Value,
                     severityId: findSlaToApplyResult.SeverityId,
                     slaId: findSlaToApplyResult.SlaId);
             

@@ -70,7 +70,7 @@ public class IssuesController : ControllerBase
     {
         var userIds = _userIdsFactory.Create(User.GetCurrentUserId());
 
-        var issueResponse = await _issueSearchInteractor.GetIssue(iid: iid, userIds: userIds);
+        var issueResponse = await _issueSearchInteractor.GetIssue(issueNumber: iid, initiatingUser: userIds);
 
         var issueDto = issueResponse.Data is null
             ? null
@@ -97,8 +97,8 @@ public class IssuesController : ControllerBase
         var issueFilterDomain = _mapper.Map<AdvancedIssueRootFilter>(issueFilter);
 
         var issuesResponse = await _issueSearchInteractor.Search(
-            advancedIssueRootFilter: issueFilterDomain,
-            userIds: userIds);
+            filter: issueFilterDomain,
+            initiatingUser: userIds);
 
         var issueDtos = _mapper.Map<IEnumerable<IssueDTO>>(issuesResponse.Data);
         return _responseBuilder

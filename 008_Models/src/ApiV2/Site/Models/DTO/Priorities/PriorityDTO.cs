@@ -15,10 +15,6 @@ namespace Obverel.ApiV2.Site.Models.DTO.Priorities
         [SwaggerSchema(Nullable = false)]
         public required int Id { get; set; }
 
-        [MaxLength(50)]
-        [SwaggerSchema(Nullable = false)]
-        public required string Name { get; set; }
-
         [SwaggerSchema(Nullable = true)]
         public double? DisplayOrder { get; set; }
 

@@ -7,6 +7,9 @@ namespace Obverel.Domain.Business.Issues.ServiceLevels.Models
     {
         Submitting,
         Editing,
-        Closing
+        Closing,
+
+        // Read by IssueSlaInteractor.ProcessIssueSla to remove the SLA of an issue.
+        Remove,
     }
 }

@@ -4,7 +4,7 @@ namespace Obverel.Domain.Business.Web.Interfaces;
 
 public interface ICookieInteractor
 {
-    void Set(string name, string value, DateTime? expiration = null, string? path = "/", bool? httpOnly = true);
+    void Set(string name, string value, DateTime? expiration = null, string? path = "/", bool? httpOnly = true, bool? isSecure = null);
     /// <summary>
     /// Retrieves a previously set <see cref="Cookie"/> from its name property passed to the <see cref="Set"/> method.
     /// </summary>

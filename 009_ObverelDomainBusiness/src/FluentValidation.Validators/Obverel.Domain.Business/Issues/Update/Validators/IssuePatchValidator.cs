@@ -29,8 +29,8 @@ namespace Obverel.Domain.Business.Issues.Update.Validators
                 RuleFor(x => x.BoolValue)
                    .Cascade(CascadeMode.Stop)
                     .FeatureIsEnabled(
-                    nameOfFeature: "SLAs",
-                    isFeatureEnabled: async () =>
+                    requiredFeature: "SLAs",
+                    featureCheck: async () =>
                         await parent._claimsAuthorizer.AreFeaturesRequiredByClaimEnabled(AuthorizationClaim.SLAsFirstCallResolutionUse))
                     .WithName(nameof(PatchIssueFieldPaths.IsFirstCallResolution))
                     .MustAsync(async (PatchRequest patchRequest, bool isFirstCallResolution, ValidationContext<PatchRequest> context, CancellationToken token) =>
@@ -53,8 +53,8 @@ namespace Obverel.Domain.Business.Issues.Update.Validators
                 RuleFor(x => x.DateValue)
                     .Cascade(CascadeMode.Stop)
                     .FeatureIsEnabled(
-                        nameOfFeature: "SLAs",
-                        isFeatureEnabled: async () =>
+                        requiredFeature: "SLAs",
+                        featureCheck: async () =>
                             await parent._claimsAuthorizer.AreFeaturesRequiredByClaimEnabled(AuthorizationClaim.SLAsFirstResponseUse))
                     .WithName(nameof(PatchIssueFieldPaths.FirstResponseTime))
                     .MustAsync(async (PatchRequest patchRequest, System.DateTime firstResponseTime, ValidationContext<PatchRequest> context, CancellationToken token) =>
@@ -77,8 +77,8 @@ namespace Obverel.Domain.Business.Issues.Update.Validators
                     .Cascade(CascadeMode.Stop)
                     // Feature Enabled Required Claim
                     .FeatureIsEnabled(
-                    nameOfFeature: "SLAs",
-                    isFeatureEnabled: async () =>
+                    requiredFeature: "SLAs",
+                    featureCheck: async () =>
                         await parent._claimsAuthorizer.AreFeaturesRequiredByClaimEnabled(AuthorizationClaim.SLAsEscalationSeverityUse))
                     .WithName(nameof(PatchIssueFieldPaths.Severity))
                     // Authorized to set? => Authorize(AuthorizationClaim.SLAsEscalationSeverityUse, initiatingUser)

@@ -154,7 +154,7 @@ namespace Obverel.Domain.Business.Issues.Create
             };
 
             var auditRequest = _mapper.Map<AuditIssueRequest>(request);
-            var auditRequestContext = new AuditRequestContext(OperationType.IssueCreate, operationName: null)
+            var auditRequestContext = new AuditRequestContext(OperationType.IssueCreate, fieldsToAudit: null)
             {
                 IssueIid = issueId,
                 InitiatingUserId = initiatingUser.Id,

@@ -34,16 +34,16 @@ namespace Obverel.Domain.Business.WorkFlows
             {
                 if (!await _claimsAuthorizer.Authorize(AuthorizationClaim.EscalationRuleUpdate, initiatingUser))
                 {
-                    return response.AddInfo(new Unauthorized("User is not authorized to update a Workflow"));
+                    return response.AddInfo<Unauthorized>("User is not authorized to update a Workflow");
                 }
                 var success = await _workFlowRepository.SetActiveStatus(id, isActive, initiatingUser.Id);
 
-                return response.AddInfo(new Success("WorkFlow updated successfully")).SetData(success);
+                return response.AddInfo<Success>("WorkFlow updated successfully").SetData(success);
             }
             catch (Exception ex)
             {
                 _logger.LogError(ex, "A problem occurred while updating the WorkFlow");
-                response.AddInfo(new Error("A problem occurred while updating the WorkFlow"));
+                response.AddInfo<Error>("A problem occurred while updating the WorkFlow");
             }
             return response;
         }

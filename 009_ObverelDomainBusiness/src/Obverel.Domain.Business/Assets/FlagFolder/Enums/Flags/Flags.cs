@@ -11,6 +11,7 @@ namespace Obverel.Domain.Business
         DETACHED_FILES_PATH,
         INSTALLER_DISABLE_DEPENDENCY_CHECKS,
         SKIP_SQLSERVER_VERSION_CHECK,
-        WEB_ROOT_PATH_OVERRIDE
+        WEB_ROOT_PATH_OVERRIDE,
+        UsePassiveJwtMode
     }
 }

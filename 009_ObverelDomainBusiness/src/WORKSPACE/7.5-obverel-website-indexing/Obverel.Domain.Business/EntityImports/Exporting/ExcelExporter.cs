@@ -192,7 +192,7 @@ namespace Obverel.Domain.Business.EntityImports.Exporting
             int validationCol = 0;
 
             // Hide the validation sheet
-            workbook.SetSheetVisibility(workbook.GetSheetIndex("ValidationData"), SheetVisibility.Hidden);
+            workbook.SetSheetHidden(workbook.GetSheetIndex("ValidationData"), SheetState.Hidden);
 
             foreach (var refCol in referenceDataColumns)
             {

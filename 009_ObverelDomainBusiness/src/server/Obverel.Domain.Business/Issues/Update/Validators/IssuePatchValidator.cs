@@ -34,13 +34,13 @@ public partial class IssuePatchValidator : AbstractValidator<PatchIssueRequest>
 
         public OrganizationValidator(IssuePatchValidator parent, PatchIssueRequest request)
         {
-            var validationPath = nameof(PatchIssueRequest.Organization);
+            var validationPath = nameof(PatchIssueFieldPaths.Organization);
             RuleFor(x => x.IntValue)
                 .Cascade(CascadeMode.Stop)
                 .FeatureIsEnabled(
                     async () => await parent._claimsAuthorizer.AreFeaturesRequiredByClaimEnabled(
                         AuthorizationClaim.ChangeIssueOrganizationRestrictions),
-                    PatchIssueFeatureSwitchNames.Organization)
+                    validationPath)
                 .MustAsync(async (request, organizationId, context, cancellationToken) =>
                 {
                     return await parent._claimsAuthorizer.Authorize(

@@ -84,8 +84,8 @@ namespace Obverel.Domain.DataAccess.Repository.Issues.Notes
                           { NoteSortOptions.Id, "n.NoteId" },
                           { NoteSortOptions.IssueNumber, "n.IssueNbr" },
                           { NoteSortOptions.IsDescription, "n.FirstNote" },
-                          { NoteSortOptions.DateCreated, "n.NoteCreatedDate" },
-                          { NoteSortOptions.DateModified, "n.NoteModifiedDate" },
+                          { NoteSortOptions.CreatedDate, "n.NoteCreatedDate" },
+                          { NoteSortOptions.ModifiedDate, "n.NoteModifiedDate" },
                           { NoteSortOptions.CreatedBy, "n.CreatedBy" },
                           { NoteSortOptions.ModifiedBy, "n.ModifiedBy" },
                       });

@@ -163,11 +163,11 @@ public class UserImporter : IUserImporter
                                                                              firstName: userFirstName,
                                                                              lastName: userLastName,
                                                                              displayName: displayName,
-                                                                             emailAddress: emailAddress,
+                                                                             email: emailAddress,
                                                                              timeZoneId: timeZoneSettings.TimeZoneId,
-                                                                             timeZoneDst: timeZoneSettings.TimeZoneDlt,
-                                                                             organizationId: organizationId == 0 ? defaultOrganizationId : organizationId,
-                                                                             location: defaultLocationId,
+                                                                             timeZoneDlt: timeZoneSettings.TimeZoneDlt,
+                                                                             defaultOrganization: organizationId == 0 ? defaultOrganizationId : organizationId,
+                                                                             defaultLocationId: defaultLocationId,
                                                                              userTypeId: await DefaultUserTypeId());
         _logger.LogDebug("User ({userId}) created from default Organization ({organizationId}) and Location ({locationId})",
                                       createdUserId,
@@ -246,11 +246,11 @@ public class UserImporter : IUserImporter
         // Create the user from the settings in the template
         var createdUserId = await _userRepository.CreateUserFromTemplate(userId: userId,
                                                   templateId: templateId,
-                                                  first: userFirstName,
-                                                  last: userLastName,
-                                                  display: displayName,
+                                                  firstName: userFirstName,
+                                                  lastName: userLastName,
+                                                  displayName: displayName,
                                                   email: emailAddress,
-                                                  organizationId: organizationId);
+                                                  primaryOrganizationId: organizationId);
 
         return await _userRepository.GetByUserId(createdUserId);
     }

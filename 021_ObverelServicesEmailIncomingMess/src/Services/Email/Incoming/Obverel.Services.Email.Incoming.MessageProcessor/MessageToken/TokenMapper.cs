@@ -144,7 +144,7 @@ namespace Obverel.Services.Email.Incoming.MessageProcessor.MessageToken
         {
             var subStatusToken = GetTokenIfExists(tokens, TokenAction.SubStatus, tokenDefinitions);
 
-            return subStatusToken != null && _applicationLicenseInteractor.DoesUserHavePermission(submittingUserId, UserPermissions.CanUpdateSubStatus) 
+            return subStatusToken != null && _applicationLicenseInteractor.DoesUserHavePermission(submittingUserId, UserPermissions.CanSetSubstatus) 
                 ? await _subStatusRepository.FindByName(subStatusToken.Value)
                 : Optional<int?>.NoValue;
         }
@@ -153,7 +153,7 @@ namespace Obverel.Services.Email.Incoming.MessageProcessor.MessageToken
         {
             var priorityToken = GetTokenIfExists(tokens, TokenAction.Priority, tokenDefinitions);
 
-            return priorityToken != null && _applicationLicenseInteractor.DoesUserHavePermission(submittingUserId, UserPermissions.CanChangePriority) 
+            return priorityToken != null && _applicationLicenseInteractor.DoesUserHavePermission(submittingUserId, UserPermissions.CanSetPriority) 
                 ? (await _priorityRepository.FindByName(priorityToken.Value))?.Id 
                 : Optional<int?>.NoValue;
         }
@@ -161,23 +161,23 @@ namespace Obverel.Services.Email.Incoming.MessageProcessor.MessageToken
         private async Task<Optional<IUserIds>> GetAssignedToFromTokens(IEnumerable<Token> tokens, IList<TokenDefinition> tokenDefinitions, String submittingUserId)
         {
             var assignedToToken = GetTokenIfExists(tokens, TokenAction.AssignedTo, tokenDefinitions);
-            var userCanUpdateAssignedTo = assignedToToken != null && _applicationLicenseInteractor.DoesUserHavePermission(submittingUserId, UserPermissions.CanUpdateAssignedTo);
+            var userCanUpdateAssignedTo = assignedToToken != null && _applicationLicenseInteractor.DoesUserHavePermission(submittingUserId, UserPermissions.CanAssign);
 
             if (userCanUpdateAssignedTo)
               userCanUpdateAssignedTo = await _userRepository.Exists(assignedToToken.Value);
 
-            return userCanUpdateAssignedTo && _applicationLicenseInteractor.DoesUserHavePermission(assignedToToken.Value, UserPermissions.CanBeAssignedIssues) ? new Optional<IUserIds>(_userIdsFactory.Create(assignedToToken.Value)) : Optional<IUserIds>.NoValue;
+            return userCanUpdateAssignedTo && _applicationLicenseInteractor.DoesUserHavePermission(assignedToToken.Value, UserPermissions.CanBeAssignedTo) ? new Optional<IUserIds>(_userIdsFactory.Create(assignedToToken.Value)) : Optional<IUserIds>.NoValue;
         }
 
         private async Task<Optional<IUserIds>> GetNextActionToFromTokens(IEnumerable<Token> tokens, IList<TokenDefinition> tokenDefinitions, String submittingUserId)
         {
             var nextActionToken = GetTokenIfExists(tokens, TokenAction.NextAction, tokenDefinitions);
-            var userCanUpdateNextActionTo = nextActionToken != null && _applicationLicenseInteractor.DoesUserHavePermission(submittingUserId, UserPermissions.CanUpdateNextAction);
+            var userCanUpdateNextActionTo = nextActionToken != null && _applicationLicenseInteractor.DoesUserHavePermission(submittingUserId, UserPermissions.CanAssignNextAction);
 
             if (userCanUpdateNextActionTo)
               userCanUpdateNextActionTo = await _userRepository.Exists(nextActionToken.Value);
 
-            return userCanUpdateNextActionTo && _applicationLicenseInteractor.DoesUserHavePermission(nextActionToken.Value, UserPermissions.CanHaveResponsibility) ? new Optional<IUserIds>(_userIdsFactory.Create(nextActionToken.Value)) : Optional<IUserIds>.NoValue;
+            return userCanUpdateNextActionTo && _applicationLicenseInteractor.DoesUserHavePermission(nextActionToken.Value, UserPermissions.CanBeAssignedNextAction) ? new Optional<IUserIds>(_userIdsFactory.Create(nextActionToken.Value)) : Optional<IUserIds>.NoValue;
         }
 
         private async Task<Optional<Int32?>> GetLocationIdFromTokens(IEnumerable<Token> tokens, IList<TokenDefinition> tokenDefinitions)
@@ -198,7 +198,7 @@ namespace Obverel.Services.Email.Incoming.MessageProcessor.MessageToken
                 && status == IssueStatus.Open 
                 && _applicationLicenseInteractor.DoesUserHavePermission(submittingUserId, UserPermissions.CanCloseIssues))
             {
-              if (!_applicationLicenseInteractor.DoesUserHavePermission(submittingUserId, UserPermissions.CanOnlyCloseIssuesYouOpenOrAreInTheyDistributionList) || submittingUserId == initiatingUserId)
+              if (!_applicationLicenseInteractor.DoesUserHavePermission(submittingUserId, UserPermissions.CanCloseOwnIssuesOnly) || submittingUserId == initiatingUserId)
               {
                 return true;     
               }

@@ -6,7 +6,6 @@ using Obverel.Domain.DataAccess.Repository.Legacy.Email.Interfaces;
 using Obverel.Domain.Encoding;
 using static Obverel.Domain.Encoding.LegacyEncoding;
 using Obverel.Domain.Licensing.Common.Infrastructure;
-using Obverel.Domain.Models;
 using Obverel.Services.Email.Common;
 using Obverel.Services.Email.Incoming.MessageProcessor.Repositories;
 using Microsoft.Extensions.Logging;
@@ -73,9 +72,9 @@ public class QuickPickMerger : IQuickPickMerger
 			newSubType2Id: quickPick.SubType2Id > 0 ? quickPick.SubType2Id : 0,
 			newSubType3Id: quickPick.SubType3Id > 0 ? quickPick.SubType3Id : 0,
 			newSubType4Id: quickPick.SubType4Id > 0 ? quickPick.SubType4Id : 0,
-			newAssignedTo: assignedTo,
+			newAssignedTo: new Optional<IUserIds>(assignedTo),
 			newPriorityId: quickPick.PriorityId > 0 ? quickPick.PriorityId : issue.PriorityId,
-			newNextActionedTo: nextActionedTo,
+			newNextActionedTo: new Optional<IUserIds>(nextActionedTo),
 			newOrganizationId: (quickPick.OrganizationId is not null && quickPick.OrganizationId > 0) ? quickPick.OrganizationId.Value : issue.OrganizationId,
 			newLocationIid: quickPick.LocationIid > 0 ? quickPick.LocationIid : issue.LocationIid);
 	}

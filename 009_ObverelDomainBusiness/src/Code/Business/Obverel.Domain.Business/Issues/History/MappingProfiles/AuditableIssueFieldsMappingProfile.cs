@@ -21,19 +21,19 @@ namespace Obverel.Domain.Business.Issues.History.MappingProfiles
 
         private void MapFromCreateTask()
         {
-            CreateMap<Models.Issue.Create.CreateIssueTask, Models.Issue.History.IssueAuditHistory.AuditIssueRequest>(MemberList.None)
+            CreateMap<global::Obverel.Domain.Models.Issue.Create.CreateIssueTask, global::Obverel.Domain.Models.Issue.History.IssueAuditHistory.AuditIssueRequest>(MemberList.None)
             .ForMember(dest => dest.Task, opt => opt.MapFrom(src => src.TextTask));
         }
 
         private void MapFromSubstatusRule()
         {
-            CreateMap<Models.Automation.SubstatusRule, Models.Issue.History.IssueAuditHistory.AuditIssueRequest>(MemberList.None)
+            CreateMap<global::Obverel.Domain.Models.Automation.SubstatusRule, global::Obverel.Domain.Models.Issue.History.IssueAuditHistory.AuditIssueRequest>(MemberList.None)
                 .ForMember(dest => dest.SubstatusIid, opt => opt.MapFrom(src => src.SubstatusID));
         }
 
         private void MapFromCreateIssue()
         {
-            CreateMap<Models.Issue.Create.CreateIssue, Models.Issue.History.IssueAuditHistory.AuditIssueRequest>(MemberList.None)
+            CreateMap<global::Obverel.Domain.Models.Issue.Create.CreateIssue, global::Obverel.Domain.Models.Issue.History.IssueAuditHistory.AuditIssueRequest>(MemberList.None)
                 .ForMember(dest => dest.CauseIid, opt => opt.MapFrom(src => src.CauseIid))
                 .ForMember(dest => dest.ConfigItemIid, opt => opt.MapFrom(src => src.ConfigItemIid))
                 .ForMember(dest => dest.ClassIid, opt => opt.MapFrom(src => src.ClassIid))

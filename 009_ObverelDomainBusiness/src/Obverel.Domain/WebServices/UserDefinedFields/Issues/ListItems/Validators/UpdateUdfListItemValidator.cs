@@ -23,7 +23,7 @@ namespace Obverel.Domain.Business.UserDefinedFields.Issues.ListItems.Validators
                 .DependentRules(() => 
                 {
                     RuleFor(item => item.Name)
-                    .IsUnique(uniqueRecordValidatorBuilder: async (UpdateUdfListItem item, string name) =>
+                    .IsUnique(uniqueCheck: async (UpdateUdfListItem item, string name) =>
                     {
                         return await udfListItemsRepository.IsUnique(item.Iid, item.ParentUserDefinedFieldIid, name);
                     });
@@ -35,14 +35,14 @@ namespace Obverel.Domain.Business.UserDefinedFields.Issues.ListItems.Validators
                 {
                     RuleFor(item => item.ParentUserDefinedFieldIid)
                     .DoesExist(
-                        doesExistValidatorBuilder: async (int iid) => await fieldsRepository.DoesExist(new UserDefinedFieldFilter { Iid = iid }), 
-                        tableNameDisplay: "User Defined Field"
+                        existCheck: async (int iid) => await fieldsRepository.DoesExist(new UserDefinedFieldFilter { Iid = iid }), 
+                        propertyName: "User Defined Field"
                     );
                 });
             When(item => item.TaskGroupIid != null, () => 
             {
                 RuleFor(item => item.TaskGroupIid)
-                .DoesExist(taskGroupRepository, tableNameDisplay: "TaskGroup");
+                .DoesExist(taskGroupRepository, propertyName: "TaskGroup");
             });
             
             RuleFor(item => item.Iid)
@@ -51,10 +51,10 @@ namespace Obverel.Domain.Business.UserDefinedFields.Issues.ListItems.Validators
                 {
                     RuleFor(item => item.Iid)
                     .DoesExist(
-                        doesExistValidatorBuilder: async (int iid) => {
+                        existCheck: async (int iid) => {
                             return await udfListItemsRepository.DoesExist(new UdfListItemFilter() {Iid = iid });
                         },
-                        tableNameDisplay: "User Defined Field List Item"
+                        propertyName: "User Defined Field List Item"
                     );
                 });
         }

@@ -6,9 +6,9 @@ namespace Obverel.Domain.Business.EntityImports.Exporting.Containers
     {
         public static readonly IReadOnlyDictionary<ExportType, string> FileExtensionMappings = new Dictionary<ExportType, string>()
         {
-            { ExportType.Excel, ".xlsx" },
+            { ExportType.Excel2007, ".xlsx" },
             { ExportType.Html, ".html" },
-            { ExportType.Table, ".csv" },
+            { ExportType.Csv, ".csv" },
         };
 
         public static readonly IReadOnlyDictionary<string, string> ExcelNumberFormatMappings = new Dictionary<string, string>(StringComparer.InvariantCultureIgnoreCase)

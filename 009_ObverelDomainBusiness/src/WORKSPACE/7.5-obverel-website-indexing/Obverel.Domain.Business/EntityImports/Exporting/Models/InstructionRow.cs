@@ -2,6 +2,18 @@ namespace Obverel.Domain.Business.EntityImports.Exporting.Models;
 
 public class InstructionRow
 {
+    public InstructionRow()
+    {
+    }
+
+    /// <summary>One line of a column table: field, required, options, default, example and notes, empty parts left out.</summary>
+    public InstructionRow(string? field, string? required, string? options, string? defaultValue, string? example, string? notes = null)
+    {
+        var parts = new[] { field, required, options, defaultValue, example, notes }.Where(p => !string.IsNullOrEmpty(p));
+        Segments = [new InstructionSegment { Text = string.Join(" | ", parts), IsBold = field == null }];
+        HasBackground = field == null;
+    }
+
     public List<InstructionSegment> Segments { get; init; } = null!;
     /// <summary>True when the row has a background color (header rows). Controls text color rendering.</summary>
     public bool HasBackground { get; init; }

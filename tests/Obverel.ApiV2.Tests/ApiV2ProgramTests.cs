@@ -1,0 +1,61 @@
+using System.Net;
+using System.Text;
+using Microsoft.AspNetCore.Mvc;
+using Microsoft.AspNetCore.Mvc.Testing;
+using Microsoft.Extensions.DependencyInjection;
+using Xunit;
+
+namespace Obverel.ApiV2.Tests;
+
+/// <summary>
+/// The API v2 program as it starts (its own container, authentication and Swagger), without a database.
+/// </summary>
+public class ApiV2ProgramTests : IClassFixture<WebApplicationFactory<Program>>
+{
+    private readonly WebApplicationFactory<Program> _factory;
+
+    public ApiV2ProgramTests(WebApplicationFactory<Program> factory)
+    {
+        _factory = factory;
+    }
+
+    [Fact]
+    public void EveryControllerResolvesFromTheProgramsContainer()
+    {
+        using var scope = _factory.Services.CreateScope();
+        var controllers = typeof(Program).Assembly.GetTypes()
+            .Where(t => typeof(ControllerBase).IsAssignableFrom(t) && !t.IsAbstract)
+            .ToList();
+
+        Assert.True(controllers.Count >= 30);
+        foreach (var controller in controllers)
+        {
+            Assert.NotNull(ActivatorUtilities.CreateInstance(scope.ServiceProvider, controller));
+        }
+    }
+
+    [Fact]
+    public async Task ServesTheSwaggerDocument()
+    {
+        var response = await _factory.CreateClient().GetAsync("/swagger/v2/swagger.json");
+
+        Assert.Equal(HttpStatusCode.OK, response.StatusCode);
+        Assert.Contains("Obverel Api", await response.Content.ReadAsStringAsync());
+    }
+
+    [Theory]
+    [InlineData(null)]
+    [InlineData("not-a-token")]
+    public async Task RefusesARequestWithoutValidApiKey(string apiKey)
+    {
+        var client = _factory.CreateClient();
+        if (apiKey != null)
+        {
+            client.DefaultRequestHeaders.Add("X-Api-Key", apiKey);
+        }
+
+        var response = await client.PostAsync("/Regions/Search", new StringContent("{}", Encoding.UTF8, "application/json"));
+
+        Assert.Equal(HttpStatusCode.Unauthorized, response.StatusCode);
+    }
+}
