@@ -18,6 +18,12 @@ namespace Obverel.Domain.Models.Filters.FieldFilters
         ThisYear,
         LastYear,
         NextYear,
-        ValueIsBetween
+        ValueIsBetween,
+
+        // Names the other parts use for this enum.
+        List = MatchAny,
+        Range = CustomRange,
+        Exists = HasValue,
+        DoesNotExist = IsEmpty,
     }
 }

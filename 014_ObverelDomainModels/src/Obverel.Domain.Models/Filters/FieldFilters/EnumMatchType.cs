@@ -5,9 +5,11 @@ namespace Obverel.Domain.Models.Filters.FieldFilters
         MatchAny = 0,
 
         // Names the other parts use for this enum.
-        Equals,
-        All,
-        In,
-        EQUAL_TO,
+        Equals = MatchAny,
+        All = MatchAny,
+        In = MatchAny,
+        EQUAL_TO = MatchAny,
+        List = MatchAny,
+        Any = MatchAny,
     }
 }

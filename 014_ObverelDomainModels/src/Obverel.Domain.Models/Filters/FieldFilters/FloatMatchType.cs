@@ -8,5 +8,13 @@ namespace Obverel.Domain.Models.Filters.FieldFilters
         GreaterThan,
         LessThanOrEqual,
         GreaterThanOrEqual,
+
+        // Names the other parts use for this enum.
+        List = MatchAny,
+        Range = RangeInclusive,
+        Less = LessThan,
+        Greater = GreaterThan,
+        LessOrEqual = LessThanOrEqual,
+        GreaterOrEqual = GreaterThanOrEqual,
     }
 }

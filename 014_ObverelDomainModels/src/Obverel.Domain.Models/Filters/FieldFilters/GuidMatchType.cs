@@ -4,5 +4,13 @@ namespace Obverel.Domain.Models.Filters.FieldFilters
     {
         MatchAny,
         HasValue,
+
+        // Names the other parts use for this enum.
+        List = MatchAny,
+        Is = MatchAny,
+        Any = MatchAny,
+        Equals = MatchAny,
+        EqualTo = MatchAny,
+        Exists = HasValue,
     }
 }

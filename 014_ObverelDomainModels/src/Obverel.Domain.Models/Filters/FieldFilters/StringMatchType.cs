@@ -6,12 +6,18 @@ namespace Obverel.Domain.Models.Filters.FieldFilters
         MatchAny,
 
         // Names the other parts use for this enum.
-        IsInList,
+        IsInList = MatchAny,
         StartsWith,
-        ExactMatchCaseInsensitive,
-        Equal_To,
-        In,
-        Is,
-        Equal,
+        ExactMatchCaseInsensitive = MatchAny,
+        Equal_To = MatchAny,
+        In = MatchAny,
+        Is = MatchAny,
+        Equal = MatchAny,
+        List = MatchAny,
+        Exact = MatchAny,
+        ExactMatch = MatchAny,
+        Match = MatchAny,
+        Equals = MatchAny,
+        IncludesAnyOf = MatchAny,
     }
 }
