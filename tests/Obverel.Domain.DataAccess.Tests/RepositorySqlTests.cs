@@ -58,6 +58,20 @@ public class RepositorySqlTests
     }
 
     [Fact]
+    public async Task PagedSearch_FiltersBuiltByTheModelsConversionsReachTheSql()
+    {
+        var repository = new OrganizationRepository(_db, NullLogger<OrganizationRepository>.Instance);
+
+        await repository.GetPaged(new OrganizationFilter { Id = 7, IsInternal = false, PageNumber = 1, PageSize = 10 });
+
+        var sql = _db.Last.CommandText;
+        Assert.Contains("[O].[OrganizationID] = @p", sql);
+        Assert.Contains("[O].[InternalIssues] = @p", sql);
+        Assert.Contains("7", _db.Last.Values);
+        Assert.Contains("False", _db.Last.Values);
+    }
+
+    [Fact]
     public async Task Insert_ReturnsTheNewIdentity()
     {
         _db.Results.Enqueue(42);

@@ -2210,6 +2210,7 @@ END;");
         var query = new Query("Users AS U")
             .Select(
                 "U.UserNbr AS Iid",
+                "U.UserID AS Id",
                 "U.DisplayName",
                 "U.IsSysAdmin",
                 "U.EMail AS Email",

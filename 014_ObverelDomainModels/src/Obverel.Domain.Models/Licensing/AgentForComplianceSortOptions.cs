@@ -7,5 +7,6 @@ namespace Obverel.Domain.Models.Licensing
         LastLoginDate,
         IsSysAdmin,
         PrimaryOrganizationName,
+        Id,
     }
 }

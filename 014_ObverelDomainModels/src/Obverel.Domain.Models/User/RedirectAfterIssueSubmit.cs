@@ -5,5 +5,12 @@ public enum RedirectAfterIssueSubmit
     IssueView,
     IssueSubmit,
     Dashboard,
-    IssueHub
+    IssueHub,
+
+    // Names the other parts use for this enum.
+    LogAnother = IssueSubmit,
+    SubmitIssue = IssueSubmit,
+    OpenIssues = IssueHub,
+    MyIssues = IssueHub,
+    Calender = IssueHub,
 }

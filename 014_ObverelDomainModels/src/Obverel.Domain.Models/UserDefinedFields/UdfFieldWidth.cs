@@ -10,5 +10,9 @@ public enum UdfFieldWidth
 	TwoExtraLarge = 6,
 	ThreeExtraLarge = 7,
 	FourExtraLarge = 8,
-	FiveExtraLarge = 9
+	FiveExtraLarge = 9,
+
+	// Names the other parts use for this enum.
+	Undefined = 0,
+	Five = ExtraLarge,
 }

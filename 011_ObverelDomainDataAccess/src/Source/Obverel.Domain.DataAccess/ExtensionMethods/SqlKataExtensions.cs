@@ -368,6 +368,21 @@ internal static class SqlKataExtensions
                 : query.WhereContains(column.Name, searchItem);
         }
 
+        if (filter.Type == StringMatchType.StartsWith)
+        {
+            var searchItem = queryValues.FirstOrDefault();
+            if (column.IsRaw)
+            {
+                return isOr
+                    ? query.OrWhereRaw(column.Name + " LIKE ?", $"{searchItem}%")
+                    : query.WhereRaw(column.Name + " LIKE ?", $"{searchItem}%");
+            }
+
+            return isOr
+                ? query.OrWhereStarts(column.Name, searchItem)
+                : query.WhereStarts(column.Name, searchItem);
+        }
+
         if (filter.Type == StringMatchType.List)
         {
             if (column.IsRaw)

@@ -51,5 +51,8 @@ namespace Obverel.Domain.Models.Email.Incoming
         ReturnAddress,
         ReturnAddressName,
         ModifiedBy,
+
+        // Names the other parts use for this enum.
+        DefaultIssueType = DefaultIssueTypeId,
     }
 }

@@ -1,11 +1,16 @@
 namespace Obverel.Domain.Models.Filters.FieldFilters
 {
+    // The names the other parts use stand right after the name they mean, so that ToString() keeps the first name.
     public enum DateMatchType
     {
         MatchAny,
+        List = MatchAny,
         IsEmpty,
+        DoesNotExist = IsEmpty,
         HasValue,
+        Exists = HasValue,
         CustomRange,
+        Range = CustomRange,
         Today,
         Yesterday,
         Tomorrow,
@@ -18,12 +23,6 @@ namespace Obverel.Domain.Models.Filters.FieldFilters
         ThisYear,
         LastYear,
         NextYear,
-        ValueIsBetween,
-
-        // Names the other parts use for this enum.
-        List = MatchAny,
-        Range = CustomRange,
-        Exists = HasValue,
-        DoesNotExist = IsEmpty,
+        ValueIsBetween
     }
 }

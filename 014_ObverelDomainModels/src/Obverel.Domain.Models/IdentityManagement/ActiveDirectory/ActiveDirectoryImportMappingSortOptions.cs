@@ -11,5 +11,8 @@ namespace Obverel.Domain.Models.IdentityManagement
         ADParametersID,
         DistinguishedName,
         ModifiedBy,
+
+        // Names the other parts use for this enum.
+        ModifiedByDescending = ModifiedBy,
     }
 }

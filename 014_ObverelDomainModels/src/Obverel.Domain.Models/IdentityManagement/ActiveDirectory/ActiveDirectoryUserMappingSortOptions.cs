@@ -4,6 +4,9 @@ namespace Obverel.Domain.Models.IdentityManagement
     {
         PropertyName,
         UserDefinedFieldId,
-        ModifiedBy
+        ModifiedBy,
+
+        // Names the other parts use for this enum.
+        UserDefinedFieldName = UserDefinedFieldId,
     }
 }

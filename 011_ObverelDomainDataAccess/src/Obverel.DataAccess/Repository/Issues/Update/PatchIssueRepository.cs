@@ -612,7 +612,6 @@ public class PatchIssueRepository : DapperRepository, IPatchIssueRepository
             PatchCategory.YesNo => UdfType.YesNo,
             PatchCategory.Number => UdfType.Number,
             PatchCategory.Decimal => UdfType.Decimal,
-            PatchCategory.Currency => UdfType.Currency,
             PatchCategory.MultiSelect => UdfType.MultiSelectList,
             PatchCategory.AssociatedIssues => UdfType.AssociatedIssues,
             _ => throw new ArgumentOutOfRangeException(nameof(category), $"Unsupported UDF category: {category}")

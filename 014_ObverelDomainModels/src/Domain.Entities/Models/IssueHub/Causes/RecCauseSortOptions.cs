@@ -11,6 +11,7 @@ namespace Obverel.Domain.Models.Causes
         CreatedDate,
         ModifiedBy,
         ModifiedByUserIid,
-        ModifiedDate
+        ModifiedDate,
+        ModifiedDateOrCreatedDate
     }
 }
