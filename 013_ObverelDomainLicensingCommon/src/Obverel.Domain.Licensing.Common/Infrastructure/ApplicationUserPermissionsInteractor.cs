@@ -200,7 +200,7 @@ public class ApplicationUserPermissionsInteractor
                 userPermissions,
                 (p, u) => new { permission = p, userPermissionState = u })
             .Where(k => k.userPermissionState.Item2.HasFlag(k.permission))
-            .Select(k => new Tuple<string, string>(k.userPermissionState.Item1, k.permission.ToString()))
+            .Select(k => new Tuple<string, string>(k.userPermissionState.Item1, k.permission.GetName()))
             .Concat(pseudoPermissions);
     }
 
@@ -263,7 +263,7 @@ public class ApplicationUserPermissionsInteractor
                 userPermissions,
                 (p, u) => new { permission = p, userPermissionState = u })
             .Where(k => k.userPermissionState.Item2.HasFlag(k.permission))
-            .Select(k => new Tuple<string, string>(k.userPermissionState.Item1, k.permission.ToString()))
+            .Select(k => new Tuple<string, string>(k.userPermissionState.Item1, k.permission.GetName()))
             .Concat(pseudoPermissions);
     }
 
@@ -310,9 +310,9 @@ public class ApplicationUserPermissionsInteractor
                 .Select(p => new Tuple<string, string>(userPermissionState.User.UserId, p.PermissionName)));
         }
 
-        var permissionsToSummarizeUserCounts = Enum.GetValues(typeof(Permission)).Cast<Permission>().Where(p => (p & permissions) != 0);
+        var permissionsToSummarizeUserCounts = PermissionNames.Values.Where(p => (p & permissions) != 0);
 
-        return permissionsToSummarizeUserCounts.ToDictionary(p => p.ToString(), v => (long)userPermissions.Count(p => p.Item2.Equals(v.ToString())));
+        return permissionsToSummarizeUserCounts.ToDictionary(p => p.GetName(), v => (long)userPermissions.Count(p => p.Item2.Equals(v.GetName())));
     }
 
     private static IEnumerable<PermissionsSource> GetPermissionSources(string userId, SqlConnection connection)
@@ -656,7 +656,7 @@ public class ApplicationUserPermissionsInteractor
 
     private static Permission GetPermissionsFromFilterSet(IReadOnlyCollection<string> permissionNameSet)
     {
-        return Enum.GetValues(typeof(Permission)).Cast<Permission>().Where(p => permissionNameSet.Contains(p.ToString(), StringComparer.InvariantCultureIgnoreCase)).DefaultIfEmpty().Aggregate((current, item) => current | item);
+        return PermissionNames.Values.Where(p => permissionNameSet.Contains(p.GetName(), StringComparer.InvariantCultureIgnoreCase)).DefaultIfEmpty().Aggregate((current, item) => current | item);
     }
 
     private static Permission GetPermissionsFromFilterSetIncludingPseudoEquivalents(IReadOnlyCollection<string> permissionNameSet)
@@ -714,7 +714,7 @@ public class ApplicationUserPermissionsInteractor
                 IsSourceAgent = appliedPermissionsWithSource?.IsSourceAgent ?? false,
                 IsPermissionGranted = appliedPermissionsWithSource != null,
                 Permission = permission,
-                PermissionName = permission.ToString()
+                PermissionName = permission.GetName()
             };
         });
         grantedPermissions.AddRange(userPermissions);
@@ -727,7 +727,7 @@ public class ApplicationUserPermissionsInteractor
     {
         return _permissionValues
             .Where(p => userState.CurrentPermissions.HasFlag(p))
-            .Select(p => new GrantedPermissions { Permission = p, PermissionName = p.ToString(), IsPermissionGranted = true })
+            .Select(p => new GrantedPermissions { Permission = p, PermissionName = p.GetName(), IsPermissionGranted = true })
             .ToList()
             .Where(p => p.IsPermissionGranted);
     }
@@ -1047,7 +1047,7 @@ public class ApplicationUserPermissionsInteractor
     };
     
     private static readonly char[] _splitDelimiters = { ',', ';' };
-    private static readonly IEnumerable<Permission> _permissionValues = Enum.GetValues(typeof(Permission)).Cast<Permission>();
+    private static readonly IEnumerable<Permission> _permissionValues = PermissionNames.Values;
 
     #endregion
     
@@ -1055,7 +1055,7 @@ public class ApplicationUserPermissionsInteractor
 
     public static string GetDelimitedPermissionKeysFromPermissionValue(Permission permissions)
     {
-        var permissionKeys = _permissionValues.Where(p => ((p & permissions) == p)).Select(p => p.ToString());
+        var permissionKeys = _permissionValues.Where(p => ((p & permissions) == p)).Select(p => p.GetName());
 
         return string.Join($"{_splitDelimiters[0]}", permissionKeys);
     }
