@@ -1,4 +1,3 @@
-using System.Text;
 using NPOI.SS.UserModel;
 using NPOI.XSSF.UserModel;
 using NSubstitute;
@@ -13,6 +12,8 @@ using Obverel.Domain.Models.Group.Import;
 using Xunit;
 
 namespace Obverel.Domain.Business.Tests.Imports;
+
+using Encoding = System.Text.Encoding;
 
 /// <summary>
 /// Import templates written by the exporters, filled in and read back through the entity import interactor,

@@ -187,7 +187,7 @@ namespace Obverel.Domain.Business.Attachments
                         Type = IntMatchType.IncludedIn,
                         Values = allowableIds
                     },
-                    Sort = new(QuickNoteAttachmentSortOptions.DateCreated)
+                    Sort = new(QuickNoteAttachmentSortOptions.CreatedDate)
                 };
                 if (!await _claimsAuthorizer.Authorize(AuthorizationClaim.SeeAllTaskPrivateAttachments, initiatingUser))
                 {
@@ -231,7 +231,7 @@ namespace Obverel.Domain.Business.Attachments
                         Type = IntMatchType.IncludedIn,
                         Values = allowableIds
                     },
-                    Sort = new(QuickNoteAttachmentSortOptions.DateCreated)
+                    Sort = new(QuickNoteAttachmentSortOptions.CreatedDate)
                 };
                 if (!await _claimsAuthorizer.Authorize(AuthorizationClaim.SeeAllTaskPrivateAttachments, initiatingUser))
                 {

@@ -155,7 +155,7 @@ namespace Obverel.Domain.Business.Menus
             }
 
             await this._labelTranslator.SetupTranslations();
-            await this._entityTranslator.SetupTranslation(initiatingUser.Id, EntityType.InformationManagement);
+            await this._entityTranslator.SetupTranslation(initiatingUser.Id, EntityType.User);
 
             return pages.Where(p => !p.RequiredClaim.HasValue || authorizedClaims.Contains((AuthorizationClaim)p.RequiredClaim))
             .Select(p => this.GenerateUserDropdownOption(p));

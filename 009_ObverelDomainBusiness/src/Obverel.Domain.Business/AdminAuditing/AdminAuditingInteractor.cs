@@ -45,7 +45,7 @@ namespace Obverel.Domain.Business.AdminAuditing
         {
             return await _adminAuditingRepository.SearchAreaPresentationNames(new AreaPresentationFilter
             {
-                Sort = AreaPresentationSortOptions.AreaChangedName
+                Sort = AreaPresentationSortOptions.PresentationName
             });
         }
 

@@ -218,7 +218,7 @@ namespace Obverel.Domain.Business.Authorization
             // Pull out the IDs of the entity to be acted on by the claim
             switch (entityType)
             {
-                case EntityType.Note:
+                case EntityType.Issue_Note:
                     {
                         var parsedId = int.Parse(entityId);
                         await _issueRepository.GetIssueForNote(parsedId);
@@ -231,7 +231,7 @@ namespace Obverel.Domain.Business.Authorization
                         break;
                     }
 
-                case EntityType.IssueUser:
+                case EntityType.UserNbr:
                     {
                         var parsedId = int.Parse(entityId);
                         targetUser = _userIdsFactory.Create(parsedId);
@@ -242,7 +242,7 @@ namespace Obverel.Domain.Business.Authorization
                         var organizationId = int.Parse(entityId);
                         return await _organizationAuthorization.CanViewOrganization(organizationId, initiatingUser.Id);
                     }
-                case EntityType.KnowledgeBase when claim == EntityClaim.ArchiveKnowledgeBaseArticle:
+                case EntityType.KnowledgeBaseArticle when claim == EntityClaim.ArchiveKnowledgeBaseArticle:
                 {
                     var articleId = int.Parse(entityId);
                     var response = await _knowledgeBaseInteractor.CanArticleBeArchived(articleId, initiatingUser.Id);
@@ -274,7 +274,7 @@ namespace Obverel.Domain.Business.Authorization
                         break;
                     }
 
-                case EntityType.QuickNoteShare:
+                case EntityType.QuickNoteUserShare:
                     {
                         // Get the share
                         var quickNoteShareId = int.Parse(entityId);
@@ -290,7 +290,7 @@ namespace Obverel.Domain.Business.Authorization
                         break;
                     }
 
-                case EntityType.QuickNoteShareGroup:
+                case EntityType.QuickNoteGroupShare:
                     {
                         // Get the share
                         var quickNoteShareId = int.Parse(entityId);

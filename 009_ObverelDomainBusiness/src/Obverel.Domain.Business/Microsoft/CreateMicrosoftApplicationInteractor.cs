@@ -98,7 +98,7 @@ public class CreateMicrosoftApplicationInteractor : ICreateMicrosoftApplicationI
             applicationRow.CertificateExpirationUtc = certificateResult.Data.ExpirationUtc;
         }
 
-        if (application.AuthMethod == MicrosoftApplicationAuthMethod.ClientSecret)
+        if (application.AuthMethod == MicrosoftApplicationAuthMethod.Secret)
         {
             _logger.LogDebug("Adding client secret for Microsoft Application {@application}", application.Name);
 

@@ -41,7 +41,7 @@ public class AuthenticationProviderUpdateInteractor : IAuthenticationProviderUpd
     {
         try
         {
-            if (!await _claimsAuthorizer.Authorize(Models.Authorization.AuthorizationClaim.AuthenticationProvidersGeneralAccess, initiatingUser))
+            if (!await _claimsAuthorizer.Authorize(Models.Authorization.AuthorizationClaim.ViewAuthenticationProviders, initiatingUser))
             {
                 return new ServiceLayerResponse<ViewAuthenticationProvider>().AddInfo<Unauthorized>("User is not authorized to update authentication providers");
             }
@@ -131,7 +131,7 @@ public class AuthenticationProviderUpdateInteractor : IAuthenticationProviderUpd
     {
         var response = await new ServiceLayerResponse<ViewAuthenticationProvider>().Authorize(
             _claimsAuthorizer,
-            Models.Authorization.AuthorizationClaim.AuthenticationProvidersEdit,
+            Models.Authorization.AuthorizationClaim.EditAuthenticationProviders,
             initiatingUserId,
             "User is not authorized to update authentication providers");
 

@@ -63,7 +63,7 @@ namespace Obverel.Domain.Business.Restrictions
                 {
                     await _restrictionsRepository.DeleteRestrictionsForRestrictedEntity(restrictedEntityType, entityId, initiatingUserId);
                     await SaveRestrictionsForRestrictedToType(restrictedEntityType, entityId, RestrictedToType.Group, restrictions, initiatingUserId);
-                    await SaveRestrictionsForRestrictedToType(restrictedEntityType, entityId, RestrictedToType.User, restrictions, initiatingUserId);
+                    await SaveRestrictionsForRestrictedToType(restrictedEntityType, entityId, RestrictedToType.Organization, restrictions, initiatingUserId);
                 });
 
                 var restrictionsResult = await _restrictionsRepository.GetNamedRestrictionsByRestrictedEntity(restrictedEntityType, entityId);

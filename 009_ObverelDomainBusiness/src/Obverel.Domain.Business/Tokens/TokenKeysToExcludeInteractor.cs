@@ -188,7 +188,7 @@ namespace Obverel.Domain.Business.Tokens
         {
             var udfDefinitions = await _issueRepository.GetUdfDefinitions();
 
-            foreach (var udfDefinition in udfDefinitions)
+            foreach (var udfDefinition in udfDefinitions.OfType<IssueUdfBasicDefinition>())
             {
                 if (!udfDefinition.IsPrivate) continue;
 

@@ -15,6 +15,9 @@ public static class ExtensionMethods
 
     public static bool IsNullOrEmpty<T>(this IEnumerable<T> source) => source == null || !source.Any();
 
+    public static bool DoesMatchAnyRegexInSet(this string text, IEnumerable<Regex> regexSet) =>
+        text != null && regexSet.EmptyEnumerableIfNull().Any(regex => regex.IsMatch(text));
+
     public static IEnumerable<T> EmptyEnumerableIfNull<T>(this IEnumerable<T> source) => source ?? Enumerable.Empty<T>();
 
     /// <summary>Runs the action for each element with its index; does nothing for a null or empty sequence.</summary>

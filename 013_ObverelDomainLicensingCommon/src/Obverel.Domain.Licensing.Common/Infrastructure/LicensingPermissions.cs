@@ -141,5 +141,13 @@ public sealed class LicensingPermissions
         Timesheets,
         UsePublicAPI,
         UserAdmin,
+        ManageUsers,
+        ViewOtherUsersInformation,
+        ManageApiTokens,
+        ManageUserDefinedFields,
+        ViewAssociatedOrganizations,
+        UserIsAdmin,
+        ManageUserMemberGroups,
+        ADD_NOTE_TO_CLOSED_ISSUE,
     }
 }

@@ -77,5 +77,7 @@ public enum EntityType
 	QuickNoteAttachment,
 	SavedSearch,
 	ScheduledIssue,
-	IssueAttachment
+	IssueAttachment,
+	IssueTemplate,
+	RequirementForms
 }

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.ComponentModel.DataAnnotations;
+using Obverel.Domain.Models.Licensing.Interfaces;
 using Obverel.Domain.Models.User.Errors;
 using Obverel.Domain.Models.User.Interfaces;
 
@@ -12,7 +13,7 @@ namespace Obverel.Domain.Models.User;
 /// An immutable description of a user account as it should be imported (for example from Active Directory),
 /// with the errors found while it was put together.
 /// </summary>
-public class UserSpecification : IUserIdResolvableUser
+public class UserSpecification : IUserIdResolvableUser, ILicenseValidatableUserModel
 {
     public UserSpecification(string userId,
                              bool? isMappedToExistingUser,

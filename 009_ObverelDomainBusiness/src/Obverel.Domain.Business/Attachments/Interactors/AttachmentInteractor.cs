@@ -51,7 +51,7 @@ namespace Obverel.Domain.Business.Attachments
                 return (false,$"{attachment.FileName} is above the maximum file size of {_maximumAttachmentFileSizeInKilobytes.Value / 1024}KB.");
             }
 
-            if (_attachmentInspector.IsHighRiskFile(attachment) && _applicationParameterInteractor.GetApplicationParameterValueOrDefaultAsBoolean(ApplicationParameters.ATTACHMENTBLOCKHIGHRISK.AsGlobalsApplicationParameter(), defaultValue: false))
+            if (_attachmentInspector.IsHighRiskFile(attachment) && _applicationParameterInteractor.GetApplicationParameterValueOrDefaultAsBoolean(Globals.ApplicationParameter.AttachmentBlockHighRisk, defaultValue: false))
             {
                 _logger.LogWarning("High-risk file detected: {FileName} is blocked from upload.", attachment.FileName);
                 return (false, $"Error Upload Denied: {attachment.FileName} is blocked due to system security policy.");
@@ -102,7 +102,7 @@ namespace Obverel.Domain.Business.Attachments
         private int GetMaximumAttachmentFileSizeInKilobytes()
         {
             return _applicationParameterInteractor
-                       .GetApplicationParameterValueOrDefaultAsInt32(ApplicationParameters.MAXATTACHMENTFILESIZE.AsGlobalsApplicationParameter(), UnlimitedAttachmentFileSize)
+                       .GetApplicationParameterValueOrDefaultAsInt32(Globals.ApplicationParameter.AttachmentsMaxSize, UnlimitedAttachmentFileSize)
                    * 1024; //maximumAttachmentFileSizeInKilobytes is checked against the actual file size in bytes.  Convert from kilobytes to bytes.
         }
         

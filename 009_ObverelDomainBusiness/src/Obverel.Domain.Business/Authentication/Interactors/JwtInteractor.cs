@@ -128,7 +128,7 @@ namespace Obverel.Domain.Business.Authentication.Interactors
         {
             // 157 - globalSettingsInstanceId
             var instanceId = _applicationParameters.GetApplicationParameterValueOrDefaultAsString(
-                ApplicationParameters.GLOBALSETTINGSINSTANCEID.AsGlobalsApplicationParameter(), 
+                Globals.ApplicationParameter.GlobalSettingsInstanceId, 
                 defaultValue: null
                 ); // Each instance app Param will contain a unique random number appended to the cookie
             var cookieName = "Obverel." + instanceId![..8]; // ensure a unique name per instance

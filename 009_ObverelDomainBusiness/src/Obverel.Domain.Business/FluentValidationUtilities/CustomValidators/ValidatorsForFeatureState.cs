@@ -2,6 +2,7 @@ using FluentValidation;
 using Obverel.Domain.Business.Authorization.Interfaces;
 using Obverel.Domain.Business.Licensing;
 using Obverel.Domain.Business.Licensing.Interfaces;
+using Obverel.Domain.DataAccess.Repository.Common.Interfaces;
 using Obverel.Domain.Models;
 using Obverel.Domain.Models.Authorization;
 
@@ -25,6 +26,14 @@ namespace Obverel.Domain.Business.FluentValidationUtilities.CustomValidators
                 var applicationFeatureState = await applicationParameterInteractor.GetApplicationFeatureState();
                 return predicate(applicationFeatureState);
             });
+        }
+
+        /// <summary>The property may only be set while the feature state meets the condition, and then must correspond to an existing entity.</summary>
+        public static IRuleBuilderOptions<T, TProp> MustExistOnlyWhenFeatureStateMeetsCondition<T, TProp>(this IRuleBuilderInitial<T, TProp> ruleBuilder, IApplicationParameterInteractor applicationParameterInteractor, System.Func<ApplicationFeatureState, bool> predicate, string message, IActivatable entityRepository, System.Func<TProp, System.Threading.Tasks.Task<bool>> existCheck)
+        {
+            return ruleBuilder.Cascade(CascadeMode.Stop)
+                .FeatureStateMustMeetCondition(applicationParameterInteractor, predicate, message)
+                .DoesExistWithCustomMessage(existCheck, "{PropertyName} ({PropertyValue}) does not correspond to an existing active entity.");
         }
 
 

@@ -34,7 +34,7 @@ namespace Obverel.Domain.Business.IdentityManagement
         {
             var result = await _ldapSettingsRepository.Search(new LdapSettingsFilter()
             {
-                IsActive = new BooleanFilter(true),
+                IsActive = true,
                 ReturnAll = true
             });
 
@@ -51,7 +51,7 @@ namespace Obverel.Domain.Business.IdentityManagement
                 PageSize = 100,
                 Filter = new AuthenticationProviderFilter()
                 {
-                    IsActive = new BooleanFilter(true),
+                    IsActive = true,
                     ProviderType = new Models.Filters.FieldFilters.EnumFilter<Models.AuthenticationProvider.ProviderType>()
                     {
                         Type = EnumMatchType.Any,
@@ -63,7 +63,7 @@ namespace Obverel.Domain.Business.IdentityManagement
 
             var allInactiveDomains = await _ldapSettingsRepository.Search(new LdapSettingsFilter()
             {
-                IsActive = new BooleanFilter(false),
+                IsActive = false,
                 ReturnAll = true
             });
 

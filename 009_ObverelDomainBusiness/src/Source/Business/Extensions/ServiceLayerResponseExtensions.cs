@@ -126,6 +126,12 @@ namespace Obverel.Domain.Business
             return serviceLayerResponse;
         }
 
+        public static async Task<PagedServiceLayerResponse<TResponseEntity>> OnSuccessAsync<TResponseEntity>(this Task<PagedServiceLayerResponse<TResponseEntity>> serviceLayerResponseTask, Func<Task<PagedServiceLayerResponse<TResponseEntity>>> operation)
+        {
+            var serviceLayerResponse = await serviceLayerResponseTask;
+            return serviceLayerResponse.IsSuccess ? await operation() : serviceLayerResponse;
+        }
+
         public static async Task<ServiceLayerResponse<TResponseEntity>> AddValidationAsync<TResponseEntity, TValidator, TEntity>(this ServiceLayerResponse<TResponseEntity> serviceLayerResponse, TValidator validator, TEntity entity, Action<ValidationStrategy<TEntity>> validationStrategy, CancellationToken cancellationToken = default)
             where TValidator : IValidator<TEntity>
         {

@@ -526,12 +526,12 @@ namespace Obverel.Domain.Business.Users
             {
                 UserId = new Models.Filters.FieldFilters.StringFilter
                 {
-                    Type = Models.Filters.FieldFilters.StringMatchType.Like,
+                    Type = Models.Filters.FieldFilters.StringMatchType.Contains,
                     Values = [searchText]
                 },
                 DisplayName = new Models.Filters.FieldFilters.StringFilter
                 {
-                    Type = Models.Filters.FieldFilters.StringMatchType.Like,
+                    Type = Models.Filters.FieldFilters.StringMatchType.Contains,
                     Values = [searchText]
                 },
             };

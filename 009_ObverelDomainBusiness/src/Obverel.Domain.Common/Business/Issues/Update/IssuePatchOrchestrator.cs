@@ -222,7 +222,7 @@ namespace Obverel.Domain.Business.Issues.Update
 
             if (dueDateUpdate != null && dueDateUpdate.Value is null)
             {
-                var eventId = await _eventRepository.GetEventIdForIssue(issueNumber, EventSubType.EstimatedDueDate);
+                var eventId = await _eventRepository.GetEventIdForIssue(issueNumber, EventSubType.Target);
                 await _eventRepository.DeleteEvent(eventId.GetValueOrDefault(), cancellationToken);
             }
 
@@ -230,7 +230,7 @@ namespace Obverel.Domain.Business.Issues.Update
 
             if (remindOnDateUpdate != null && remindOnDateUpdate.Value is null)
             {
-                var eventId = await _eventRepository.GetEventIdForIssue(issueNumber, EventSubType.Reminder);
+                var eventId = await _eventRepository.GetEventIdForIssue(issueNumber, EventSubType.Req);
                 await _eventRepository.DeleteEvent(eventId.GetValueOrDefault(), cancellationToken);
             }
         }
@@ -349,7 +349,7 @@ namespace Obverel.Domain.Business.Issues.Update
                 await _projectRepository.ApplyProjectRollupHours(issueNumber, new ProjectRollup
                 {
                     CurrentProjectId = (int)newProjectId.Value,
-                    Mode = ProjectRollupMode.LeaveChildParentAndNewProject
+                    Mode = ProjectRollupMode.Change
                 });
             }
         }

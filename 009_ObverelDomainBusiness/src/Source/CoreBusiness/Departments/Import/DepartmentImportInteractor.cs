@@ -142,12 +142,12 @@ namespace Obverel.Domain.Business.Departments.Import
       var features = await _cachedParametersRepository.GetApplicationFeatureState();
       if (!features.IsDepartmentsEnabled)
       {
-        return new ServiceLayerResponse<byte[]>().AddInfo(new Conflict("Departments are disabled"));
+        return new ServiceLayerResponse<byte[]>().AddInfo<Conflict>("Departments are disabled");
       }
 
       if (!await _claimsAuthorizer.Authorize(AuthorizationClaim.ImportDepartment, initiatingUser))
       {
-        return new ServiceLayerResponse<byte[]>().AddInfo(new Unauthorized("User is not authorized to export Department Import Template"));
+        return new ServiceLayerResponse<byte[]>().AddInfo<Unauthorized>("User is not authorized to export Department Import Template");
       }
 
       return _entityImportInteractor.GenerateExportTemplate<Models.Department.CreateDepartment>(type);

@@ -12,7 +12,7 @@ public class CreateMicrosoftApplicationValidator : AbstractValidator<CreateMicro
         RuleFor(o => o.Name).NotEmpty();
         RuleFor(o => o.AzureInstanceType).InclusiveBetween(1, 4);
         RuleFor(o => o.AuthMethod).IsInEnum();
-        When(o => o.AuthMethod == MicrosoftApplicationAuthMethod.ClientSecret, () =>
+        When(o => o.AuthMethod == MicrosoftApplicationAuthMethod.Secret, () =>
         {
             RuleFor(o => o.ClientSecret).NotEmpty();
             RuleFor(o => o.CertificatePassword).Empty();

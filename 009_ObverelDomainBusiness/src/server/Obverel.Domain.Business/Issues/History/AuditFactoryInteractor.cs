@@ -209,7 +209,6 @@ public class AuditFactoryInteractor : IAuditFactoryInteractor
         UdfType.Integer => AuditField.UdfInteger,
         UdfType.Email => AuditField.UdfEmail,
         UdfType.Url => AuditField.UdfUrl,
-        UdfType.SingleSelectList => AuditField.UdfSingleSelectList,
         UdfType.LargeText => AuditField.UdfLargeText,
         UdfType.AutoComplete => AuditField.UdfAutoComplete,
         UdfType.MultiSelectList => AuditField.UdfMultiSelectList,

@@ -4,6 +4,7 @@ using Obverel.Domain.DataAccess.Models.Issues;
 using Obverel.Domain.DataAccess.Repository.Issues.UserDefined.Interfaces;
 using Obverel.Domain.Encoding;
 using Obverel.Domain.Models;
+using Obverel.Domain.Models.Filters.FieldFilters;
 using Obverel.Domain.Models.UserDefinedFields;
 using Obverel.Domain.Models.UserDefinedFields.Issue;
 using SqlKata;
@@ -234,6 +235,16 @@ namespace Obverel.Domain.DataAccess.Repository.Issues.UserDefined
 			var result = await Search(rootFilter);
 
 			return result.TotalItems > 0;
+		}
+
+		public async Task<ViewUserDefinedField> GetById(int iid)
+		{
+			var rootFilter = new AdvancedUserDefinedFieldRootFilter
+			{
+				Filter = new UserDefinedFieldFilter { Iid = new IntFilter { Type = IntMatchType.Equal, Values = [iid] } }
+			};
+
+			return (await Search(rootFilter)).Items.FirstOrDefault();
 		}
 
 		protected static Query AddSimpleFilters(Query queryDefinition, UserDefinedFieldFilter filter)

@@ -26,4 +26,5 @@ public interface IUserDefinedFieldsRepository
     Task DeleteExistingAssociatedEntityData(int udFieldsId, string initiatingUserId);
     Task DeleteListData(int udFieldsId, string initiatingUserId);
     Task<bool> DoesExist(UserDefinedFieldFilter existenceFilter);
+    Task<ViewUserDefinedField> GetById(int iid);
 }

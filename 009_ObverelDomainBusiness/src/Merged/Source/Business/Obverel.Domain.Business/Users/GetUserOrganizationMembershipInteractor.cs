@@ -78,13 +78,13 @@ public class GetUserOrganizationMembershipInteractor : Interfaces.IGetUserOrgani
         {
             LogAdapter.Error(_logger, ex.Message, ex);
         }
-        return NewResponse().AddInfo(new Failure("A problem occurred trying to get organization memberships for user"));
+        return NewResponse().AddInfo<Failure>("A problem occurred trying to get organization memberships for user");
 
     }
 
     private PagedServiceLayerResponse<OrganizationMembership> GenerateUserNotFoundResponse(int userIid)
     {
-        return NewResponse().AddInfo(new NotFound($"User ({userIid}) not found"));
+        return NewResponse().AddInfo<NotFound>($"User ({userIid}) not found");
     }
     private PagedServiceLayerResponse<OrganizationMembership> GenerateUserNotFoundResponseInsteadOfUnauthorizedToLimitKnowledgeOfExistenseOfUnviewableUser(int userIid)
     {

@@ -42,7 +42,7 @@ public class VersionNotificationInteractor : IVersionNotificationInteractor
             if (await _claimsAuthorizer.Authorize(AuthorizationClaim.VersionNotificationView, user))
             {
                 if (user.Iid == 0)
-                    return new ServiceLayerResponse<VersionNotification>().AddInfo(new NotFound());
+                    return new ServiceLayerResponse<VersionNotification>().AddInfo<NotFound>();
 
                 var availableVersion = _parameterInteractor.GetApplicationParameterValueOrDefaultAsString(
                     Obverel.Domain.Common.Globals.Globals.ApplicationParameter.LatestISKVersionAvailable).Trim();
@@ -61,14 +61,13 @@ public class VersionNotificationInteractor : IVersionNotificationInteractor
                 };
                 return new ServiceLayerResponse<VersionNotification>(response);
             }
-            return new ServiceLayerResponse<VersionNotification>().AddInfo(new Unauthorized());
+            return new ServiceLayerResponse<VersionNotification>().AddInfo<Unauthorized>();
         }
         catch (Exception ex)
         {
             LogAdapter.Error(_logger, ex);
         }
-        return new ServiceLayerResponse<VersionNotification>().AddInfo(
-            new Error("A problem occurred while trying to get new version notification."));
+        return new ServiceLayerResponse<VersionNotification>().AddInfo<Error>("A problem occurred while trying to get new version notification.");
     }
 
     private string RemoveBuildFromVersion(string version)
@@ -87,13 +86,12 @@ public class VersionNotificationInteractor : IVersionNotificationInteractor
                 await _userRepository.SetDismissedVersionNotification(user.Iid, dismissedVersion, initiatingUserId);
                 return new ServiceLayerResponse();
             }
-            return new ServiceLayerResponse().AddInfo(new NotFound());
+            return new ServiceLayerResponse().AddInfo<NotFound>();
         }
         catch (Exception ex)
         {
             LogAdapter.Error(_logger, ex);
         }
-        return new ServiceLayerResponse().AddInfo(
-            new Error("A problem occurred while trying to set dismissed version notification."));
+        return new ServiceLayerResponse().AddInfo<Error>("A problem occurred while trying to set dismissed version notification.");
     }
 }

@@ -93,7 +93,6 @@ public class IssueEntitySpecificClaimsAuthorizer(
     {
         return issue.IsOpen ||
                _applicationLicenseInteractor.DoesUserHavePermission(initiatingUserId,
-                   Obverel.Domain.Licensing.Common.Infrastructure.LicensingPermissions.UserPermissions
-                       .ADD_NOTE_TO_CLOSED_ISSUE);
+                   Obverel.Domain.Licensing.Common.Infrastructure.LicensingPermissions.UserPermissions.CanAddNoteAfterClose);
     }
 }
