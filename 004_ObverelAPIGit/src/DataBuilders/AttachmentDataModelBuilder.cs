@@ -168,7 +168,7 @@ namespace Obverel.DataModels
 
                 await AsynchronousFileIO.WriteBytesToFileAsync(
                     filePath: filePath,
-                    bytes: attachmentDTO.FileContent,
+                    fileContent: attachmentDTO.FileContent,
                     fileMode: FileMode.CreateNew);
             }
         }
@@ -242,7 +242,7 @@ namespace Obverel.DataModels
                             category: DTOValidationResult.Categories.InvalidEntity,
                             severity: DTOValidationResult.Severities.Error,
                             resourceString: ApplicationResourceManager.ResourceString.AttachmentEntityAttachmentIDDoesNotExist,
-                            parameters: attachmentDTO.AttachmentID.ToString()));
+                            formattingText: attachmentDTO.AttachmentID.ToString()));
                 }
 
                 if (shouldCheckIssueNumber && entityExistenceCheckResults.DoesIssueNumberExist == false)
@@ -252,7 +252,7 @@ namespace Obverel.DataModels
                             category: DTOValidationResult.Categories.InvalidEntity,
                             severity: DTOValidationResult.Severities.Error,
                             resourceString: ApplicationResourceManager.ResourceString.AttachmentEntityIssueNumberDoesNotExist,
-                            parameters: attachmentDTO.IssueNumber.ToString()));
+                            formattingText: attachmentDTO.IssueNumber.ToString()));
                 }
 
                 if (shouldCheckCreatedByUser && entityExistenceCheckResults.DoesUserIDExist == false)
@@ -262,7 +262,7 @@ namespace Obverel.DataModels
                             category: DTOValidationResult.Categories.InvalidEntity,
                             severity: DTOValidationResult.Severities.Error,
                             resourceString: ApplicationResourceManager.ResourceString.AttachmentEntityCreatedByDoesNotExist,
-                            propertyNames: new string[] { _readAttachmentDTOCreatedByPropertyName }));
+                            formattingText: new string[] { _readAttachmentDTOCreatedByPropertyName }));
                 }
 
                 if (shouldCheckCreatedByUserIsActive && entityExistenceCheckResults.IsUserIDActive == false)
@@ -272,7 +272,7 @@ namespace Obverel.DataModels
                              category: DTOValidationResult.Categories.InvalidEntity,
                              severity: DTOValidationResult.Severities.Error,
                              resourceString: ApplicationResourceManager.ResourceString.AttachmentEntityCreatedByUserDoesNotExist,
-                             propertyNames: new string[] { _readAttachmentDTOCreatedByPropertyName }));
+                             formattingText: new string[] { _readAttachmentDTOCreatedByPropertyName }));
                 }
             }
             else
@@ -305,7 +305,7 @@ namespace Obverel.DataModels
                         category: DTOValidationResult.Categories.InvalidEntity,
                         severity: DTOValidationResult.Severities.Error,
                         resourceString: ApplicationResourceManager.ResourceString.AttachmentFileCouldNotBeLocatedOnLocalFileSystem,
-                        propertyNames: null));
+                        formattingText: null));
             }
         }
         #endregion
@@ -319,8 +319,8 @@ namespace Obverel.DataModels
         /// <returns>The attachment, if found; otherwise null.</returns>
         public async Task<ReadAttachmentDTO> FindAsync(int attachmentID, bool canIncludeAttachmentContent = true)
         {
-            var attachmentEntityModel = await this.DataModelBuilderDependencyContainer.Repository.SingleOrDefaultAsync<Attachment>(
-                expression: x => x.AttachmentID == attachmentID);
+            var attachmentEntityModel = await this.DataModelBuilderDependencyContainer.Repository.SingleOrDefaultAsync(
+                query: x => x.AttachmentID == attachmentID);
 
             ReadAttachmentDTO attachmentDTO = null;
             if (attachmentEntityModel != null)
@@ -355,10 +355,10 @@ namespace Obverel.DataModels
 
                 bool shouldValidateIssueNumber =
                     this.ValidateProperty<CreateAttachmentDTO>
-                    (dto: createAttachmentDTO,
-                    validationCondition: dto => dto.IssueNumber > 0,
+                    (dataModel: createAttachmentDTO,
+                    propertyValidator: dto => dto.IssueNumber > 0,
                     validationResults: validationResults,
-                    resourceString: ApplicationResourceManager.ResourceString.CreateAttachmentDTOIssueNumberIsRequired,
+                    resourceStringID: ApplicationResourceManager.ResourceString.CreateAttachmentDTOIssueNumberIsRequired,
                     propertyName: _readAttachmentDTOIssueNumberPropertyName);
 
                 await this.ValidateAttachmentEntityIDsExist(
@@ -370,45 +370,45 @@ namespace Obverel.DataModels
                     shouldCheckCreatedByUserIsActive: true);
 
                 this.ValidateProperty<CreateAttachmentDTO>
-                    (dto: createAttachmentDTO,
-                    validationCondition: dto => string.IsNullOrWhiteSpace(dto.FileName) == false,
+                    (dataModel: createAttachmentDTO,
+                    propertyValidator: dto => string.IsNullOrWhiteSpace(dto.FileName) == false,
                     validationResults: validationResults,
-                    resourceString: ApplicationResourceManager.ResourceString.CreateAttachmentDTOFileNameIsRequired,
+                    resourceStringID: ApplicationResourceManager.ResourceString.CreateAttachmentDTOFileNameIsRequired,
                     propertyName: _readAttachmentDTOFileNamePropertyName);
 
                 this.ValidateProperty<CreateAttachmentDTO>
-                    (dto: createAttachmentDTO,
-                    validationCondition: dto => string.IsNullOrWhiteSpace(dto.FileName) == false && FileNameIllegalCharactersRegEx.IsMatch(dto.FileName) == false,
+                    (dataModel: createAttachmentDTO,
+                    propertyValidator: dto => string.IsNullOrWhiteSpace(dto.FileName) == false && FileNameIllegalCharactersRegEx.IsMatch(dto.FileName) == false,
                     validationResults: validationResults,
-                    resourceString: ApplicationResourceManager.ResourceString.CreateAttachmentDTOFileNameInvalidCharacters,
+                    resourceStringID: ApplicationResourceManager.ResourceString.CreateAttachmentDTOFileNameInvalidCharacters,
                     propertyName: _readAttachmentDTOFileNamePropertyName);
 
                 this.ValidateProperty<CreateAttachmentDTO>
-                    (dto: createAttachmentDTO,
-                    validationCondition: dto => dto.CreatedDate.HasValue,
+                    (dataModel: createAttachmentDTO,
+                    propertyValidator: dto => dto.CreatedDate.HasValue,
                     validationResults: validationResults,
-                    resourceString: ApplicationResourceManager.ResourceString.CreateAttachmentDTOFileNameIsRequired,
+                    resourceStringID: ApplicationResourceManager.ResourceString.CreateAttachmentDTOFileNameIsRequired,
                     propertyName: _readAttachmentDTOCreatedDatePropertyName);
 
                 this.ValidateProperty<CreateAttachmentDTO>
-                    (dto: createAttachmentDTO,
-                    validationCondition: dto => string.IsNullOrWhiteSpace(dto.CreatedBy) == false,
+                    (dataModel: createAttachmentDTO,
+                    propertyValidator: dto => string.IsNullOrWhiteSpace(dto.CreatedBy) == false,
                     validationResults: validationResults,
-                    resourceString: ApplicationResourceManager.ResourceString.CreateAttachmentDTOFileNameIsRequired,
+                    resourceStringID: ApplicationResourceManager.ResourceString.CreateAttachmentDTOFileNameIsRequired,
                     propertyName: _readAttachmentDTOCreatedByPropertyName);
 
                 this.ValidateProperty<CreateAttachmentDTO>
-                    (dto: createAttachmentDTO,
-                    validationCondition: dto => dto.FileContent != null && dto.FileContent.Length > 0,
+                    (dataModel: createAttachmentDTO,
+                    propertyValidator: dto => dto.FileContent != null && dto.FileContent.Length > 0,
                     validationResults: validationResults,
-                    resourceString: ApplicationResourceManager.ResourceString.CreateAttachmentDTOFileContentNullOrEmpty,
+                    resourceStringID: ApplicationResourceManager.ResourceString.CreateAttachmentDTOFileContentNullOrEmpty,
                     propertyName: _readAttachmentDTOFileContentPropertyName);
 
                 this.ValidateProperty<CreateAttachmentDTO>
-                    (dto: createAttachmentDTO,
-                    validationCondition: dto => dto.FileContent != null && dto.FileContent.Length == dto.FileSizeInBytes,
+                    (dataModel: createAttachmentDTO,
+                    propertyValidator: dto => dto.FileContent != null && dto.FileContent.Length == dto.FileSizeInBytes,
                     validationResults: validationResults,
-                    resourceString: ApplicationResourceManager.ResourceString.CreateAttachmentDTOFileContentLengthMustMatchFileSizeInBytes,
+                    resourceStringID: ApplicationResourceManager.ResourceString.CreateAttachmentDTOFileContentLengthMustMatchFileSizeInBytes,
                     propertyName: _readAttachmentDTOFileContentPropertyName);
             }
 
@@ -418,18 +418,18 @@ namespace Obverel.DataModels
 
                 var shouldCheckAttachmentID =
                     this.ValidateProperty<ReadAttachmentDTO>
-                        (dto: readAttachmentDTO,
-                        validationCondition: dto => dto.AttachmentID > 0,
+                        (dataModel: readAttachmentDTO,
+                        propertyValidator: dto => dto.AttachmentID > 0,
                         validationResults: validationResults,
-                        resourceString: ApplicationResourceManager.ResourceString.ReadAttachmentDTOAttachmentIDIsRequired,
+                        resourceStringID: ApplicationResourceManager.ResourceString.ReadAttachmentDTOAttachmentIDIsRequired,
                         propertyName: _readAttachmentDTOAttachmentIDPropertyName);
 
                 var shouldCheckIssueNumber =
                     this.ValidateProperty<ReadAttachmentDTO>
-                        (dto: readAttachmentDTO,
-                        validationCondition: dto => dto.IssueNumber > 0,
+                        (dataModel: readAttachmentDTO,
+                        propertyValidator: dto => dto.IssueNumber > 0,
                         validationResults: validationResults,
-                        resourceString: ApplicationResourceManager.ResourceString.CreateAttachmentDTOIssueNumberIsRequired,
+                        resourceStringID: ApplicationResourceManager.ResourceString.CreateAttachmentDTOIssueNumberIsRequired,
                         propertyName: _readAttachmentDTOIssueNumberPropertyName);
 
                 await this.ValidateAttachmentEntityIDsExist(
@@ -448,10 +448,10 @@ namespace Obverel.DataModels
 
                 var isAttachmentIDValid =
                     this.ValidateProperty<ReadAttachmentDTO>
-                        (dto: readAttachmentDTO,
-                        validationCondition: dto => dto.AttachmentID > 0,
+                        (dataModel: readAttachmentDTO,
+                        propertyValidator: dto => dto.AttachmentID > 0,
                         validationResults: validationResults,
-                        resourceString: ApplicationResourceManager.ResourceString.ReadAttachmentDTOAttachmentIDIsRequired,
+                        resourceStringID: ApplicationResourceManager.ResourceString.ReadAttachmentDTOAttachmentIDIsRequired,
                         propertyName: _readAttachmentDTOAttachmentIDPropertyName);
 
                 if (isAttachmentIDValid)
@@ -472,10 +472,10 @@ namespace Obverel.DataModels
 
                 var shouldCheckIssueNumber =
                     this.ValidateProperty<ReadAttachmentDTO>
-                        (dto: readAttachmentDTO,
-                        validationCondition: dto => dto.IssueNumber > 0,
+                        (dataModel: readAttachmentDTO,
+                        propertyValidator: dto => dto.IssueNumber > 0,
                         validationResults: validationResults,
-                        resourceString: ApplicationResourceManager.ResourceString.CreateAttachmentDTOIssueNumberIsRequired,
+                        resourceStringID: ApplicationResourceManager.ResourceString.CreateAttachmentDTOIssueNumberIsRequired,
                         propertyName: _readAttachmentDTOIssueNumberPropertyName);
 
                 await this.ValidateAttachmentEntityIDsExist(
@@ -532,11 +532,11 @@ namespace Obverel.DataModels
                     var attachmentEntity = DataModelMappingConfiguration.CurrentMapper.Map<Attachment>(createAttachmentDTO);
 
                     attachmentEntity.AttachmentID = await this.DataModelBuilderDependencyContainer.Repository.ExecuteTransactionWithRetryLoopAsync<int>(
-                        function: async () =>
+                        transactionOperationDelegateAsync: async () =>
                         {
                             var storedProcedureExecutionResults = await this.DataModelBuilderDependencyContainer.Repository.ExecuteStoredProcedureAsync<Attachment>(
                                 storedProcedureName: CommonSettings.Default.InsertAttachmentForIssueStoredProcedureName,
-                                    inputParameters: new Dictionary<string, object>()
+                                    storedProcedureParameterValues: new Dictionary<string, object>()
                                     {
                                         { _createAttachmentDTOIssueNumberPropertyName, createAttachmentDTO.IssueNumber },
                                         { _createAttachmentStoredProcedureInputParameterNameForStorageFileName, storageFileName },
@@ -549,13 +549,13 @@ namespace Obverel.DataModels
                                         { $"{nameof(Attachment.FileHashVersion)}", 1 }
                                     },
                                 unitOfWorkOptions: UnitOfWorkOptions.Create(UnitOfWorkOptions.UnitOfWorkEnlistmentOptions.DoNotEnlist, CommonSettings.Default.TransactionIsolationLevelForCreateAttachment),
-                                setsAffected: false);
+                                isXMLResultSet: false);
 
                                 return
                                     storedProcedureExecutionResults.StoredProcedure.GetParameterValue<int>(_readAttachmentDTOAttachmentIDPropertyName);
                         },
-                        repeatTransactionCount: CommonSettings.Default.CreateAttachmentTranscationRetryAttempts,
-                        delayInMilliseconds: CommonSettings.Default.CreateAttachmentTransactionRetryDelayInMilliseconds);
+                        transactionOperationRetryLimit: CommonSettings.Default.CreateAttachmentTranscationRetryAttempts,
+                        transactionOperationRetryDelayInMilliseconds: CommonSettings.Default.CreateAttachmentTransactionRetryDelayInMilliseconds);
 
                     await this.WriteFileContentAsync(createAttachmentDTO);
 

@@ -29,7 +29,7 @@ namespace Obverel.DataModels
 
             switch (validationContext)
             {
-                case Globals.ValidationContext.READ:
+                case Globals.ValidationContext.Read:
                     await Task.Run(() => ValidateForReadForCauseID(causeDTO as ReadCauseDTO, validationResults));
                     break;
                 default:

@@ -309,7 +309,7 @@ namespace Obverel.DataModels
                 {
                     UserId = StringFilter.MatchAny(userId),
                     PrimaryOrganizationId = organizationId,
-                }, Permission.Create)).Any();
+                }, Permission.CreateNewIssues)).Any();
         }
             return isUserIdNullOrEmpty;
         }

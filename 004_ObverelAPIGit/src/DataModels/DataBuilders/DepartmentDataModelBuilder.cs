@@ -29,7 +29,7 @@ namespace Obverel.DataModels
 
             switch (validationContext)
             {
-                case ValidationContext.ForRead:
+                case ValidationContext.Read:
 
                     await Task.Run(() =>
                     {

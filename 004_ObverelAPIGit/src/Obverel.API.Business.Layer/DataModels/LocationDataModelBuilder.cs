@@ -9,6 +9,7 @@ namespace Obverel.DataModels
     using Obverel.Domain.Common.Validation;
     using Obverel.Domain.Models.Region;
     using Obverel.Resources.Globalization;
+using ResourceStrings = Obverel.Resources.Globalization.ApplicationResourceManager.ResourceString;
     using AutoMapper;
     using Obverel.Domain.Common.Reflection;
     using Obverel.Domain.DataAccess.Repository.Regions.Interfaces;

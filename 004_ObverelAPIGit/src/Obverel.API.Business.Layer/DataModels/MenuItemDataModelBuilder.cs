@@ -5,6 +5,7 @@ namespace Obverel.DataModels
     using Obverel.Domain.Common.Reflection;
     using Obverel.Domain.Common.Validation;
     using Obverel.Resources.Globalization;
+    using ResourceStrings = Obverel.Resources.Globalization.ApplicationResourceManager.ResourceString;
     using AutoMapper;
     using Obverel.API.Data.Models.Models.MenuItemModels;
     using Obverel.DataModels.DTOs;

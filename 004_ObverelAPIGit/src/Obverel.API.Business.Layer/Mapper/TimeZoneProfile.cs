@@ -4,7 +4,6 @@ using Obverel.API.Data.Models.Models.TimeZoneModels;
 using Obverel.DataModels.DTOs;
 using ObveRel.Common;
 using System;
-using TimeZone = Obverel.API.Data.Models.Models.TimeZoneModels.TimeZone;
 
 namespace Obverel.DataModels
 {

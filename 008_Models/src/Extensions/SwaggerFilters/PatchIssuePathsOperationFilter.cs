@@ -1,4 +1,5 @@
 using System.Text;
+using Obverel.Domain.Models.Issue;
 using Obverel.Domain.Models.Issue.Update;
 
 namespace Obverel.ApiV2.Site.Extensions.SwaggerFilters;

@@ -90,8 +90,8 @@ namespace Obverel.BusinessLogic
                             {
                                 // Query the entities from the repository
                                 var queriedEntities = await Container.Repository.SelectListAsync(
-                                    filterPredicate: attachment => attachment.IssueNbr == issueNumber,
-                                    sortFunction: attachment => attachment.OrderByDescending(row => row.CreatedDate)
+                                    query: attachment => attachment.IssueNbr == issueNumber,
+                                    orderBy: attachment => attachment.OrderByDescending(row => row.CreatedDate)
                                 );
 
                                 // Only return a result if we have results to process
@@ -122,7 +122,7 @@ namespace Obverel.BusinessLogic
                     validatorFuncAsync:
                         delegate
                         {
-                            return Container.DataModelBuilder.ValidateDataModelAsync(attachmentDTO);
+                            return Container.DataModelBuilder.ValidateDataModelAsync(attachmentDTO, Globals.ValidationContext.Create);
                         },
                     failedValidationResourceString: ApplicationResourceManager.ResourceString.CANNOT_CREATE_INSTANCE_OF_ENTITY_TYPE_ERROR_TEXT,
                     failedValidationCategory: Domain.Common.Validation.DTOValidationResult.Categories.DataModelValidation,

@@ -35,7 +35,7 @@ namespace Obverel.BusinessLogic
 		private static readonly string _filterCommandGetAllIssueSubTypes2Async =
 			Utilities.GenerateFilterCommand<ReadIssueSubType2DTO>(d => d.IssueSubType2ID > 0);
 		private static readonly string _sortCommandGetAllIssueTypes2Async =
-			Utilities.GenerateSortCommand(StaticReflection.GetMemberName<ReadIssueSubType2DTO>(x => x.IssueSubType2ID), Globals.SortDirection.Acending);
+			Utilities.GenerateSortCommand(StaticReflection.GetMemberName<ReadIssueSubType2DTO>(x => x.IssueSubType2ID), Globals.SortDirection.Ascending);
 		#endregion
 
 		#region Private Fields

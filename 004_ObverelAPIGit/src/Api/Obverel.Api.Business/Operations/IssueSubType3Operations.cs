@@ -35,7 +35,7 @@ namespace Obverel.BusinessLogic
 		private static readonly string _filterCommandGetAllIssueSubTypes3Async =
 			Utilities.GenerateFilterCommand<ReadIssueSubType3DTO>(d => d.IssueSubType3ID > 0);
 		private static readonly string _sortCommandGetAllIssueTypes3Async =
-			Utilities.GenerateSortCommand(StaticReflection.GetMemberName<ReadIssueSubType3DTO>(x => x.IssueSubType3ID), Globals.SortDirection.Acending);
+			Utilities.GenerateSortCommand(StaticReflection.GetMemberName<ReadIssueSubType3DTO>(x => x.IssueSubType3ID), Globals.SortDirection.Ascending);
 		#endregion
 
 		#region Private Fields

@@ -35,7 +35,7 @@ namespace Obverel.BusinessLogic
 		private static readonly string _filterCommandGetAllIssueSubTypes4Async =
 			Utilities.GenerateFilterCommand<ReadIssueSubType4DTO>(d => d.IssueSubType4ID > 0);
 		private static readonly string _sortCommandGetAllIssueTypes4Async =
-			Utilities.GenerateSortCommand(StaticReflection.GetMemberName<ReadIssueSubType4DTO>(x => x.IssueSubType4ID), Globals.SortDirection.Acending);
+			Utilities.GenerateSortCommand(StaticReflection.GetMemberName<ReadIssueSubType4DTO>(x => x.IssueSubType4ID), Globals.SortDirection.Ascending);
 		#endregion
 
 		#region Private Fields

@@ -79,7 +79,7 @@ namespace Obverel.BusinessLogic
                 CommonSettings.Default.GenericTraceSourceEventID,
                 Utilities.TraceTextWithThreadIDGenerator("Executing transaction loop iteration for UpdateLocationAsync."));
 
-            var location = await Container.Repository.SingleOrDefaultAsync<Location>(l => l.LocationID == updateLocationDTO.LocationID);
+            var location = await Container.Repository.SingleOrDefaultAsync(l => l.LocationID == updateLocationDTO.LocationID);
 
             var locationUpdate = DataModelMappingConfiguration.CurrentMapper.Map(updateLocationDTO, location);
 

@@ -217,7 +217,7 @@ namespace Obverel.API.BusinessLayer.Operations
         /// The sort command for the <see cref="GetAllOrganizationsAsync"/> method call.
         /// </summary>
         private static readonly string _sortCommandGetAllOrganizationsAsync =
-            Utilities.GenerateSortCommand($"OrganizationID");
+            Utilities.GenerateSortCommand($"OrganizationID", Globals.SortDirection.None);
 
         #endregion Private Static Data Members
 

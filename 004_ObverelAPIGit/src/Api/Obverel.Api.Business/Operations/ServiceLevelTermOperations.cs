@@ -6,6 +6,8 @@ using System.Linq;
 using System.Threading.Tasks;
 using Obverel.API.Data.Models.Models.ServiceLevelTermModels;
 using ObveRel.Common;
+using Obverel.Domain.Common;
+using Obverel.Domain.Common.Validation;
 using Obverel.DataModels;
 using Obverel.DataModels.DTOs;
 using Obverel.Domain.Common.Reflection;
@@ -25,7 +27,7 @@ namespace Obverel.BusinessLogic
                 () => _serviceLevelTermDataModelBuilder.ValidateDataModelAsync(new ReadServiceLevelTermDTO
                 {
                     ServiceLevelTermID = serviceLevelTermID
-                }),
+                }, Globals.Globals.ValidationContext.ReadById),
                 ApplicationResourceManager.ResourceString
                     .MSG_COULD_NOT_FIND_ITEM_WITH_ID_WITH_VALUE_AND_TYPE_FORMAT,
                 DTOValidationResult.Categories.FailureRetrievingResults,

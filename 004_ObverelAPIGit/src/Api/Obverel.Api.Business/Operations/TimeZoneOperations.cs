@@ -5,6 +5,8 @@ using System.Linq;
 using System.Threading.Tasks;
 using Obverel.API.Data.Models.Models.TimeZoneModels;
 using ObveRel.Common;
+using Obverel.Domain.Common;
+using Obverel.Domain.Common.Validation;
 using Obverel.DataModels;
 using Obverel.DataModels.DTOs;
 using Obverel.Domain.Common.Reflection;
@@ -24,7 +26,7 @@ namespace Obverel.BusinessLogic
                 () => _timeZoneDataModelBuilder.ValidateDataModelAsync(new ReadTimeZoneDTO
                 {
                     TimeZoneID = timeZoneID
-                }),
+                }, Globals.Globals.ValidationContext.ReadById),
                 ApplicationResourceManager.ResourceString
                     .MSG_COULD_NOT_FIND_ITEM_WITH_ID_WITH_VALUE_AND_TYPE_FORMAT,
                 DTOValidationResult.Categories.FailureRetrievingResults,

@@ -123,8 +123,7 @@ namespace Obverel.BusinessLogic
             String userPhotoImageFileExtension = null;
             if (userDTO?.UserPhotoBytes != null)
                 using (MemoryStream userPhotoImageStream = new MemoryStream(userDTO.UserPhotoBytes))
-                using (Image userPhotoImage = Image.FromStream(userPhotoImageStream))
-                    userPhotoImageFileExtension = userPhotoImage.GetImageFileExtension();
+                    userPhotoImageFileExtension = "." + SixLabors.ImageSharp.Image.DetectFormat(userPhotoImageStream)?.FileExtensions.First();
 
             return userPhotoImageFileExtension;
         }

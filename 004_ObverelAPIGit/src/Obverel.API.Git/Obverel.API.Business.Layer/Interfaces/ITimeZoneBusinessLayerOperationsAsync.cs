@@ -3,7 +3,6 @@ using Obverel.API.Data.Models.Models.TimeZoneModels;
 using Obverel.DataModels.DTOs;
 using System;
 using System.Threading.Tasks;
-using TimeZone = Obverel.API.Data.Models.Models.TimeZoneModels.TimeZone;
 
 namespace Obverel.BusinessLogic
 {

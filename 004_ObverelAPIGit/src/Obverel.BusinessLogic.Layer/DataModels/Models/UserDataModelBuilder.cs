@@ -191,7 +191,7 @@ namespace Obverel.DataModels
         {
             ValidateObject(updateUserPasswordDTO, validationResults);
             EntityExistenceCheckParametersModel checkParamsModel = new EntityExistenceCheckParametersModel() { UserID = updateUserPasswordDTO.UserID };
-            EntityExistenceCheckResultsModel checkResultsModel = await ValidateExistence(checkParamsModel);
+            EntityExistenceCheckResults checkResultsModel = await ValidateExistence(checkParamsModel);
             if (!checkResultsModel.DoesUserIDExist)
             {
                 validationResults.ValidationResults.Add(new DTOValidationResult(DTOValidationResult.Categories.Validation, DTOValidationResult.Severities.Error, ApplicationResourceManager.ResourceString.UserIDDoesNotExist, UpdateUserPasswordDTOUserIDPropertyName));
@@ -202,7 +202,7 @@ namespace Obverel.DataModels
         {
             ValidateObject(inactivateUserDTO, validationResults);
             EntityExistenceCheckParametersModel checkParamsModel = new EntityExistenceCheckParametersModel() { UserID = inactivateUserDTO.UserID };
-            EntityExistenceCheckResultsModel checkResultsModel = await ValidateExistence(checkParamsModel);
+            EntityExistenceCheckResults checkResultsModel = await ValidateExistence(checkParamsModel);
             if (!checkResultsModel.DoesUserIDExist)
             {
                 validationResults.ValidationResults.Add(new DTOValidationResult(DTOValidationResult.Categories.Validation, DTOValidationResult.Severities.Error, ApplicationResourceManager.ResourceString.UserIDDoesNotExist, InactivateUserDTOUserIDPropertyName));
@@ -218,7 +218,7 @@ namespace Obverel.DataModels
                     await validatorAsync(t, validationResults);
                     break;
                 default:
-                    validationResults.ValidationResults.Add(new DTOValidationResult(DTOValidationResult.Categories.Validation, DTOValidationResult.Severities.Error, ApplicationResourceManager.ResourceString.UnexpectedModelType, typeof(CreateUserDTO).Name, dtoBase.GetType().Name, Enum.GetName(typeof(ActionType), Globals.ValidationContext.DTO_Create)));
+                    validationResults.ValidationResults.Add(new DTOValidationResult(DTOValidationResult.Categories.Validation, DTOValidationResult.Severities.Error, ApplicationResourceManager.ResourceString.UnexpectedModelType, typeof(CreateUserDTO).Name, dtoBase.GetType().Name, Enum.GetName(typeof(Globals.ValidationContext), Globals.ValidationContext.DTO_Create)));
                     break;
             }
         }

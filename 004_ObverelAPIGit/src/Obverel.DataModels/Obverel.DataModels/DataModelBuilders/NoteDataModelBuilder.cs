@@ -271,10 +271,10 @@ namespace Obverel.DataModels
 
             var r =
                 await this.DataModelBuilderDependencyContainer.Repository.ExecuteStoredProcedureAsync<ReadNoteDTO>(
-                    procedureName: CommonSettings.Default.GetNoteForNoteIDStoredProcedureName,
-                    parameters:    p,
+                    storedProcedureName: CommonSettings.Default.GetNoteForNoteIDStoredProcedureName,
+                    storedProcedureParameterValues:    p,
                     unitOfWorkOptions: unitOfWorkOptions,
-                    executeMappings: false);
+                    isXMLResultSet: false);
 
             return r.Results.SingleOrDefault();
         }
@@ -295,10 +295,10 @@ namespace Obverel.DataModels
 
             var r =
                 await this.DataModelBuilderDependencyContainer.Repository.ExecuteStoredProcedureAsync<ReadNoteDTO>(
-                    procedureName:     CommonSettings.Default.GetNotesForIssueNumberStoredProcedureName,
-                    parameters:        p,
+                    storedProcedureName:     CommonSettings.Default.GetNotesForIssueNumberStoredProcedureName,
+                    storedProcedureParameterValues:        p,
                     unitOfWorkOptions: unitOfWorkOptions,
-                    executeMappings:   false);
+                    isXMLResultSet:   false);
 
             return r.Results;
         }
@@ -314,10 +314,10 @@ namespace Obverel.DataModels
 
             var r =
                 await this.DataModelBuilderDependencyContainer.Repository.ExecuteStoredProcedureAsync<ReadNoteDTO>(
-                    procedureName:     CommonSettings.Default.GetNoteForNoteIDStoredProcedureName,
-                    parameters:        p,
+                    storedProcedureName:     CommonSettings.Default.GetNoteForNoteIDStoredProcedureName,
+                    storedProcedureParameterValues:        p,
                     unitOfWorkOptions: unitOfWorkOptions,
-                    executeMappings:   false);
+                    isXMLResultSet:   false);
 
             return r.Results.SingleOrDefault();
         }
