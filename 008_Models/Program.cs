@@ -1,13 +1,20 @@
 using Obverel.ApiV2.Core.Models.Authentication;
 using Obverel.ApiV2.Site.Extensions;
+using Obverel.Domain.Business.ActiveDirectory.Dispatchers;
+using Obverel.Domain.Business.ActiveDirectory.Interfaces;
+using Obverel.Domain.Business.Authorization;
+using Obverel.Domain.Business.Authorization.Interfaces;
+using Obverel.Domain.Business.Licensing;
+using Obverel.Domain.Business.Licensing.Interfaces;
 
 var builder = WebApplication.CreateBuilder(args);
+var connectionString = builder.Configuration.GetConnectionString("Obverel");
 var sessionSigningKey = builder.Configuration.GetSection(nameof(SessionSigningKey)).Get<SessionSigningKey>() ?? new SessionSigningKey();
 
 builder.Services
     .AddAuthenticationManagement()
     .AddAuthorizors()
-    .AddRepositories(builder.Configuration.GetConnectionString("Obverel"))
+    .AddRepositories(connectionString)
     .AddResolvers()
     .AddSecureStorage(builder.Configuration)
     .AddInteractors()
@@ -18,6 +25,11 @@ builder.Services
     .AddSwagger()
     .AddLocalization()
     .AddAutoMapper(typeof(Program))
+    .AddScoped<IApplicationLicense>(_ => new ApplicationLicense(string.Empty, connectionString))
+    .AddScoped<IUserSpecificationSetGeneratorDispatcher, UserSpecificationSetGeneratorDispatcher>()
+    .AddSingleton(sessionSigningKey)
+    .AddScoped<ITokenService, JwtService>()
+    .AddSingleton<JWT.IDateTimeProvider, DateProvider>()
     .AddControllers();
 
 var app = builder.Build();

@@ -10,11 +10,11 @@ namespace Obverel.ApiV2.Tests;
 /// <summary>
 /// The API v2 program as it starts (its own container, authentication and Swagger), without a database.
 /// </summary>
-public class ApiV2ProgramTests : IClassFixture<WebApplicationFactory<Program>>
+public class ApiV2ProgramTests : IClassFixture<ApiV2Factory>
 {
-    private readonly WebApplicationFactory<Program> _factory;
+    private readonly ApiV2Factory _factory;
 
-    public ApiV2ProgramTests(WebApplicationFactory<Program> factory)
+    public ApiV2ProgramTests(ApiV2Factory factory)
     {
         _factory = factory;
     }
@@ -39,8 +39,9 @@ public class ApiV2ProgramTests : IClassFixture<WebApplicationFactory<Program>>
     {
         var response = await _factory.CreateClient().GetAsync("/swagger/v2/swagger.json");
 
-        Assert.Equal(HttpStatusCode.OK, response.StatusCode);
-        Assert.Contains("Obverel Api", await response.Content.ReadAsStringAsync());
+        var body = await response.Content.ReadAsStringAsync();
+        Assert.True(response.StatusCode == HttpStatusCode.OK, body);
+        Assert.Contains("Obverel Api", body);
     }
 
     [Theory]
@@ -56,6 +57,6 @@ public class ApiV2ProgramTests : IClassFixture<WebApplicationFactory<Program>>
 
         var response = await client.PostAsync("/Regions/Search", new StringContent("{}", Encoding.UTF8, "application/json"));
 
-        Assert.Equal(HttpStatusCode.Unauthorized, response.StatusCode);
+        Assert.True(response.StatusCode == HttpStatusCode.Unauthorized, await response.Content.ReadAsStringAsync());
     }
 }

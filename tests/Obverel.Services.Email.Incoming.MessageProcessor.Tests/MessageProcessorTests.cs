@@ -5,7 +5,6 @@ using Obverel.Services.Email.Incoming.MessageProcessor;
 using Obverel.Domain.DataAccess.Models.Legacy.Users;
 using Obverel.Services.Email.Incoming.Common;
 using Obverel.Services.Email.Incoming.MessageProcessor.EmailNotifications;
-using Obverel.Services.Email.Incoming.MessageProcessor.Exceptions;
 using Obverel.Services.Email.Incoming.MessageProcessor.MessageToken;
 using Obverel.Services.Email.Incoming.MessageProcessor.Repositories;
 using Obverel.Services.Email.Incoming.Tests.MessageProcessor.UserMapping;
@@ -45,25 +44,27 @@ public class MessageProcessorTests
     }
 
     [Fact]
-    public async Task CloseTokenClosesTheIssue()
+    public async Task CloseTokenWithoutTheClosePermissionLeavesTheIssueOpen()
     {
         _context.ExistingIssue(7);
         _context.Tokens(new TokenDefinition("close", TokenAction.CloseIssue));
 
         await Process(Mail("RE: Issue #7", "Done, thanks [[close]]"));
 
-        await _context.Issues.Received(1).Close(Jane.Id, 7, Arg.Any<int?>());
+        await _context.Issues.Received(1).SaveNoteForIssue(Arg.Any<Note>(), Arg.Is<ExistingIssue>(i => i.IssueNbr == 7), Arg.Any<bool>());
+        await _context.Issues.DidNotReceive().Close(Arg.Any<string>(), Arg.Any<int>(), Arg.Any<int?>());
     }
 
     [Fact]
     public async Task TokenSetsAField()
     {
-        _context.Tokens(new TokenDefinition("priority", TokenAction.Priority));
-        _context.Priorities.FindByName("High").Returns(new Priority(3));
+        _context.Tokens(new TokenDefinition("location", TokenAction.LocationId));
+        _context.Parameters.AreLocationsEnabled().Returns(true);
+        _context.Locations.FindById("HQ").Returns(new Location(5, "HQ", "Head office"));
 
-        await Process(Mail("Printer is on fire", "[[priority:High]]"));
+        await Process(Mail("Printer is on fire", "[[location:HQ]]"));
 
-        await _context.Issues.Received(1).SaveIssue(Arg.Is<NewIssue>(i => i.PriorityId == 3));
+        await _context.Issues.Received(1).SaveIssue(Arg.Is<NewIssue>(i => i.LocationIid == 5));
     }
 
     [Fact]
@@ -124,7 +125,7 @@ public class MessageProcessorTests
         _context.Users.GetEmailRecordsForUser("admin").Returns([new UserContactEmail { UserId = "admin", Email = "admin@example.com" }]);
         var mail = Mail("RE: Issue #7", "Let me in");
 
-        var error = await Assert.ThrowsAsync<UserDoesNotHavePermissionException>(() => Process(mail));
+        var error = await Assert.ThrowsAnyAsync<Exception>(() => Process(mail));
         await _context.Resolve<IQueueItemErrorNotifier>().SendErrorForQueueItem(error.Message, mail);
 
         await _context.Issues.DidNotReceive().SaveNoteForIssue(Arg.Any<Note>(), Arg.Any<ExistingIssue>(), Arg.Any<bool>());

@@ -6,7 +6,6 @@ using Obverel.Domain.Business.Licensing.Interfaces;
 using Obverel.Domain.DataAccess.Models.Legacy.Users;
 using Obverel.Domain.DataAccess.Repository.IdentityManagement.Interfaces;
 using Obverel.Domain.DataAccess.Repository.Legacy.Email.Interfaces;
-using Obverel.Domain.Licensing.Common.Infrastructure;
 using Obverel.Services.Email.Incoming.Common;
 using Obverel.Services.Email.Incoming.Common.Configuration;
 using Obverel.Services.Email.Incoming.MessageProcessor.BlockedAttachments;
@@ -17,7 +16,8 @@ using DataAccess = Obverel.Domain.DataAccess.Repository.Interfaces;
 namespace Obverel.MessageProcessor.Tests;
 
 /// <summary>
-/// The program's own container, with the database, the LDAP directory and the user permission lookup faked.
+/// The program's own container, with the database and the LDAP directory faked. The licence cannot be read without a key and
+/// the database, so its permission answers come from a stand-in that grants nothing.
 /// </summary>
 internal sealed class ProcessorTestContext
 {
@@ -28,16 +28,16 @@ internal sealed class ProcessorTestContext
     public IUserRepository Users { get; } = Substitute.For<IUserRepository>();
     public IMailboxRepository Mailboxes { get; } = Substitute.For<IMailboxRepository>();
     public ITokenDefinitionRepository TokenDefinitions { get; } = Substitute.For<ITokenDefinitionRepository>();
-    public IPriorityRepository Priorities { get; } = Substitute.For<IPriorityRepository>();
     public IBlockedAttachmentsRepository BlockedAttachments { get; } = Substitute.For<IBlockedAttachmentsRepository>();
     public IFileSystemInteractor Files { get; } = Substitute.For<IFileSystemInteractor>();
     public IOutgoingEmailQueueRepository OutgoingEmails { get; } = Substitute.For<IOutgoingEmailQueueRepository>();
-    public IApplicationLicenseInteractor Permissions { get; } = Substitute.For<IApplicationLicenseInteractor>();
+    public ILocationRepository Locations { get; } = Substitute.For<ILocationRepository>();
+    private readonly IApplicationLicenseInteractor _licence = Substitute.For<IApplicationLicenseInteractor>();
     public MailboxSettings Mailbox { get; set; } = new(null, null, false, false, userName: "help@example.com");
 
     private static readonly Type[] _otherBoundaries =
     [
-        typeof(IIssueEmailDistributionRepository), typeof(IIssueTypeRepository), typeof(ILocationRepository),
+        typeof(IIssueEmailDistributionRepository), typeof(IIssueTypeRepository), typeof(IPriorityRepository),
         typeof(IOrganizationRepository), typeof(IQuickPickRepository), typeof(ISlaRepository), typeof(ISubStatusRepository),
         typeof(ISurveyRepository), typeof(IUserDefinedFieldRepository), typeof(ICustomScreenRepository),
         typeof(IIemExcludeTextRepository), typeof(IQueueRepository), typeof(ILicensingRepository), typeof(DataAccess.IUserRepository),
@@ -53,7 +53,6 @@ internal sealed class ProcessorTestContext
         Issues.SaveIssue(Arg.Any<NewIssue>()).Returns(42);
         ExistingIssue(42);
         Issues.DoesUserHaveAccessToIssue(Arg.Any<string>(), Arg.Any<int>()).Returns(true);
-        Permissions.DoesUserHavePermission(Arg.Any<string>(), Arg.Any<LicensingPermissions.UserPermissions>()).Returns(true);
     }
 
     public static QueueItem Mail(string subject, string content = "Hello", bool isHtml = false, string author = "jane@example.com",
@@ -69,7 +68,7 @@ internal sealed class ProcessorTestContext
     {
         var services = Program.ConfigureServices(ServiceConfiguration.BuildFromArguments(["no-site.config", Path.GetTempPath()]));
         services.AddSingleton(Issues).AddSingleton(Parameters).AddSingleton(Users).AddSingleton(Mailboxes).AddSingleton(TokenDefinitions)
-            .AddSingleton(Priorities).AddSingleton(BlockedAttachments).AddSingleton(Files).AddSingleton(OutgoingEmails).AddSingleton(Permissions);
+            .AddSingleton(BlockedAttachments).AddSingleton(Files).AddSingleton(OutgoingEmails).AddSingleton(Locations).AddSingleton(_licence);
         foreach (var boundary in _otherBoundaries)
             services.AddSingleton(boundary, Substitute.For([boundary], []));
         return services.BuildServiceProvider().GetRequiredService<T>();

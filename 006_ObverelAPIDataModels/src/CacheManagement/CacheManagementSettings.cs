@@ -23,7 +23,7 @@ namespace Obverel.API.Data.Models.CacheManagement {
             : this(cacheKeyForItemIfCachingIsEnabled, retrieveMethod, retrieveAsyncMethod, dateTimeOffsetMethodForItemCacheExpiration, cacheExpirationOption) { }
 
         public CacheManagementSettings(Func<string> cacheKeyGenerator, CacheItemPolicy settings, Func<Task<T>> cacheValueGeneratorAsync, Func<DateTime> cacheExpirationTimeSpanGenerator)
-            : this(cacheKeyGenerator, null, cacheValueGeneratorAsync, cacheExpirationTimeSpanGenerator) {
+            : this(cacheKeyGenerator, (Func<T>)null, cacheValueGeneratorAsync, cacheExpirationTimeSpanGenerator) {
             CacheItemPolicy = settings;
         }
 

@@ -15,5 +15,13 @@ namespace Obverel.API.Data.Models.Infrastructure {
             configuration.Property(keyExpression).IsRequired().HasMaxLength(50);
             return configuration;
         }
+
+        /// <summary>
+        /// Makes the given integer ID the entity's key.
+        /// </summary>
+        public static EntityTypeConfiguration<TEntity> HasKeyIntegerID<TEntity, TKey>(this EntityTypeConfiguration<TEntity> configuration, Expression<Func<TEntity, TKey>> keyExpression) where TEntity : class {
+            configuration.HasKey(keyExpression);
+            return configuration;
+        }
     }
 }

@@ -403,6 +403,13 @@ namespace Obverel.Resources.Globalization
             MSG_COULD_NOT_FIND_ANY_ITEMS_OF_TYPE_FORMAT,
             MSG_COULD_NOT_RETRIEVE_ALL_ITEMS_OF_TYPE_FORMAT,
             MSG_COULD_NOT_FIND_ITEM_WITH_ID_WITH_VALUE_AND_TYPE_FORMAT,
+            RS_Could_not_find_a_matching_desired_item,
+            RS_DataModelIsNull,
+            RS_There_is_already_an_existing_LocationID,
+            RS_Value_can_not_be_empty_or_less_than_one,
+            RS_Value_can_not_be_empty_or_whitespace,
+            RS_Value_is_not_allowed,
+            RS_Value_length_can_not_exceed_value_allowed,
             MethodSummaryAttachmentsCreateAttachmentAsync,
             MethodSummaryAttachmentsGetAttachmentForAttachmentIDAsync,
             MethodSummaryAttachmentsGetAttachmentsForIssueNumberAsync,
@@ -639,14 +646,7 @@ namespace Obverel.Resources.Globalization
             MethodNotesServiceLevelSeverityGetDTOForEntityWithIDAsync,
             ReadNoteImplementationNotesText,
             ReadNotesForIssueMethodImplementationNotesText,
-            UpdateLocationAsync,
-            RS_Could_not_find_a_matching_desired_item,
-            RS_DataModelIsNull,
-            RS_There_is_already_an_existing_LocationID,
-            RS_Value_can_not_be_empty_or_less_than_one,
-            RS_Value_can_not_be_empty_or_whitespace,
-            RS_Value_is_not_allowed,
-            RS_Value_length_can_not_exceed_value_allowed
+            UpdateLocationAsync
             #endregion
         }
 

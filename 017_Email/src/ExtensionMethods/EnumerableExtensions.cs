@@ -42,4 +42,20 @@ public static class EnumerableExtensions
             }
         }));
     }
+
+    /// <summary>
+    /// Returns the first element for which the asynchronous predicate holds, testing one after the other, or the default value when none does.
+    /// </summary>
+    public static async Task<TSource> FirstOrDefaultAsync<TSource>(this IEnumerable<TSource> source, Func<TSource, Task<bool>> predicate)
+    {
+        foreach (var item in source)
+        {
+            if (await predicate(item))
+            {
+                return item;
+            }
+        }
+
+        return default;
+    }
 }

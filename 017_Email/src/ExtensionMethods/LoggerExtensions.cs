@@ -8,14 +8,14 @@ namespace Obverel.Services.Email.Common.ExtensionMethods;
 /// </summary>
 public static class LoggerExtensions
 {
-    public static void LogEntry(this ILogger logger, [CallerMemberName] string memberName = "")
+    public static void LogEntry(this ILogger logger, [CallerMemberName] string memberName = "", [CallerFilePath] string sourceFilePath = "")
     {
-        logger?.LogTrace("Entering {memberName}", memberName);
+        logger?.LogTrace("Entering {memberName} ({sourceFilePath})", memberName, sourceFilePath);
     }
 
-    public static void LogExit(this ILogger logger, [CallerMemberName] string memberName = "")
+    public static void LogExit(this ILogger logger, [CallerMemberName] string memberName = "", [CallerFilePath] string sourceFilePath = "")
     {
-        logger?.LogTrace("Exiting {memberName}", memberName);
+        logger?.LogTrace("Exiting {memberName} ({sourceFilePath})", memberName, sourceFilePath);
     }
 
     public static void LogIncomingValues(this ILogger logger, object values, [CallerMemberName] string memberName = "")

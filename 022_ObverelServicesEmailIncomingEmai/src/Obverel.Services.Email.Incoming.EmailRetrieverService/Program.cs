@@ -91,6 +91,7 @@ public static class Program
             .AddSingleton<IMicrosoftApplicationRepository, MicrosoftApplicationRepository>()
             .AddSingleton<IGraphServiceClientFactory, GraphServiceClientFactory>()
             .AddSingleton<IGraphApiFactory, GraphApiFactory>()
+            .AddSingleton<IApplicationLicense>(sp => new ApplicationLicense(string.Empty, sp.GetRequiredService<IConfigurationReader>().GetSiteConfiguration().ConnectionString))
             .AddSingleton<ILicenseComplianceDetailsInteractor, LicenseComplianceDetailsInteractor>()
             .AddTransient<IPop3Client>(_ => new Pop3Client())
             .AddSingleton<ISSLCertificateValidator, SSLCertificateValidator>()

@@ -19,5 +19,7 @@ namespace ObveRel.API.Core.Infrastructure
         protected TResult PerformRepositoryQuery<TResult>(IRepositoryAsync<TEntity> repository, Func<IRepositoryAsync<TEntity>, TResult> query) => query(repository);
 
         protected TResult PerformRepositoryQuery<TResult>(Func<IRepositoryAsync<TEntity>, TResult> query) => PerformRepositoryQuery(CurrentRepository, query);
+
+        protected void PerformRepositoryAction(Action<IRepositoryAsync<TEntity>> action) => action(CurrentRepository);
     }
 }

@@ -213,6 +213,7 @@ public partial class OrganizationDTOMappingProfile : Profile
         // Map OrganizationSortOptionsDTO to OrganizationSortOptions domain
         this.CreateMap<OrganizationSortOptionsDTO, OrganizationSortOptions>()
             .ConvertUsing(value => MapOrganizationSortOptions(value));
+        this.CreateMap<PatchRequestDTO, PatchRequest>();
         // Map PatchOrganizationDTO to PatchRequest domain entity
         this.CreateMap<PatchOrganizationDTO, PatchRequest>()
             .IncludeBase<PatchRequestDTO, PatchRequest>()

@@ -149,5 +149,7 @@ public sealed class LicensingPermissions
         UserIsAdmin,
         ManageUserMemberGroups,
         ADD_NOTE_TO_CLOSED_ISSUE,
+        CanUseTokenSee,
+        Login,
     }
 }

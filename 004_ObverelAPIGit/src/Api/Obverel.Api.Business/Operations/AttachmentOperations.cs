@@ -99,7 +99,7 @@ namespace Obverel.BusinessLogic
                                     queriedEntities.IsNullOrEmpty() ?
                                         null :
                                         await Container.DataModelBuilder.CreateDataModelsFromEntityModelsAsync(queriedEntities, true, new { canIncludeAttachmentContent },
-                                            enableConcurrency: Domain.Common.Properties.CommonSettings.Default.CanRetrieveAttachmentsConcurrently);
+                                            canRebuildConcurrently: Domain.Common.Properties.CommonSettings.Default.CanRetrieveAttachmentsConcurrently);
                             },
                         failedQueryResourceString: ApplicationResourceManager.ResourceString.ITEMS_FOR_ISSUE_NUMBER_NOT_FOUND_ERROR_TEXT,
                         failedQueryCategory: Domain.Common.Validation.DTOValidationResult.Categories.ApplicationProcessing, // Supply an optional category for the DTO Processing Exception

@@ -204,7 +204,7 @@ namespace Obverel.BusinessLogic
         {
             Expression<Func<TEntity, bool>> filterExpression = null;
 
-            if (!string.IsNullOrWhiteSpace(filterCommand)) { filterExpression = System.Linq.Dynamic.DynamicExpression.ParseLambda<TEntity, bool>(filterCommand, null); }
+            if (!string.IsNullOrWhiteSpace(filterCommand)) { filterExpression = System.Linq.Dynamic.Core.DynamicExpressionParser.ParseLambda<TEntity, bool>(null, false, filterCommand); }
 
             return filterExpression;
         }
@@ -224,7 +224,7 @@ namespace Obverel.BusinessLogic
         {
             List<Expression<Func<TEntity, object>>> includeList = null;
 
-            if (includes != null) { includeList = includes.Select(delegate (string include) { return (include); }).Select(delegate (string includeLambda) { return System.Linq.Dynamic.DynamicExpression.ParseLambda<TEntity, object>(includeLambda, null); }).ToList(); }
+            if (includes != null) { includeList = includes.Select(delegate (string include) { return (include); }).Select(delegate (string includeLambda) { return System.Linq.Dynamic.Core.DynamicExpressionParser.ParseLambda<TEntity, object>(null, false, includeLambda); }).ToList(); }
 
             return includeList;
         }

@@ -111,7 +111,7 @@ namespace Obverel.BusinessLogic
 		{
 			ProjectVisibilityFilter projectVisibilityFilter = new ProjectVisibilityFilter();
 
-			Paged<ViewProject> projectsFound = await _projectRepository.Search(visibilityFilter: projectVisibilityFilter);
+			Paged<ViewProject> projectsFound = await _projectRepository.Search(new ProjectFilter(), visibilityFilter: projectVisibilityFilter);
 
 			IEnumerable<ReadProjectDTO> projectFoundDTO = DataModelMappingConfiguration.CurrentMapper.Map<IEnumerable<ReadProjectDTO>>(projectsFound.Items);
 

@@ -6,7 +6,7 @@ using System.Linq;
 using System.Threading.Tasks;
 using Obverel.API.Data.Models.Models.ServiceLevelTermModels;
 using ObveRel.Common;
-using Obverel.Domain.Common;
+using Globals = Obverel.Domain.Common.Globals;
 using Obverel.Domain.Common.Validation;
 using Obverel.DataModels;
 using Obverel.DataModels.DTOs;

@@ -115,7 +115,7 @@ namespace Obverel.BusinessLogic
         /// The sort command for the <see cref="GetAllUserTypesAsync"/> method call.
         /// </summary>
         private static readonly string _sortCommandGetAllUserTypesAsync =
-            Utilities.GenerateSortCommand(StaticReflection.GetMemberName<ReadUserTypeDTO>(x => x.UserTypeID));
+            Utilities.GenerateSortCommand(StaticReflection.GetMemberName<ReadUserTypeDTO>(x => x.UserTypeID), Globals.SortDirection.None);
 
         #endregion Private Static Data Members
 

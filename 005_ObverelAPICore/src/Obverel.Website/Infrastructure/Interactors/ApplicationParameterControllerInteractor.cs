@@ -99,7 +99,7 @@ namespace Obverel.Website.Mvc.Infrastructure.Interactors
             return parameterValueTryParser(valueAsString, out TValue convertedValue) ? convertedValue : defaultValue;
         }
 
-        public string GetApplicationParameterValueOrDefaultAsString(ApplicationParameter parameter, string defaultValue = null, bool shouldBypassCache = false)
+        public string GetApplicationParameterValueOrDefaultAsString(ApplicationParameter parameter, string defaultValue = null, bool shouldBypassCache = false, bool createIfParameterDoesntExist = false)
         {
             return RetrieveParameterValueOrDefault(parameter.ToString(), shouldBypassCache) ?? defaultValue;
 
@@ -113,7 +113,7 @@ namespace Obverel.Website.Mvc.Infrastructure.Interactors
         {
             return this.GetConvertedApplicationParameterValueOrDefault(parameterName, bool.TryParse, defaultValue, shouldBypassCache);
         }
-        public bool GetApplicationParameterValueOrDefaultAsBoolean(ApplicationParameter parameter, bool defaultValue = default, bool shouldBypassCache = false)
+        public bool GetApplicationParameterValueOrDefaultAsBoolean(ApplicationParameter parameter, bool defaultValue = default, bool shouldBypassCache = false, bool createIfParameterDoesntExist = false)
         {
             return this.GetConvertedApplicationParameterValueOrDefault(parameter.ToString(), bool.TryParse, defaultValue, shouldBypassCache);
         }

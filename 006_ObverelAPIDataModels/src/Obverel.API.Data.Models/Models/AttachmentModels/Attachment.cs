@@ -22,6 +22,8 @@ namespace Obverel.API.Data.Models.Models.AttachmentModels
         public int? FileSize { get; set; }
         public string CreatedBy { get; set; }
         public DateTime? CreatedDate { get; set; }
+        public string FileHash { get; set; }
+        public int? FileHashVersion { get; set; }
     }
 
     internal class AttachmentConfiguration : EntityTypeConfiguration<Attachment>

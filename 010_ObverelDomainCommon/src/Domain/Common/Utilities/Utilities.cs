@@ -27,7 +27,7 @@ namespace Obverel.Domain.Common.Utilities
         #endregion
 
         #region Application String Representation Methods
-        public static string GenerateSortCommand(string propertyName, Globals.Globals.SortDirection sortDirection)
+        public static string GenerateSortCommand(this string propertyName, Globals.Globals.SortDirection sortDirection)
         {
             string sortCommand = $"{propertyName} {sortDirection}";
             return sortCommand.ToLowerInvariant();

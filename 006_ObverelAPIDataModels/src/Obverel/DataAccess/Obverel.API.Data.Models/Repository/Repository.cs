@@ -22,6 +22,7 @@ using Obverel.Domain.Common.Utilities;
 using Obverel.Domain.Common.Infrastructure;
 using Dapper;
 using LinqKit;
+using LinqKit.Core;
 using Microsoft.Extensions.Logging;
 using System.Transactions;
 using System.Xml.Linq;

@@ -7,5 +7,9 @@ public enum PasswordValidationResult {
     PasswordSameAsPreviousPassword,
     CurrentPasswordInvalid,
     PasswordsDoNotMatch,
-    DomainRequired
+    DomainRequired,
+    Required,
+    NoLowerAlpha,
+    NoUpperAlpha,
+    NoNumber
 }

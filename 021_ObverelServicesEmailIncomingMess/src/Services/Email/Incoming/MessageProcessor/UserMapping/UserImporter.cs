@@ -215,21 +215,21 @@ public class UserImporter : IUserImporter
         switch (parseMethod)
         {
             case Tests.MessageProcessor.UserMapping.NameParser.ParseMethod.ParsedName:
-                var userFirstName = firstName!.TruncateToLength(50);
-                var userLastName = lastName!.TruncateToLength(50);
-                var displayName = (await nameParser.FormatDisplayName(firstName, lastName)).TruncateToLength(50);
+                var userFirstName = firstName!.TruncateIfLengthGreaterThanMaximum(50);
+                var userLastName = lastName!.TruncateIfLengthGreaterThanMaximum(50);
+                var displayName = (await nameParser.FormatDisplayName(firstName, lastName)).TruncateIfLengthGreaterThanMaximum(50);
                 return (userFirstName, userLastName, displayName);
 
             case Tests.MessageProcessor.UserMapping.NameParser.ParseMethod.UseEmailName:
-                userFirstName = emailName.TruncateToLength(50);
-                userLastName = emailName.TruncateToLength(50);
-                displayName = emailName.TruncateToLength(50);
+                userFirstName = emailName.TruncateIfLengthGreaterThanMaximum(50);
+                userLastName = emailName.TruncateIfLengthGreaterThanMaximum(50);
+                displayName = emailName.TruncateIfLengthGreaterThanMaximum(50);
                 return (userFirstName, userLastName, displayName);
 
             default:
-                userFirstName = emailAddress.TruncateToLength(50);
-                userLastName = emailAddress.TruncateToLength(50);
-                displayName = emailAddress.TruncateToLength(50);
+                userFirstName = emailAddress.TruncateIfLengthGreaterThanMaximum(50);
+                userLastName = emailAddress.TruncateIfLengthGreaterThanMaximum(50);
+                displayName = emailAddress.TruncateIfLengthGreaterThanMaximum(50);
                 return (userFirstName, userLastName, displayName);
         }
     }
@@ -264,7 +264,7 @@ public class UserImporter : IUserImporter
         // Replace all occurrences of space with '.' to represent an space.
         replace = replace.Replace(' ', '.');
         // Replace all characters that are not allowed with '_'
-        return regex.Replace(replace, "_").TruncateToLength(45);
+        return regex.Replace(replace, "_").TruncateIfLengthGreaterThanMaximum(45);
     }
 
     private async Task<string> GetAvailableUserId(string userId)

@@ -10,5 +10,7 @@ namespace Obverel.API.Data.Models.Models.Parameters
         public string ParameterName { get; set; }
 
         public string ParameterValue { get; set; }
+
+        public string ModifiedBy { get; set; }
     }
 }

@@ -1,0 +1,68 @@
+using System.Security.Claims;
+using Microsoft.AspNetCore.Hosting;
+using Microsoft.AspNetCore.Http;
+using Microsoft.AspNetCore.Mvc;
+using Microsoft.AspNetCore.Mvc.Testing;
+using Microsoft.AspNetCore.TestHost;
+using Microsoft.Extensions.DependencyInjection;
+using Microsoft.Extensions.DependencyInjection.Extensions;
+using Microsoft.Extensions.Hosting;
+using NSubstitute;
+using Obverel.Domain.Business.Licensing.Interfaces;
+using Obverel.Domain.DataAccess.Repository;
+
+namespace Obverel.ApiV2.Tests;
+
+/// <summary>
+/// The API v2 program with its own container (every registration validated on build), where only the database boundary is faked:
+/// every repository interface of the data-access part, and the licence that reads the database (it answers "not licensed").
+/// </summary>
+public class ApiV2Factory : WebApplicationFactory<Program>
+{
+    protected override IHost CreateHost(IHostBuilder builder)
+    {
+        // Every registration must resolve (as a missing one fails the start); scoped services taken from the root
+        // provider (Swagger filters) stay as the program has them.
+        builder.UseDefaultServiceProvider(options =>
+        {
+            options.ValidateOnBuild = true;
+            options.ValidateScopes = false;
+        });
+        return base.CreateHost(builder);
+    }
+
+    protected override void ConfigureWebHost(IWebHostBuilder builder)
+    {
+        builder.ConfigureTestServices(services =>
+        {
+            foreach (var type in typeof(DapperRepository).Assembly.GetTypes()
+                         .Where(t => t.IsInterface && !t.IsGenericTypeDefinition && t.Name.EndsWith("Repository")))
+            {
+                services.RemoveAll(type);
+                services.AddSingleton(type, Substitute.For([type], []));
+            }
+
+            services.RemoveAll<IApplicationLicense>();
+            services.AddSingleton(Substitute.For<IApplicationLicense>());
+        });
+    }
+
+    /// <summary>The fake the program holds for a repository interface.</summary>
+    public T Fake<T>() where T : class => Services.GetRequiredService<T>();
+
+    /// <summary>A controller as the program resolves it, called by the user <paramref name="userId"/>.</summary>
+    public T Controller<T>(string userId = "admin") where T : ControllerBase
+    {
+        var scope = Services.CreateScope();
+        var controller = ActivatorUtilities.CreateInstance<T>(scope.ServiceProvider);
+        controller.ControllerContext = new ControllerContext
+        {
+            HttpContext = new DefaultHttpContext
+            {
+                RequestServices = scope.ServiceProvider,
+                User = new ClaimsPrincipal(new ClaimsIdentity([new Claim("UserId", userId)], "API Key"))
+            }
+        };
+        return controller;
+    }
+}
