@@ -1,6 +1,7 @@
 // Stand-in for System.Web.HttpContext / HttpContextWrapper (System.Web is not on .NET 10): the context of the
 // current request, set by the host for the duration of the request.
 using System.Collections;
+using System.Collections.Specialized;
 
 namespace System.Web;
 
@@ -21,12 +22,17 @@ public class HttpContext
 
     public IDictionary Items { get; } = new Hashtable();
 
+    /// <summary>The IIS handler serving the request; a self-host has none.</summary>
+    public object CurrentHandler { get; set; }
+
     public HttpRequest Request { get; }
 }
 
 public class HttpRequest
 {
     public string UserHostAddress { get; set; }
+
+    public NameValueCollection ServerVariables { get; } = new();
 }
 
 public class HttpContextWrapper

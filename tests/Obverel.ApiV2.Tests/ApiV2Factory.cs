@@ -7,6 +7,8 @@ using Microsoft.AspNetCore.TestHost;
 using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Extensions.DependencyInjection.Extensions;
 using Microsoft.Extensions.Hosting;
+using Microsoft.Extensions.Logging;
+using Castle.DynamicProxy;
 using NSubstitute;
 using Obverel.Domain.Business.Licensing.Interfaces;
 using Obverel.Domain.DataAccess.Repository;
@@ -15,7 +17,8 @@ namespace Obverel.ApiV2.Tests;
 
 /// <summary>
 /// The API v2 program with its own container (every registration validated on build), where only the database boundary is faked:
-/// every repository interface of the data-access part, and the licence that reads the database (it answers "not licensed").
+/// every repository interface of the data-access part, and the licence that reads the database: no key is read, and
+/// every question to the licence fails, so no test gets past a licence check.
 /// </summary>
 public class ApiV2Factory : WebApplicationFactory<Program>
 {
@@ -33,17 +36,24 @@ public class ApiV2Factory : WebApplicationFactory<Program>
 
     protected override void ConfigureWebHost(IWebHostBuilder builder)
     {
+        builder.ConfigureLogging(l => l.AddProvider(new ListLoggerProvider()));
         builder.ConfigureTestServices(services =>
         {
             foreach (var type in typeof(DapperRepository).Assembly.GetTypes()
                          .Where(t => t.IsInterface && !t.IsGenericTypeDefinition && t.Name.EndsWith("Repository")))
             {
+                // A repository that only wraps another (the parameter cache) stays: it reaches the database through the fakes.
+                if (services.Any(d => d.ServiceType == type && d.ImplementationType != null && !typeof(DapperRepository).IsAssignableFrom(d.ImplementationType)))
+                {
+                    continue;
+                }
+
                 services.RemoveAll(type);
                 services.AddSingleton(type, Substitute.For([type], []));
             }
 
             services.RemoveAll<IApplicationLicense>();
-            services.AddSingleton(Substitute.For<IApplicationLicense>());
+            services.AddScoped(_ => new ProxyGenerator().CreateInterfaceProxyWithoutTarget<IApplicationLicense>(new NoLicence()));
         });
     }
 
@@ -64,5 +74,17 @@ public class ApiV2Factory : WebApplicationFactory<Program>
             }
         };
         return controller;
+    }
+}
+
+/// <summary>The licence of an installation without a key: every question to it fails.</summary>
+internal class NoLicence : IInterceptor
+{
+    public void Intercept(IInvocation invocation)
+    {
+        if (invocation.Method.Name != nameof(IDisposable.Dispose))
+        {
+            throw new InvalidOperationException("No licence key in the tests.");
+        }
     }
 }

@@ -1,17 +1,36 @@
+using System.Text.Json;
+using Microsoft.AspNetCore.Mvc;
 using Microsoft.AspNetCore.Mvc.Infrastructure;
 using NSubstitute;
 using Obverel.ApiV2.Core.Models.Authentication;
 using Obverel.ApiV2.Site.Controllers;
+using Obverel.ApiV2.Site.Models.DTO.ConfigurationItems;
+using Obverel.ApiV2.Site.Models.DTO.CustomRecordTables;
+using Obverel.ApiV2.Site.Models.DTO.Departments;
+using Obverel.ApiV2.Site.Models.DTO.Groups;
+using Obverel.ApiV2.Site.Models.DTO.History.IssueAssignmentHistory;
+using Obverel.ApiV2.Site.Models.DTO.History.IssueAuditHistory;
+using Obverel.ApiV2.Site.Models.DTO.History.IssueNextActionHistory;
+using Obverel.ApiV2.Site.Models.DTO.History.IssueSubstatusHistory;
+using Obverel.ApiV2.Site.Models.DTO.IssueHub;
+using Obverel.ApiV2.Site.Models.DTO.Issues.Tasks;
+using Obverel.ApiV2.Site.Models.DTO.IssueTypes;
+using Obverel.ApiV2.Site.Models.DTO.Priorities;
+using Obverel.ApiV2.Site.Models.DTO.ServiceLevels;
+using Obverel.ApiV2.Site.Models.DTO.Severities;
+using Obverel.ApiV2.Site.Models.DTO.Solutions;
 using Obverel.Domain.DataAccess.Repository.Interfaces;
 using Xunit;
 
 namespace Obverel.ApiV2.Tests;
 
 /// <summary>
-/// Jobs through their controller as the program resolves it (database boundary faked, licence not granted).
+/// Jobs through their controller as the program resolves it (database boundary faked, no licence: every licence
+/// question fails), each with a harmless mistake its code checks, or refused by the licence check.
 /// </summary>
 public class ControllerJobTests : IClassFixture<ApiV2Factory>
 {
+    private const int UnknownIid = 987654;
     private readonly ApiV2Factory _factory;
 
     public ControllerJobTests(ApiV2Factory factory)
@@ -20,6 +39,76 @@ public class ControllerJobTests : IClassFixture<ApiV2Factory>
     }
 
     private static int? Status(object result) => (result as IStatusCodeActionResult)?.StatusCode;
+
+    private static string Body(object result) => JsonSerializer.Serialize((result as ObjectResult)?.Value);
+
+    public static TheoryData<string, Func<ApiV2Factory, Task<IActionResult>>> EmptyNames => new()
+    {
+        { "priorities", f => f.Controller<PrioritiesController>().Create(new CreatePriorityDTO()) },
+        { "issue types", f => f.Controller<IssueTypesController>().Create(new CreateIssueTypeDTO()) },
+        { "severities", f => f.Controller<SeveritiesController>().Create(new CreateSeverityDTO()) },
+        { "solutions", f => f.Controller<SolutionsController>().Create(new CreateSolutionDTO()) },
+        { "service levels", f => f.Controller<ServiceLevelsController>().Create(new CreateServiceLevelDTO()) },
+        { "configuration items", f => f.Controller<ConfigurationItemsController>().Create(new CreateConfigurationItemDTO()) },
+    };
+
+    [Theory]
+    [MemberData(nameof(EmptyNames))]
+    public async Task AnEmptyNameIsRefusedByTheValidator(string job, Func<ApiV2Factory, Task<IActionResult>> create)
+    {
+        var result = await create(_factory);
+
+        Assert.True(Status(result) == 400 && Body(result).Contains("\"PropertyName\":\"Name\""), job + ": " + Body(result));
+    }
+
+    public static TheoryData<string, Func<ApiV2Factory, Task<IActionResult>>, int, string> Refusals => new()
+    {
+        { "users", f => f.Controller<UsersController>().GetByIid(UnknownIid), 403, "permission to view users" },
+        { "organizations", f => f.Controller<OrganizationsController>().GetByIId(UnknownIid), 403, "permission to view organizations" },
+        { "groups", f => f.Controller<GroupsController>().GetByIid(UnknownIid), 403, "permission to view groups" },
+        { "departments", f => f.Controller<DepartmentsController>().Search(new DepartmentFilterDTO()), 403, "permission to view Departments" },
+        { "service level agreements", f => f.Controller<ServiceLevelAgreementsController>().GetByIid(UnknownIid), 403, "not authorized to view a Service Level Agreement" },
+        { "custom record tables", f => f.Controller<CustomRecordTablesController>().Get(new CustomRecordsPageAndSortDTO()), 403, "not authorized to view Custom Record Table" },
+        { "issue forms", f => f.Controller<IssueFormsController>().GetIssueFormConfiguration(UnknownIid), 403, "not authorized to view issue form configuration" },
+        { "issue hub views", f => f.Controller<IssueHubViewsController>().Search(new IssueHubViewFilterDTO()), 403, "not authorized to view Issue Hub View Definitions" },
+        { "issue assignment history", f => f.Controller<IssueAssignmentHistoryController>().Search(new IssueAssignmentHistoryRootFilterDTO()), 400, "not authorized to view issue assignment history" },
+        { "issue substatus history", f => f.Controller<IssueSubstatusHistoryController>().Search(new IssueSubstatusHistoryRootFilterDTO()), 400, "not authorized to view issue substatus history" },
+        { "issue next action history", f => f.Controller<IssueNextActionHistoryController>().Search(new IssueNextActionHistoryRootFilterDTO()), 400, "not authorized to view issue nextAction history" },
+    };
+
+    [Theory]
+    [MemberData(nameof(Refusals))]
+    public async Task WithoutALicenceTheCallIsRefused(string job, Func<ApiV2Factory, Task<IActionResult>> call, int status, string message)
+    {
+        var result = await call(_factory);
+
+        Assert.True(Status(result) == status && Body(result).Contains(message), job + ": " + Body(result));
+    }
+
+    public static TheoryData<string, Func<ApiV2Factory, Task<IActionResult>>, string> DisabledFeatures => new()
+    {
+        { "issue tasks", f => f.Controller<IssueTasksController>().Search(UnknownIid, new AdvancedIssueTaskFilterDTO()), "Tasks are not enabled." },
+        { "issue audit history", f => f.Controller<IssueAuditHistoryController>().Search(new AdvancedAuditHistoryFilterDTO()), "Auditing is not enabled" },
+    };
+
+    [Theory]
+    [MemberData(nameof(DisabledFeatures))]
+    public async Task AFeatureThatIsNotEnabledAnswersConflict(string job, Func<ApiV2Factory, Task<IActionResult>> call, string message)
+    {
+        var result = await call(_factory);
+
+        Assert.True(Status(result) == 409 && Body(result).Contains(message), job + ": " + Body(result));
+    }
+
+    [Fact]
+    public async Task OrganizationMembershipsOfAnUnknownGroupAreNotFound()
+    {
+        var result = await _factory.Controller<GroupsOrganizationsMembershipController>()
+            .GetOrganizationMembership(UnknownIid, new GroupOrganizationMembershipPageAndSortDTO());
+
+        Assert.Equal(404, Status(result));
+        Assert.Contains($"Group ({UnknownIid}) not found", Body(result));
+    }
 
     [Fact]
     public async Task AuthenticateRefusesAnEmptyUserName()
@@ -32,10 +121,10 @@ public class ControllerJobTests : IClassFixture<ApiV2Factory>
     [Fact]
     public async Task DeletingALocationIsHandedToItsRepository()
     {
-        var result = await _factory.Controller<LocationsController>().Delete(987654);
+        var result = await _factory.Controller<LocationsController>().Delete(UnknownIid);
 
         Assert.Equal(200, Status(result));
-        await _factory.Fake<ILocationsRepository>().Received().Delete(987654, "admin");
+        await _factory.Fake<ILocationsRepository>().Received().Delete(UnknownIid, "admin");
     }
 
     [Fact]
@@ -44,6 +133,6 @@ public class ControllerJobTests : IClassFixture<ApiV2Factory>
         var result = await _factory.Controller<SystemController>().GetSystemSettings();
 
         Assert.Equal(200, Status(result));
-        await _factory.Fake<ICachedParametersRepository>().Received().GetApplicationFeatureState();
+        await _factory.Fake<IParametersRepository>().Received().GetApplicationFeatureState();
     }
 }

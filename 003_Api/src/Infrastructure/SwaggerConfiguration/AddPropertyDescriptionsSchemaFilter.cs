@@ -37,7 +37,7 @@ namespace Obverel.API.Infrastructure
             {
                 firstDTOPropertyDescriptionAttributes = CacheManagement.RetrieveFromCache(
                         new CacheManagementSettings<IEnumerable<Tuple<string, DTOPropertyDescriptionAttribute>>>(
-                            cacheKeyForItemIfCachingIsEnabled: () => Security.Hashing.ComputeHash<SHA512Managed>("Cache-Key-For-GetFirstDTOPropertyDescriptionAttributesForType-For-" + type.FullName, Security.Hashing.SHA512HashGenerator),
+                            cacheKeyForItemIfCachingIsEnabled: () => Obverel.Domain.Business.Security.Hashing.ComputeHash<SHA512Managed>("Cache-Key-For-GetFirstDTOPropertyDescriptionAttributesForType-For-" + type.FullName, Obverel.Domain.Business.Security.Hashing.SHA512HashGenerator),
                             retrieveMethod: () => {
                             List<Tuple<string, DTOPropertyDescriptionAttribute>> dtoPropertyDescriptionAttributes = new List<Tuple<string, DTOPropertyDescriptionAttribute>>();
 

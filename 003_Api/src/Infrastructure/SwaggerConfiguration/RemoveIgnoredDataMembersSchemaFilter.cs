@@ -38,7 +38,7 @@ namespace Obverel.API.Infrastructure
             {
                 firstDTOPropertyDescriptionAttributes = CacheManagement.RetrieveFromCache(
                         new CacheManagementSettings<IList<PropertyInfo>>(
-                                cacheKeyForItemIfCachingIsEnabled: () => Security.Hashing.ComputeHash<SHA512Managed>("Cache-Key-For-GetPropertiesForTypeWithIgnoreDataMemberAttribute-For-" + type.FullName, Security.Hashing.SHA512HashGenerator),
+                                cacheKeyForItemIfCachingIsEnabled: () => Obverel.Domain.Business.Security.Hashing.ComputeHash<SHA512Managed>("Cache-Key-For-GetPropertiesForTypeWithIgnoreDataMemberAttribute-For-" + type.FullName, Obverel.Domain.Business.Security.Hashing.SHA512HashGenerator),
                                 retrieveMethod: () => type.GetProperties().Where(propInfo => propInfo.GetCustomAttributes<IgnoreDataMemberAttribute>().Any()).ToList(),
                                 retrieveAsyncMethod: null,
                                 dateTimeOffsetMethodForItemCacheExpiration: () => DateTime.Now.AddSeconds(ProductProperties.CommonSettings.Default.SwaggerConfigurationCacheTimeInSeconds),

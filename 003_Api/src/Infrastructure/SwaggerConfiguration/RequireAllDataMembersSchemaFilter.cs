@@ -37,7 +37,7 @@ namespace Obverel.API.Infrastructure
             {
                 firstDTOPropertyDescriptionAttributes = CacheManagement.RetrieveFromCache(
                         new CacheManagementSettings<IList<PropertyInfo>>(
-                                cacheKeyForItemIfCachingIsEnabled: () => Security.Hashing.ComputeHash<SHA512Managed>("Cache-Key-For-GetPublicPropertiesForType-For-" + type.FullName, Security.Hashing.SHA512HashGenerator),
+                                cacheKeyForItemIfCachingIsEnabled: () => Obverel.Domain.Business.Security.Hashing.ComputeHash<SHA512Managed>("Cache-Key-For-GetPublicPropertiesForType-For-" + type.FullName, Obverel.Domain.Business.Security.Hashing.SHA512HashGenerator),
                                 retrieveMethod: () => type.GetProperties().ToList(),
                                 retrieveAsyncMethod: null,
                                 dateTimeOffsetMethodForItemCacheExpiration: () => DateTime.Now.AddSeconds(ProductProperties.CommonSettings.Default.SwaggerConfigurationCacheTimeInSeconds),

@@ -82,13 +82,13 @@ namespace Obverel.API.Infrastructure
         /// </returns>
         protected async Task<TResult> ExecuteStepWithTracingAsync<TResult>(TraceSource traceSource,
                                                                            Func<Task<TResult>> stepAsync,
-                                                                           string stepDescription,
+                                                                           string stepDescription = null,
                                                                            [CallerMemberName] string callingMemberName = "Unknown Calling Member",
                                                                            [CallerFilePath] string sourceFilePath = "",
                                                                            [CallerLineNumber] int sourceLineNumber = 0)
             => await   TracingUtilities.TraceBeforeAndAfterStepAsync(traceSource,
                                                                           stepAsync,
-                                                                          stepDescription,
+                                                                          stepDescription ?? callingMemberName,
                                                                           callingMemberName,
                                                                           sourceFilePath,
                                                                           sourceLineNumber);

@@ -365,7 +365,7 @@ namespace Obverel.API.Security
 
             if(actionContext != null)
             {
-                var ipAddress = GetRequesterIPAddress(actionContext.Request);
+                var ipAddress = actionContext.Request.GetRequesterIPAddress();
 
                 retVal = _bypassAuthorizationIPAddresses.Contains(ipAddress);
 

@@ -1,7 +1,6 @@
 using System.Net;
 using System.Net.Http;
 using System.Web.Http;
-using Microsoft.Extensions.Logging;
 using Obverel.API.Infrastructure;
 using Obverel.Resources.Globalization;
 
@@ -12,7 +11,7 @@ namespace Obverel.API.Controllers
     /// </summary>
     public class ErrorsController : BaseController
     {
-        public ErrorsController(ILogger<BaseController> logger) : base(logger)
+        public ErrorsController() : base(null)
         {
         }
 

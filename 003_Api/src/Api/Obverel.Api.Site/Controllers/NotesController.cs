@@ -56,7 +56,7 @@ namespace Obverel.API.Controllers
             }
             catch (Exception exception)
             {
-                throw GenerateHttpResponseException(ResourceString.RequestGenericErrorMessage, EntityName.Note, innerDetectedException: exception);
+                throw GenerateHttpResponseException(ResourceString.RequestGenericErrorMessage, EntityName.Note, triggeringException: exception);
             }
         }
 
@@ -79,7 +79,7 @@ namespace Obverel.API.Controllers
             }
             catch (Exception exception)
             {
-                throw GenerateHttpResponseException(ResourceString.RequestGenericErrorMessage, EntityName.Note, innerDetectedException: exception);
+                throw GenerateHttpResponseException(ResourceString.RequestGenericErrorMessage, EntityName.Note, triggeringException: exception);
             }
         }
 
@@ -112,7 +112,7 @@ namespace Obverel.API.Controllers
             }
             catch (Exception exception)
             {
-                throw GenerateHttpResponseException(ResourceString.CreateRequestGenericErrorMessage, EntityName.Note, innerDetectedException: exception);
+                throw GenerateHttpResponseException(ResourceString.CreateRequestGenericErrorMessage, EntityName.Note, triggeringException: exception);
             }
         }
     }

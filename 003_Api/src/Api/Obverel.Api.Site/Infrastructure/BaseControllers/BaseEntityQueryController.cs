@@ -28,7 +28,7 @@ namespace Obverel.API.Controllers
 
         private static readonly string _entityIDPropertyName = EntityQueryOperations<TEntity, TEntityID, TEntityDTO>.EntityIDPropertyName;
 
-        private static readonly Func<string> _getAllEntityInstancesSortCommandTextRepresentationFunc = () => Utilities.GenerateSortCommand(_entityIDPropertyName);
+        private static readonly Func<string> _getAllEntityInstancesSortCommandTextRepresentationFunc = () => Utilities.GenerateSortCommand(_entityIDPropertyName, Domain.Common.Globals.Globals.SortDirection.Ascending);
 
         private static Lazy<ParameterExpression> _entityParameterExpressionLazyInitializer = new Lazy<ParameterExpression>(() => Expression.Parameter(_entityType, EntityQueryOperations<TEntity, TEntityID, TEntityDTO>.EntityName.ToLowerInvariant()));
 
