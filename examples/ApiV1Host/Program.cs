@@ -14,6 +14,7 @@ using Microsoft.Owin.Builder;
 string url = args.Length > 0 ? args[0] : "http://127.0.0.1:5081";
 
 Obverel.API.Core.IoC.UnityWebApiActivator.Start();
+System.Web.HttpContext.Current = new System.Web.HttpContext("127.0.0.1"); // IIS starts the application inside a request context
 var appBuilder = new AppBuilder();
 new Obverel.API.Startup().Configuration(appBuilder);
 OwinMiddleware pipeline = appBuilder.Build(new WebApiMiddleware(new HttpMessageInvoker(new HttpServer(GlobalConfiguration.Configuration))));

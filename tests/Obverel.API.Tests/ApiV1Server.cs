@@ -31,6 +31,19 @@ public static class ApiV1Server
 
     public static IServiceProvider Provider { get; private set; }
 
+    /// <summary>The OWIN app as Startup.Configuration built it.</summary>
+    public static Microsoft.Owin.Builder.AppBuilder OwinApp
+    {
+        get
+        {
+            Start();
+            return _owinApp;
+        }
+        private set => _owinApp = value;
+    }
+
+    private static Microsoft.Owin.Builder.AppBuilder _owinApp;
+
     public static Task<HttpResponseMessage> GetAsync(string path)
     {
         Start();
@@ -70,7 +83,11 @@ public static class ApiV1Server
 
             UnityWebApiActivator.Start();
             Provider = services.BuildServiceProvider();
-            GlobalConfiguration.Configure(WebAPIConfig.Register);
+
+            // As the host does: a request context around the start, then Startup (licence middleware, WebAPIConfig.Register).
+            System.Web.HttpContext.Current = new System.Web.HttpContext("127.0.0.1");
+            OwinApp = new Microsoft.Owin.Builder.AppBuilder();
+            new Startup().Configuration(OwinApp);
             _invoker = new HttpMessageInvoker(new HttpServer(GlobalConfiguration.Configuration));
         }
     }

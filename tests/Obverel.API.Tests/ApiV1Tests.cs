@@ -68,10 +68,8 @@ public class ApiV1Tests
     [Fact]
     public async Task RequestWithoutALicenceIsRefusedByTheOwinPipeline()
     {
-        var appBuilder = new Microsoft.Owin.Builder.AppBuilder();
-        new Startup().Configuration(appBuilder);
         var reached = false;
-        var pipeline = appBuilder.Build(new Terminal(() => reached = true));
+        var pipeline = ApiV1Server.OwinApp.Build(new Terminal(() => reached = true));
         var context = new Microsoft.Owin.OwinContext(new System.Net.Http.HttpRequestMessage(System.Net.Http.HttpMethod.Get, "http://localhost/v1/menuItems/"));
 
         await pipeline.Invoke(context);

@@ -7,7 +7,6 @@ using Microsoft.AspNetCore.TestHost;
 using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Extensions.DependencyInjection.Extensions;
 using Microsoft.Extensions.Hosting;
-using Microsoft.Extensions.Logging;
 using Castle.DynamicProxy;
 using NSubstitute;
 using Obverel.Domain.Business.Licensing.Interfaces;
@@ -36,7 +35,6 @@ public class ApiV2Factory : WebApplicationFactory<Program>
 
     protected override void ConfigureWebHost(IWebHostBuilder builder)
     {
-        builder.ConfigureLogging(l => l.AddProvider(new ListLoggerProvider()));
         builder.ConfigureTestServices(services =>
         {
             foreach (var type in typeof(DapperRepository).Assembly.GetTypes()

@@ -4,6 +4,7 @@ using Microsoft.AspNetCore.Mvc.Infrastructure;
 using NSubstitute;
 using Obverel.ApiV2.Core.Models.Authentication;
 using Obverel.ApiV2.Site.Controllers;
+using Obverel.ApiV2.Site.Models.DTO.Attachments;
 using Obverel.ApiV2.Site.Models.DTO.ConfigurationItems;
 using Obverel.ApiV2.Site.Models.DTO.CustomRecordTables;
 using Obverel.ApiV2.Site.Models.DTO.Departments;
@@ -13,8 +14,10 @@ using Obverel.ApiV2.Site.Models.DTO.History.IssueAuditHistory;
 using Obverel.ApiV2.Site.Models.DTO.History.IssueNextActionHistory;
 using Obverel.ApiV2.Site.Models.DTO.History.IssueSubstatusHistory;
 using Obverel.ApiV2.Site.Models.DTO.IssueHub;
+using Obverel.ApiV2.Site.Models.DTO.Issues;
 using Obverel.ApiV2.Site.Models.DTO.Issues.Tasks;
 using Obverel.ApiV2.Site.Models.DTO.IssueTypes;
+using Obverel.ApiV2.Site.Models.DTO.Locations.Regions;
 using Obverel.ApiV2.Site.Models.DTO.Priorities;
 using Obverel.ApiV2.Site.Models.DTO.ServiceLevels;
 using Obverel.ApiV2.Site.Models.DTO.Severities;
@@ -44,12 +47,12 @@ public class ControllerJobTests : IClassFixture<ApiV2Factory>
 
     public static TheoryData<string, Func<ApiV2Factory, Task<IActionResult>>> EmptyNames => new()
     {
-        { "priorities", f => f.Controller<PrioritiesController>().Create(new CreatePriorityDTO()) },
-        { "issue types", f => f.Controller<IssueTypesController>().Create(new CreateIssueTypeDTO()) },
-        { "severities", f => f.Controller<SeveritiesController>().Create(new CreateSeverityDTO()) },
-        { "solutions", f => f.Controller<SolutionsController>().Create(new CreateSolutionDTO()) },
-        { "service levels", f => f.Controller<ServiceLevelsController>().Create(new CreateServiceLevelDTO()) },
-        { "configuration items", f => f.Controller<ConfigurationItemsController>().Create(new CreateConfigurationItemDTO()) },
+        { "priorities", f => f.Controller<PrioritiesController>().Create(new CreatePriorityDTO { Name = "" }) },
+        { "issue types", f => f.Controller<IssueTypesController>().Create(new CreateIssueTypeDTO { Name = "" }) },
+        { "severities", f => f.Controller<SeveritiesController>().Create(new CreateSeverityDTO { Name = "" }) },
+        { "solutions", f => f.Controller<SolutionsController>().Create(new CreateSolutionDTO { Name = "" }) },
+        { "service levels", f => f.Controller<ServiceLevelsController>().Create(new CreateServiceLevelDTO { Name = "" }) },
+        { "configuration items", f => f.Controller<ConfigurationItemsController>().Create(new CreateConfigurationItemDTO { Name = "" }) },
     };
 
     [Theory]
@@ -63,6 +66,8 @@ public class ControllerJobTests : IClassFixture<ApiV2Factory>
 
     public static TheoryData<string, Func<ApiV2Factory, Task<IActionResult>>, int, string> Refusals => new()
     {
+        { "issues", f => f.Controller<IssuesController>().CloseDuplicateIssues(new CloseDuplicateIssuesDTO { ParentIssueNumber = UnknownIid }), 403, "not authorized to close issues" },
+        { "regions", f => f.Controller<RegionsController>().Search(new RegionFilterDTO()), 403, "permission to view Regions" },
         { "users", f => f.Controller<UsersController>().GetByIid(UnknownIid), 403, "permission to view users" },
         { "organizations", f => f.Controller<OrganizationsController>().GetByIId(UnknownIid), 403, "permission to view organizations" },
         { "groups", f => f.Controller<GroupsController>().GetByIid(UnknownIid), 403, "permission to view groups" },
@@ -108,6 +113,15 @@ public class ControllerJobTests : IClassFixture<ApiV2Factory>
 
         Assert.Equal(404, Status(result));
         Assert.Contains($"Group ({UnknownIid}) not found", Body(result));
+    }
+
+    [Fact]
+    public async Task AnUploadIsRefusedWhileAttachmentsAreNotEnabled()
+    {
+        var result = await _factory.Controller<IssueAttachmentsController>().Upload(UnknownIid, new CreateAttachmentDTO { File = [] });
+
+        Assert.Equal(403, Status(result));
+        Assert.Contains("Attachments are not enabled for this site.", Body(result));
     }
 
     [Fact]

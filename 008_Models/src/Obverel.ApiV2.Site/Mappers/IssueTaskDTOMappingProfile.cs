@@ -18,6 +18,12 @@ namespace Obverel.ApiV2.Site.Mappers
                 .ForMember(dest => dest.DueDate, o => o.MapFrom(src => src.DueDate.ToNullableDateOnly()))
                 .ForMember(dest => dest.Id, o => o.MapFrom(src => src.Iid));
 
+            CreateMap<CreateIssueTaskDTO, CreateIssueTask>()
+                .ForMember(dest => dest.DueDate, o => o.MapFrom(src => src.DueDate.ToNullableDateTime()))
+                .ForMember(dest => dest.Response, o => o.MapFrom(src => src.Response == CreateTaskResponse.Cancel
+                    ? Obverel.Domain.Models.Tasks.TaskResponse.Cancel
+                    : Obverel.Domain.Models.Tasks.TaskResponse.None));
+
             CreateMap<EnumCriteriaDTO<Models.DTO.Issues.Tasks.TaskType>, EnumFilter<Obverel.Domain.Models.Tasks.TaskType>>();
             CreateMap<EnumCriteriaDTO<Models.DTO.Issues.Tasks.TaskResponse>, EnumFilter<Obverel.Domain.Models.Tasks.TaskResponse>>();
             CreateMap<IssueTasksFilterDTO, IssueTaskFilter>()
