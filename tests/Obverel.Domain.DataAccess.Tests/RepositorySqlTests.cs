@@ -2,12 +2,18 @@ using System.Data;
 using Microsoft.Extensions.Logging.Abstractions;
 using Obverel.Domain.DataAccess.Models.Attachments;
 using Obverel.Domain.DataAccess.Repository.Attachments.Issues;
+using Obverel.Domain.DataAccess.Repository.Issues;
 using Obverel.Domain.DataAccess.Repository.Issues.UserDefined;
 using Obverel.Domain.DataAccess.Repository.Legacy.Email;
 using Obverel.Domain.DataAccess.Repository.Organizations;
+using Obverel.Domain.DataAccess.Repository.Tasks;
 using Obverel.Domain.Models.Filters;
 using Obverel.Domain.Models.Filters.FieldFilters;
+using Obverel.Domain.Models.Issue;
+using Obverel.Domain.Models.Issue.Visibility;
 using Obverel.Domain.Models.Organization;
+using Obverel.Domain.Models.Permissions;
+using Obverel.Domain.Models.Tasks;
 using Xunit;
 
 namespace Obverel.Domain.DataAccess.Tests;
@@ -110,5 +116,37 @@ public class RepositorySqlTests
         Assert.Contains("OUTPUT 'UDListData' AS ChangedTable, DELETED.UDListID AS RowKey INTO @rowKeysDeleted", sql);
         Assert.Contains("EXECUTE spAdminAuditHistory_SetInitiatingUserIdForDeletes @initiatingUserId, @rowKeysDeleted", sql);
         Assert.Equal("admin", _db.Last["initiatingUserId"]);
+    }
+
+    [Fact]
+    public async Task TaskSearch_FiltersTheTasksTableAndDecodesTheName()
+    {
+        _db.Results.Enqueue(FakeConnection.Rows([("Id", 7), ("Name", "Call O''Neil"), ("Type", "Yes/No"), ("IsActive", true), ("TotalItems", 1)]));
+        var repository = new TaskRepository(_db, NullLogger<TaskRepository>.Instance);
+
+        var page = await repository.Search(new TaskFilter { Id = new IntFilter { Type = IntMatchType.EqualTo, Values = [7] }, PageNumber = 1, PageSize = 10 });
+
+        Assert.Contains("FROM [Tasks] AS [t]", _db.Last.CommandText);
+        Assert.Contains("[t].[TaskID] = @p", _db.Last.CommandText);
+        Assert.Contains("7", _db.Last.Values);
+        var task = Assert.Single(page.Items);
+        Assert.Equal((7, "Call O'Neil", "Yes/No", 1), (task.Id, task.Name, task.Type, page.TotalItems));
+    }
+
+    [Fact]
+    public async Task IssueSearch_KeepsToTheUsersVisibleIssuesAndBuildsReferencedEntities()
+    {
+        _db.Results.Enqueue(FakeConnection.Rows([("IssueNumber", 5), ("Subject", "O''Neil's printer"), ("IsOpen", true), ("PriorityName", "High"), ("PriorityIid", 2), ("PriorityId", 2), ("TotalItems", 1)]));
+        var repository = new IssueRepository(_db, NullLogger<IssueRepository>.Instance, null);
+        var visibility = new IssueVisibilitySettings { UserDetails = new UserDetails { UserId = "jdoe", Permissions = new ApplicationUserPermissions() }, FeatureVisibility = new FeatureState() };
+
+        var page = await repository.Search(new AdvancedIssueRootFilter { PageNumber = 1, PageSize = 10, Properties = { IncludeUdfs = false } }, visibility);
+
+        var sql = _db.Last.CommandText;
+        Assert.Contains("JOIN [AllowedIssuesUnionCte] AS [aiuc] ON [aiuc].[IssueNbr] = [Issues].[IssueNbr]", sql);
+        Assert.Contains("OFFSET @p", sql);
+        Assert.Equal("jdoe", _db.Last["UserId"]);
+        var issue = Assert.Single(page.Items);
+        Assert.Equal((5, "O'Neil's printer", "High", 2, 1), (issue.IssueNumber, issue.Subject, issue.Priority.Name, issue.Priority.Iid, page.TotalItems));
     }
 }
