@@ -31,6 +31,20 @@ public static class ApiV1Server
 
     public static IServiceProvider Provider { get; private set; }
 
+    /// <summary>
+    /// A controller from the program's own container, called behind the licence and API-key authorization filter
+    /// (which no test may pass without a licence).
+    /// </summary>
+    public static TController Controller<TController>() where TController : ApiController
+    {
+        Start();
+        var controller = Provider.CreateScope().ServiceProvider.GetRequiredService<TController>();
+        controller.Configuration = GlobalConfiguration.Configuration;
+        controller.Request = new HttpRequestMessage();
+        controller.Request.SetConfiguration(GlobalConfiguration.Configuration);
+        return controller;
+    }
+
     /// <summary>The OWIN app as Startup.Configuration built it.</summary>
     public static Microsoft.Owin.Builder.AppBuilder OwinApp
     {
@@ -39,7 +53,6 @@ public static class ApiV1Server
             Start();
             return _owinApp;
         }
-        private set => _owinApp = value;
     }
 
     private static Microsoft.Owin.Builder.AppBuilder _owinApp;
@@ -86,8 +99,8 @@ public static class ApiV1Server
 
             // As the host does: a request context around the start, then Startup (licence middleware, WebAPIConfig.Register).
             System.Web.HttpContext.Current = new System.Web.HttpContext("127.0.0.1");
-            OwinApp = new Microsoft.Owin.Builder.AppBuilder();
-            new Startup().Configuration(OwinApp);
+            _owinApp = new Microsoft.Owin.Builder.AppBuilder();
+            new Startup().Configuration(_owinApp);
             _invoker = new HttpMessageInvoker(new HttpServer(GlobalConfiguration.Configuration));
         }
     }

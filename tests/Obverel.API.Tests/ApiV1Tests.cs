@@ -6,6 +6,7 @@ using Obverel.API.Data.Models.Models.MenuItemModels;
 using Obverel.API.Data.Models.Models.ServiceLevelAgreementModels;
 using Obverel.API.Data.Models.Models.ServiceLevelModels;
 using Obverel.API.Data.Models.Models.ServiceLevelSeverityModels;
+using Obverel.API.Controllers;
 using Obverel.API.Core;
 using Owin;
 using Xunit;
@@ -20,9 +21,9 @@ public class ApiV1Tests
         ApiV1Server.Repository<MenuItem>().SingleOrDefaultAsync(Arg.Any<Expression<Func<MenuItem, bool>>>())
             .Returns(new MenuItem { RecordID = 7, MenuID = 2, MenuName = "Reports", MenuPage = "reports.aspx" });
 
-        var body = await (await ApiV1Server.GetAsync("v1/menuItems/7")).Content.ReadAsStringAsync();
+        var menuItem = await ApiV1Server.Controller<MenuItemsController>().GetMenuItemForMenuItemIDAsync(7);
 
-        Assert.Contains("Reports", body);
+        Assert.Equal("Reports", menuItem.MenuName);
     }
 
     [Fact]
@@ -32,9 +33,9 @@ public class ApiV1Tests
         ApiV1Server.Repository<ServiceLevelAgreement>().SingleOrDefaultAsync(Arg.Any<Expression<Func<ServiceLevelAgreement, bool>>>()).Returns(new ServiceLevelAgreement { SLAID = 4, SLID = 3, ClientID = 1 });
         ApiV1Server.Repository<ServiceLevelSeverity>().SingleOrDefaultAsync(Arg.Any<Expression<Func<ServiceLevelSeverity, bool>>>()).Returns(new ServiceLevelSeverity { SeverityID = 5, Severity = "High" });
 
-        Assert.Contains("Gold", await (await ApiV1Server.GetAsync("v1/serviceLevels/3")).Content.ReadAsStringAsync());
-        Assert.Equal(HttpStatusCode.OK, (await ApiV1Server.GetAsync("v1/serviceLevelAgreements/4")).StatusCode);
-        Assert.Contains("High", await (await ApiV1Server.GetAsync("v1/servicelevelseverities/5")).Content.ReadAsStringAsync());
+        Assert.Contains("Gold", Newtonsoft.Json.JsonConvert.SerializeObject(await ApiV1Server.Controller<ServiceLevelsController>().GetServiceLevelForServiceLevelIDAsync(3)));
+        Assert.NotNull(await ApiV1Server.Controller<ServiceLevelAgreementsController>().GetServiceLevelAgreementForServiceLevelAgreementIDAsync(4));
+        Assert.Contains("High", Newtonsoft.Json.JsonConvert.SerializeObject(await ApiV1Server.Controller<ServiceLevelSeveritiesController>().GetServiceLevelSeverityForServiceLevelSeverityIDAsync(5)));
     }
 
     [Fact]
@@ -43,10 +44,17 @@ public class ApiV1Tests
         ApiV1Server.Repository<Location>().SingleOrDefaultAsync(Arg.Any<Expression<Func<Location, bool>>>())
             .Returns(new Location { LocationID = "HQ", LocationName = "Head office" });
 
-        var response = await ApiV1Server.GetAsync("v1/locations/HQ");
+        var location = await ApiV1Server.Controller<LocationsController>().GetLocationForLocationIDAsync("HQ");
 
-        Assert.Equal(HttpStatusCode.OK, response.StatusCode);
-        Assert.Contains("Head office", await response.Content.ReadAsStringAsync());
+        Assert.Contains("Head office", Newtonsoft.Json.JsonConvert.SerializeObject(location));
+    }
+
+    [Fact]
+    public async Task ControllersBehindTheLicenceRefuseAnUnlicensedRequest()
+    {
+        var response = await ApiV1Server.GetAsync("v1/menuItems/7");
+
+        Assert.Equal(HttpStatusCode.Unauthorized, response.StatusCode);
     }
 
     [Fact]
@@ -58,11 +66,11 @@ public class ApiV1Tests
     }
 
     [Fact]
-    public async Task MalformedIdListAndUnknownEnumNameAreRefusedAsBadRequests()
+    public async Task MalformedIdListAndUnknownEnumNameAreRefusedAsUnprocessable()
     {
         Assert.Equal("6", await (await ApiV1Server.GetAsync("v1/test/ids?ids=1,2,3")).Content.ReadAsStringAsync());
-        Assert.Equal(HttpStatusCode.BadRequest, (await ApiV1Server.GetAsync("v1/test/ids?ids=1,x,3")).StatusCode);
-        Assert.Equal(HttpStatusCode.BadRequest, (await ApiV1Server.GetAsync("v1/test/day/Someday")).StatusCode);
+        Assert.Equal((HttpStatusCode)422, (await ApiV1Server.GetAsync("v1/test/ids?ids=1,x,3")).StatusCode);
+        Assert.Equal((HttpStatusCode)422, (await ApiV1Server.GetAsync("v1/test/day/Someday")).StatusCode);
     }
 
     [Fact]

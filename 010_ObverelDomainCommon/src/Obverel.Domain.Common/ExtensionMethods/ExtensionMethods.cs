@@ -121,6 +121,8 @@ public static class ExtensionMethods
                 return member.Member.Name;
             case ParameterExpression parameter:
                 return parameter.Name;
+            case MethodCallExpression call when call.Object == null && call.Arguments.Any(a => a is MemberExpression m && IsParameterMember(m)):
+                return $"{call.Method.DeclaringType?.Name}.{call.Method.Name}({string.Join(", ", call.Arguments.Select(a => a.GenerateTextRepresentation()))})";
             case ConstantExpression or MemberExpression or MethodCallExpression or NewArrayExpression:
                 return ValueText(Expression.Lambda(expression).Compile().DynamicInvoke());
             default:

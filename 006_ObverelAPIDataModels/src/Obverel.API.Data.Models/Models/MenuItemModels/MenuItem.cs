@@ -1,6 +1,7 @@
 using System.ComponentModel.DataAnnotations.Schema;
 using System.Data.Entity.ModelConfiguration;
 
+using Obverel.API.Data.Models.Data.Extensions;
 using Obverel.API.Data.Models.Infrastructure;
 using Obverel.API.Data.Models.Infrastructure.Interfaces;
 
@@ -9,6 +10,7 @@ namespace Obverel.API.Data.Models.Models.MenuItemModels
     /// <summary>
     /// An entry of an application menu (table dbo.MenuItems).
     /// </summary>
+    [CustomEntityIdPropertyName("RecordID")]
     public class MenuItem : Entity, IEntityCommon
     {
         [NotMapped]

@@ -35,6 +35,8 @@ namespace Obverel.API.Data.Models.Models.UserModels
         public int HomePageID { get; set; }
         public int TimeZoneID { get; set; }
         public bool TimeZoneDlt { get; set; }
+        public string ListFormat { get; set; }
+        public Guid? DefaultIssueHubTabId { get; set; }
         public bool Inactive { get; set; }
         public bool? CannotLogin { get; set; }
         public bool? IsSysAdmin { get; set; }

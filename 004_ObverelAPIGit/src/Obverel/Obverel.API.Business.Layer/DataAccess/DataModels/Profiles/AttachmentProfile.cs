@@ -23,6 +23,8 @@ namespace Obverel.DataModels
 				.ForMember(attachment => attachment.FileSize   , dto => dto.MapFrom(x => x.FileSizeInBytes ))
 				.ForMember(attachment => attachment.OrigFileName, dto => dto.MapFrom(x => x.FileName       ))
 				.ForMember(attachment => attachment.FileName   , dto => dto.MapFrom(x => x.StorageFileName ))
+				.ForMember(attachment => attachment.FileHash   , dto => dto.Ignore())
+				.ForMember(attachment => attachment.FileHashVersion, dto => dto.Ignore())
 				.ForMember(attachment => attachment.ObjectState, dto => dto.Ignore()												 );
 
 
@@ -38,6 +40,8 @@ namespace Obverel.DataModels
 				.ForMember(attachment => attachment.OrigFileName, dto => dto.MapFrom(x => x.FileName))
 				.ForMember(attachment => attachment.ID         , dto => dto.Ignore())
 				.ForMember(attachment => attachment.AttachmentID, dto => dto.Ignore())
+				.ForMember(attachment => attachment.FileHash   , dto => dto.Ignore())
+				.ForMember(attachment => attachment.FileHashVersion, dto => dto.Ignore())
 			    .ForMember(attachment => attachment.ObjectState, dto => dto.Ignore());
 		}
 	}
