@@ -6,6 +6,8 @@ using Obverel.Domain.Business.Authorization;
 using Obverel.Domain.Business.Authorization.Interfaces;
 using Obverel.Domain.Business.Licensing;
 using Obverel.Domain.Business.Licensing.Interfaces;
+using Obverel.Domain.DataAccess.Infrastructure.Interactors;
+using Obverel.Domain.DataAccess.Infrastructure.Interfaces;
 
 var builder = WebApplication.CreateBuilder(args);
 var connectionString = builder.Configuration.GetConnectionString("Obverel");
@@ -24,9 +26,10 @@ builder.Services
     .AddProcessScopedCaching()
     .AddSwagger()
     .AddLocalization()
-    .AddAutoMapper(typeof(Program))
+    .AddAutoMapper(typeof(Program), typeof(UserSpecificationSetGeneratorDispatcher))
     .AddScoped<IApplicationLicense>(_ => new ApplicationLicense(string.Empty, connectionString))
     .AddScoped<IUserSpecificationSetGeneratorDispatcher, UserSpecificationSetGeneratorDispatcher>()
+    .AddScoped<IApplicationFeatureParameterInteractor, ApplicationFeatureParameterInteractor>()
     .AddSingleton(sessionSigningKey)
     .AddScoped<ITokenService, JwtService>()
     .AddSingleton<JWT.IDateTimeProvider, DateProvider>()

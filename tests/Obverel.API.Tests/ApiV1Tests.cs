@@ -1,13 +1,18 @@
 using System.Linq.Expressions;
 using System.Net;
 using NSubstitute;
+using Obverel.API.Data.Models.Infrastructure.Database;
+using Obverel.API.Data.Models.Models.AttachmentModels;
 using Obverel.API.Data.Models.Models.LocationModels;
 using Obverel.API.Data.Models.Models.MenuItemModels;
+using Obverel.API.Data.Models.Models.NoteModels;
 using Obverel.API.Data.Models.Models.ServiceLevelAgreementModels;
 using Obverel.API.Data.Models.Models.ServiceLevelModels;
 using Obverel.API.Data.Models.Models.ServiceLevelSeverityModels;
 using Obverel.API.Controllers;
 using Obverel.API.Core;
+using Obverel.API.Data.Models.Repository;
+using Obverel.DataModels.DTOs;
 using Owin;
 using Xunit;
 
@@ -47,6 +52,40 @@ public class ApiV1Tests
         var location = await ApiV1Server.Controller<LocationsController>().GetLocationForLocationIDAsync("HQ");
 
         Assert.Contains("Head office", Newtonsoft.Json.JsonConvert.SerializeObject(location));
+    }
+
+    [Fact]
+    public async Task NoteIsReadByItsIDThroughItsStoredProcedure()
+    {
+        ApiV1Server.Repository<Note>().ExecuteStoredProcedureAsync<ReadNoteDTO>("[dbo].[GetNoteForNoteID]",
+                Arg.Is<IDictionary<string, object>>(p => (int)p["NoteID"] == 9), Arg.Any<UnitOfWorkOptions>(), false)
+            .Returns(new StoredProcedureExecutionResults<ReadNoteDTO> { Results = new[] { new ReadNoteDTO { NoteID = 9, IssueNumber = 4, NoteText = "Printer fixed" } } });
+
+        var note = await ApiV1Server.Controller<NotesController>().GetNoteForNoteIDAsync(9);
+
+        Assert.Equal("Printer fixed", note.NoteText);
+    }
+
+    [Fact]
+    public async Task ANoteIDOfZeroIsRefusedByTheBuildersReadValidation()
+    {
+        var error = await Assert.ThrowsAsync<System.Web.Http.HttpResponseException>(() => ApiV1Server.Controller<NotesController>().GetNoteForNoteIDAsync(0));
+
+        Assert.Contains("Note ID cannot be blank on read.", await error.Response.Content.ReadAsStringAsync());
+    }
+
+    [Fact]
+    public async Task AttachmentIsReadWithItsStoredFileContent()
+    {
+        Directory.CreateDirectory("attachments");
+        await File.WriteAllTextAsync(Path.Combine("attachments", "20260101_readme.txt"), "hello");
+        ApiV1Server.Repository<Attachment>().SingleOrDefaultAsync(Arg.Any<Expression<Func<Attachment, bool>>>())
+            .Returns(new Attachment { AttachmentID = 11, IssueNbr = 4, FileName = "20260101_readme.txt", OrigFileName = "readme.txt" });
+
+        var attachment = await ApiV1Server.Controller<AttachmentsController>().GetAttachmentForAttachmentIDAsync(11);
+
+        Assert.Equal("readme.txt", attachment.FileName);
+        Assert.Equal("hello", System.Text.Encoding.ASCII.GetString(attachment.FileContent));
     }
 
     [Fact]

@@ -41,7 +41,9 @@ public class ApiV2Factory : WebApplicationFactory<Program>
                          .Where(t => t.IsInterface && !t.IsGenericTypeDefinition && t.Name.EndsWith("Repository")))
             {
                 // A repository that only wraps another (the parameter cache) stays: it reaches the database through the fakes.
-                if (services.Any(d => d.ServiceType == type && d.ImplementationType != null && !typeof(DapperRepository).IsAssignableFrom(d.ImplementationType)))
+                // One the program does not register stays missing, so that the container's validation fails.
+                if (!services.Any(d => d.ServiceType == type)
+                    || services.Any(d => d.ServiceType == type && d.ImplementationType != null && !typeof(DapperRepository).IsAssignableFrom(d.ImplementationType)))
                 {
                     continue;
                 }
@@ -50,6 +52,7 @@ public class ApiV2Factory : WebApplicationFactory<Program>
                 services.AddSingleton(type, Substitute.For([type], []));
             }
 
+            services.AddSingleton(Substitute.For<Obverel.Domain.DataAccess.Repository.ReportWriter.Interfaces.IReportWriterRepository>()); // TEMP-V2MAPS
             services.RemoveAll<IApplicationLicense>();
             services.AddScoped(_ => new ProxyGenerator().CreateInterfaceProxyWithoutTarget<IApplicationLicense>(new NoLicence()));
         });

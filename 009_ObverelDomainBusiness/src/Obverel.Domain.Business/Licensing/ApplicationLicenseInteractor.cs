@@ -1,3 +1,4 @@
+using Microsoft.Extensions.DependencyInjection;
 using Obverel.Domain.Business.Licensing.Interfaces;
 using Obverel.Domain.Licensing.Common.Infrastructure;
 using Obverel.Domain.Models.Permissions;
@@ -9,15 +10,19 @@ namespace Obverel.Domain.Business.Licensing;
 /// </summary>
 public class ApplicationLicenseInteractor : IApplicationLicenseInteractor
 {
-    private readonly IApplicationLicense _applicationLicense;
+    private readonly Lazy<IApplicationLicense> _applicationLicense;
 
-    public ApplicationLicenseInteractor(IApplicationLicense applicationLicense)
+    /// <summary>
+    /// The licence reads the database when it is made: it is taken from <paramref name="services"/> at the first
+    /// question, so a request that asks none (one without credentials) is refused without reaching the database.
+    /// </summary>
+    public ApplicationLicenseInteractor(IServiceProvider services)
     {
-        _applicationLicense = applicationLicense;
+        _applicationLicense = new Lazy<IApplicationLicense>(services.GetRequiredService<IApplicationLicense>);
     }
 
     public ApplicationUserPermissions GetApplicationUserPermissionsForUserID(string userID) =>
-        _applicationLicense.GetApplicationUserPermissionsForUserID(userID);
+        _applicationLicense.Value.GetApplicationUserPermissionsForUserID(userID);
 
     public bool DoesUserHavePermission(string userID, LicensingPermissions.UserPermissions userPermission) =>
         GetApplicationUserPermissionsForUserID(userID).CalculatedUserPermissions

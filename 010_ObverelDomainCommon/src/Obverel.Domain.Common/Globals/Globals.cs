@@ -30,31 +30,34 @@ namespace Obverel.Domain.Common.Globals
         }
 
         /// <summary>
-        /// The context in which a data model or DTO is validated.
+        /// The context in which a data model or DTO is validated. The operations and the data-model builders name
+        /// the same context differently (a fetch by id is a read, a creation's structural check a create): such
+        /// names share one value, so the builder's checks run for the operation's call.
         /// </summary>
         public enum ValidationContext
         {
             None = 0,
             Read,
-            ReadById,
+            ReadById = Read,
+            Fetch = Read,
+            FetchValidationContext = Read,
+            DataModel = Read,
+            DTO = Read,
+            DTOBusinessLogic = Read,
             ReadForIssueNumber,
-            Fetch,
-            FetchValidationContext,
+            IssueNumberLookup = ReadForIssueNumber,
             Create,
-            CreationValidationContext,
+            CreationValidationContext = Create,
+            StructuralValidation = Create,
             Update,
-            Modify,
-            ModificationValidationContext,
+            Modify = Update,
+            ModificationValidationContext = Update,
             Remove,
             Inactivate,
             Rebuild,
             Lock,
             Unlock,
             GetCheckoutStatus,
-            DataModel,
-            StructuralValidation,
-            DTO,
-            DTOBusinessLogic,
             DTO_Create,
             DTO_Update,
             DTO_UpdatePassword,
@@ -65,7 +68,6 @@ namespace Obverel.Domain.Common.Globals
             IssueUpdateOne,
             IssueQuery,
             IssueSearch,
-            IssueNumberLookup,
             NoteCreateNewNoteWithIssue,
         }
 

@@ -117,8 +117,8 @@ public partial class UserSpecificationSetGeneratorDispatcher : IUserSpecificatio
         return new ActiveDirectoryResolutionContainer(
             await resolveableActiveDirectoryUserSetGeneratorDelegate(activeDirectoryConnectionId, activeDirectorySearchText),
             activeDirectoryMappingContainer, new ErrorContainerSet(Enumerable.Empty<IErrorContainer>().ToList()),
-            ApplicationFeatureParameterInteractor.IsApplicationFeatureEnabled(Globals.ApplicationParameter.LocationTableMapping, applicationFeatureStateContainerDictionary),
             ApplicationFeatureParameterInteractor.IsApplicationFeatureEnabled(Globals.ApplicationParameter.DepartmentTableMapping, applicationFeatureStateContainerDictionary),
+            ApplicationFeatureParameterInteractor.IsApplicationFeatureEnabled(Globals.ApplicationParameter.LocationTableMapping, applicationFeatureStateContainerDictionary),
             ApplicationFeatureParameterInteractor.IsApplicationFeatureEnabled(Globals.ApplicationParameter.OrganizationTableMapping, applicationFeatureStateContainerDictionary));
     }
 

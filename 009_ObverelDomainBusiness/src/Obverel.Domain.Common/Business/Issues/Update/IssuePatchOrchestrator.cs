@@ -132,15 +132,15 @@ namespace Obverel.Domain.Business.Issues.Update
             // Description is handled below for notes, can't process it in the loop.
             _patchHandlers[$"/{PatchIssueFieldPaths.Description}"] = (request, _) => HandleDescription(request, _);
             _patchHandlers[$"/{PatchIssueFieldPaths.AssignedToUser}"] = (request, _) => HandleAssignedToUser(request, _);
-            _patchHandlers[$"/{PatchIssueFieldPaths.OwnershipUser}"] = (request, _) => HandleNextActionUser(request, _);
+            _patchHandlers[$"/{PatchIssueFieldPaths.NextActionUser}"] = (request, _) => HandleNextActionUser(request, _);
             _patchHandlers[$"/{PatchIssueFieldPaths.Severity}"] = (request, _) => HandleSeverity(request, _);
-            _patchHandlers[$"/{PatchIssueFieldPaths.SubStatus}"] = (request, _) => HandleSubstatus(request, _);
-            _patchHandlers[$"/{PatchIssueFieldPaths.History}"] = (request, _) => HandleNote(request, _);
-            _patchHandlers[$"/{PatchIssueFieldPaths.CustomRecord1}"] = (request, _) => HandleCustomRecord1(request, _);
-            _patchHandlers[$"/{PatchIssueFieldPaths.CustomRecord2}"] = (request, _) => HandleCustomRecord2(request, _);
-            _patchHandlers[$"/{PatchIssueFieldPaths.CustomRecord3}"] = (request, _) => HandleCustomRecord3(request, _);
-            _patchHandlers[$"/{PatchIssueFieldPaths.CustomRecord4}"] = (request, _) => HandleCustomRecord4(request, _);
-            _patchHandlers[$"/{PatchIssueFieldPaths.CustomRecord5}"] = (request, _) => HandleCustomRecord5(request, _);
+            _patchHandlers[$"/{PatchIssueFieldPaths.Substatus}"] = (request, _) => HandleSubstatus(request, _);
+            _patchHandlers[$"/{PatchIssueFieldPaths.Note}"] = (request, _) => HandleNote(request, _);
+            _patchHandlers[$"/{PatchIssueFieldPaths.CustomRecordField1}"] = (request, _) => HandleCustomRecord1(request, _);
+            _patchHandlers[$"/{PatchIssueFieldPaths.CustomRecordField2}"] = (request, _) => HandleCustomRecord2(request, _);
+            _patchHandlers[$"/{PatchIssueFieldPaths.CustomRecordField3}"] = (request, _) => HandleCustomRecord3(request, _);
+            _patchHandlers[$"/{PatchIssueFieldPaths.CustomRecordField4}"] = (request, _) => HandleCustomRecord4(request, _);
+            _patchHandlers[$"/{PatchIssueFieldPaths.CustomRecordField5}"] = (request, _) => HandleCustomRecord5(request, _);
         }
 
         public async Task ProcessPatchOperations(PatchIssueRequest request, IUserIds initiatingUser, CancellationToken cancellationToken)
