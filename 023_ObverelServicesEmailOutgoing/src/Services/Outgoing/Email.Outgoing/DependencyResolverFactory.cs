@@ -48,6 +48,7 @@ using System.Data;
 using System.Runtime.Caching;
 using System.Collections.Specialized;
 using LegacyEmail = Obverel.Domain.DataAccess.Repository.Legacy.Email.Interfaces;
+using LegacyEmailRepositories = Obverel.Domain.DataAccess.Repository.Legacy.Email;
 using IssueAttachmentRepository = Obverel.Domain.DataAccess.Repository.Attachments.Issues.IssueAttachmentRepository;
 
 namespace Obverel.Services.Email.Outgoing.DependencyInjection
@@ -154,6 +155,9 @@ namespace Obverel.Services.Email.Outgoing.DependencyInjection
                                                                                                        sp.GetRequiredService<LegacyEmail.IUserRepository>(),
                                                                                                        sp.GetRequiredService<LegacyEmail.IOutgoingEmailQueueRepository>(),
                                                                                                        sp.GetRequiredService<ILogger<ErrorNotificationProcessor>>()))
+                            .AddScoped<LegacyEmail.IParametersRepository, LegacyEmailRepositories.DapperParametersRepository>()
+                            .AddScoped<LegacyEmail.IUserRepository, LegacyEmailRepositories.DapperUserRepository>()
+                            .AddScoped<LegacyEmail.IOutgoingEmailQueueRepository, LegacyEmailRepositories.DapperOutgoingEmailQueueRepository>()
                             .AddScoped<IOutgoingEmailRepository>(sp => new OutgoingEmailRepository(sp.GetRequiredService<IDbConnection>(),
                                                                                                     oldContainer.GetRequiredService<ILogger<OutgoingEmailRepository>>()))
                             .AddScoped<IOAuthProviderRepository>(sp => new OAuthProviderRepository(sp.GetRequiredService<IDbConnection>(),
