@@ -1,9 +1,11 @@
 using System.Security.Cryptography;
 using System.Text;
+using Microsoft.Extensions.DependencyInjection;
 using NSubstitute;
 using Obverel.Services.Email.Incoming.MessageProcessor;
 using Obverel.Domain.DataAccess.Models.Legacy.Users;
 using Obverel.Services.Email.Incoming.Common;
+using Obverel.Services.Email.Incoming.Common.Configuration;
 using Obverel.Services.Email.Incoming.MessageProcessor.EmailNotifications;
 using Obverel.Services.Email.Incoming.MessageProcessor.MessageToken;
 using Obverel.Services.Email.Incoming.MessageProcessor.Repositories;
@@ -19,6 +21,11 @@ public class MessageProcessorTests
 
     private Task<(string resultMessage, int issueNbr)> Process(QueueItem mail) =>
         _context.Resolve<IMessageProcessor>().ProcessSingleMessage(mail);
+
+    [Fact]
+    public void ProgramsOwnContainerBuilds() =>
+        Program.ConfigureServices(ServiceConfiguration.BuildFromArguments(["no-site.config", Path.GetTempPath()]))
+            .BuildServiceProvider(new ServiceProviderOptions { ValidateOnBuild = true, ValidateScopes = true }).Dispose();
 
     [Fact]
     public async Task NewSubjectBecomesNewIssue()

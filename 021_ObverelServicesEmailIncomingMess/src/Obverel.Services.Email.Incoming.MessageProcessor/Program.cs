@@ -3,25 +3,35 @@ using Microsoft.Data.SqlClient;
 using Microsoft.Extensions.Configuration;
 using Microsoft.Extensions.DependencyInjection;
 using Obverel.Domain.Business.ActiveDirectory.Dispatchers;
+using Obverel.Domain.Business.ActiveDirectory.Factories;
+using Obverel.Domain.Business.ActiveDirectory.Factories.Interfaces;
+using Obverel.Domain.Business.ActiveDirectory.Interactors;
 using Obverel.Domain.Business.ActiveDirectory.Interfaces;
+using Obverel.Domain.Business.ActiveDirectory.Resolvers;
+using Obverel.Domain.Business.ActiveDirectory.Resolvers.Interfaces;
 using Obverel.Domain.Business.LegacyValidation;
 using Obverel.Domain.Business.LegacyValidation.Interfaces;
 using Obverel.Domain.Business.Licensing;
 using Obverel.Domain.Business.Licensing.Interfaces;
+using Obverel.Domain.Business.SecureStorage;
 using Obverel.Domain.Business.Users.Factories;
 using Obverel.Domain.Business.Users.Factories.Interfaces;
 using Obverel.Domain.Common.Interactors;
 using Obverel.Domain.Common.Resolvers.Interfaces;
 using Obverel.Domain.Common.Resolvers.User;
 using Obverel.Domain.DataAccess;
+using Obverel.Domain.DataAccess.Infrastructure.Interactors;
+using Obverel.Domain.DataAccess.Infrastructure.Interfaces;
 using Obverel.Domain.DataAccess.Repository;
 using Obverel.Domain.DataAccess.Repository.IdentityManagement;
 using Obverel.Domain.DataAccess.Repository.IdentityManagement.Interfaces;
 using Obverel.Domain.DataAccess.Repository.Legacy.Email;
 using Obverel.Domain.DataAccess.Repository.Legacy.Email.Interfaces;
+using Obverel.Domain.DataAccess.Repository.SecureStorage;
 using Obverel.Domain.DataAccess.Repository.Visibility;
 using Obverel.Domain.DataAccess.Repository.Visibility.Interfaces;
 using Obverel.Domain.Models.Licensing.Interfaces;
+using Obverel.Domain.SecureStorage.Interfaces;
 using Obverel.Domain.Transactions;
 using Obverel.Services.Email.Common.Interactors;
 using Obverel.Services.Email.Common.Interactors.Interfaces;
@@ -133,6 +143,25 @@ public static class Program
             .AddSingleton<ILdapSettingsRepository, LdapSettingsRepository>()
             .AddSingleton<IDomainSetValidatorAsync<ILicenseValidatableUserModel>, LicenseValidatableUserModelSetApplicationLicenseValidator>()
             .AddSingleton<IUserSpecificationSetPropertyValidator, UserSpecificationSetPropertyValidator>()
+            .AddAutoMapper(typeof(UserSpecificationSetGeneratorDispatcher))
+            .AddSingleton<IActiveDirectoryMappingEntityRepository, ActiveDirectoryMappingEntityRepository>()
+            .AddSingleton<IActiveDirectoryUserMappingRepository, ActiveDirectoryUserMappingRepository>()
+            .AddSingleton<IActiveDirectoryScheduledImportRepository, ActiveDirectoryScheduledImportRepository>()
+            .AddSingleton<DataAccess.ILocationsRepository, LocationsRepository>()
+            .AddSingleton<DataAccess.IDepartmentRepository, DepartmentRepository>()
+            .AddSingleton<IProtectedDataRepository, ProtectedDataRepository>()
+            .AddSingleton<ISecureKeyStorage, SecureKeyStorage>()
+            .AddSingleton<ISecureStorage>(sp => new TracingSecureStorage(sp.GetRequiredService<ITracingInteractor>(), ActivatorUtilities.CreateInstance<SecureData>(sp)))
+            .AddSingleton<ILdapConnectionInteractor, LdapConnectionInteractor>()
+            .AddSingleton<ILdapServerFactory, LdapServerFactory>()
+            .AddSingleton<IActiveDirectoryUserSearchInteractorFactory, ActiveDirectoryUserSearchInteractorFactory>()
+            .AddSingleton<IActiveDirectoryApplicationMappingInteractor, ActiveDirectoryApplicationMappingInteractor>()
+            .AddSingleton<IApplicationFeatureParameterInteractor, ApplicationFeatureParameterInteractor>()
+            .AddSingleton<IWrappedUserIdResolver, WrappedUserIdResolver>()
+            .AddSingleton<IExistingUserEntityPropertyResolver, ExistingUserEntityPropertyResolver>()
+            .AddSingleton<ILocationMappingResolver, LocationMappingResolver>()
+            .AddSingleton<IDepartmentMappingResolver, DepartmentMappingResolver>()
+            .AddSingleton<IDisplayNameResolver, DisplayNameResolver>()
             .AddSingleton<IUserSpecificationSetGeneratorDispatcher, UserSpecificationSetGeneratorDispatcher>()
             .AddSingleton<IUserSpecificationSetImportDispatcher, UserSpecificationSetImportDispatcher>()
             .AddSingleton<IActiveDirectory, ActiveDirectory>()
