@@ -52,7 +52,6 @@ public class ApiV2Factory : WebApplicationFactory<Program>
                 services.AddSingleton(type, Substitute.For([type], []));
             }
 
-            services.AddSingleton(Substitute.For<Obverel.Domain.DataAccess.Repository.ReportWriter.Interfaces.IReportWriterRepository>()); // TEMP-V2MAPS
             services.RemoveAll<IApplicationLicense>();
             services.AddScoped(_ => new ProxyGenerator().CreateInterfaceProxyWithoutTarget<IApplicationLicense>(new NoLicence()));
         });

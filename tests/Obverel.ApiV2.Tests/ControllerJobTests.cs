@@ -4,7 +4,10 @@ using Microsoft.AspNetCore.Mvc.Infrastructure;
 using NSubstitute;
 using Obverel.ApiV2.Core.Models.Authentication;
 using Obverel.ApiV2.Site.Controllers;
+using Obverel.ApiV2.Site.Models;
 using Obverel.ApiV2.Site.Models.DTO.Attachments;
+using Obverel.ApiV2.Site.Models.DTO.Causes;
+using Obverel.ApiV2.Site.Models.DTO.Classes;
 using Obverel.ApiV2.Site.Models.DTO.ConfigurationItems;
 using Obverel.ApiV2.Site.Models.DTO.CustomRecordTables;
 using Obverel.ApiV2.Site.Models.DTO.Departments;
@@ -16,13 +19,21 @@ using Obverel.ApiV2.Site.Models.DTO.History.IssueSubstatusHistory;
 using Obverel.ApiV2.Site.Models.DTO.IssueHub;
 using Obverel.ApiV2.Site.Models.DTO.Issues;
 using Obverel.ApiV2.Site.Models.DTO.Issues.Tasks;
+using Obverel.ApiV2.Site.Models.DTO.Issues.Udfs;
 using Obverel.ApiV2.Site.Models.DTO.IssueTypes;
 using Obverel.ApiV2.Site.Models.DTO.Locations.Regions;
 using Obverel.ApiV2.Site.Models.DTO.Priorities;
+using Obverel.ApiV2.Site.Models.DTO.Projects;
+using Obverel.ApiV2.Site.Models.DTO.ServiceLevelAgreements;
 using Obverel.ApiV2.Site.Models.DTO.ServiceLevels;
 using Obverel.ApiV2.Site.Models.DTO.Severities;
 using Obverel.ApiV2.Site.Models.DTO.Solutions;
+using Obverel.ApiV2.Site.Models.DTO.SubStatus;
+using Obverel.ApiV2.Site.Models.DTO.Subtypes;
+using Obverel.ApiV2.Site.Models.DTO.Tasks;
 using Obverel.Domain.DataAccess.Repository.Interfaces;
+using Obverel.Domain.Models;
+using Obverel.Domain.Models.UserDefinedFields;
 using Xunit;
 
 namespace Obverel.ApiV2.Tests;
@@ -39,6 +50,8 @@ public class ControllerJobTests : IClassFixture<ApiV2Factory>
     public ControllerJobTests(ApiV2Factory factory)
     {
         _factory = factory;
+        // The site's optional features as a database without them answers: none is enabled.
+        factory.Fake<IParametersRepository>().GetApplicationFeatureState().Returns(new ApplicationFeatureState());
     }
 
     private static int? Status(object result) => (result as IStatusCodeActionResult)?.StatusCode;
@@ -72,7 +85,9 @@ public class ControllerJobTests : IClassFixture<ApiV2Factory>
         { "organizations", f => f.Controller<OrganizationsController>().GetByIId(UnknownIid), 403, "permission to view organizations" },
         { "groups", f => f.Controller<GroupsController>().GetByIid(UnknownIid), 403, "permission to view groups" },
         { "departments", f => f.Controller<DepartmentsController>().Search(new DepartmentFilterDTO()), 403, "permission to view Departments" },
-        { "service level agreements", f => f.Controller<ServiceLevelAgreementsController>().GetByIid(UnknownIid), 403, "not authorized to view a Service Level Agreement" },
+        { "service level agreements", f => f.Controller<ServiceLevelAgreementsController>().Get(new SlaPageAndSortDTO()), 403, "not authorized to view a Service Level Agreement" },
+        { "projects", f => f.Controller<ProjectsController>().Search(new ProjectFilterDTO()), 403, "not authorized to view Projects" },
+        { "tasks", f => f.Controller<TasksController>().Search(new TaskFilterDTO()), 403, "not authorized to view Tasks" },
         { "custom record tables", f => f.Controller<CustomRecordTablesController>().Get(new CustomRecordsPageAndSortDTO()), 403, "not authorized to view Custom Record Table" },
         { "issue forms", f => f.Controller<IssueFormsController>().GetIssueFormConfiguration(UnknownIid), 403, "not authorized to view issue form configuration" },
         { "issue hub views", f => f.Controller<IssueHubViewsController>().Search(new IssueHubViewFilterDTO()), 403, "not authorized to view Issue Hub View Definitions" },
@@ -94,6 +109,12 @@ public class ControllerJobTests : IClassFixture<ApiV2Factory>
     {
         { "issue tasks", f => f.Controller<IssueTasksController>().Search(UnknownIid, new AdvancedIssueTaskFilterDTO()), "Tasks are not enabled." },
         { "issue audit history", f => f.Controller<IssueAuditHistoryController>().Search(new AdvancedAuditHistoryFilterDTO()), "Auditing is not enabled" },
+        { "causes", f => f.Controller<CausesController>().Search(new CauseFilterDTO()), "Causes are disabled" },
+        { "classes", f => f.Controller<ClassesController>().Search(new ClassFilterDTO()), "Classes are disabled" },
+        { "substatuses", f => f.Controller<SubstatusesController>().Search(new SubstatusFilterDTO()), "Substatuses are disabled" },
+        { "subtypes 1", f => f.Controller<Subtypes1Controller>().Search(new SubtypeFilterDTO()), "Subtype1 is disabled" },
+        { "subtypes 2", f => f.Controller<Subtypes2Controller>().Search(new SubtypeFilterDTO()), "Subtype2 is disabled" },
+        { "subtypes 3", f => f.Controller<Subtypes3Controller>().Search(new SubtypeFilterDTO()), "Subtype3 is disabled" },
     };
 
     [Theory]
@@ -113,6 +134,25 @@ public class ControllerJobTests : IClassFixture<ApiV2Factory>
 
         Assert.Equal(404, Status(result));
         Assert.Contains($"Group ({UnknownIid}) not found", Body(result));
+    }
+
+    [Fact]
+    public async Task IssueUdfDefinitionsAreListedByTypeWithoutThePrivateOnes()
+    {
+        _factory.Fake<IIssueRepository>().GetUdfDefinitions().Returns(new UdfDefinition[]
+        {
+            new IssueUdfBasicDefinition { Id = 7, DisplayName = "Asset tag", Type = UdfType.Text },
+            new IssueUdfBasicDefinition { Id = 8, DisplayName = "Salary", Type = UdfType.Number, IsPrivate = true },
+            new IssueListUdfDefinition { Id = 9, DisplayName = "Floor", Type = UdfType.List, Options = [new IssueListUdfOption { Id = 3, Value = "Ground" }] }
+        });
+
+        var result = await _factory.Controller<IssuesController>().GetUdfDefinitions();
+
+        Assert.Equal(200, Status(result));
+        var udfs = ((ApiResponse<IssueUdfDefinitionsDTO>)((ObjectResult)result).Value).Data;
+        Assert.Equal((7, "Asset tag"), (udfs.TextFields.Single().Iid, udfs.TextFields.Single().Name));
+        Assert.Equal("Ground", udfs.ListFields.Single().Options.Single().DisplayText);
+        Assert.Empty(udfs.NumberFields);
     }
 
     [Fact]
@@ -146,7 +186,8 @@ public class ControllerJobTests : IClassFixture<ApiV2Factory>
     {
         var result = await _factory.Controller<SystemController>().GetSystemSettings();
 
+        // The state is read through the parameters cache (process-wide), so it is checked by its mapped values.
         Assert.Equal(200, Status(result));
-        await _factory.Fake<IParametersRepository>().Received().GetApplicationFeatureState();
+        Assert.Contains("\"IsProjectsEnabled\":false", Body(result));
     }
 }

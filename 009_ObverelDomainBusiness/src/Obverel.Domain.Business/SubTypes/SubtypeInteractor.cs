@@ -54,28 +54,28 @@ public class SubtypeInteractor : ISubtypeInteractor
             // Check if the Subtypes and IssueTypes elements should appear at all via Application Parameter
             switch (subtype.Level)
             {
-                case SubtypeLevel.IssueType:
+                case SubtypeLevel.Subtype1:
                     if (!applicationFeatureState.IsSubTypes1Enabled)
                     {
                         return response.AddInfo<Conflict>("Subtype1 is disabled");
                     }
 
                     break;
-                case SubtypeLevel.Subtype1:
+                case SubtypeLevel.Subtype2:
                     if (!applicationFeatureState.IsSubTypes2Enabled)
                     {
                         return response.AddInfo<Conflict>("Subtype2 is disabled");
                     }
 
                     break;
-                case SubtypeLevel.Subtype2:
+                case SubtypeLevel.Subtype3:
                     if (!applicationFeatureState.IsSubTypes3Enabled)
                     {
                         return response.AddInfo<Conflict>("Subtype3 is disabled");
                     }
 
                     break;
-                case SubtypeLevel.Subtype3:
+                case SubtypeLevel.Subtype4:
                     if (!applicationFeatureState.IsSubTypes4Enabled)
                     {
                         return response.AddInfo<Conflict>("Subtype4 is disabled");
@@ -119,28 +119,28 @@ public class SubtypeInteractor : ISubtypeInteractor
             // Check if the Subtypes and IssueTypes elements should appear at all via Application Parameter
             switch (level)
             {
-                case SubtypeLevel.IssueType:
+                case SubtypeLevel.Subtype1:
                     if (!applicationFeatureState.IsSubTypes1Enabled)
                     {
                         return response.AddInfo<Conflict>("Subtype1 is disabled");
                     }
 
                     break;
-                case SubtypeLevel.Subtype1:
+                case SubtypeLevel.Subtype2:
                     if (!applicationFeatureState.IsSubTypes2Enabled)
                     {
                         return response.AddInfo<Conflict>("Subtype2 is disabled");
                     }
 
                     break;
-                case SubtypeLevel.Subtype2:
+                case SubtypeLevel.Subtype3:
                     if (!applicationFeatureState.IsSubTypes3Enabled)
                     {
                         return response.AddInfo<Conflict>("Subtype3 is disabled");
                     }
 
                     break;
-                case SubtypeLevel.Subtype3:
+                case SubtypeLevel.Subtype4:
                     if (!applicationFeatureState.IsSubTypes4Enabled)
                     {
                         return response.AddInfo<Conflict>("Subtype4 is disabled");
@@ -184,28 +184,28 @@ public class SubtypeInteractor : ISubtypeInteractor
             // Check if the Subtypes and IssueTypes elements should appear at all via Application Parameter
             switch (updateSubtype.Level)
             {
-                case SubtypeLevel.IssueType:
+                case SubtypeLevel.Subtype1:
                     if (!applicationFeatureState.IsSubTypes1Enabled)
                     {
                         return response.AddInfo<Conflict>("Subtype1 is disabled");
                     }
 
                     break;
-                case SubtypeLevel.Subtype1:
+                case SubtypeLevel.Subtype2:
                     if (!applicationFeatureState.IsSubTypes2Enabled)
                     {
                         return response.AddInfo<Conflict>("Subtype2 is disabled");
                     }
 
                     break;
-                case SubtypeLevel.Subtype2:
+                case SubtypeLevel.Subtype3:
                     if (!applicationFeatureState.IsSubTypes3Enabled)
                     {
                         return response.AddInfo<Conflict>("Subtype3 is disabled");
                     }
 
                     break;
-                case SubtypeLevel.Subtype3:
+                case SubtypeLevel.Subtype4:
                     if (!applicationFeatureState.IsSubTypes4Enabled)
                     {
                         return response.AddInfo<Conflict>("Subtype4 is disabled");
@@ -250,28 +250,28 @@ public class SubtypeInteractor : ISubtypeInteractor
             // Check if the Subtypes and IssueTypes elements should appear at all via Application Parameter
             switch (level)
             {
-                case SubtypeLevel.IssueType:
+                case SubtypeLevel.Subtype1:
                     if (!applicationFeatureState.IsSubTypes1Enabled)
                     {
                         return response.AddInfo<Conflict>("Subtype1 is disabled");
                     }
 
                     break;
-                case SubtypeLevel.Subtype1:
+                case SubtypeLevel.Subtype2:
                     if (!applicationFeatureState.IsSubTypes2Enabled)
                     {
                         return response.AddInfo<Conflict>("Subtype2 is disabled");
                     }
 
                     break;
-                case SubtypeLevel.Subtype2:
+                case SubtypeLevel.Subtype3:
                     if (!applicationFeatureState.IsSubTypes3Enabled)
                     {
                         return response.AddInfo<Conflict>("Subtype3 is disabled");
                     }
 
                     break;
-                case SubtypeLevel.Subtype3:
+                case SubtypeLevel.Subtype4:
                     if (!applicationFeatureState.IsSubTypes4Enabled)
                     {
                         return response.AddInfo<Conflict>("Subtype4 is disabled");

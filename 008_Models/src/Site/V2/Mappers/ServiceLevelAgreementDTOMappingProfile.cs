@@ -47,6 +47,9 @@ public class ServiceLevelAgreementDTOMappingProfile : Profile
             .ForMember(dest => dest.PageNumber, opt => opt.MapFrom(src => src.PageNumber))
             .ForMember(dest => dest.PageSize, opt => opt.MapFrom(src => src.PageSize));
 
+        CreateMap<SlaPageAndSortDTO, ServiceLevelAgreementRootFilter>()
+            .IncludeBase<SlaPageAndSortDTO, AdvancedRootFilter<ServiceLevelAgreementFilter, ServiceLevelAgreementSortOptions>>();
+
         CreateMap<SlaPageAndSortDTO, AdvancedRootFilter<ServiceLevelAgreementFilter,
             ServiceLevelAgreementSortOptions>>()
             .ForMember(dest => dest.Filter, opt => opt.MapFrom(src => src.Filter))

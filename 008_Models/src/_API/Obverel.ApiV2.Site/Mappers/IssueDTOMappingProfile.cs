@@ -7,7 +7,9 @@ using Obverel.ApiV2.Site.Models.DTO.Issues.Udfs;
 using Obverel.Domain.Common.Exceptions;
 using Obverel.Domain.Models;
 using Obverel.Domain.Models.Filters.FieldFilters; // Added for FieldFilter Domain Models
+using Obverel.Domain.Models.Filters.FieldFilters.ReferencedSetFilters;
 using Obverel.Domain.Models.Issue; // Added for AdvancedIssueFilter
+using Obverel.Domain.Models.UserDefinedFields;
 using NuGet.Packaging;
 using System;
 
@@ -41,6 +43,15 @@ namespace Obverel.ApiV2.Site.Mappers
 
             CreateMap<Obverel.Domain.Models.Issue.MultiSelectUdf, Obverel.ApiV2.Site.Models.DTO.Issues.Udfs.ListMultiSelectUdfDTO>()
                     .ForMember(key => key.Value, opt => opt.MapFrom(u => u.Values));
+
+            CreateMap<IssueUdfs, IssueUdfsDTO>();
+            CreateMap<TextUdf, TextUdfDTO>();
+            CreateMap<TextUdf, LargeTextUdfDTO>();
+            CreateMap<ListUdf, ListUdfDTO>();
+            CreateMap<BasicUdf<double>, DecimalUdfDTO>();
+            CreateMap<BasicUdf<int>, NumberUdfDTO>();
+            CreateMap<BasicUdf<bool>, YesNoUdfDTO>();
+            CreateMap<HyperlinkUdf, HyperlinkUdfDTO>();
             #endregion ViewIssue Mappings
 
             #region IssueFilterDTO -> AdvancedIssueFilter Mapping
@@ -70,6 +81,19 @@ namespace Obverel.ApiV2.Site.Mappers
                 .ForMember(dest => dest.LastActivityDate, opt => opt.MapFrom(src => src.LastActivityDate))
                 .ForMember(dest => dest.EscalateDate, opt => opt.MapFrom(src => src.EscalateDate));
 
+            CreateMap<EnumCriteriaDTO<Obverel.ApiV2.Site.Models.DTO.Issues.SubmissionMethod>, EnumFilter<Obverel.Domain.Models.Issue.SubmissionMethod>>();
+            CreateMap<IssueUdfFilterDTO, IssueUdfFilter>();
+            CreateMap<UserDefinedFilterDTO<StringCriteriaDTO>, UserDefinedFilter<StringFilter>>();
+            CreateMap<UserDefinedFilterDTO<IntCriteriaDTO>, UserDefinedFilter<IntFilter>>();
+            CreateMap<UserDefinedFilterDTO<DateTimeCriteriaDTO>, UserDefinedFilter<DateFilter>>();
+            CreateMap<UserDefinedFilterDTO<FloatCriteriaDTO>, UserDefinedFilter<FloatFilter>>();
+            CreateMap<UserDefinedFilterDTO<BooleanCriteriaDTO>, UserDefinedFilter<BooleanFilter>>();
+            CreateMap<UserDefinedFilterDTO<AssociatedIssueCriteriaDTO>, UserDefinedFilter<ReferencedEntityIntIdCollectionFilter>>();
+            CreateMap<UserDefinedFilterDTO<MultiSelectCriteriaDTO>, UserDefinedFilter<ReferencedEntityIntIdCollectionFilter>>();
+            CreateMap<AssociatedIssueCriteriaDTO, ReferencedEntityIntIdCollectionFilter>();
+            CreateMap<MultiSelectCriteriaDTO, ReferencedEntityIntIdCollectionFilter>();
+            CreateMap<Obverel.ApiV2.Site.Models.DTO.Issues.ReferenceFilters.AssetEntityCriteriaDTO, ReferencedAssetCollectionFilter>();
+
             #endregion IssueFilterDTO -> AdvancedIssueFilter Mapping
 
             CreateMap<IssuePageAndSortDTO, Obverel.Domain.Models.Filters.Sort<AdvancedIssueSortOptions>>()
@@ -84,6 +108,34 @@ namespace Obverel.ApiV2.Site.Mappers
                 .ForMember(dest => dest.RequestingUser, opt => opt.Ignore());
 
             CreateMap<PatchIssueDTO, PatchRequest>();
+
+            #region UDFs
+
+            CreateMap<AdvancedIssueUdfDefinitionFilterDTO, AdvancedUdfDefinitionFilter>()
+                .ForMember(dest => dest.Filter, opt => opt.MapFrom(src => src.Filter))
+                .ForMember(dest => dest.Sorts, opt => opt.Ignore())
+                .ForMember(dest => dest.Sort, opt => opt.MapFrom(src => src));
+
+            CreateMap<AdvancedIssueUdfDefinitionFilterDTO, Obverel.Domain.Models.Filters.Sort<UdfDefinitionsSortOptions>>()
+                .ForMember(dest => dest.Field, opt => opt.MapFrom(src => src.SortField))
+                .ForMember(dest => dest.Direction, opt => opt.MapFrom(src => src.SortDirection));
+
+            CreateMap<IssueUdfDefinitionFilterDTO, UdfDefinitionsFilter>();
+            CreateMap<EnumCriteriaDTO<UdfType>, EnumFilter<UdfType>>();
+
+            CreateMap<IEnumerable<IssueUdfBasicDefinition>, IssueUdfDefinitionsDTO>()
+                .ForMember(dest => dest.ListFields, opt => opt.MapFrom(src => src.OfType<IssueListUdfDefinition>().Where(s => s.Type == UdfType.List)))
+                .ForMember(dest => dest.TextFields, opt => opt.MapFrom(src => src.Where(s => s.Type == UdfType.Text)))
+                .ForMember(dest => dest.DateFields, opt => opt.MapFrom(src => src.Where(s => s.Type == UdfType.Date)))
+                .ForMember(dest => dest.LargeTextFields, opt => opt.MapFrom(src => src.Where(s => s.Type == UdfType.LargeText)))
+                .ForMember(dest => dest.DecimalFields, opt => opt.MapFrom(src => src.Where(s => s.Type == UdfType.Decimal)))
+                .ForMember(dest => dest.NumberFields, opt => opt.MapFrom(src => src.Where(s => s.Type == UdfType.Number)))
+                .ForMember(dest => dest.YesNoFields, opt => opt.MapFrom(src => src.Where(s => s.Type == UdfType.YesNo)))
+                .ForMember(dest => dest.HyperlinkFields, opt => opt.MapFrom(src => src.Where(s => s.Type == UdfType.Hyperlink)))
+                .ForMember(dest => dest.AssociatedIssueFields, opt => opt.MapFrom(src => src.Where(s => s.Type == UdfType.AssociatedIssue)))
+                .ForMember(dest => dest.MultiSelectFields, opt => opt.MapFrom(src => src.OfType<IssueListUdfDefinition>().Where(s => s.Type == UdfType.MultiSelect)));
+
+            #endregion
         }
     }
 }

@@ -27,7 +27,7 @@ public class CreateSubTypeValidator : AbstractValidator<CreateSubType>
 
                 return parentSubtype.Items.Any();
             })
-            .When(s => s.Level == SubtypeLevel.IssueType)
+            .When(s => s.Level == SubtypeLevel.Subtype1)
             .WithMessage("{PropertyName} must match an existing SubType or IssueType");
         RuleFor(subType => subType.ParentIid).NotEmpty()
             .MustAsync(async (subType, parentId, cancellation) =>
@@ -36,7 +36,7 @@ public class CreateSubTypeValidator : AbstractValidator<CreateSubType>
 
                 return parentSubtype.Items.Any();
             })
-            .When(s => s.Level != SubtypeLevel.IssueType)
+            .When(s => s.Level != SubtypeLevel.Subtype1)
             .WithMessage("{PropertyName} must match an existing SubType or IssueType");
     }
 }
