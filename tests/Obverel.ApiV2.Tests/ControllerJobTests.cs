@@ -31,6 +31,7 @@ using Obverel.ApiV2.Site.Models.DTO.Solutions;
 using Obverel.ApiV2.Site.Models.DTO.SubStatus;
 using Obverel.ApiV2.Site.Models.DTO.Subtypes;
 using Obverel.ApiV2.Site.Models.DTO.Tasks;
+using Obverel.ApiV2.Site.Models.DTO.Tasks.TaskGroups;
 using Obverel.Domain.DataAccess.Repository.Interfaces;
 using Obverel.Domain.Models;
 using Obverel.Domain.Models.UserDefinedFields;
@@ -115,6 +116,8 @@ public class ControllerJobTests : IClassFixture<ApiV2Factory>
         { "subtypes 1", f => f.Controller<Subtypes1Controller>().Search(new SubtypeFilterDTO()), "Subtype1 is disabled" },
         { "subtypes 2", f => f.Controller<Subtypes2Controller>().Search(new SubtypeFilterDTO()), "Subtype2 is disabled" },
         { "subtypes 3", f => f.Controller<Subtypes3Controller>().Search(new SubtypeFilterDTO()), "Subtype3 is disabled" },
+        { "subtypes 4", f => f.Controller<Subtypes4Controller>().Search(new SubtypeFilterDTO()), "Subtype4 is disabled" },
+        { "task groups", f => f.Controller<TaskGroupsController>().Get(new TaskGroupPageAndSortDTO()), "Tasks are not enabled." },
     };
 
     [Theory]
