@@ -7,6 +7,7 @@ namespace Obverel.Domain.Models.QuickNote
         KnowledgeBase = 2,
 
         // Names the other parts use for this enum.
-        NoQuickNoteType,
+        // Notes without a type: its ToString() ("None") is the type such notes are stored with.
+        NoQuickNoteType = None,
     }
 }

@@ -13,10 +13,5 @@ public enum RestrictedEntityType
 	Task = 8,
 	TaskGroup = 9,
 	CustomLinks = 10,
-	QuickPick = 11,
-
-	// Names the other parts use for this enum.
-	IssueHubView = IssueHubTab,
-	Option = CustomLinks,
-	CustomMenuItem = CustomLinks,
+	QuickPick = 11
 }

@@ -5,5 +5,6 @@ public enum RestrictionSortOptions
     ItemId,
 
     // Names the other parts use for this enum.
-    Restriction,
+    // GetRestrictionsInteractor sorts by it; the restrictions query has no column of that name.
+    Restriction = ItemId,
 }

@@ -8,7 +8,6 @@ public enum SubtypeLevel
 	Subtype4 = 4,
 
 	// Names the other parts use for this enum.
-	IssueType = 0,
 	FirstLevel = Subtype1,
 	Level_1 = Subtype1,
 	One = Subtype1,

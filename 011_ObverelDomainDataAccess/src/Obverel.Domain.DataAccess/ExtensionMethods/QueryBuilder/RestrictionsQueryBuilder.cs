@@ -90,7 +90,7 @@ public static class RestrictionsQueryBuilder
                 return query.IncludeEntityName("Tasks", "TaskId", "Task", entityIdColumn);
             case RestrictedEntityType.TaskGroup:
                 return query.IncludeEntityName("TaskGroups", "TaskGroupId", "TaskGroupDesc", entityIdColumn);
-            case RestrictedEntityType.Option:
+            case RestrictedEntityType.CustomLinks:
                 return query.IncludeEntityName("MenuOptions", "MenuOptionId", "MenuLabel", entityIdColumn);
             case RestrictedEntityType.QuickPick:
                 return query.IncludeEntityName("QuickPick", "QuickPickId", "QuickPickName", entityIdColumn);

@@ -32,7 +32,7 @@ namespace Obverel.Domain.DataAccess.Repository.Menus
                 new SqlKata.Query("MenuOptions AS mo")
                     .Select("mo.{MenuLabel,MenuUrl,DisplayOrder}")
                     .SelectRaw("~[mo].[Inactive] AS Active")
-                    .AddRestrictions(RestrictedEntityType.CustomMenuItem, "mo.MenuOptionId", initiatingUserId)
+                    .AddRestrictions(RestrictedEntityType.CustomLinks, "mo.MenuOptionId", initiatingUserId)
                 );
 
             var items = await _connection.QueryAsync<MenuOption>(sqlstring.Sql, sqlstring.NamedBindings);

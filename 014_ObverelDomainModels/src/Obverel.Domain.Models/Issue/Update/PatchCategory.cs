@@ -21,7 +21,6 @@ namespace Obverel.Domain.Models.Issue.Update
         // Names the other parts use for this enum.
         Assets = Asset,
         AssociatedIssues = AssociatedIssueUdf,
-        Currency = UdfDecimal,
         Date = UdfDate,
         Decimal = UdfDecimal,
         Issue = BaseIssue,

@@ -63,7 +63,6 @@ namespace Obverel.Domain.Models.Issue.Update
         Subtype1,
         UDFields,
         Ud,
-        UserDefinedField,
         UserDefinedFieldValue,
         UserDefinedFields,
         UserDefinedValues,

@@ -61,8 +61,8 @@ namespace Obverel.Domain.DataAccess.Repository.IssueHub
 
         public async Task<Obverel.Domain.Models.Paged<ExistingIssueHubView>> GetPaged(IssueHubViewFilter filter)
         {
-            var orgRestrictions = await _restrictionsRepository.GetOrganizationRestrictionRestrictionsByEntityType(RestrictedEntityType.IssueHubView);
-            var groupRestrictions = await _restrictionsRepository.GetGroupRestrictionsByEntityType(RestrictedEntityType.IssueHubView);
+            var orgRestrictions = await _restrictionsRepository.GetOrganizationRestrictionRestrictionsByEntityType(RestrictedEntityType.IssueHubTab);
+            var groupRestrictions = await _restrictionsRepository.GetGroupRestrictionsByEntityType(RestrictedEntityType.IssueHubTab);
 
             var query = AddFiltering(filter, GetBaseQuery()).AddPaging(filter);
 
