@@ -61,7 +61,6 @@ namespace Obverel.Domain.Models.Issue.Update
         SubmitUser,
         SubmittedBy,
         Subtype1,
-        UDFields,
         Ud,
         UserDefinedFieldValue,
         UserDefinedFields,

@@ -22,16 +22,8 @@ namespace Obverel.Domain.Models.Issue.Update
         IndexedYesNos,
         TextField,
         UdfAssociatedIssues,
-        UdfFieldValueBoolean,
-        UdfFieldValueChecklist,
         UdfFieldValueCurrency,
-        UdfFieldValueDate,
-        UdfFieldValueDecimal,
         UdfFieldValueEmail,
-        UdfFieldValueNumeric,
-        UdfFieldValueSelect,
-        UdfFieldValueString,
-        UdfFieldValueText,
         UdfMultiSelectList,
     }
 }

@@ -124,7 +124,7 @@ namespace Obverel.Domain.Business.Issues.Update
             {
                 var handlerConfig = kvp.Value;
 
-                _patchHandlers[$"/{PatchIssueFieldPaths.UDFields}/{kvp.Key}"] = (request, index) => HandleUdfField(request, index, handlerConfig);
+                _patchHandlers[$"/{PatchIssueFieldPaths.UserDefined}/{kvp.Key}"] = (request, index) => HandleUdfField(request, index, handlerConfig);
             }
 
             // Process Complex Logic Fields
@@ -538,14 +538,14 @@ namespace Obverel.Domain.Business.Issues.Update
         private static readonly Dictionary<PatchIssueUdFieldPaths, UdfHandlerConfig> _udfHandlers = new()
         {
             {
-                PatchIssueUdFieldPaths.UdfFieldValueString,
+                PatchIssueUdFieldPaths.Text,
                 new UdfHandlerConfig(
                     PatchIssueColumn.MiscellaneousUdfTypeValue,
                     PatchCategory.UDFieldsString,
                     r => r.Value is null ? null : r.StringValue)
             },
             {
-                PatchIssueUdFieldPaths.UdfFieldValueText,
+                PatchIssueUdFieldPaths.LargeText,
                 new UdfHandlerConfig(
                     PatchIssueColumn.MiscellaneousUdfTypeValue,
                     PatchCategory.UDFieldsText,
@@ -559,42 +559,42 @@ namespace Obverel.Domain.Business.Issues.Update
                     r => r.Value is null ? null : r.StringValue)
             },
             {
-                PatchIssueUdFieldPaths.UdfFieldValueSelect,
+                PatchIssueUdFieldPaths.List,
                 new UdfHandlerConfig(
                     PatchIssueColumn.ListUdfTypeId,
                     PatchCategory.UDFieldsList,
                     r => r.Value == null ? (int?)null : r.IntValue)
             },
             {
-                PatchIssueUdFieldPaths.UdfFieldValueDate,
+                PatchIssueUdFieldPaths.Date,
                 new UdfHandlerConfig(
                     PatchIssueColumn.DateUdfTypeValue,
                     PatchCategory.UDFieldsDate,
                     r => r.Value == null ? (DateTime?)null : r.DateValue)
             },
             {
-                PatchIssueUdFieldPaths.UdfFieldValueDecimal,
+                PatchIssueUdFieldPaths.Decimal,
                 new UdfHandlerConfig(
                     PatchIssueColumn.DecimalUdfTypeValue,
                     PatchCategory.UDFieldsDecimal,
                     r => r.Value == null ? (double?)null : r.DoubleValue)
             },
             {
-                PatchIssueUdFieldPaths.UdfFieldValueNumeric,
+                PatchIssueUdFieldPaths.Number,
                 new UdfHandlerConfig(
                     PatchIssueColumn.NumericUdfTypeValue,
                     PatchCategory.UDFieldsNumeric,
                     r => r.Value == null ? (int?)null : r.IntValue)
             },
             {
-                PatchIssueUdFieldPaths.UdfFieldValueBoolean,
+                PatchIssueUdFieldPaths.YesNo,
                 new UdfHandlerConfig(
                     PatchIssueColumn.LogicalUdfTypeValue,
                     PatchCategory.UDFieldsBoolean,
                     r => r.Value == null ? (bool?)null : r.BoolValue)
             },
             {
-                PatchIssueUdFieldPaths.UdfFieldValueChecklist,
+                PatchIssueUdFieldPaths.MultiSelect,
                 new UdfHandlerConfig(
                     PatchIssueColumn.ChecklistUdfTypeId,
                     PatchCategory.UDFieldsChecklist,
