@@ -63,9 +63,9 @@ public class IssuePatchOrchestratorTests
 
         await _notes.Received(1).Create(Arg.Is<Note>(n => n.IssueNumber == _issue && n.NoteText == "Fixed &lt;b&gt;it&lt;/b&gt; &amp; closed"), "u1");
         await _patchRepository.Received(1).UpdateBaseIssue(_issue, Arg.Is<IList<FieldUpdate>>(u =>
-            u.Any(f => f.Column == PatchIssueColumn.SubStatus && (int?)f.Value == 7)
-            && u.Any(f => f.Column == PatchIssueColumn.OwnershipUser && (int?)f.Value == 3)
-            && u.Any(f => f.Column == PatchIssueColumn.CustomField1 && (string)f.Value == "O''Hara")
+            u.Any(f => f.Column == PatchIssueColumn.SubstatusId && (int?)f.Value == 7)
+            && u.Any(f => f.Column == PatchIssueColumn.NextActionedToIid && (int?)f.Value == 3)
+            && u.Any(f => f.Column == PatchIssueColumn.SpecFunc1 && (string)f.Value == "O''Hara")
             && u.All(f => f.Category == PatchCategory.Issue)), "u1");
         await _patchRepository.Received(1).UpdateUserDefinedFields(_issue, Arg.Is<IList<FieldUpdate>>(u =>
             u.Count == 1 && u[0].Category == PatchCategory.UDFieldsString && (string)u[0].Value == "hello" && u[0].Index.ToString() == "5"));

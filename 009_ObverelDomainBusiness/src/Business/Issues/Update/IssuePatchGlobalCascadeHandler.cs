@@ -57,10 +57,10 @@ public class IssuePatchGlobalCascadeHandler : IIssuePatchGlobalCascadeHandler
         };
 
         if (settings.OnChange.IssueType &&
-            fieldUpdates.Any(x => x.Category == PatchCategory.Issue && x.Column == PatchIssueColumn.IssueTypeIid))
+            fieldUpdates.Any(x => x.Category == PatchCategory.Issue && x.Column == PatchIssueColumn.IssueTypeId))
         {
             request.IssueTypeIid = new Optional<int>((int)fieldUpdates.Single(x =>
-                x.Category == PatchCategory.Issue && x.Column == PatchIssueColumn.IssueTypeIid).Value!);
+                x.Category == PatchCategory.Issue && x.Column == PatchIssueColumn.IssueTypeId).Value!);
             request.SubType1Iid = new Optional<int?>(fieldUpdates.SingleOrDefault(x =>
                 x.Category == PatchCategory.Issue && x.Column == PatchIssueColumn.SubType1Iid)?.Value as int?);
             request.SubType2Iid = new Optional<int?>(fieldUpdates.SingleOrDefault(x =>
@@ -79,24 +79,24 @@ public class IssuePatchGlobalCascadeHandler : IIssuePatchGlobalCascadeHandler
         }
 
         if (settings.OnChange.NextAction && fieldUpdates.Any(x =>
-                x.Category == PatchCategory.Issue && x.Column == PatchIssueColumn.NextActionIid))
+                x.Category == PatchCategory.Issue && x.Column == PatchIssueColumn.NextActionedToIid))
         {
             request.NextActionIid = new Optional<int?>(fieldUpdates.SingleOrDefault(x =>
-                x.Category == PatchCategory.Issue && x.Column == PatchIssueColumn.NextActionIid)?.Value as int?);
+                x.Category == PatchCategory.Issue && x.Column == PatchIssueColumn.NextActionedToIid)?.Value as int?);
         }
 
         if (settings.OnChange.Priority && fieldUpdates.Any(x =>
-                x.Category == PatchCategory.Issue && x.Column == PatchIssueColumn.PriorityIid))
+                x.Category == PatchCategory.Issue && x.Column == PatchIssueColumn.PriorityId))
         {
             request.PriorityIid = new Optional<int?>(fieldUpdates.SingleOrDefault(x =>
-                x.Category == PatchCategory.Issue && x.Column == PatchIssueColumn.PriorityIid)?.Value as int?);
+                x.Category == PatchCategory.Issue && x.Column == PatchIssueColumn.PriorityId)?.Value as int?);
         }
 
         if (settings.OnChange.Substatus && fieldUpdates.Any(x =>
-                x.Category == PatchCategory.Issue && x.Column == PatchIssueColumn.SubstatusIid))
+                x.Category == PatchCategory.Issue && x.Column == PatchIssueColumn.SubstatusId))
         {
             request.SubstatusIid = new Optional<int?>(fieldUpdates.SingleOrDefault(x =>
-                x.Category == PatchCategory.Issue && x.Column == PatchIssueColumn.SubstatusIid)?.Value as int?);
+                x.Category == PatchCategory.Issue && x.Column == PatchIssueColumn.SubstatusId)?.Value as int?);
         }
 
         if (settings.OnChange.AddNote && fieldUpdates.Any(x => x.Category == PatchCategory.Note))

@@ -45,9 +45,9 @@ public class IssuePatchSlaHandler : IIssuePatchSlaHandler
     private static bool ShouldProcessSla(IList<FieldUpdate> fieldUpdates)
     {
         return fieldUpdates.Any(x =>
-            (x.Category == PatchCategory.Root && x.Column == PatchIssueColumn.AssignedToUserIid) ||
+            (x.Category == PatchCategory.Root && x.Column == PatchIssueColumn.AssignedToIid) ||
             (x.Category == PatchCategory.Root && x.Column == PatchIssueColumn.SubmittedByUserIid) ||
-            (x.Category == PatchCategory.TimeStamp && x.Column == PatchIssueColumn.SeverityIid) ||
+            (x.Category == PatchCategory.TimeStamp && x.Column == PatchIssueColumn.SeverityId) ||
             x.Category == PatchCategory.IssueRelationship ||
             (x.Category == PatchCategory.TimeStamp && x.Column == PatchIssueColumn.IsFirstCallResolution) ||
             (x.Category == PatchCategory.TimeStamp && x.Column == PatchIssueColumn.FirstResponseTime));
@@ -56,7 +56,7 @@ public class IssuePatchSlaHandler : IIssuePatchSlaHandler
     private IUserIds? GetAssignedToFromRequestOrIssue(IList<FieldUpdate> fieldUpdates, ViewIssue? issueBeforePatch)
     {
         FieldUpdate? assignedToUserIdUpdate = fieldUpdates.FirstOrDefault(x =>
-            x.Category == PatchCategory.Root && x.Column == PatchIssueColumn.AssignedToUserIid);
+            x.Category == PatchCategory.Root && x.Column == PatchIssueColumn.AssignedToIid);
 
         if (assignedToUserIdUpdate != null)
         {
@@ -106,7 +106,7 @@ public class IssuePatchSlaHandler : IIssuePatchSlaHandler
     private static int? GetSeverityFromRequestOrIssue(IList<FieldUpdate> fieldUpdates, ViewIssue? issueBeforePatch)
     {
         FieldUpdate? severityUpdate = fieldUpdates.FirstOrDefault(x =>
-            x.Category == PatchCategory.TimeStamp && x.Column == PatchIssueColumn.SeverityIid);
+            x.Category == PatchCategory.TimeStamp && x.Column == PatchIssueColumn.SeverityId);
 
         if (severityUpdate != null)
         {

@@ -188,7 +188,7 @@ namespace Obverel.Domain.Business.Issues.Update
 
         private async Task<bool> ApplySubstatusRules(int issueNumber, ViewIssue issueBeforePatch, IUserIds initiatingUser)
         {
-            var existingSubstatusUpdate = _fieldUpdates.SingleOrDefault(x => x.Category == PatchCategory.Issue && x.Column == PatchIssueColumn.SubStatus);
+            var existingSubstatusUpdate = _fieldUpdates.SingleOrDefault(x => x.Category == PatchCategory.Issue && x.Column == PatchIssueColumn.SubstatusId);
             bool hasManualUpdate = existingSubstatusUpdate != null;
 
             if (hasManualUpdate)
@@ -200,8 +200,8 @@ namespace Obverel.Domain.Business.Issues.Update
                 issueNumber,
                 initiatingUser.Id,
                 issueBeforePatch.SubStatus?.Iid ?? 0,
-                _fieldUpdates.Any(x => x.Category == PatchCategory.Issue && x.Column == PatchIssueColumn.AssignedToUser),
-                _fieldUpdates.Any(x => x.Category == PatchCategory.Issue && x.Column == PatchIssueColumn.OwnershipUser),
+                _fieldUpdates.Any(x => x.Category == PatchCategory.Issue && x.Column == PatchIssueColumn.AssignedToIid),
+                _fieldUpdates.Any(x => x.Category == PatchCategory.Issue && x.Column == PatchIssueColumn.NextActionedToIid),
                 _fieldUpdates.Any(x => x.Category == PatchCategory.Note),
                 !issueBeforePatch.IsOpen
             );
@@ -211,7 +211,7 @@ namespace Obverel.Domain.Business.Issues.Update
                 return false;
             }
 
-            _fieldUpdates.Add(new FieldUpdate(PatchOperation.Replace, PatchIssueColumn.SubStatus, rule.SubstatusID, PatchCategory.Issue));
+            _fieldUpdates.Add(new FieldUpdate(PatchOperation.Replace, PatchIssueColumn.SubstatusId, rule.SubstatusID, PatchCategory.Issue));
 
             return true;
         }
@@ -342,7 +342,7 @@ namespace Obverel.Domain.Business.Issues.Update
         private async Task CalculateProjectRollupHours(int issueNumber)
         {
             bool isProjectRollUpActive = _applicationParameterInteractor.GetApplicationParameterValueOrDefaultAsBoolean(Globals.ApplicationParameter.ProjectRollUp);
-            var newProjectId = _fieldUpdates.SingleOrDefault(x => x.Category == PatchCategory.Issue && x.Column == PatchIssueColumn.Project);
+            var newProjectId = _fieldUpdates.SingleOrDefault(x => x.Category == PatchCategory.Issue && x.Column == PatchIssueColumn.ProjectId);
 
             if (isProjectRollUpActive && newProjectId is not null)
             {
@@ -358,8 +358,8 @@ namespace Obverel.Domain.Business.Issues.Update
         {
             bool isDepartmentRouteRulesEnabled = _applicationParameterInteractor.GetApplicationParameterValueOrDefaultAsBoolean(Globals.ApplicationParameter.DepartmentRouteRules);
 
-            var assignedTo = _fieldUpdates.SingleOrDefault(x => x.Category == PatchCategory.Issue && x.Column == PatchIssueColumn.AssignedToUser);
-            var isResponsibleDepartmentNotChanging = _fieldUpdates.All(x => x.Column != PatchIssueColumn.ResponsibleDepartment);
+            var assignedTo = _fieldUpdates.SingleOrDefault(x => x.Category == PatchCategory.Issue && x.Column == PatchIssueColumn.AssignedToIid);
+            var isResponsibleDepartmentNotChanging = _fieldUpdates.All(x => x.Column != PatchIssueColumn.RespDeptId);
             var isAssignedToNotNull = assignedTo?.Value != null;
             var alreadyHasResponsibleDepartment = issueBeforePatch?.ResponsibleDepartment?.Iid != null;
 
@@ -373,7 +373,7 @@ namespace Obverel.Domain.Business.Issues.Update
 
             if (targetDepartmentId.HasValue)
             {
-                _fieldUpdates.Add(new FieldUpdate(PatchOperation.Replace, PatchIssueColumn.ResponsibleDepartment, targetDepartmentId, PatchCategory.Issue));
+                _fieldUpdates.Add(new FieldUpdate(PatchOperation.Replace, PatchIssueColumn.RespDeptId, targetDepartmentId, PatchCategory.Issue));
             }
         }
 
@@ -398,20 +398,20 @@ namespace Obverel.Domain.Business.Issues.Update
         private static readonly Dictionary<string, SimpleHandlerConfig> _simpleHandlers = new()
         {
             { $"/{PatchIssueFieldPaths.Customer}", new SimpleHandlerConfig(PatchIssueColumn.Customer, PatchCategory.Issue, r => r.Value == null ? (int?)null : r.IntValue) },
-            { $"/{PatchIssueFieldPaths.Priority}", new SimpleHandlerConfig(PatchIssueColumn.Priority, PatchCategory.Issue, r => r.Value == null ? (int?)null : r.IntValue) },
+            { $"/{PatchIssueFieldPaths.Priority}", new SimpleHandlerConfig(PatchIssueColumn.PriorityId, PatchCategory.Issue, r => r.Value == null ? (int?)null : r.IntValue) },
             { $"/{PatchIssueFieldPaths.HistoricalEstimatedTimeHours}", new SimpleHandlerConfig(PatchIssueColumn.HistoricalEstimatedTimeHours, PatchCategory.Issue, r => r.Value == null ? (int?)null : r.IntValue) },
             { $"/{PatchIssueFieldPaths.HistoricalEstimatedTimeMinutes}", new SimpleHandlerConfig(PatchIssueColumn.HistoricalEstimatedTimeMinutes, PatchCategory.Issue, r => r.Value == null ? (int?)null : r.IntValue) },
             { $"/{PatchIssueFieldPaths.HistoricalActualTimeHours}", new SimpleHandlerConfig(PatchIssueColumn.HistoricalActualTimeHours, PatchCategory.Issue, r => r.Value == null ? (int?)null : r.IntValue) },
             { $"/{PatchIssueFieldPaths.HistoricalActualTimeMinutes}", new SimpleHandlerConfig(PatchIssueColumn.HistoricalActualTimeMinutes, PatchCategory.Issue, r => r.Value == null ? (int?)null : r.IntValue) },
             { $"/{PatchIssueFieldPaths.Resolution}", new SimpleHandlerConfig(PatchIssueColumn.Resolution, PatchCategory.Issue, r => r.Value == null ? (int?)null : r.IntValue) },
-            { $"/{PatchIssueFieldPaths.Cause}", new SimpleHandlerConfig(PatchIssueColumn.Cause, PatchCategory.Issue, r => r.Value == null ? (int?)null : r.IntValue) },
-            { $"/{PatchIssueFieldPaths.ResponsibleDepartment}", new SimpleHandlerConfig(PatchIssueColumn.ResponsibleDepartment, PatchCategory.Issue, r => r.Value == null ? (int?)null : r.IntValue) },
+            { $"/{PatchIssueFieldPaths.Cause}", new SimpleHandlerConfig(PatchIssueColumn.CauseId, PatchCategory.Issue, r => r.Value == null ? (int?)null : r.IntValue) },
+            { $"/{PatchIssueFieldPaths.ResponsibleDepartment}", new SimpleHandlerConfig(PatchIssueColumn.RespDeptId, PatchCategory.Issue, r => r.Value == null ? (int?)null : r.IntValue) },
             { $"/{PatchIssueFieldPaths.MailTemplate}", new SimpleHandlerConfig(PatchIssueColumn.MailTemplate, PatchCategory.Issue, r => r.Value == null ? (int?)null : r.IntValue) },
             { $"/{PatchIssueFieldPaths.Category}", new SimpleHandlerConfig(PatchIssueColumn.Category, PatchCategory.Issue, r => r.IntValue) },
             { $"/{PatchIssueFieldPaths.Subcategory}", new SimpleHandlerConfig(PatchIssueColumn.Subcategory, PatchCategory.Issue, r => r.IntValue) },
-            { $"/{PatchIssueFieldPaths.IssueType}", new SimpleHandlerConfig(PatchIssueColumn.IssueType, PatchCategory.Issue, r => r.IntValue) },
-            { $"/{PatchIssueFieldPaths.Project}", new SimpleHandlerConfig(PatchIssueColumn.Project, PatchCategory.Issue, r => r.IntValue) },
-            { $"/{PatchIssueFieldPaths.Asset}", new SimpleHandlerConfig(PatchIssueColumn.Asset, PatchCategory.Assets, r => r.IntValue) },
+            { $"/{PatchIssueFieldPaths.IssueType}", new SimpleHandlerConfig(PatchIssueColumn.IssueTypeId, PatchCategory.Issue, r => r.IntValue) },
+            { $"/{PatchIssueFieldPaths.Project}", new SimpleHandlerConfig(PatchIssueColumn.ProjectId, PatchCategory.Issue, r => r.IntValue) },
+            { $"/{PatchIssueFieldPaths.Asset}", new SimpleHandlerConfig(PatchIssueColumn.AssetId, PatchCategory.Assets, r => r.IntValue) },
 
             // Date Fields
             { $"/{PatchIssueFieldPaths.DueDate}", new SimpleHandlerConfig(PatchIssueColumn.DueDate, PatchCategory.Issue, r => r.Value == null ? (DateTime?)null : r.DateValue) },
@@ -435,7 +435,7 @@ namespace Obverel.Domain.Business.Issues.Update
 
         private void HandleSubject(PatchRequest request, object index)
         {
-            _fieldUpdates.Add(new FieldUpdate(request.Op, PatchIssueColumn.Subject, StringAsHtml.Encode(request.StringValue), PatchCategory.Issue));
+            _fieldUpdates.Add(new FieldUpdate(request.Op, PatchIssueColumn.IssueDescription, StringAsHtml.Encode(request.StringValue), PatchCategory.Issue));
         }
 
         private void HandleAssignedToUser(PatchRequest request, object index)
@@ -449,7 +449,7 @@ namespace Obverel.Domain.Business.Issues.Update
                 return;
             }
 
-            _fieldUpdates.Add(new FieldUpdate(request.Op, PatchIssueColumn.AssignedToUser, newUserId, PatchCategory.Issue));
+            _fieldUpdates.Add(new FieldUpdate(request.Op, PatchIssueColumn.AssignedToIid, newUserId, PatchCategory.Issue));
             _fieldUpdates.Add(new FieldUpdate(PatchOperation.Replace, PatchIssueColumn.AssignedDate, DateTime.Now, PatchCategory.Issue));
         }
 
@@ -464,7 +464,7 @@ namespace Obverel.Domain.Business.Issues.Update
                 return;
             }
 
-            _fieldUpdates.Add(new FieldUpdate(request.Op, PatchIssueColumn.OwnershipUser, newUserId, PatchCategory.Issue));
+            _fieldUpdates.Add(new FieldUpdate(request.Op, PatchIssueColumn.NextActionedToIid, newUserId, PatchCategory.Issue));
             _fieldUpdates.Add(new FieldUpdate(PatchOperation.Replace, PatchIssueColumn.OwnershipDate, DateTime.Now, PatchCategory.Issue));
         }
 
@@ -478,7 +478,7 @@ namespace Obverel.Domain.Business.Issues.Update
                 return;
             }
 
-            _fieldUpdates.Add(new FieldUpdate(request.Op, PatchIssueColumn.Severity, request.Value == null ? (int?)null : request.IntValue, PatchCategory.SeverityHistory));
+            _fieldUpdates.Add(new FieldUpdate(request.Op, PatchIssueColumn.SeverityId, request.Value == null ? (int?)null : request.IntValue, PatchCategory.SeverityHistory));
         }
 
         private void HandleSubstatus(PatchRequest request, object index)
@@ -491,32 +491,32 @@ namespace Obverel.Domain.Business.Issues.Update
                 return;
             }
 
-            _fieldUpdates.Add(new FieldUpdate(request.Op, PatchIssueColumn.SubStatus, request.Value == null ? (int?)null : request.IntValue, PatchCategory.Issue));
+            _fieldUpdates.Add(new FieldUpdate(request.Op, PatchIssueColumn.SubstatusId, request.Value == null ? (int?)null : request.IntValue, PatchCategory.Issue));
         }
 
         private void HandleCustomRecord1(PatchRequest request, object index)
         {
-            _fieldUpdates.Add(new FieldUpdate(request.Op, PatchIssueColumn.CustomField1, StringAsDoubledApostropheHtml.Encode(request.StringValue), PatchCategory.Issue));
+            _fieldUpdates.Add(new FieldUpdate(request.Op, PatchIssueColumn.SpecFunc1, StringAsDoubledApostropheHtml.Encode(request.StringValue), PatchCategory.Issue));
         }
 
         private void HandleCustomRecord2(PatchRequest request, object index)
         {
-            _fieldUpdates.Add(new FieldUpdate(request.Op, PatchIssueColumn.CustomField2, StringAsDoubledApostropheHtml.Encode(request.StringValue), PatchCategory.Issue));
+            _fieldUpdates.Add(new FieldUpdate(request.Op, PatchIssueColumn.SpecFunc2, StringAsDoubledApostropheHtml.Encode(request.StringValue), PatchCategory.Issue));
         }
 
         private void HandleCustomRecord3(PatchRequest request, object index)
         {
-            _fieldUpdates.Add(new FieldUpdate(request.Op, PatchIssueColumn.CustomField3, StringAsDoubledApostropheHtml.Encode(request.StringValue), PatchCategory.Issue));
+            _fieldUpdates.Add(new FieldUpdate(request.Op, PatchIssueColumn.SpecFunc3, StringAsDoubledApostropheHtml.Encode(request.StringValue), PatchCategory.Issue));
         }
 
         private void HandleCustomRecord4(PatchRequest request, object index)
         {
-            _fieldUpdates.Add(new FieldUpdate(request.Op, PatchIssueColumn.CustomField4, StringAsDoubledApostropheHtml.Encode(request.StringValue), PatchCategory.Issue));
+            _fieldUpdates.Add(new FieldUpdate(request.Op, PatchIssueColumn.SpecFunc4, StringAsDoubledApostropheHtml.Encode(request.StringValue), PatchCategory.Issue));
         }
 
         private void HandleCustomRecord5(PatchRequest request, object index)
         {
-            _fieldUpdates.Add(new FieldUpdate(request.Op, PatchIssueColumn.CustomField5, StringAsDoubledApostropheHtml.Encode(request.StringValue), PatchCategory.Issue));
+            _fieldUpdates.Add(new FieldUpdate(request.Op, PatchIssueColumn.SpecFunc5, StringAsDoubledApostropheHtml.Encode(request.StringValue), PatchCategory.Issue));
         }
 
         private void HandleNote(PatchRequest request, object index)
@@ -540,14 +540,14 @@ namespace Obverel.Domain.Business.Issues.Update
             {
                 PatchIssueUdFieldPaths.Text,
                 new UdfHandlerConfig(
-                    PatchIssueColumn.MiscellaneousUdfTypeValue,
+                    PatchIssueColumn.ValueString,
                     PatchCategory.UDFieldsString,
                     r => r.Value is null ? null : r.StringValue)
             },
             {
                 PatchIssueUdFieldPaths.LargeText,
                 new UdfHandlerConfig(
-                    PatchIssueColumn.MiscellaneousUdfTypeValue,
+                    PatchIssueColumn.ValueString,
                     PatchCategory.UDFieldsText,
                     r => r.Value is null ? null : r.StringValue)
             },
@@ -561,42 +561,42 @@ namespace Obverel.Domain.Business.Issues.Update
             {
                 PatchIssueUdFieldPaths.List,
                 new UdfHandlerConfig(
-                    PatchIssueColumn.ListUdfTypeId,
+                    PatchIssueColumn.ValueList,
                     PatchCategory.UDFieldsList,
                     r => r.Value == null ? (int?)null : r.IntValue)
             },
             {
                 PatchIssueUdFieldPaths.Date,
                 new UdfHandlerConfig(
-                    PatchIssueColumn.DateUdfTypeValue,
+                    PatchIssueColumn.ValueDate,
                     PatchCategory.UDFieldsDate,
                     r => r.Value == null ? (DateTime?)null : r.DateValue)
             },
             {
                 PatchIssueUdFieldPaths.Decimal,
                 new UdfHandlerConfig(
-                    PatchIssueColumn.DecimalUdfTypeValue,
+                    PatchIssueColumn.ValueDecimal,
                     PatchCategory.UDFieldsDecimal,
                     r => r.Value == null ? (double?)null : r.DoubleValue)
             },
             {
                 PatchIssueUdFieldPaths.Number,
                 new UdfHandlerConfig(
-                    PatchIssueColumn.NumericUdfTypeValue,
+                    PatchIssueColumn.ValueNumber,
                     PatchCategory.UDFieldsNumeric,
                     r => r.Value == null ? (int?)null : r.IntValue)
             },
             {
                 PatchIssueUdFieldPaths.YesNo,
                 new UdfHandlerConfig(
-                    PatchIssueColumn.LogicalUdfTypeValue,
+                    PatchIssueColumn.ValueYesNo,
                     PatchCategory.UDFieldsBoolean,
                     r => r.Value == null ? (bool?)null : r.BoolValue)
             },
             {
                 PatchIssueUdFieldPaths.MultiSelect,
                 new UdfHandlerConfig(
-                    PatchIssueColumn.ChecklistUdfTypeId,
+                    PatchIssueColumn.UdListItemId,
                     PatchCategory.UDFieldsChecklist,
                     r => r.IntValue)
             },

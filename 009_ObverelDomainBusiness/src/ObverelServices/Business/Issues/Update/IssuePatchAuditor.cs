@@ -104,11 +104,11 @@ namespace Obverel.Domain.Business.Issues.Update
             {
                 switch (fieldUpdate.Column)
                 {
-                    case PatchIssueColumn.AssignedTo:
+                    case PatchIssueColumn.AssignedToIid:
                         auditRequest.AssignedToIid = (int?)fieldUpdate.Value ?? 0;
                         auditFields.Add(AuditField.TargetActionedTo);
                         break;
-                    case PatchIssueColumn.NextAssignedTo:
+                    case PatchIssueColumn.NextActionedToIid:
                         auditRequest.NextActionedToIid = (int?)fieldUpdate.Value ?? 0;
                         auditFields.Add(AuditField.NextActionedTo);
                         break;
@@ -116,7 +116,7 @@ namespace Obverel.Domain.Business.Issues.Update
                         auditRequest.SubmittedByIid = (int?)fieldUpdate.Value ?? 0;
                         auditFields.Add(AuditField.SubmittedBy);
                         break;
-                    case PatchIssueColumn.Cause:
+                    case PatchIssueColumn.CauseId:
                         auditRequest.CauseIid = (int?)fieldUpdate.Value ?? 0;
                         auditFields.Add(AuditField.Cause);
                         break;
@@ -128,7 +128,7 @@ namespace Obverel.Domain.Business.Issues.Update
                         auditRequest.ConfigItemIid = (int?)fieldUpdate.Value ?? 0;
                         auditFields.Add(AuditField.ConfigurationItem);
                         break;
-                    case PatchIssueColumn.IssueType:
+                    case PatchIssueColumn.IssueTypeId:
                         auditRequest.IssueTypeIid = (int?)fieldUpdate.Value ?? 0;
                         auditFields.Add(AuditField.IssueType);
                         break;
@@ -140,11 +140,11 @@ namespace Obverel.Domain.Business.Issues.Update
                         auditRequest.OrganizationIid = (int?)fieldUpdate.Value ?? 0;
                         auditFields.Add(AuditField.Organization);
                         break;
-                    case PatchIssueColumn.Priority:
+                    case PatchIssueColumn.PriorityId:
                         auditRequest.PriorityIid = (int?)fieldUpdate.Value ?? 0;
                         auditFields.Add(AuditField.Priority);
                         break;
-                    case PatchIssueColumn.Project:
+                    case PatchIssueColumn.ProjectId:
                         auditRequest.ProjectIid = (int?)fieldUpdate.Value ?? 0;
                         auditFields.Add(AuditField.Project);
                         break;
@@ -152,15 +152,15 @@ namespace Obverel.Domain.Business.Issues.Update
                         auditRequest.RequiredByDate = ((DateTime?)fieldUpdate.Value).GetValueOrDefault();
                         auditFields.Add(AuditField.RequiredDate);
                         break;
-                    case PatchIssueColumn.ResponsibleDepartment:
+                    case PatchIssueColumn.RespDeptId:
                         auditRequest.RespDeptIid = (int?)fieldUpdate.Value ?? 0;
                         auditFields.Add(AuditField.ResponsibleDepartment);
                         break;
-                    case PatchIssueColumn.Severity:
+                    case PatchIssueColumn.SeverityId:
                         auditRequest.SeverityIid = (int?)fieldUpdate.Value ?? 0;
                         auditFields.Add(AuditField.Severity);
                         break;
-                    case PatchIssueColumn.Substatus:
+                    case PatchIssueColumn.SubstatusId:
                         auditRequest.SubstatusIid = (int?)fieldUpdate.Value ?? 0;
                         auditFields.Add(AuditField.IssueSubstatusIid);
                         break;
@@ -188,7 +188,7 @@ namespace Obverel.Domain.Business.Issues.Update
                         auditRequest.SpecFunc5 = fieldUpdate.Value?.ToString();
                         auditFields.Add(AuditField.SpecFunc5);
                         break;
-                    case PatchIssueColumn.Subject:
+                    case PatchIssueColumn.IssueDescription:
                         auditRequest.Subject = fieldUpdate.Value?.ToString();
                         auditFields.Add(AuditField.Subject);
                         break;
@@ -236,7 +236,7 @@ namespace Obverel.Domain.Business.Issues.Update
                     case PatchIssueColumn.CreationSource:
                     case PatchIssueColumn.DateLastUpdated:
                     case PatchIssueColumn.ProbableCause:
-                    case PatchIssueColumn.Asset:
+                    case PatchIssueColumn.AssetId:
                     case PatchIssueColumn.Company:
                         break;
                     default:

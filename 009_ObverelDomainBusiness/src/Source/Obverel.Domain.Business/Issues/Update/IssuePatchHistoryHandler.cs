@@ -42,12 +42,12 @@ public class IssuePatchHistoryHandler(
   }
 
   private static bool IsNextActionPartOfRequest (IList<FieldUpdate> fieldUpdates)
-    => fieldUpdates.Any(x => x.Category == PatchCategory.Issue && x.Column == PatchIssueColumn.NextActionAssignedToId);
+    => fieldUpdates.Any(x => x.Category == PatchCategory.Issue && x.Column == PatchIssueColumn.NextActionedToIid);
 
   private string? GetNextActionedToFromRequest (IList<FieldUpdate> fieldUpdates)
   {
     var item = fieldUpdates
-      .FirstOrDefault(x => x.Category == PatchCategory.Issue && x.Column == PatchIssueColumn.NextActionAssignedToId);
+      .FirstOrDefault(x => x.Category == PatchCategory.Issue && x.Column == PatchIssueColumn.NextActionedToIid);
 
     if (item?.Value is null) return null;
 
