@@ -465,7 +465,7 @@ namespace Obverel.Domain.Business.Issues.Update
             }
 
             _fieldUpdates.Add(new FieldUpdate(request.Op, PatchIssueColumn.NextActionedToIid, newUserId, PatchCategory.Issue));
-            _fieldUpdates.Add(new FieldUpdate(PatchOperation.Replace, PatchIssueColumn.OwnershipDate, DateTime.Now, PatchCategory.Issue));
+            _fieldUpdates.Add(new FieldUpdate(PatchOperation.Replace, PatchIssueColumn.NextActionByDate, DateTime.Now, PatchCategory.Issue));
         }
 
         private void HandleSeverity(PatchRequest request, object index)

@@ -238,6 +238,8 @@ namespace Obverel.Domain.Business.Issues.Update
                     case PatchIssueColumn.ProbableCause:
                     case PatchIssueColumn.AssetId:
                     case PatchIssueColumn.Company:
+                    case PatchIssueColumn.AssignedDate:
+                    case PatchIssueColumn.NextActionByDate:
                         break;
                     default:
                         throw new ArgumentOutOfRangeException();

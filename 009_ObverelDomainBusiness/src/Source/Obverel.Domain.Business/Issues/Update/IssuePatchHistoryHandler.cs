@@ -57,7 +57,7 @@ public class IssuePatchHistoryHandler(
   private static DateTime GetNextActionDateFromRequest (IList<FieldUpdate> fieldUpdates)
   {
     var item = fieldUpdates
-      .FirstOrDefault(x => x.Category == PatchCategory.Issue && x.Column == PatchIssueColumn.NextActionDate);
+      .FirstOrDefault(x => x.Category == PatchCategory.Issue && x.Column == PatchIssueColumn.NextActionByDate);
     return item is null ? DateTime.Now : (DateTime)item.Value!;
   }
 
