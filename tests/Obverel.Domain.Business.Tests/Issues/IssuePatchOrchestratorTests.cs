@@ -1,7 +1,10 @@
 using NSubstitute;
+using Obverel.Domain.Business.Issues.ServiceLevels.Interfaces;
+using Obverel.Domain.Business.Issues.ServiceLevels.Models;
 using Obverel.Domain.Business.Issues.Update;
 using Obverel.Domain.Business.Issues.Update.Interfaces;
 using Obverel.Domain.Business.Licensing.Interfaces;
+using Obverel.Domain.Business.Users.Factories.Interfaces;
 using Obverel.Domain.Business.Users.Interfaces;
 using Obverel.Domain.Common.Translation.Interfaces;
 using Obverel.Domain.DataAccess.Repository.Events.Interfaces;
@@ -25,6 +28,7 @@ public class IssuePatchOrchestratorTests
     private const int _issue = 42;
     private readonly IPatchIssueRepository _patchRepository = Substitute.For<IPatchIssueRepository>();
     private readonly INoteRepository _notes = Substitute.For<INoteRepository>();
+    private readonly IIssueSlaInteractor _sla = Substitute.For<IIssueSlaInteractor>();
     private readonly IUserIds _user = Substitute.For<IUserIds>();
     private readonly IssuePatchOrchestrator _orchestrator;
 
@@ -39,7 +43,7 @@ public class IssuePatchOrchestratorTests
         _orchestrator = new IssuePatchOrchestrator(Substitute.For<ILabelTranslator>(), transactions, _patchRepository, _notes,
             Substitute.For<IProjectRepository>(), Substitute.For<IEventRepository>(), wrappers, Substitute.For<IApplicationParameterInteractor>(),
             Substitute.For<IUserRepository>(), Substitute.For<ISubstatusRulesRepository>(), Substitute.For<IIssuePatchAuditor>(),
-            Substitute.For<IIssuePatchSlaHandler>(), Substitute.For<IIssuePatchGlobalCascadeHandler>(), Substitute.For<IIssuePatchHistoryHandler>(),
+            new IssuePatchSlaHandler(_sla, Substitute.For<IUserIdsFactory>()), Substitute.For<IIssuePatchGlobalCascadeHandler>(), Substitute.For<IIssuePatchHistoryHandler>(),
             Substitute.For<IIssuePatchNotifier>(), Substitute.For<IIssueTasksRepository>());
     }
 
@@ -55,6 +59,7 @@ public class IssuePatchOrchestratorTests
             {
                 Op(PatchOperation.Add, "/Note", "Fixed <b>it</b> & closed"),
                 Op(PatchOperation.Replace, "/Substatus", 7),
+                Op(PatchOperation.Replace, "/Severity", 2),
                 Op(PatchOperation.Replace, "/NextActionUser", 3),
                 Op(PatchOperation.Replace, "/CustomRecordField1", "O'Hara"),
                 Op(PatchOperation.Replace, "/UserDefined/Text/5", "hello"),
@@ -69,6 +74,7 @@ public class IssuePatchOrchestratorTests
             && u.All(f => f.Category == PatchCategory.Issue)), "u1");
         await _patchRepository.Received(1).UpdateUserDefinedFields(_issue, Arg.Is<IList<FieldUpdate>>(u =>
             u.Count == 1 && u[0].Category == PatchCategory.UDFieldsString && (string)u[0].Value == "hello" && u[0].Index.ToString() == "5"));
+        await _sla.Received(1).ProcessIssueSla(_issue, Arg.Is<ProcessIssueSlaRequest>(r => r.SeverityIid == 2));
     }
 
     [Theory]
