@@ -1,3 +1,4 @@
+using System.Runtime.Caching;
 using System.Security.Claims;
 using Microsoft.AspNetCore.Hosting;
 using Microsoft.AspNetCore.Http;
@@ -53,8 +54,20 @@ public class ApiV2Factory : WebApplicationFactory<Program>
             }
 
             services.RemoveAll<IApplicationLicense>();
-            services.AddScoped(_ => new ProxyGenerator().CreateInterfaceProxyWithoutTarget<IApplicationLicense>(new NoLicence()));
+            services.AddScoped(_ => new ProxyGenerator().CreateInterfaceProxyWithoutTarget<IApplicationLicense>(Licence()));
         });
+    }
+
+    /// <summary>The licence the program reads: here one without a key.</summary>
+    protected virtual IInterceptor Licence() => new NoLicence();
+
+    /// <summary>Empties the parameter cache (process-wide: <see cref="MemoryCache.Default"/>), so that the fakes are read anew.</summary>
+    public static void ClearParameterCache()
+    {
+        foreach (var item in MemoryCache.Default.ToList())
+        {
+            MemoryCache.Default.Remove(item.Key);
+        }
     }
 
     /// <summary>The fake the program holds for a repository interface.</summary>

@@ -51,6 +51,7 @@ public class ControllerJobTests : IClassFixture<ApiV2Factory>
     public ControllerJobTests(ApiV2Factory factory)
     {
         _factory = factory;
+        ApiV2Factory.ClearParameterCache();
         // The site's optional features as a database without them answers: none is enabled.
         factory.Fake<IParametersRepository>().GetApplicationFeatureState().Returns(new ApplicationFeatureState());
     }
