@@ -173,7 +173,7 @@ public class IssueSearchInteractor(
 
             DateTime? closedDate = issue.ClosedDate.HasValue
                 ? new DateTime(issue.ClosedDate.Value.Ticks, DateTimeKind.Local)
-                : default(DateTime);
+                : null;
 
             IssueTimeOpen timeOpen = _workingHoursInteractor.GetElapsedHours(
                 new DateTime(issue.SubmittedDate.Value.Ticks, DateTimeKind.Local),

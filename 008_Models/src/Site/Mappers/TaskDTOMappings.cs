@@ -41,7 +41,7 @@ public class TaskDTOMappingProfile : Profile
             .ForMember(dest => dest.ModifiedDate, opt => opt.Ignore());
 
         CreateMap<TaskFilterDTO, Domain.Models.Tasks.TaskFilter>()
-            .IncludeBase<TaskPageAndSortDTO, Domain.Models.Tasks.TaskFilter>()
+            .IncludeBase<TaskPageAndSortDTO, Domain.Models.Filters.FilterBase<TaskSortOptions>>()
             .ForMember(dest => dest.Id, opt => opt.MapFrom<IntCriteriaDTO>(src => src.Iid));
     }
 

@@ -46,7 +46,7 @@ namespace Obverel.Domain.Business.Groups.Validators
 
             RuleFor(u => u.IsAgentOnly).MustAsync(async (g, isAgentOnly, token) =>
                 {
-                    var endUsers = await userRepository.GetPaged(new UserFilter { IsAgent = new BooleanFilter { Type = BooleanMatchType.IsTrue }, GroupMembership = new IntFilter { Type = IntMatchType.Equal, Values = new List<int> {g.GroupNumber} } });
+                    var endUsers = await userRepository.GetPaged(new UserFilter { IsAgent = new BooleanFilter { Type = BooleanMatchType.IsFalse }, GroupMembership = new IntFilter { Type = IntMatchType.Equal, Values = new List<int> {g.GroupNumber} } });
                     return endUsers.TotalItems == 0;
                 })
                 .When(g => g.IsAgentOnly)

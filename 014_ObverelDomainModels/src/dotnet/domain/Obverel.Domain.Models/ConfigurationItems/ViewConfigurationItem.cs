@@ -2,6 +2,7 @@ namespace Obverel.Domain.Models.ConfigurationItems;
 
 public class ViewConfigurationItem
 {
+    public int Iid => Id;
     public int Id { get; set; }
     public string Name { get; set; }
     public string Type { get; set; }
