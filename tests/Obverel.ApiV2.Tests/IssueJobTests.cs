@@ -31,7 +31,6 @@ public class IssueJobTests : IClassFixture<LicensedApiV2Factory>
     [InlineData("/Issues/7")]
     public async Task AnOpenIssueSubmittedWeeksAgoAnswersItsDataAndTimeOpen(string route)
     {
-        (await _factory.Fake<IParametersRepository>().GetApplicationFeatureState()).SystemTimeZoneName = "UTC";
         _factory.Fake<IIssueVisibilityRepository>().GetRequiredUserDetails("admin").Returns(new UserDetails { UserId = "admin" });
         _factory.Fake<IHoursOfOperationRepository>().GetHoursOfOperation()
             .Returns(new ViewHoursOfOperation { WorkdayBegins = "00:00", WorkdayEnds = "23:59", NonWorkingDays = [] });
