@@ -49,7 +49,7 @@ namespace Obverel.API.Data.Models.CacheManagement {
         public T Fetch() {
             T value = CacheItemFetcher != null ? CacheItemFetcher() : default(T);
 
-            if (CacheItemFetcher == null && CacheItemAsyncFetcher != null) {
+            if ((CacheItemFetcher == null || value == null) && CacheItemAsyncFetcher != null) {
                 Task<T> fetchTask = Task.Run(CacheItemAsyncFetcher);
 
                 if (Task.WaitAny(new Task[] { fetchTask }, TimeoutInMilliseconds) < 0) {

@@ -98,7 +98,7 @@ namespace Obverel.BusinessLogic
                                 return
                                     queriedEntities.IsNullOrEmpty() ?
                                         null :
-                                        await Container.DataModelBuilder.CreateDataModelsFromEntityModelsAsync(queriedEntities, true, new { canIncludeAttachmentContent },
+                                        await Container.DataModelBuilder.CreateDataModelsFromEntityModelsAsync(queriedEntities, true, new { CanIncludeAttachmentContent = canIncludeAttachmentContent },
                                             canRebuildConcurrently: Domain.Common.Properties.CommonSettings.Default.CanRetrieveAttachmentsConcurrently);
                             },
                         failedQueryResourceString: ApplicationResourceManager.ResourceString.ITEMS_FOR_ISSUE_NUMBER_NOT_FOUND_ERROR_TEXT,

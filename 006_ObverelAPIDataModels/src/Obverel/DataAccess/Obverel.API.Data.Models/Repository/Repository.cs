@@ -726,7 +726,7 @@ namespace Obverel.API.Data.Models.Repository
 
             if (filter != null)
             {
-                query = query.AsExpandable().Where(filter);
+                query = query.Where(filter.Expand());
             }
 
             if (pageIndex != null && pageSize != null)
