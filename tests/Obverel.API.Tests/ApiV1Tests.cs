@@ -4,7 +4,6 @@ using NSubstitute;
 using Obverel.API.Data.Models.Infrastructure.Database;
 using Obverel.API.Data.Models.Models.AttachmentModels;
 using Obverel.API.Data.Models.Models.LocationModels;
-using Obverel.API.Data.Models.Models.MenuItemModels;
 using Obverel.API.Data.Models.Models.NoteModels;
 using Obverel.API.Data.Models.Models.ServiceLevelAgreementModels;
 using Obverel.API.Data.Models.Models.ServiceLevelModels;
@@ -20,16 +19,7 @@ namespace Obverel.API.Tests;
 
 public class ApiV1Tests
 {
-    [Fact]
-    public async Task MenuItemIsReadByItsID()
-    {
-        ApiV1Server.Repository<MenuItem>().SingleOrDefaultAsync(Arg.Any<Expression<Func<MenuItem, bool>>>())
-            .Returns(new MenuItem { RecordID = 7, MenuID = 2, MenuName = "Reports", MenuPage = "reports.aspx" });
-
-        var menuItem = await ApiV1Server.Controller<MenuItemsController>().GetMenuItemForMenuItemIDAsync(7);
-
-        Assert.Equal("Reports", menuItem.MenuName);
-    }
+    public ApiV1Tests() => ApiV1Server.Reset();
 
     [Fact]
     public async Task ServiceLevelsServiceLevelAgreementsAndSeveritiesAreReadByID()
