@@ -38,6 +38,18 @@ public class MessageProcessorTests
     }
 
     [Fact]
+    public async Task NewSubjectNamingAnIssueNumberBecomesNewIssue()
+    {
+        _context.ExistingIssue(1234);
+
+        var (message, issueNbr) = await Process(Mail("Question about Issue #1234"));
+
+        Assert.Equal(42, issueNbr);
+        Assert.Contains("Created #", message);
+        await _context.Issues.DidNotReceive().SaveNoteForIssue(Arg.Any<Note>(), Arg.Any<ExistingIssue>(), Arg.Any<bool>());
+    }
+
+    [Fact]
     public async Task ReplyWithIssueNumberBecomesNoteOnIt()
     {
         _context.ExistingIssue(7);

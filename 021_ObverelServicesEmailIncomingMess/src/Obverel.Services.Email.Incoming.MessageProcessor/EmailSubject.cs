@@ -29,7 +29,7 @@ namespace Obverel.Services.Email.Incoming.MessageProcessor
             "ODP:", // Polish Reply
             "BETR:", // Polish Forward
             "CV:", // Portuguese Reply
-            "", // Korean Reply /the following headers were localized but the obverel expection for them all uses [?] regardless.
+            "회신:", // Korean Reply /the following headers were localized but the obverel expection for them all uses [?] regardless.
             "RES:", // French Reply, Italian Reply
             "Antw:", // Dutch Reply
             "Doorst:", // Danish Reply
