@@ -90,9 +90,11 @@ public class IssueTypeDTOMappingProfile : Profile
         IssueTypeSortOptionsDTO.Iid => IssueTypeSortOptions.Iid,
         IssueTypeSortOptionsDTO.Name => IssueTypeSortOptions.Name,
         IssueTypeSortOptionsDTO.DisplayOrder => IssueTypeSortOptions.DisplayOrder,
+        IssueTypeSortOptionsDTO.IssueFormIid => IssueTypeSortOptions.IssueFormIid,
         IssueTypeSortOptionsDTO.CreatedByUserIid => IssueTypeSortOptions.CreatedByUserIid,
         IssueTypeSortOptionsDTO.CreatedDate => IssueTypeSortOptions.CreatedDate,
         IssueTypeSortOptionsDTO.ModifiedByUserIid => IssueTypeSortOptions.ModifiedByUserIid,
+        IssueTypeSortOptionsDTO.ModifiedDate => IssueTypeSortOptions.ModifiedDate,
         IssueTypeSortOptionsDTO.TooltipIsAgentOnly => IssueTypeSortOptions.TooltipIsAgentOnly,
         IssueTypeSortOptionsDTO.IsActive => IssueTypeSortOptions.IsActive,
 

@@ -59,7 +59,11 @@ namespace Obverel.ApiV2.Site.Mappers
             {
                 TaskGroupSortOptionsDTO.Name => TaskGroupSortOptions.Name,
                 TaskGroupSortOptionsDTO.DisplayOrder => TaskGroupSortOptions.DisplayOrder,
+                TaskGroupSortOptionsDTO.DependencyOrder => TaskGroupSortOptions.DependencyOrder,
+                TaskGroupSortOptionsDTO.IsActive => TaskGroupSortOptions.IsActive,
+                TaskGroupSortOptionsDTO.CreatedBy => TaskGroupSortOptions.CreatedBy,
                 TaskGroupSortOptionsDTO.CreatedDate => TaskGroupSortOptions.CreatedDate,
+                TaskGroupSortOptionsDTO.ModifiedBy => TaskGroupSortOptions.ModifiedBy,
                 TaskGroupSortOptionsDTO.ModifiedDate => TaskGroupSortOptions.ModifiedDate,
                 _ => TaskGroupSortOptions.Id
             };

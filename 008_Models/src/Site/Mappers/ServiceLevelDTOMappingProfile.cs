@@ -62,6 +62,7 @@ namespace Obverel.ApiV2.Site.Mappers
             {
                 ServiceLevelSortOptionsDTO.Iid => ServiceLevelSortOptions.Iid,
                 ServiceLevelSortOptionsDTO.Name => ServiceLevelSortOptions.Name,
+                ServiceLevelSortOptionsDTO.DisplayOrder => ServiceLevelSortOptions.DisplayOrder,
                 ServiceLevelSortOptionsDTO.CreatedByUserIid => ServiceLevelSortOptions.CreatedByUserIid,
                 ServiceLevelSortOptionsDTO.CreatedDate => ServiceLevelSortOptions.CreatedDate,
                 ServiceLevelSortOptionsDTO.ModifiedByUserIid => ServiceLevelSortOptions.ModifiedByUserIid,

@@ -111,6 +111,7 @@ public class SubtypeDTOMappingProfile : Profile
              SubtypeSortOptionsDTO.CreatedByUserIid => SubtypeSortOptions.CreatedByUserIid,
              SubtypeSortOptionsDTO.CreatedDate => SubtypeSortOptions.CreatedDate,
              SubtypeSortOptionsDTO.ModifiedByUserIid => SubtypeSortOptions.ModifiedByUserIid,
+             SubtypeSortOptionsDTO.ModifiedDate => SubtypeSortOptions.ModifiedDate,
              SubtypeSortOptionsDTO.Tooltip => SubtypeSortOptions.Tooltip,
              SubtypeSortOptionsDTO.TooltipIsAgentOnly => SubtypeSortOptions.TooltipIsAgentOnly,
              SubtypeSortOptionsDTO.IsActive => SubtypeSortOptions.IsActive,
