@@ -20,12 +20,11 @@ namespace Obverel.ApiV2.Tests;
 /// The licensed program with sign-in by password on, as the configuration turns it on: the Authenticate action
 /// (<c>FEATURE_INDEV</c>), Bearer tokens beside API keys (<c>UsePassiveJwtMode</c>) and the key that signs them (<c>SessionSigningKey:Key</c>).
 /// </summary>
-public class SignInApiV2Factory : LicensedApiV2Factory
+public class SignInApiV2Factory : InDevelopmentApiV2Factory
 {
     protected override void ConfigureWebHost(IWebHostBuilder builder)
     {
-        builder.UseSetting("FEATURE_INDEV", "true")
-            .UseSetting("UsePassiveJwtMode", "true")
+        builder.UseSetting("UsePassiveJwtMode", "true")
             .UseSetting("SessionSigningKey:Key", Convert.ToBase64String(Enumerable.Range(1, 48).Select(i => (byte)i).ToArray()));
         base.ConfigureWebHost(builder);
     }

@@ -175,7 +175,6 @@ public class IssueAreaJobTests : IClassFixture<LicensedApiV2Factory>
     /// <summary>The issue search (as the program reads an issue back) finds <paramref name="issue"/> for the admin.</summary>
     private async Task ArrangeIssueSearch(ViewIssue issue)
     {
-        (await _factory.Fake<IParametersRepository>().GetApplicationFeatureState()).SystemTimeZoneName = "UTC";
         _factory.Fake<IHoursOfOperationRepository>().GetHoursOfOperation().Returns(new ViewHoursOfOperation { WorkdayBegins = "00:00", WorkdayEnds = "23:59", NonWorkingDays = [] });
         _factory.Fake<IHoursOfOperationRepository>().GetHolidays().Returns(new List<DateTime>());
         _factory.Fake<ISpecialFunctionRepository>().GetSpecialFunctionLabels().Returns(new SpecialFunctionLabels());
