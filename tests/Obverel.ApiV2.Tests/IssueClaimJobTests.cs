@@ -1,6 +1,5 @@
 using System.Net;
 using System.Net.Http.Json;
-using Microsoft.AspNetCore.Hosting;
 using NSubstitute;
 using Obverel.Domain.DataAccess.Models.Attachments;
 using Obverel.Domain.DataAccess.Models.Issues.Tasks;
@@ -20,31 +19,6 @@ using Obverel.Domain.Models.User;
 using Xunit;
 
 namespace Obverel.ApiV2.Tests;
-
-/// <summary>
-/// The licensed program with the actions still in development let in (<c>FEATURE_INDEV</c>) and attachments
-/// saved under a folder of its own (<c>DETACHED_FILES_PATH</c>).
-/// </summary>
-public class InDevelopmentApiV2Factory : LicensedApiV2Factory
-{
-    public string FilesPath { get; } = Directory.CreateTempSubdirectory("obverel-files-").FullName;
-
-    protected override void ConfigureWebHost(IWebHostBuilder builder)
-    {
-        base.ConfigureWebHost(builder);
-        builder.UseSetting("FEATURE_INDEV", "true");
-        builder.UseSetting("DETACHED_FILES_PATH", FilesPath);
-    }
-
-    protected override void Dispose(bool disposing)
-    {
-        base.Dispose(disposing);
-        if (Directory.Exists(FilesPath))
-        {
-            Directory.Delete(FilesPath, true);
-        }
-    }
-}
 
 /// <summary>
 /// Jobs an agent does on an issue it may edit, over HTTP past the licence check: each passes the issue's claims
