@@ -40,7 +40,15 @@ namespace Obverel.ApiV2.Site.Mappers
                 .ForMember(o => o.ModifiedDate, opt => opt.MapFrom(s => s.ModifiedDate))
                 .ForMember(o => o.RegionIid, opt => opt.MapFrom(s => s.RegionId))
                 .ForMember(o => o.OrganizationIid, opt => opt.MapFrom(s => s.OrganizationId))
-                .ForMember(o => o.Udfs, opt => opt.Ignore());
+                .ForMember(o => o.Udfs, opt => opt.MapFrom(s => new ReadonlyLocationUdfValuesDTO
+                {
+                    TextFields = new List<TextUdfValueDTO>
+                    {
+                        new TextUdfValueDTO { Iid = 1, Value = s.Udf1 },
+                        new TextUdfValueDTO { Iid = 2, Value = s.Udf2 },
+                        new TextUdfValueDTO { Iid = 3, Value = s.Udf3 },
+                    }
+                }));
 
             CreateMap<UpdateLocation, UpdateLocationDTO>()
                 //custom mapper properties:
