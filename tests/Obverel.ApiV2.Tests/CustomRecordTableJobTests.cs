@@ -6,6 +6,7 @@ using Obverel.Domain.DataAccess.Repository.CustomRecordTables.Interfaces;
 using Obverel.Domain.Models;
 using Obverel.Domain.Models.CustomRecordTable;
 using Xunit;
+using static Obverel.ApiV2.Tests.JobCalls;
 
 namespace Obverel.ApiV2.Tests;
 
@@ -20,13 +21,6 @@ public class CustomRecordTableJobTests : IClassFixture<InDevelopmentApiV2Factory
         _factory = factory.Reset();
         _records = factory.Fake<ICustomRecordRepository>();
         _records.ClearSubstitute();
-    }
-
-    private static async Task<string> Body(HttpResponseMessage response)
-    {
-        var body = await response.Content.ReadAsStringAsync();
-        Assert.True(response.StatusCode == HttpStatusCode.OK, response.StatusCode + " " + body);
-        return body;
     }
 
     private static Paged<ExistingCustomRecords> Rack() => new(1, new ExistingCustomRecords { Id = 9, Field1 = "Rack 4", Field50 = "Basement" });

@@ -17,6 +17,7 @@ using Obverel.Domain.Models.Issue.Update;
 using Obverel.Domain.Models.Issue.Visibility;
 using Obverel.Domain.Models.User;
 using Xunit;
+using static Obverel.ApiV2.Tests.JobCalls;
 
 namespace Obverel.ApiV2.Tests;
 
@@ -59,9 +60,6 @@ public class IssueClaimJobTests : IClassFixture<InDevelopmentApiV2Factory>
         _factory.Fake<ISpecialFunctionRepository>().GetSpecialFunctionLabels().Returns(new SpecialFunctionLabels());
     }
 
-    private static async Task<string> Described(HttpResponseMessage response) =>
-        response.StatusCode + " " + await response.Content.ReadAsStringAsync();
-
     [Fact]
     public async Task AnAgentPatchesTheAssigneeOfAnIssue()
     {
@@ -71,7 +69,7 @@ public class IssueClaimJobTests : IClassFixture<InDevelopmentApiV2Factory>
         var response = await _factory.Client("agent").PatchAsJsonAsync($"/Issues/{IssueIid}",
             new[] { new { op = (int)PatchOperation.Replace, path = "/AssignedToUser", value = 7 } });
 
-        Assert.True(response.StatusCode == HttpStatusCode.OK, await Described(response));
+        await Body(response, HttpStatusCode.OK);
         await _factory.Fake<IPatchIssueRepository>().Received(1).UpdateBaseIssue(IssueIid,
             Arg.Is<IList<FieldUpdate>>(u => u.Any(f => f.Column == PatchIssueColumn.AssignedToIid && (int?)f.Value == 7)), "agent");
     }
@@ -86,7 +84,7 @@ public class IssueClaimJobTests : IClassFixture<InDevelopmentApiV2Factory>
         var response = await _factory.Client("agent").PostAsJsonAsync($"/Issues/{IssueIid}/Tasks/Create",
             new { text = "Replace the toner", displayOrder = 1, taskType = "Complete" });
 
-        Assert.True(response.StatusCode == HttpStatusCode.Created, await Described(response));
+        await Body(response, HttpStatusCode.Created);
         await _factory.Fake<IIssueTasksRepository>().Received(1).Create(Arg.Is<CreateIssueTaskData>(t => t.IssueNumber == IssueIid && t.Text == "Replace the toner"));
     }
 
@@ -124,7 +122,7 @@ public class IssueClaimJobTests : IClassFixture<InDevelopmentApiV2Factory>
             _factory.Parameters.Remove("SystemDeleteAbility");
         }
 
-        Assert.True(response.StatusCode == HttpStatusCode.OK, await Described(response));
+        await Body(response, HttpStatusCode.OK);
         await tasks.Received(1).Delete(31);
     }
 
@@ -141,7 +139,7 @@ public class IssueClaimJobTests : IClassFixture<InDevelopmentApiV2Factory>
 
         var response = await _factory.Client("agent").PostAsync($"/Issues/{IssueIid}/Attachments/Upload", form);
 
-        Assert.True(response.StatusCode == HttpStatusCode.OK, await Described(response));
+        await Body(response, HttpStatusCode.OK);
         await attachments.Received(1).Create(
             Arg.Is<CreatePrivateableAttachment>(a => a.EntityId == IssueIid && a.OrigFileName == "toner.txt" && !a.IsPrivate), "agent");
     }
@@ -154,7 +152,7 @@ public class IssueClaimJobTests : IClassFixture<InDevelopmentApiV2Factory>
         var response = await _factory.Client("enduser").PostAsJsonAsync("/Users",
             new { id = "nokafor", firstName = "Nia", lastName = "Okafor", email = "nia@example.test", homePage = 1 });
 
-        Assert.True(response.StatusCode == HttpStatusCode.Forbidden, await Described(response));
+        await Body(response, HttpStatusCode.Forbidden);
         await _factory.Fake<IUserRepository>().DidNotReceive().CreateUser(Arg.Any<CreateUser>(), Arg.Any<string>());
     }
 }

@@ -3,6 +3,7 @@ using System.Net.Http.Json;
 using System.Text.Json;
 using System.Text.Json.Nodes;
 using NSubstitute.ClearExtensions;
+using Xunit;
 
 namespace Obverel.ApiV2.Tests;
 
@@ -38,5 +39,13 @@ internal static class JobCalls
         {
             return (response.StatusCode, JsonValue.Create(text));
         }
+    }
+
+    /// <summary>Reads the answer's text, once its status is <paramref name="expected"/> (the job is named in the failure).</summary>
+    public static async Task<string> Body(HttpResponseMessage response, HttpStatusCode expected = HttpStatusCode.OK, string job = null)
+    {
+        var body = await response.Content.ReadAsStringAsync();
+        Assert.True(response.StatusCode == expected, (job == null ? "" : job + ": ") + response.StatusCode + " " + body);
+        return body;
     }
 }

@@ -9,6 +9,7 @@ using Obverel.Domain.Models.Projects;
 using Obverel.Domain.Models.Tasks;
 using Obverel.Domain.Models.Tasks.TaskGroups;
 using Xunit;
+using static Obverel.ApiV2.Tests.JobCalls;
 
 namespace Obverel.ApiV2.Tests;
 
@@ -24,13 +25,6 @@ public class ProjectJobTests : IClassFixture<InDevelopmentApiV2Factory>
         {
             fake.ClearSubstitute();
         }
-    }
-
-    private static async Task<string> Body(HttpResponseMessage response)
-    {
-        var body = await response.Content.ReadAsStringAsync();
-        Assert.True(response.StatusCode == HttpStatusCode.OK, response.StatusCode + " " + body);
-        return body;
     }
 
     [Fact]

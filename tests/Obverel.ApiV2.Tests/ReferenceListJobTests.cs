@@ -20,6 +20,7 @@ using Obverel.Domain.Models.Solutions;
 using Obverel.Domain.Models.Substatuses;
 using Obverel.Domain.Models.Subtypes;
 using Xunit;
+using static Obverel.ApiV2.Tests.JobCalls;
 
 namespace Obverel.ApiV2.Tests;
 
@@ -44,13 +45,6 @@ public class ReferenceListJobTests : IClassFixture<InDevelopmentApiV2Factory>
         {
             fake.ClearSubstitute();
         }
-    }
-
-    private static async Task<string> Body(HttpResponseMessage response, HttpStatusCode expected, string job)
-    {
-        var body = await response.Content.ReadAsStringAsync();
-        Assert.True(response.StatusCode == expected, job + ": " + response.StatusCode + " " + body);
-        return body;
     }
 
     private static Paged<T> One<T>(T item) => new(1, item);

@@ -9,6 +9,7 @@ using Obverel.Domain.Models.Organization;
 using Obverel.Domain.Models.SLA.ServiceLevelAgreements;
 using Obverel.Domain.Models.SLA.ServiceLevels;
 using Xunit;
+using static Obverel.ApiV2.Tests.JobCalls;
 
 namespace Obverel.ApiV2.Tests;
 
@@ -31,13 +32,6 @@ public class ServiceLevelJobTests : IClassFixture<InDevelopmentApiV2Factory>
         {
             fake.ClearSubstitute();
         }
-    }
-
-    private static async Task<string> Body(HttpResponseMessage response, HttpStatusCode expected)
-    {
-        var body = await response.Content.ReadAsStringAsync();
-        Assert.True(response.StatusCode == expected, response.StatusCode + " " + body);
-        return body;
     }
 
     private static ViewServiceLevelAgreement Agreement(int id, string clientType) => new()
