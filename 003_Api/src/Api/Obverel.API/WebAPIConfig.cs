@@ -158,7 +158,8 @@ namespace Obverel.API
             configuration.Formatters.JsonFormatter.SupportedMediaTypes.Add(new MediaTypeHeaderValue("text/html"));
             configuration.Formatters.JsonFormatter.SerializerSettings = new JsonSerializerSettings
                                                                         {
-                                                                            MissingMemberHandling = MissingMemberHandling.Error
+                                                                            MissingMemberHandling = MissingMemberHandling.Error,
+                                                                            NullValueHandling = NullValueHandling.Ignore
                                                                         };
             configuration.Formatters.Add(xmlFormatter);
             configuration.Formatters.XmlFormatter.SupportedMediaTypes.Clear();
