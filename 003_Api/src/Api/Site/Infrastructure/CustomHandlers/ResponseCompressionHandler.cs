@@ -86,13 +86,13 @@ namespace Obverel.Api.Site.Infrastructure.CustomHandlers
         public virtual Task Compress(Stream inputStream, Stream outputStream)
         {
             var compressionStream = GenerateCompressionStream(outputStream);
-            return CopyFromInputStreamToOutputStream(inputStream, compressionStream).ContinueWith(task => { compressionStream.Dispose(); });
+            return CopyFromInputStreamToOutputStream(inputStream, compressionStream).ContinueWith(task => { compressionStream.Dispose(); task.GetAwaiter().GetResult(); });
         }
 
         public virtual Task Inflate(Stream inputStream, Stream outputStream)
         {
             var inflationStream = GenerateInflationStream(inputStream);
-            return CopyFromInputStreamToOutputStream(inflationStream, outputStream).ContinueWith(task => { inflationStream.Dispose(); });
+            return CopyFromInputStreamToOutputStream(inflationStream, outputStream).ContinueWith(task => { inflationStream.Dispose(); task.GetAwaiter().GetResult(); });
         }
 
         protected virtual Task CopyFromInputStreamToOutputStream(Stream inputStream, Stream outputStream)
