@@ -19,6 +19,8 @@ namespace Obverel.Api.Site.Infrastructure.CustomHandlers
 {
     public class UserExecutionContextValidationHandler : DelegatingHandler
     {
+        private static readonly Lazy<ServiceProvider> lazyServiceProvider = new Lazy<ServiceProvider>(() => UnityConfiguration.GetConfiguredContainer().BuildServiceProvider());
+
         private static async Task<Boolean> IsValidUserExecutionContextAsync(HttpRequestMessage request)
         {
             Boolean isUserValid = false;
@@ -29,7 +31,9 @@ namespace Obverel.Api.Site.Infrastructure.CustomHandlers
                 {
                     try
                     {
-                        IRepositoryAsync<User> userRepository = UnityConfiguration.GetConfiguredContainer().BuildServiceProvider().GetRequiredService<IRepositoryAsync<User>>();
+                        using (IServiceScope serviceScope = lazyServiceProvider.Value.CreateScope())
+                        {
+                        IRepositoryAsync<User> userRepository = serviceScope.ServiceProvider.GetRequiredService<IRepositoryAsync<User>>();
                         if (userRepository != null)
                         {
                             using (userRepository)
@@ -44,6 +48,7 @@ namespace Obverel.Api.Site.Infrastructure.CustomHandlers
                                     break;
                                 }
                             }
+                        }
                         }
                     }
                     catch
