@@ -90,10 +90,14 @@ namespace Obverel.API.Infrastructure
         {
             await _httpParameterBinding.ExecuteBindingAsync(metadataProvider, actionContext, cancellationToken);
 
-            if (!_httpParameterBinding.WillReadBody && actionContext.ModelState.IsValid == false)
+            string descriptorName = _httpParameterBinding.Descriptor.ParameterName;
+
+            if (!_httpParameterBinding.WillReadBody && actionContext.ModelState.IsValidField(descriptorName) == false)
             {
-                string descriptorName = _httpParameterBinding.Descriptor.ParameterName;
-                string attemptedValue = actionContext.ModelState[descriptorName].Value.AttemptedValue;
+                ModelState parameterModelState;
+                string attemptedValue = actionContext.ModelState.TryGetValue(descriptorName, out parameterModelState) && parameterModelState != null && parameterModelState.Value != null
+                    ? parameterModelState.Value.AttemptedValue
+                    : null;
                 var type = _httpParameterBinding.Descriptor.ParameterType;
                 
                 throw new HttpParameterBindingException(ApplicationResourceManager.GetFormattedResourceString
