@@ -105,8 +105,8 @@ namespace Obverel.Api.Site.Infrastructure.CustomHandlers
             }
         }
 
-        protected override Task<HttpResponseMessage> SendAsync(HttpRequestMessage request, CancellationToken cancellationToken)
-        { return base.SendAsync(request, cancellationToken).ContinueWith(task => { HttpResponseMessage response = task.Result; AddMetadataToResponse(request, response); return response; }, TaskContinuationOptions.NotOnFaulted); }
+        protected override async Task<HttpResponseMessage> SendAsync(HttpRequestMessage request, CancellationToken cancellationToken)
+        { HttpResponseMessage response = await base.SendAsync(request, cancellationToken); AddMetadataToResponse(request, response); return response; }
 
         #endregion //Methods
     }
