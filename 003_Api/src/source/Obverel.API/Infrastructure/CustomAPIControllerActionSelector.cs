@@ -32,7 +32,8 @@ namespace Obverel.API.Infrastructure
                     }
                 }
                 
-                action.Properties.TryAdd(CommonSettings.Default.APIVersionPropertyNameForActionDescriptor, _routeVersion ?? CommonSettings.Default.APIDefaultVersion);
+                object _version = _routeVersion ?? CommonSettings.Default.APIDefaultVersion;
+                action.Properties.AddOrUpdate(CommonSettings.Default.APIVersionPropertyNameForActionDescriptor, _version, (key, existing) => _version);
             }
             catch (HttpResponseException ex)
             {
