@@ -65,7 +65,7 @@ namespace Obverel.API.Infrastructure
 
         public static async Task WriteToRequestLog(HttpActionContext httpActionContext, NLog.ILogger logger, Func<string> logMessageFormatter = null, bool forceLogging = false)
         {
-            var queryString = httpActionContext.Request.GetQueryNameValuePairs().ToDictionary(pair => pair.Key, pair => pair.Value);
+            var queryString = httpActionContext.Request.GetQueryNameValuePairs().GroupBy(pair => pair.Key).ToDictionary(group => group.Key, group => string.Join(",", group.Select(pair => pair.Value)));
             if (IsLoggingForRequestEnabled(queryString) || forceLogging)
             {
                 StringBuilder summary = new StringBuilder(50000);
