@@ -25,7 +25,7 @@ namespace Obverel.API.Infrastructure
                 {
                     if (!string.IsNullOrWhiteSpace(CommonSettings.Default.APIErrorLoggingLoggerName))
                     {
-                        var logger = NLog.LogManager.GetCurrentClassLogger();
+                        var logger = NLog.LogManager.GetLogger(CommonSettings.Default.APIErrorLoggingLoggerName);
                         logger.Error(exception, "Exception:  {0}", exception.ToString());
                     }
                 }

@@ -15,7 +15,7 @@ namespace Obverel.API.Infrastructure
             {
                 if (!string.IsNullOrWhiteSpace(CommonSettings.Default.APIErrorLoggingLoggerName))
                 {
-                    var logger = LogManager.GetCurrentClassLogger();
+                    var logger = LogManager.GetLogger(CommonSettings.Default.APIErrorLoggingLoggerName);
                     logger.Error(context.Exception, "Exception:  {0}", context.Exception.ToString());
                 }
             }
