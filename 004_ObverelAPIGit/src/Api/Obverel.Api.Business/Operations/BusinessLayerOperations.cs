@@ -211,6 +211,8 @@ namespace Obverel.BusinessLogic
 
         protected Func<IQueryable<TEntity>, IOrderedQueryable<TEntity>> GetSortFunctionForSortCommand(string sortCommand)
         {
+            if (sortCommand == null) { return null; }
+
             string compositeEntityKey = FormCompositeKeyForType(sortCommand);
 
             Func<IQueryable<TEntity>, IOrderedQueryable<TEntity>> sortExpression = null;
