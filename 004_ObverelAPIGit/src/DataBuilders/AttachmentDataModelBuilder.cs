@@ -275,7 +275,7 @@ namespace Obverel.DataModels
                              formattingText: new string[] { _readAttachmentDTOCreatedByPropertyName }));
                 }
             }
-            else
+            else if (shouldCheckAttachmentID || shouldCheckIssueNumber || shouldCheckCreatedByUser || shouldCheckCreatedByUserIsActive)
             {
                 throw new ModelValidationException(
                     ApplicationResourceManager.GetFormattedResourceString(
