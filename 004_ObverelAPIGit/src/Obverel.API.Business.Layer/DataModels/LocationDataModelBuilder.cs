@@ -85,6 +85,7 @@ using ResourceStrings = Obverel.Resources.Globalization.ApplicationResourceManag
         private async Task<DTOValidationResults> ValidateForCreateLocationAsync(CreateLocationDTO createLocationDto)
         {
             DTOValidationResults validationResults = await GenerateBaselineDTOValidationResultsInstanceForDataModelAsync(createLocationDto);
+            if (createLocationDto == null) return validationResults;
 
             ValidateProperty(createLocationDto,      dto => !string.IsNullOrWhiteSpace(dto.LocationID),               validationResults, ResourceStrings.RS_Value_can_not_be_empty_or_whitespace,          nameof(CreateLocationDTO.LocationID), nameof(CreateLocationDTO));
                   ValidateProperty(createLocationDto,      dto => DoesLocationIdOnlyContainAllowedCharacters(dto.LocationID), validationResults, ResourceStrings.RS_Value_is_not_allowed,                       createLocationDto.LocationID ?? string.Empty, nameof(CreateLocationDTO.LocationID));
@@ -96,6 +97,7 @@ using ResourceStrings = Obverel.Resources.Globalization.ApplicationResourceManag
         private async Task<DTOValidationResults> ValidateForUpdateLocationAsync(UpdateLocationDTO updateLocationDto)
         {
             DTOValidationResults validationResults = await GenerateBaselineDTOValidationResultsInstanceForDataModelAsync(updateLocationDto);
+            if (updateLocationDto == null) return validationResults;
 
             ValidateProperty(updateLocationDto,      dto => !string.IsNullOrWhiteSpace(dto.LocationName),             validationResults, ResourceStrings.RS_Value_can_not_be_empty_or_whitespace,         nameof(UpdateLocationDTO.LocationID), nameof(UpdateLocationDTO));
                   ValidateProperty(updateLocationDto,      dto => DoesLocationIdOnlyContainAllowedCharacters(dto.LocationID), validationResults, ResourceStrings.RS_Value_is_not_allowed,                      updateLocationDto.LocationID ?? string.Empty, nameof(UpdateLocationDTO.LocationID));
