@@ -293,9 +293,7 @@ namespace Obverel.DataModels
                 {
                     var memberName = element.MemberNames != null ? String.Join(",", element.MemberNames) : "UnknownProperty";
 
-                    var formatForMetaDataInformationResourceString = ApplicationResourceManager.GetFormattedResourceString(
-                        ApplicationResourceManager.ResourceString.UniqueUserid, ApplicationResourceManager.ApplicationResourceDeployment.Client,
-                        new Object[]{ memberName, dataModelClassName });
+                    var formatForMetaDataInformationResourceString = element.ErrorMessage;
 
                     validationResults.ValidationResults.Add(
                         new DTOValidationResult
