@@ -31,7 +31,7 @@ namespace Obverel.API.Data.Models.Infrastructure.Attributes {
             var valueAsText = value as string;
             bool fundamentalRequiredValidation = base.IsValid(value);
 
-            return fundamentalRequiredValidation && !ShouldAllowOnlyWhitespace && IsStringComposedOnlyOfWhitespaceCharacters(valueAsText);
+            return fundamentalRequiredValidation && (ShouldAllowOnlyWhitespace || valueAsText == null || IsStringComposedOnlyOfWhitespaceCharacters(valueAsText));
         }
 
         public override string FormatErrorMessage(string valueThatIsRequired) {
