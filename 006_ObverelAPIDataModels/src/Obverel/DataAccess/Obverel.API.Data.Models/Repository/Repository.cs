@@ -534,7 +534,7 @@ namespace Obverel.API.Data.Models.Repository
         }
 		
 		/// <summary>
-		/// An executive SELECT method allowing query execution through Dapper.
+		/// An executive SELECT method allowing query execution through the DBContext.
 		/// Use this method only for SELECTs which return a single scalar value.  Otherwise, use the ExecuteSQLQueryAsync overload.
 		/// </summary>
 		/// <param name="sqlQuery">A SELECT SQL query to execute.</param>
@@ -542,7 +542,7 @@ namespace Obverel.API.Data.Models.Repository
 		/// <returns>Scalar result.</returns>
 		public virtual TResult ExecuteScalar<TResult>(string sqlQuery, params object[] parameters)
 		{
-			return DataContext.Database.Connection.ExecuteScalar<TResult>(sqlQuery, parameters);
+			return DataContext.Database.SqlQuery<TResult>(sqlQuery, parameters).FirstOrDefault();
 		}
 		
 		/// <summary>
@@ -599,8 +599,10 @@ namespace Obverel.API.Data.Models.Repository
         public virtual EntityValidationResults Validate(TEntity entity)
         {
             EntityValidationResults entityValidationResults = new EntityValidationResults();
+            System.Data.Entity.EntityState originalEntityState = DataContext.DbContext.Entry(entity).State;
             _dbSet.Add(entity);
             DbEntityValidationResult dataContextEntityValidationResult = DataContext.DbContext.Entry(entity).GetValidationResult();
+            DataContext.DbContext.Entry(entity).State = originalEntityState;
             if (!dataContextEntityValidationResult.IsValid)
             {
                 entityValidationResults.IsValid = false;
