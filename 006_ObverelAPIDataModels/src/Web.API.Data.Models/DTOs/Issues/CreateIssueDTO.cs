@@ -30,7 +30,7 @@ namespace Obverel.DataModels.DTOs
         /// </summary>
         [DataMember]
         [XmlArray("UserDefinedFields")]
-        [XmlArrayItem("UserDefinedField", typeof(ReadIssueUserDefinedFieldDTO))]
+        [XmlArrayItem("UserDefinedField", typeof(CreateIssueUserDefinedFieldDTO))]
         public List<CreateIssueUserDefinedFieldDTO> UserDefinedFields { get; set; }
 
         /// <summary>

@@ -67,7 +67,7 @@ namespace Obverel.DataModels.DTOs
         /// </summary>
         [DataMember]
         [XmlArray("UserDefinedFields")]
-        [XmlArrayItem("UserDefinedField", typeof(ReadIssueUserDefinedFieldDTO))]
+        [XmlArrayItem("UserDefinedField", typeof(UpdateIssueUserDefinedFieldDTO))]
         public List<UpdateIssueUserDefinedFieldDTO> UserDefinedFields { get; set; }
 
         /// <summary>
