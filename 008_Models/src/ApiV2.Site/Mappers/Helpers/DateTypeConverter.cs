@@ -58,8 +58,9 @@ public class DateTypeConverter
         var timezonename = await GetTimezoneNameForSystemTimeZone();
 
         var timezone = TimeZoneInfo.FindSystemTimeZoneById(timezonename);
+        var localDate = DateTime.SpecifyKind(systemDate, DateTimeKind.Unspecified);
         var utcTime = TimeZoneInfo.ConvertTime(
-            new DateTimeOffset(systemDate, timezone.GetUtcOffset(systemDate)),
+            new DateTimeOffset(localDate, timezone.GetUtcOffset(localDate)),
             TimeZoneInfo.Utc
         );
 
