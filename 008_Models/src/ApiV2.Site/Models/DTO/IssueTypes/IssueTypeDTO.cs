@@ -42,7 +42,7 @@ public class IssueTypeDTO : IModifiedAudit, ICreatedAudit
     /// IID for the issue type form.
     /// </summary>
     [SwaggerSchema(Nullable = true)]
-    public int IssueFormIid { get; set; }
+    public int? IssueFormIid { get; set; }
 
     /// <summary>
     /// A flag indicating if the tooltip is applicable to agents only.
