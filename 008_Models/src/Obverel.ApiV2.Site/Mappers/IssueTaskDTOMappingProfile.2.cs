@@ -19,7 +19,7 @@ public class IssueTaskDTOMappingProfile : Profile
             .ForMember(dest => dest.Iid, opt => opt.MapFrom(src => src.Iid))
             .ForMember(dest => dest.IncidentIid, opt => opt.MapFrom(src => src.IncidentIid))
             .ForMember(dest => dest.TaskOrder, opt => opt.MapFrom(src => src.TaskOrder))
-            .ForMember(dest => dest.Text, opt => opt.MapFrom(src => src.Text))
+            .ForMember(dest => dest.Text, opt => opt.MapFrom(src => src.ProcessedText))
             .ForMember(dest => dest.TaskType, opt => opt.MapFrom(src => src.TaskType.ToString()))
             .ForMember(dest => dest.AssignedByUserIid, opt => opt.MapFrom(src => src.AssignedByUserIid))
             .ForMember(dest => dest.AssignedByUserUsername, opt => opt.MapFrom(src => src.AssignedByUserUsername))
