@@ -99,8 +99,8 @@ namespace Obverel.ApiV2.Site.Mappers
                 ;
 
             CreateMap<AdvancedIssueUdfDefinitionFilterDTO, Obverel.Domain.Models.Filters.Sort<UdfDefinitionsSortOptions>>()
-                .ForMember(dest => dest.SortField, opt => opt.MapFrom(src => src.SortField))
-                .ForMember(dest => dest.SortDirection, opt => opt.MapFrom(src => src.SortDirection));
+                .ForMember(dest => dest.Field, opt => opt.MapFrom(src => src.SortField))
+                .ForMember(dest => dest.Direction, opt => opt.MapFrom(src => src.SortDirection));
 
             CreateMap<IssueUdfDefinitionFilterDTO, UdfDefinitionsFilter>();
 

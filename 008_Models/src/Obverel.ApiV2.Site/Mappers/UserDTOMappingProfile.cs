@@ -74,8 +74,8 @@ namespace Obverel.ApiV2.Site.Mappers
                 ;
 
             CreateMap<UserPageAndSortDTO, Sort<UserSortOptions>>()
-                .ForMember(s => s.SortField, o => o.MapFrom<UserSortOptionsDTO>(src => src.SortField))
-                .ForMember(s => s.SortDirection, o => o.MapFrom<SortDirectionDTO>(src => src.SortDirection))
+                .ForMember(s => s.Field, o => o.MapFrom<UserSortOptionsDTO>(src => src.SortField))
+                .ForMember(s => s.Direction, o => o.MapFrom<SortDirectionDTO>(src => src.SortDirection))
                 ;
             CreateMap<UserPageAndSortDTO, UserFilter>()
                 .ForMember(s => s.FirstName, o => o.Ignore())

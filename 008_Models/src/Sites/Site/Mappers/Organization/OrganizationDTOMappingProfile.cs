@@ -27,8 +27,8 @@ public class OrganizationDTOMappingProfile : Profile
         CreateMap<OrganizationSortOptionsDTO, OrganizationSortOptions>();
 
         CreateMap<OrganizationPageAndSortDTO, Domain.Models.Filters.Sort<Domain.Models.Organization.OrganizationSortOptions>>()
-            .ForMember(x => x.SortField, opt => opt.MapFrom(src => src.SortField))
-            .ForMember(x => x.SortDirection, opt => opt.MapFrom(src => src.SortDirection));
+            .ForMember(x => x.Field, opt => opt.MapFrom(src => src.SortField))
+            .ForMember(x => x.Direction, opt => opt.MapFrom(src => src.SortDirection));
 
         CreateMap<ExistingOrganization, OrganizationDTO>()
             .ForMember(s => s.Iid, option => option.MapFrom(src => src.Id))
