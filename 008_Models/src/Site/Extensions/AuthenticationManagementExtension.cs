@@ -387,7 +387,7 @@ public static class ServiceConfigurationExtensions
             .AddScoped<IAttachmentIOWrapper, AttachmentIOWrapper>()
             .AddScoped<IFileSystemWrapper, FileSystemWrapper>()
             .AddScoped<IFeatureFlags, ConfigurationFeatureFlags>()
-            .AddScoped<IScheduler>(serviceProvider =>
+            .AddSingleton<IScheduler>(serviceProvider =>
             {
                 var scheduler = StdSchedulerFactory.GetDefaultScheduler().GetAwaiter().GetResult();
                 scheduler.JobFactory = new MicrosoftDependencyInjectionJobFactory(serviceProvider,
