@@ -59,16 +59,17 @@ public class OrganizationDTOMappingProfile : Profile
             .ForMember(x => x.Id, opt => opt.MapFrom(s => s.Iid))
 
 
+            .ForMember(x => x.Name, opt => opt.MapFrom(src => src.Name))
+            .ForMember(x => x.Email, opt => opt.MapFrom(src => src.Email))
+            .ForMember(x => x.Description, opt => opt.MapFrom(src => src.Description))
+            .ForMember(x => x.ContactUserNumber, opt => opt.MapFrom(src => src.ContactUserIid))
+            .ForMember(x => x.SecondaryContactUserNumber, opt => opt.MapFrom(src => src.SecondaryContactUserIid))
+            .ForMember(x => x.TertiaryContactUserNumber, opt => opt.MapFrom(src => src.TertiaryContactUserIid))
+
             //Ignored.
             .ForMember(x => x.CreatedByUserNumber, opt => opt.Ignore())
             .ForMember(x => x.ModifiedByUserNumber, opt => opt.Ignore())
-            .ForMember(x => x.Name, opt => opt.Ignore())
-            .ForMember(x => x.Email, opt => opt.Ignore())
-            .ForMember(x => x.Description, opt => opt.Ignore())
             .ForMember(x => x.Udf, opt => opt.Ignore())
-            .ForMember(x => x.ContactUserNumber, opt => opt.Ignore())
-            .ForMember(x => x.SecondaryContactUserNumber, opt => opt.Ignore())
-            .ForMember(x => x.TertiaryContactUserNumber, opt => opt.Ignore())
             ;
     }
 }
