@@ -189,7 +189,7 @@ public class OrganizationInteractor : IOrganizationInteractor, IUserDefinedField
             filter.SetDefaultPagingIfNeeded(this._applicationParameterInteractor.GetApplicationParameterValueOrDefaultAsInt32("PageListSize", 0));
 
             await response.AddValidationAsync(_listUdfOptionFilterValidator, filter);
-            if (response.IsAuthorizationError)
+            if (response.IsValidationError)
             {
                 return response;
             }
@@ -298,7 +298,7 @@ public class OrganizationInteractor : IOrganizationInteractor, IUserDefinedField
             filter.SetDefaultPagingIfNeeded(this._applicationParameterInteractor.GetApplicationParameterValueOrDefaultAsInt32("PageListSize", 0));
 
             await response.AddValidationAsync(_organizationValidator, filter);
-            if (response.IsAuthorizationError)
+            if (response.IsValidationError)
             {
                 return response;
             }

@@ -327,7 +327,7 @@ namespace Obverel.Domain.Business.Users
 
                 await response.AddValidationAsync(_listUdfOptionFilterValidator, filter);
 
-                if (response.IsAuthorizationError)
+                if (response.IsValidationError)
                 {
                     return response;
                 }
