@@ -96,6 +96,10 @@ public class PasswordlessLoginInteractor : IPasswordlessLoginInteractor
             var user = await _userRepository.GetById(userId);
             if (user is { IsSystemUser: false, CanLogin: true, IsActive: true, AuthenticationType: (int)UserAuthenticationType.Obverel })
             {
+                if (!IsSupportUser(userId))
+                {
+                    await _passwordlessTokenRepository.RevokeToken(userId);
+                }
                 var redirectUrl = await SetUserAsAuthenticated(user, isMobile);
 
                 _logger.LogDebug("User {userId} successfully logged in with a passwordless token", userId);
