@@ -282,6 +282,18 @@ public class ExcelImporter : IFileImporter
                             }
                         }
                         
+                        if (targetType == typeof(decimal) || targetType == typeof(decimal?))
+                            return decimal.TryParse(cell.StringCellValue.Trim(), out var decimalValue) ? (object?)decimalValue : null;
+
+                        if (targetType == typeof(double) || targetType == typeof(double?))
+                            return double.TryParse(cell.StringCellValue.Trim(), out var doubleValue) ? (object?)doubleValue : null;
+
+                        if (targetType == typeof(long) || targetType == typeof(long?))
+                            return long.TryParse(cell.StringCellValue.Trim(), out var longValue) ? (object?)longValue : null;
+
+                        if (targetType == typeof(bool) || targetType == typeof(bool?))
+                            return bool.TryParse(cell.StringCellValue.Trim(), out var boolValue) ? (object?)boolValue : null;
+
                         return cell.StringCellValue;
                     }
                 case CellType.Boolean:
