@@ -77,7 +77,7 @@ namespace Obverel.Domain.Business.Locations
                     return response.AddInfo<Conflict>("Locations are disabled");
                 }
                 var isAuthorized = await _claimsAuthorizer.Authorize(AuthorizationClaim.SearchLocationsAsWatcher, initiatingUser);
-                if (isAuthorized)
+                if (!isAuthorized)
                 {
                     isAuthorized = await _claimsAuthorizer.Authorize(AuthorizationClaim.SearchLocationsAsCreator, initiatingUser);
                 }
