@@ -78,6 +78,10 @@ public abstract class SinglePatchValidatorBase<TEntity>: AbstractValidator<Patch
 
     private void ValidatePath(PropertyInfo[] properties, PatchRequest request, string path, ValidationContext<PatchRequest> validationContext)
     {
+        if (path is null)
+        {
+            return;
+        }
         if (AdditionalValidPaths.Contains(path))
         {
             return;
@@ -171,6 +175,10 @@ public abstract class SinglePatchValidatorBase<TEntity>: AbstractValidator<Patch
 
     private static bool IsMatchingType(Type property, object value)
     {
+        if (value is null)
+        {
+            return property == typeof(string) || Nullable.GetUnderlyingType(property) != null;
+        }
         var typeToFunc = new Dictionary<Type, Func<object, bool>>
         {
             { typeof(int), v => int.TryParse(v.ToString(), out int _) },
@@ -192,7 +200,7 @@ public abstract class SinglePatchValidatorBase<TEntity>: AbstractValidator<Patch
         {
             return value is Enum || Enum.IsDefined(property, value);
         }
-        catch (InvalidOperationException)
+        catch (Exception e) when (e is InvalidOperationException or ArgumentException)
         {
             return false;
         }
@@ -201,7 +209,8 @@ public abstract class SinglePatchValidatorBase<TEntity>: AbstractValidator<Patch
     private static bool IsEnumerable(PropertyInfo property)
     {
         return property.PropertyType.IsGenericType
-               && (typeof(IEnumerable<>).IsAssignableFrom(property.PropertyType.GetGenericTypeDefinition()));
+               && (property.PropertyType.GetGenericTypeDefinition() == typeof(IEnumerable<>)
+                   || property.PropertyType.GetInterfaces().Any(i => i.IsGenericType && i.GetGenericTypeDefinition() == typeof(IEnumerable<>)));
     }
 
     protected abstract void ValidatePropertyReplace();
