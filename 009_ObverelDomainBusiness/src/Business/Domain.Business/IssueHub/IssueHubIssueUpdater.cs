@@ -58,7 +58,7 @@ public class IssueHubIssueUpdater : IIssueHubIssueUpdater
             issues.Add(await _issueRepository.GetIssue(issueNumber));
         }
 
-        if (!issueNumbers.Any())
+        if (!issues.Any())
         {
             return new List<NonEditableIssuesAndReasonForExclusion>();
         }
@@ -121,7 +121,7 @@ public class IssueHubIssueUpdater : IIssueHubIssueUpdater
             AssignedToIid = issueValues.AssignedToIid,
         }, currentUser);
 
-        if (!HasSubstatusChanged(issueValues, issue) && presenceOfFieldsOnIssuesCustomScreens.Find(p => p.IssueType == issue.IssueTypeId).IsSubstatusPresent)
+        if (!HasSubstatusChanged(issueValues, issue) && presenceOfFieldsOnIssuesCustomScreens.Find(p => p.IssueType == (issue.IssueTypeId ?? 0)).IsSubstatusPresent)
         {
             await TryToApplySubstatusRuleIfTriggeringEventOccurred(issueValues, currentUser, issue);
         }
@@ -212,7 +212,7 @@ public class IssueHubIssueUpdater : IIssueHubIssueUpdater
         }
 
         return new NonEditableIssuesAndReasonForExclusion($"{_labelTranslator.TranslateLabels("{custom.issue.label} Form is missing the field 'Substatus'")}",
-            issues.Where(i => presenceOfFieldsOnIssuesCustomScreens.First(p => p.IssueType == i.IssueTypeId).IsSubstatusPresent == false).Select(i => i.IssueNumber).ToList());
+            issues.Where(i => presenceOfFieldsOnIssuesCustomScreens.First(p => p.IssueType == (i.IssueTypeId ?? 0)).IsSubstatusPresent == false).Select(i => i.IssueNumber).ToList());
     }
 
     private async Task<NonEditableIssuesAndReasonForExclusion> ValidateCloseParameter(List<BasicIssue> issues, NewIssueValues issueValues, string currentUser)
@@ -275,7 +275,7 @@ public class IssueHubIssueUpdater : IIssueHubIssueUpdater
         }
 
         return new NonEditableIssuesAndReasonForExclusion($"{_labelTranslator.TranslateLabels("{custom.issue.label} Form is missing the field 'Target Date'")}",
-            issues.Where(i => presenceOfFieldsOnIssuesCustomScreens.First(p => p.IssueType == i.IssueTypeId).IsTargetDatePresent == false).Select(i => i.IssueNumber).ToList());
+            issues.Where(i => presenceOfFieldsOnIssuesCustomScreens.First(p => p.IssueType == (i.IssueTypeId ?? 0)).IsTargetDatePresent == false).Select(i => i.IssueNumber).ToList());
     }
 
     private NonEditableIssuesAndReasonForExclusion ValidateRequiredByDateParameter(List<BasicIssue> issues, NewIssueValues issueValues, IEnumerable<PresenceOfFieldsOnIssuesCustomScreen> presenceOfFieldsOnIssuesCustomScreens, bool canEditUsers)
@@ -291,7 +291,7 @@ public class IssueHubIssueUpdater : IIssueHubIssueUpdater
         }
 
         return new NonEditableIssuesAndReasonForExclusion($"{_labelTranslator.TranslateLabels("{custom.issue.label} Form is missing the field 'Required By Date'")}",
-            issues.Where(i => presenceOfFieldsOnIssuesCustomScreens.First(p => p.IssueType == i.IssueTypeId).IsRequiredByDatePresent == false).Select(i => i.IssueNumber).ToList());
+            issues.Where(i => presenceOfFieldsOnIssuesCustomScreens.First(p => p.IssueType == (i.IssueTypeId ?? 0)).IsRequiredByDatePresent == false).Select(i => i.IssueNumber).ToList());
     }
 
     private async Task<NonEditableIssuesAndReasonForExclusion> ValidateClassParameter(NewIssueValues issueValues, bool canEditUsers, IEnumerable<PresenceOfFieldsOnIssuesCustomScreen> presenceOfFieldsOnIssuesCustomScreens, IEnumerable<BasicIssue> issues)
@@ -307,7 +307,7 @@ public class IssueHubIssueUpdater : IIssueHubIssueUpdater
         }
 
         return new NonEditableIssuesAndReasonForExclusion($"{_labelTranslator.TranslateLabels("{custom.issue.label} Form is missing the field 'ClassId'")}",
-            issues.Where(i => presenceOfFieldsOnIssuesCustomScreens.First(p => p.IssueType == i.IssueTypeId).IsClassPresent == false).Select(i => i.IssueNumber).ToList());
+            issues.Where(i => presenceOfFieldsOnIssuesCustomScreens.First(p => p.IssueType == (i.IssueTypeId ?? 0)).IsClassPresent == false).Select(i => i.IssueNumber).ToList());
     }
 
     private NonEditableIssuesAndReasonForExclusion ValidateNextActionParameter(NewIssueValues issueValues, string currentUser, IEnumerable<PresenceOfFieldsOnIssuesCustomScreen> presenceOfFieldsOnIssuesCustomScreens, List<BasicIssue> issues)
@@ -323,7 +323,7 @@ public class IssueHubIssueUpdater : IIssueHubIssueUpdater
         }
 
         return new NonEditableIssuesAndReasonForExclusion($"{_labelTranslator.TranslateLabels("{custom.issue.label} Form is missing the field 'Next Action'")}",
-            issues.Where(i => presenceOfFieldsOnIssuesCustomScreens.First(p => p.IssueType == i.IssueTypeId).IsNextActionPresent == false).Select(i => i.IssueNumber).ToList());
+            issues.Where(i => presenceOfFieldsOnIssuesCustomScreens.First(p => p.IssueType == (i.IssueTypeId ?? 0)).IsNextActionPresent == false).Select(i => i.IssueNumber).ToList());
     }
 
     private bool IsAssignedToParameterValid(NewIssueValues issueValues, string currentUser)
@@ -376,7 +376,7 @@ public class IssueHubIssueUpdater : IIssueHubIssueUpdater
         bool idValueIsNullOrClearToken = !issueValues.ClassId.HasValue;
         if (!idValueIsNullOrClearToken)
         {
-            idValueIsNullOrClearToken = canEditUsers && await _classRepositoryAsync.Search(new ClassRootFilter { Filter = { Id = issueValues.ClassId } }) != null;
+            idValueIsNullOrClearToken = canEditUsers && (ValueIsClearToken(issueValues.ClassId) || await _classRepositoryAsync.Search(new ClassRootFilter { Filter = { Id = issueValues.ClassId } }) != null);
         }
 
         return idValueIsNullOrClearToken;
