@@ -37,7 +37,7 @@ public class ProfileChangeNotification(IEmailNotificationRepository emailReposit
     {
         var oldEmailList = GetDistinctEmailList(oldUser.Email);
         var oldAndNewEmails = GetDistinctEmailListUnion(GetDistinctEmailList(newUser.Email), oldEmailList);
-        var emailChanged = !oldEmailList.SequenceEqual(oldAndNewEmails);
+        var emailChanged = !oldEmailList.SequenceEqual(GetDistinctEmailList(newUser.Email));
 
         var profileChanged = DetermineIfProfileChanged(newUser, oldUser);
 
