@@ -146,7 +146,8 @@ namespace Obverel.Domain.Business.EntityImports.Importing
             var headerLine = lines[0];
 
             // Replace each alias with its canonical property name
-            headerLine = columnAliases.Aggregate(headerLine, (current, alias) => current.Replace(alias.Key, alias.Value));
+            headerLine = string.Join(",", headerLine.Split(',').Select(field =>
+                columnAliases.TryGetValue(field.Trim().Trim('"'), out var canonical) ? canonical : field));
 
             // Reconstruct CSV with modified header
             lines[0] = headerLine;
