@@ -171,7 +171,7 @@ public class IssueAssignmentRoutingInteractor : IIssueAssignmentRoutingInteracto
 
         if (autoAssignmentResult?.AssignedTo != null && autoAssignmentResult.AssignedTo?.Iid > 0)
         {
-            return autoAssignmentResult.AssignedTo;
+            return await DoOnlyOutOfOfficeCheck(autoAssignmentResult.AssignedTo);
         }
 
         return new ReferencedUser();
