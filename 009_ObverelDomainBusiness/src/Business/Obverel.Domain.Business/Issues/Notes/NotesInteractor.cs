@@ -70,7 +70,7 @@ public class NotesInteractor : INotesInteractor
             //validation
             await response.AddValidationAsync(_noteFilterValidator, filter, options =>
             {
-                options.IncludeRuleSets("NotesGet");
+                options.IncludeRuleSets("default", "NotesGet");
             });
 
             if (!response.IsSuccess)
