@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
@@ -32,7 +33,7 @@ public class ExistingOrganizationValidator : BaseOrganizationValidator<ExistingO
                  Name = new StringFilter { Type = StringMatchType.Contains, Values = new List<string> { name} }
              });
 
-             return orgsWithSameName.TotalItems == 0 || (orgsWithSameName.TotalItems == 1 && orgsWithSameName.Items.All(i => i.Id == org.Id));
+             return !orgsWithSameName.Items.Any(i => i.Id != org.Id && string.Equals(i.Name, name, StringComparison.OrdinalIgnoreCase));
 
          }, null);
     }
