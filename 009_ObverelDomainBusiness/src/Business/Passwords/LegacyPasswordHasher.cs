@@ -45,7 +45,7 @@ namespace Obverel.Domain.Business.Passwords
          var hashedPasswordBytes = HashPassword(password, _salt, _workFactor);
          var passwordBytes = Encoding.UTF8.GetBytes(password.Replace("'", "''"));
 
-         return hashedPassword.Hash.SequenceEqual(passwordBytes) ||
+         return (hashedPassword.Hash.SequenceEqual(passwordBytes) && password.Any(char.IsAsciiLetter)) ||
                 hashedPassword.Hash.SequenceEqual(hashedPasswordBytes);
       }
 
