@@ -215,7 +215,9 @@ namespace Obverel.Domain.Business.Patch.Validators
                   {
                      try
                      {
-                        operation.Value = Enum.Parse(targetType, str!, ignoreCase: true);
+                        var parsedEnum = Enum.Parse(targetType, str!, ignoreCase: true);
+                        if (!Enum.IsDefined(targetType, parsedEnum)) return false;
+                        operation.Value = parsedEnum;
                      }
                      catch { return false; }
                   }
@@ -317,7 +319,9 @@ namespace Obverel.Domain.Business.Patch.Validators
                {
                   try
                   {
-                     operation.Value = Enum.Parse(targetType, strValue, ignoreCase: true);
+                     var parsedEnum = Enum.Parse(targetType, strValue, ignoreCase: true);
+                     if (!Enum.IsDefined(targetType, parsedEnum)) return false;
+                     operation.Value = parsedEnum;
                   }
                   catch { return false; }
                }
