@@ -317,9 +317,10 @@ namespace Obverel.Domain.Business.IssueHub
             var customTabs =
                 (await _restrictionsRepository.GetRestrictionsByRestrictedEntityType(
                     RestrictedEntityType.IssueHubTab))
-                .Where(sw => sw.WithWhom != "Organization" ||
-                             sw.WithWhomID != user.PrimaryOrganizationId.ToString())
-                .Select(sw => Guid.TryParse(sw.ItemID, out var outGuid) ? outGuid : Guid.Empty)
+                .GroupBy(sw => sw.ItemID)
+                .Where(grp => !grp.Any(sw => sw.WithWhom == "Organization" &&
+                             sw.WithWhomID == user.PrimaryOrganizationId.ToString()))
+                .Select(grp => Guid.TryParse(grp.Key, out var outGuid) ? outGuid : Guid.Empty)
                 .Distinct()
                 .Where(g => g != Guid.Empty);
 
