@@ -128,7 +128,7 @@ namespace Obverel.Domain.Business.Issues.Create.Validators
                     continue;
                 }
 
-                var isPresentInRequest = IsStandardFieldPresentInRequest(request, fieldName);
+                var isPresentInRequest = presentFields.Contains(fieldId);
 
                 if (isRequired && !isPresentInRequest)
                 {
