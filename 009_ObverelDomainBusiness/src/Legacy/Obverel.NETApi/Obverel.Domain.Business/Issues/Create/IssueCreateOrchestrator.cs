@@ -70,12 +70,23 @@ namespace Obverel.Domain.Business.Issues.Create
 
                 request.AssignedTo = await CheckAssignmentRouting(request, initiatingUser);
 
-                await _transactionManager.PerformActionInTransactionAsync(
-                    async () =>
+                try
                 {
-                    var result = await CreateIssueInTransaction(request, initiatingUser);
-                    response.Merge(result);
-                });
+                    await _transactionManager.PerformActionInTransactionAsync(
+                        async () =>
+                    {
+                        var result = await CreateIssueInTransaction(request, initiatingUser);
+                        response.Merge(result);
+                        if (!response.IsSuccess)
+                        {
+                            throw new InvalidOperationException("Issue creation did not complete");
+                        }
+                    });
+                }
+                catch (InvalidOperationException) when (!response.IsSuccess)
+                {
+                    return new ServiceLayerResponse<ViewIssue>().AddInfo(response.Information);
+                }
 
                 var issueResult = await _issueSearchInteractor.Search(new AdvancedIssueRootFilter
                 {
