@@ -82,7 +82,7 @@ namespace Obverel.Domain.Business.Attachments
             var responseFilename = string.Empty;
             if (!string.IsNullOrEmpty(fileNameOnDisk) && !string.IsNullOrEmpty(originalFileName))
             {
-                var image = _attachmentStorage.GetAttachmentAsThumbnail(originalFileName, fileNameOnDisk, 640, 480);
+                using var image = _attachmentStorage.GetAttachmentAsThumbnail(originalFileName, fileNameOnDisk, 640, 480);
                 responseContent = await GetBytes(image);
                 responseFilename = Path.GetFileNameWithoutExtension(originalFileName) + ".png";
             }
