@@ -114,7 +114,7 @@ namespace Obverel.Domain.Business.Attachments
             return null;
         }
 
-        private static readonly string[] _imageFileTypes = new[] { ".bmp", ".gif", ".jpg", ".jpeg", ".png", ".tif", ".tiff", ".svg" };
+        private static readonly string[] _imageFileTypes = new[] { ".bmp", ".gif", ".jpg", ".jpeg", ".png", ".tif", ".tiff" };
         private static bool IsFilenameForKnownImageType(string fileName)
         {
             return Array.Exists(_imageFileTypes, e => Path.GetExtension(fileName).ToLower() == e);
