@@ -75,6 +75,10 @@ namespace Obverel.Domain.Business.Issues.Create
                 {
                     // Set the task to have a null assignee if the assignee is not valid
                     task.AssignedTo = validAssignedToUsers.FirstOrDefault(s => s.Equals(task.AssignedTo, System.StringComparison.OrdinalIgnoreCase));
+                    if (task.AssignedTo == null)
+                    {
+                        task.AssignedToIid = 0;
+                    }
                 });
 
                 string? tasksBefore = await _issueTasksRepository.GetTaskAvailabilitiesAsXmlString(issueIid);
