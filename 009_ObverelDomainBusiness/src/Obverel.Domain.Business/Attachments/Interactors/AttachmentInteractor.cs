@@ -39,7 +39,8 @@ namespace Obverel.Domain.Business.Attachments
             if (string.IsNullOrEmpty(fileNameOnDisk) || string.IsNullOrEmpty(originalFileName))
                 return (previewImage, null);
 
-            previewImage = await GetBytes(_attachmentStorage.GetAttachmentAsThumbnail(originalFileName, fileNameOnDisk, 640, 480));
+            using var thumbnail = _attachmentStorage.GetAttachmentAsThumbnail(originalFileName, fileNameOnDisk, 640, 480);
+            previewImage = await GetBytes(thumbnail);
 
             return new(previewImage, Path.GetFileNameWithoutExtension(originalFileName) + ".png");
         }
