@@ -11,7 +11,7 @@ namespace Obverel.Domain.Business.FluentValidationUtilities.CustomValidators
         {
             return ruleBuilder.Must((rootObject, property, context) => {
                 context.MessageFormatter.AppendArgument("StringPrefix", prefix);
-                return property.StartsWith(prefix);
+                return property != null && property.StartsWith(prefix);
             }).WithMessage("{PropertyName} must start with '{StringPrefix}'");
         }
         public static IRuleBuilderOptions<T, string> MaximumLengthWhenEncoded<T>(this IRuleBuilder<T, string> ruleBuilder, int length, Encoder encoder)
@@ -65,7 +65,7 @@ namespace Obverel.Domain.Business.FluentValidationUtilities.CustomValidators
         private static readonly Regex _hexColorRegex = new Regex("^#([a-fA-F0-9]{6}|[a-fA-F0-9]{3})$", RegexOptions.Compiled);
         private static bool IsValidHexColorString(string hexColor)
         {
-            return _hexColorRegex.IsMatch(hexColor);
+            return hexColor != null && _hexColorRegex.IsMatch(hexColor);
         }
 
     }
