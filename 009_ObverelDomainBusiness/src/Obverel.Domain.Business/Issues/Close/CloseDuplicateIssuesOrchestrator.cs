@@ -67,6 +67,8 @@ public class CloseDuplicateIssuesOrchestrator : ICloseDuplicateIssuesOrchestrato
                 },
                 visibility);
             var issuesByNumber = issues.Items.ToDictionary(i => i.IssueNumber);
+            if (!duplicates.All(issuesByNumber.ContainsKey))
+                return new ServiceLayerResponse().AddInfo<NotFound>("One or more of the issues do not exist.");
 
             var response = await _closeDuplicateIssuesInteractor.UpdateIssueStatus(duplicates, initiatingUser);
             if (!response.IsSuccess) return response;
