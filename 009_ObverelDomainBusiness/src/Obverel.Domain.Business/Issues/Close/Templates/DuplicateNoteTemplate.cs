@@ -23,7 +23,8 @@ public class DuplicateNoteTemplate
     {
         var child = $"#{_context.ChildIssueNumber}";
         var subject = useHtml ? WebUtility.HtmlEncode(_context.Subject) : _context.Subject;
-        var text = $"{_issueLabel} {child} ({subject}) was closed by {_context.InitiatingUserDisplayName} as a duplicate of this {_issueLabel}.";
+        var user = useHtml ? WebUtility.HtmlEncode(_context.InitiatingUserDisplayName) : _context.InitiatingUserDisplayName;
+        var text = $"{_issueLabel} {child} ({subject}) was closed by {user} as a duplicate of this {_issueLabel}.";
         return useHtml ? $"<p>{text}</p>" : text;
     }
 
@@ -31,7 +32,8 @@ public class DuplicateNoteTemplate
     public string BuildChildNote(bool useHtml)
     {
         var parent = $"#{_context.ParentIssueNumber}";
-        var text = $"This {_issueLabel} was closed by {_context.InitiatingUserDisplayName} as a duplicate of {_issueLabel} {parent}.";
+        var user = useHtml ? WebUtility.HtmlEncode(_context.InitiatingUserDisplayName) : _context.InitiatingUserDisplayName;
+        var text = $"This {_issueLabel} was closed by {user} as a duplicate of {_issueLabel} {parent}.";
         return useHtml ? $"<p>{text}</p>" : text;
     }
 }
