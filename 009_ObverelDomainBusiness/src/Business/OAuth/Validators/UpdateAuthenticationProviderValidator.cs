@@ -13,7 +13,7 @@ namespace Obverel.Domain.Business.OAuth.Validators
     public class UpdateAuthenticationProviderValidator : AbstractValidator<UpdateAuthenticationProviderRequest>
     {
         private readonly Regex _regexToMatchValidUrl = new(@"^(?:(?:http(?:s)?):\/\/)(?:(?:[a-z0-9\u00a1-\uffff](?:-)*)*(?:[a-z0-9\u00a1-\uffff])+)(?:\.(?:[a-z0-9\u00a1-\uffff](?:-)*)*(?:[a-z0-9\u00a1-\uffff])+)*(?:\.(?:[a-z]){2,})(?::(?:\d){2,5})?(?:\/(?:[^?])*)?$",
-                                                                  RegexOptions.IgnoreCase | RegexOptions.Compiled | RegexOptions.CultureInvariant);
+                                                                  RegexOptions.IgnoreCase | RegexOptions.Compiled | RegexOptions.CultureInvariant | RegexOptions.NonBacktracking);
 
         public UpdateAuthenticationProviderValidator(
             ILdapSettingsRepository ldapSettingsRepository,

@@ -74,7 +74,7 @@ public partial class IssuePatchValidator
     }
     private class UserDefinedHyperlinkValidator : AbstractValidator<Domain.Models.PatchRequest>
     {
-        private readonly Regex _hyperlinkRegex = new Regex(@"^(?:(?:http(?:s)?|ftp):\/\/)(?:\S+(?::(?:\S)*)?@)?(?:(?:[a-z0-9\u00a1-\uffff](?:-)*)*(?:[a-z0-9\u00a1-\uffff])+)(?:\.(?:[a-z0-9\u00a1-\uffff](?:-)*)*(?:[a-z0-9\u00a1-\uffff])+)*(?:\.(?:[a-z0-9\u00a1-\uffff]){2,})(?::(?:\d){2,5})?(?:\/(?:\S)*)?$");
+        private readonly Regex _hyperlinkRegex = new Regex(@"^(?:(?:http(?:s)?|ftp):\/\/)(?:\S+(?::(?:\S)*)?@)?(?:(?:[a-z0-9\u00a1-\uffff](?:-)*)*(?:[a-z0-9\u00a1-\uffff])+)(?:\.(?:[a-z0-9\u00a1-\uffff](?:-)*)*(?:[a-z0-9\u00a1-\uffff])+)*(?:\.(?:[a-z0-9\u00a1-\uffff]){2,})(?::(?:\d){2,5})?(?:\/(?:\S)*)?$", RegexOptions.NonBacktracking);
 
         public UserDefinedHyperlinkValidator(IssuePatchValidator parent, string index) : base()
         {

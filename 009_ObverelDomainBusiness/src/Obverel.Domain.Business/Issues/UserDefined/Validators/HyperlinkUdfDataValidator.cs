@@ -8,7 +8,7 @@ namespace Obverel.Domain.Business.Issues.UserDefined.Validators;
 public class HyperLinkUdfDataValidator : AbstractValidator<CreateHyperlinkUdfIssueData>
 {
     private readonly Regex _hyperlinkRegex =
-        new Regex(@"^(?:(?:http(?:s)?|ftp):\/\/)(?:\S+(?::(?:\S)*)?@)?(?:(?:[a-z0-9\u00a1-\uffff](?:-)*)*(?:[a-z0-9\u00a1-\uffff])+)(?:\.(?:[a-z0-9\u00a1-\uffff](?:-)*)*(?:[a-z0-9\u00a1-\uffff])+)*(?:\.(?:[a-z0-9\u00a1-\uffff]){2,})(?::(?:\d){2,5})?(?:\/(?:\S)*)?$");
+        new Regex(@"^(?:(?:http(?:s)?|ftp):\/\/)(?:\S+(?::(?:\S)*)?@)?(?:(?:[a-z0-9\u00a1-\uffff](?:-)*)*(?:[a-z0-9\u00a1-\uffff])+)(?:\.(?:[a-z0-9\u00a1-\uffff](?:-)*)*(?:[a-z0-9\u00a1-\uffff])+)*(?:\.(?:[a-z0-9\u00a1-\uffff]){2,})(?::(?:\d){2,5})?(?:\/(?:\S)*)?$", RegexOptions.NonBacktracking);
 
     public HyperLinkUdfDataValidator(IUserDefinedFieldsRepository userDefinedFieldsRepository)
     {

@@ -14,7 +14,7 @@ namespace Obverel.Domain.Business.OAuth.Validators;
 public class CreateAuthenticationProviderValidator : AbstractValidator<CreateAuthenticationProviderRequest>
 {
     private readonly Regex _regexToMatchValidUrl = new Regex(@"^(?:(?:http(?:s)?):\/\/)(?:(?:[a-z0-9\u00a1-\uffff](?:-)*)*(?:[a-z0-9\u00a1-\uffff])+)(?:\.(?:[a-z0-9\u00a1-\uffff](?:-)*)*(?:[a-z0-9\u00a1-\uffff])+)*(?:\.(?:[a-z]){2,})(?::(?:\d){2,5})?(?:\/(?:[^?])*)?$",
-        RegexOptions.Compiled | RegexOptions.CultureInvariant | RegexOptions.IgnoreCase);
+        RegexOptions.Compiled | RegexOptions.CultureInvariant | RegexOptions.IgnoreCase | RegexOptions.NonBacktracking);
     public CreateAuthenticationProviderValidator(
         ILdapSettingsRepository ldapSettingsRepository,
         IMicrosoftApplicationRepository microsoftApplicationRepository,
