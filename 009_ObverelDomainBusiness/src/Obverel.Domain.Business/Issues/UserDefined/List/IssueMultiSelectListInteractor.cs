@@ -198,7 +198,7 @@ namespace Obverel.Domain.Business.Issues.UserDefined.List
 
         private async Task<bool> CanUserViewField(int fieldId, IUserIds initiatingUser)
         {
-            return await _entityClaimsAuthorizer.Authorize(EntityType.Issue_UserDefinedField, EntityClaim.Edit,
+            return await _entityClaimsAuthorizer.Authorize(EntityType.Issue_UserDefinedField, EntityClaim.View,
                 fieldId.ToString(), initiatingUser);
         }
     }
