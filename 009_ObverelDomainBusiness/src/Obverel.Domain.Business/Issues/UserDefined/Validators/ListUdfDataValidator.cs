@@ -39,6 +39,6 @@ public class ListUdfDataValidator : AbstractValidator<CreateListUdfIssueData>
                 )
             )
             .WithMessage("Invalid List UDF: {PropertyValue}")
-            .When(t => t is not null);
+            .When(t => t.Value is not null);
     }
 }
