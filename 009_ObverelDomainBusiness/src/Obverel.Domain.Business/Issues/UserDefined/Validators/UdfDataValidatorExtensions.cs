@@ -10,7 +10,7 @@ public static class UdfDataValidatorExtensions
     public static IRuleBuilderOptions<T, IEnumerable<TItem>> UniqueToCollection<T, TItem>(
         this IRuleBuilder<T, IEnumerable<TItem>> ruleBuilder, Func<TItem, int> udfIdSelector)
     {
-        return ruleBuilder.Must(property => property.Select(udfIdSelector).Count() == 1)
+        return ruleBuilder.Must(property => property.Select(udfIdSelector).Distinct().Count() == property.Count())
             .WithMessage("Duplicate {PropertyName} UDF: {PropertyValue}.");
     }
 }
