@@ -135,6 +135,7 @@ public class CreateMicrosoftApplicationInteractor : ICreateMicrosoftApplicationI
                     Name = newApplication.Name,
                     TenantId = newApplication.TenantId,
                     AzureInstanceType = newApplication.AzureInstanceType,
+                    AuthMethod = newApplication.AuthMethod,
                     CertificateExpirationDate = newApplication.CertificateExpirationUtc?.ConvertFromUtc(usersTimeZoneName),
                     CreatedByUser = newApplication.CreatedByUser,
                     CreatedDate = newApplication.CreatedDate,
