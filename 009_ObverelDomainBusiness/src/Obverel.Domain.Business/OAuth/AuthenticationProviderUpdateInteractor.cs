@@ -41,7 +41,7 @@ public class AuthenticationProviderUpdateInteractor : IAuthenticationProviderUpd
     {
         try
         {
-            if (!await _claimsAuthorizer.Authorize(Models.Authorization.AuthorizationClaim.ViewAuthenticationProviders, initiatingUser))
+            if (!await _claimsAuthorizer.Authorize(Models.Authorization.AuthorizationClaim.EditAuthenticationProviders, initiatingUser))
             {
                 return new ServiceLayerResponse<ViewAuthenticationProvider>().AddInfo<Unauthorized>("User is not authorized to update authentication providers");
             }
