@@ -162,6 +162,8 @@ public class PatchOrganizationValidator : PatchValidatorBase<PatchOrganizationRe
     {
         var existingOrganization = await _organizationRepository.GetOrganizationAsync(request.OrganizationId);
 
+        if (existingOrganization == null) return;
+
         if (HasAnyAddReplaceWithPath(request.Operations, "/ReplyToEmailAddress") && string.IsNullOrWhiteSpace(existingOrganization.Email))
         {
             if (!HasAnyAddReplaceWithPath(request.Operations, "/replyToEmailName"))
