@@ -46,7 +46,7 @@ namespace Obverel.Domain.Business.OutgoingEmail.Models
 		/// </summary>
 		public IList<IAttachment> InlineAttachments
 		{
-			get => _inlineAttachments ?? new List<IAttachment>();
+			get => _inlineAttachments ?? (_inlineAttachments = new List<IAttachment>());
 			set => _inlineAttachments = value;
 		}
 
