@@ -57,7 +57,7 @@ namespace Obverel.Domain.Business.ReportWriter
 
         private Task<int> CreateReportDistributionLogRecord(string filename, int reportScheduleId, string recipientUserId, string recipientEmail, string reportStatus)
         {
-            return _repository.ExecuteScalar<int>("EXEC sp_RptSchLog_Ins @reportScheduleId, @userId, @email, @fileName, @status; SELECT SCOPE_IDENTITY();", new
+            return _repository.ExecuteScalar<int>("EXEC sp_RptSchLog_Ins @reportScheduleId, @userId, @email, @fileName, @status; SELECT CAST(@@IDENTITY AS int);", new
             {
                 reportScheduleId,
                 userId = recipientUserId,
