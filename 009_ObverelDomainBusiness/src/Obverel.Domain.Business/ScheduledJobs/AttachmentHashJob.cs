@@ -77,7 +77,14 @@ namespace Obverel.Domain.Business.ScheduledJobs
             // every attachment is fairly rare so after a few seconds back off and let other stuff run for a while
             for (var i = 0; i < attachments.Count && timer.Elapsed < _maxBackgroundRunningTime; i++)
             {
-                await UpdateAttachmentHash(attachments[i], attachments[i].Id);
+                try
+                {
+                    await UpdateAttachmentHash(attachments[i], attachments[i].Id);
+                }
+                catch (Exception ex)
+                {
+                    _logger.LogError(ex, "Error updating attachment hash for attachmentId: {attachmentId}", attachments[i].Id);
+                }
             }
         }
 
