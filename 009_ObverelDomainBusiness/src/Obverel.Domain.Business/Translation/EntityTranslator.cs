@@ -449,8 +449,8 @@ namespace Obverel.Domain.Business.Translation
                             Iid = new IntFilter { Type = IntMatchType.Exact, Values = [int.Parse(entityId)] }
                         };
                         var location = (await _locationRepository.Search(locationFilter)).Items?.FirstOrDefault();
-                        builder.Add("{relevant.location.id}", location?.Id);
-                        builder.Add("{relevant.location.iid}", location?.Iid.ToString());
+                        builder.Add("{relevant.location.id}", location?.Id ?? "");
+                        builder.Add("{relevant.location.iid}", location?.Iid.ToString() ?? entityId);
                         builder.Add("{relevant.location.name}", location?.Name ?? "");
                         break;
 
