@@ -32,6 +32,7 @@ public class UserForImportValidator : AbstractValidator<UserForImport>
         IDepartmentRepository departmentRepository)
     {
         RuleFor(u => u.UserID)
+            .Cascade(CascadeMode.Stop)
             .NotEmpty().WithMessage(_isRequiredMessage)
             .MaximumLength(50).WithMessage(_maxLengthMessage)
             .Must(id => _invalidUserIdRegex.Matches(id.Trim()).Count == 0).WithMessage($"{_prefix}must not contain invalid characters")
