@@ -110,6 +110,7 @@ namespace Obverel.Domain.Business.QuickNote
         return false;
       }
       else {
+        filter.PrimaryOrganizationId.Type = Models.Filters.FieldFilters.IntMatchType.Any;
         filter.PrimaryOrganizationId.Values = filter.PrimaryOrganizationId.Values
           .Where(usersOrganizationMemberships.Contains).ToList();
       }

@@ -156,6 +156,7 @@ public abstract class UserSearchInteractor<TFilter, TFilterSorts, TResult>
                 return false;
             }
             
+            filter.PrimaryOrganizationId.Type = IntMatchType.IsEqualTo;
             filter.PrimaryOrganizationId.Values = filter.PrimaryOrganizationId.Values.Where(usersOrganizationMemberships.Contains).ToList();
 
         }

@@ -79,6 +79,7 @@ public abstract class GroupSearchInteractor<TFilter, TFilterSorts, TResult>
         }
         else
         {
+            filter.PrimaryOrganizationId.Type = IntMatchType.IsEqualTo;
             filter.PrimaryOrganizationId.Values = filter.PrimaryOrganizationId.Values.Where(memberOrganizationIds.Contains).ToList();
             if (filter.PrimaryOrganizationId.Values.Count == 0)
             {

@@ -1035,6 +1035,7 @@ namespace Obverel.Domain.Business.Users
                     return false;
                 }
 
+                filter.PrimaryOrganizationId.Type = Models.Filters.FieldFilters.IntMatchType.Equals;
                 filter.PrimaryOrganizationId.Values = filter.PrimaryOrganizationId.Values
                     .Where(usersOrganizationMemberships.Contains).ToList();
             }
