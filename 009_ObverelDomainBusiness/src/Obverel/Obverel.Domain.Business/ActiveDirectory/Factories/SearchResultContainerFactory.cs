@@ -30,7 +30,9 @@ internal static partial class SearchResultContainerFactory
     {
         if (indexOfFirstCarriageReturnCharacter <= 0) return null;
 
-        return streetAddress.Substring(indexOfFirstCarriageReturnCharacter + 1);
+        var startIndex = indexOfFirstCarriageReturnCharacter + 1;
+        if (startIndex < streetAddress.Length && streetAddress[startIndex] == '\n') startIndex++;
+        return streetAddress.Substring(startIndex);
     }
 
     private static string? GetPropertyAsString(this ResultPropertyCollection collection, string? key)
