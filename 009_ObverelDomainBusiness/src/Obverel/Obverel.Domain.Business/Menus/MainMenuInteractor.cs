@@ -184,7 +184,7 @@ namespace Obverel.Domain.Business.Menus
                 {
                     // this item does not have sub-items and should not show up as an expandable menu header.
                     menuLink = await GetSingleItemMenuLink(user, menuItem, (mainMenuLinks.Count + 1 + orderAdjust));
-                    if (menuLink.StatusId == MenuStatus.Enabled || optionsToExclude.All(o => o != menuLink.Icon))
+                    if (menuLink is not null && (menuLink.StatusId == MenuStatus.Enabled || optionsToExclude.All(o => o != menuLink.Icon)))
                         mainMenuLinks.Add(menuLink);
                 }
                 else
