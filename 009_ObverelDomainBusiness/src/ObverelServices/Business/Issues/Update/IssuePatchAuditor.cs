@@ -165,7 +165,7 @@ namespace Obverel.Domain.Business.Issues.Update
                         auditFields.Add(AuditField.IssueSubstatusIid);
                         break;
                     case PatchIssueColumn.Solution:
-                        auditRequest.SolutionIid = 0;
+                        auditRequest.SolutionIid = (int?)fieldUpdate.Value ?? 0;
                         auditFields.Add(AuditField.Solution);
                         break;
                     case PatchIssueColumn.SpecFunc1:
