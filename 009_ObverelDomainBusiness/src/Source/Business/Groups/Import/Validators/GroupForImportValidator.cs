@@ -57,6 +57,7 @@ public class GroupForImportValidator : AbstractValidator<GroupForImport>
 		});
 
 		RuleFor(u => u.Id)
+			.Cascade(CascadeMode.Stop)
 			.NotEmpty().WithMessage(_isRequiredMessage)
 			.Must(id => id.Trim().ToLower() != "admin")
 				.WithMessage($"{_prefix}cannot be 'admin'")
