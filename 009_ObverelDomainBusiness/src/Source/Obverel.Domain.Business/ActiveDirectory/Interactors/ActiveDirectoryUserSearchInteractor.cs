@@ -82,7 +82,7 @@ namespace Obverel.Domain.Business.ActiveDirectory.Interactors
 		public IReadOnlyCollection<ResolvableActiveDirectoryUser>
 			GetSearchResultContainerForUserDistinguishedName(string userDn)
 		{
-			var filterExpression = GenerateLdapSearchFilterExpression(_userDnSearchFilter, userDn);
+			var filterExpression = GenerateLdapSearchFilterExpression(_userDnSearchFilter, EscapeLdapFilterValue(userDn));
 			return GetSearchResultContainerForFilter(filterExpression).ToResolvableActiveDirectoryUser(
 				_userType);
 		}
@@ -135,11 +135,11 @@ namespace Obverel.Domain.Business.ActiveDirectory.Interactors
 		public IReadOnlyCollection<ResolvableActiveDirectoryUser> GetSearchResultContainerForGroup(string groupDn)
 		{
 			var index = groupDn.Split(',').FirstOrDefault() ?? String.Empty;
-			var groupIdFilter = GenerateLdapGroupSearchFilterExpression(index);
+			var groupIdFilter = GenerateLdapGroupSearchFilterExpression(EscapeLdapFilterValue(index));
 			var groupId = _ldapServer.SearchForSingleEntityProperty(groupIdFilter,
 				AccessedActiveDirectoryProperties.Computed.PrimaryGroupToken);
 			var userGroupMembershipFilter =
-				GenerateLdapGroupMembersSearchFilterExpression(groupDn.Replace("#", "\\#"), groupId);
+				GenerateLdapGroupMembersSearchFilterExpression(EscapeLdapFilterValue(groupDn).Replace("#", "\\#"), groupId);
 			return GetSearchResultContainerForFilter(userGroupMembershipFilter).ToResolvableActiveDirectoryUser(
 				_userType);
 		}
