@@ -263,7 +263,7 @@ namespace Obverel.Domain.Business.ActiveDirectory.Interactors
 				this.TryPerformActionAgainstDirectorySearcher(filter, new[] { propertyToRetrieve.ToString() },
 					PerformSingleSearch);
 
-			return result.Properties.GetPropertyAsString(propertyToRetrieve);
+			return result?.Properties.GetPropertyAsString(propertyToRetrieve);
 		}
 
 		 public string SearchForSingleEntityProperty(string filter, AccessedActiveDirectoryProperties.Computed propertyToRetrieve)
@@ -272,7 +272,7 @@ namespace Obverel.Domain.Business.ActiveDirectory.Interactors
 				this.TryPerformActionAgainstDirectorySearcher(filter, new[] { propertyToRetrieve.ToString() },
 					PerformSingleSearch);
 
-			return result.Properties.GetPropertyAsString(propertyToRetrieve);
+			return result?.Properties.GetPropertyAsString(propertyToRetrieve);
 		}
 
 		public IReadOnlyCollection<ActiveDirectoryNode> SearchForMultipleNodes(string filter)
@@ -295,6 +295,7 @@ namespace Obverel.Domain.Business.ActiveDirectory.Interactors
 
 			UserPasswordStatus searchStatus = VerifyAccountStatus(searchFilter);
 			if (searchStatus != UserPasswordStatus.Valid) return searchStatus;
+			if (string.IsNullOrEmpty(password)) return UserPasswordStatus.Invalid;
 
 			if (!_ldapConnectionService.CanConnect(GetServerFromUri(_defaultDirectoryServer), userId, password, _activeDirectorySecuritySettings))
 			{
