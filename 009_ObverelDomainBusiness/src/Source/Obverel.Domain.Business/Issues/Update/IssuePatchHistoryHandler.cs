@@ -58,7 +58,7 @@ public class IssuePatchHistoryHandler(
   {
     var item = fieldUpdates
       .FirstOrDefault(x => x.Category == PatchCategory.Issue && x.Column == PatchIssueColumn.NextActionByDate);
-    return item is null ? DateTime.Now : (DateTime)item.Value!;
+    return item?.Value is null ? DateTime.Now : (DateTime)item.Value;
   }
 
   private static bool IsSubstatusPartOfRequest (IList<FieldUpdate> fieldUpdates)
