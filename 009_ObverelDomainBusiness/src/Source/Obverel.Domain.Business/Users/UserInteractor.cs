@@ -968,7 +968,7 @@ namespace Obverel.Domain.Business.Users
                                                                              Permission.ReadOnlyAdminForEverythingAllOrgs |
                                                                              Permission.ReadOnlyAdminForEverythingInOrg;
 
-            var suggestedPermissions = givenPermissions & ~(givenPermissions & ~permissionThatCanOnlyBeImplicitlyGrantedBySysAdminFlagOnUser);
+            var suggestedPermissions = givenPermissions & ~permissionThatCanOnlyBeImplicitlyGrantedBySysAdminFlagOnUser;
 
             return suggestedPermissions;
         }
