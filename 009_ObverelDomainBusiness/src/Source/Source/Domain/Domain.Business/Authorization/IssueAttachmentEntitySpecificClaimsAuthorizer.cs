@@ -60,7 +60,7 @@ public class IssueAttachmentEntitySpecificClaimsAuthorizer : IIssueAttachmentEnt
 
         return claim switch
         {
-            EntityClaim.IssueAttachmentView or EntityClaim.IssueAttachmentListView => await CanUserViewIssueAttachment(initiatingUser, targetIssueAttachment),
+            EntityClaim.IssueAttachmentView or EntityClaim.IssueAttachmentListView or EntityClaim.IssueAttachmentDownload => await CanUserViewIssueAttachment(initiatingUser, targetIssueAttachment),
             EntityClaim.IssueAttachmentEdit => await CanUserViewIssueAttachment(initiatingUser, targetIssueAttachment) &&
                                                (await _claimsAuthorizer.Authorize(AuthorizationClaim.ISSUE_ATTACHMENT_UPDATE_ALL, initiatingUser) ||
                                                 initiatingUser.Id.Equals(targetIssueAttachment.CreatedByUserId, StringComparison.InvariantCultureIgnoreCase)),
