@@ -21,7 +21,7 @@ namespace Obverel.Domain.Business.Encryption
                 Array.Reverse(toConvert);
             }
 
-            var bigRadixValue = new System.Numerics.BigInteger(toConvert);
+            var bigRadixValue = new System.Numerics.BigInteger(toConvert, isUnsigned: true);
             var sb = new StringBuilder();
 
             while (bigRadixValue != 0)
@@ -29,6 +29,11 @@ namespace Obverel.Domain.Business.Encryption
                 bigRadixValue = BigInteger.DivRem(bigRadixValue, N, out var remainder);
                 var idx = Math.Abs((int)remainder);
                 _ = sb.Insert(0, alphabet[idx]);
+            }
+
+            for (var i = toConvert.Length - 1; i >= 0 && toConvert[i] == 0; i--)
+            {
+                _ = sb.Insert(0, alphabet[0]);
             }
 
             return sb.ToString();
