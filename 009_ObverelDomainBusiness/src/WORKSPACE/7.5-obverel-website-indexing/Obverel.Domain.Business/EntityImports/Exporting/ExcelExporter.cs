@@ -1,6 +1,7 @@
 using System.Collections.Immutable;
 using System.Globalization;
 using System.Reflection;
+using System.Runtime.CompilerServices;
 using Obverel.Domain.Business.EntityImports.Exporting.Containers;
 using Obverel.Domain.Business.EntityImports.Exporting.Interfaces;
 using Obverel.Domain.Business.EntityImports.Exporting.Models;
@@ -11,6 +12,7 @@ namespace Obverel.Domain.Business.EntityImports.Exporting
 {
     public class ExcelExporter : IExcelExporter
     {
+        private static readonly ConditionalWeakTable<XSSFWorkbook, Dictionary<string, ICellStyle>> CellStyleCache = new();
         public byte[] GetExportFileContents<TData>(IEnumerable<TData> data, bool includeAutoFilter = true)
         {
             // Create workbook
@@ -202,7 +204,7 @@ namespace Obverel.Domain.Business.EntityImports.Exporting
                 try
                 {
                     var values = refCol.Values?.ToArray() ?? [];
-                    var totalLength = values.Sum(v => v.Length);
+                    var totalLength = values.Sum(v => v.Length) + Math.Max(0, values.Length - 1);
 
                     // If the combined length exceeds 255 characters, Excel will reject the explicit list.
                     // We must use the hidden sheet approach.
@@ -306,7 +308,7 @@ namespace Obverel.Domain.Business.EntityImports.Exporting
         private static void SetDataRows<TData>(XSSFWorkbook workbook, ISheet worksheet, IEnumerable<TData> data)
         {
             var properties = typeof(TData).GetProperties();
-            var results = properties.Select((c, i) => (type: c.PropertyType, name: c.Name, index: i));
+            var results = properties.Select((c, i) => (type: Nullable.GetUnderlyingType(c.PropertyType) ?? c.PropertyType, name: c.Name, index: i));
 
             int row = 1;
             foreach (var dataRow in data)
@@ -337,7 +339,7 @@ namespace Obverel.Domain.Business.EntityImports.Exporting
             }
             else if (IsDateTimeType(columnType))
             {
-                if (DateTime.TryParse(columnValue.ToString(), CultureInfo.InvariantCulture, DateTimeStyles.None, out DateTime resultDateTime))
+                if (DateTime.TryParse(Convert.ToString(columnValue, CultureInfo.InvariantCulture), CultureInfo.InvariantCulture, DateTimeStyles.None, out DateTime resultDateTime))
                 {
                     cell.SetCellValue(resultDateTime);
                     return;
@@ -364,9 +366,14 @@ namespace Obverel.Domain.Business.EntityImports.Exporting
                 return;
             }
 
-            var cellStyle = workbook.CreateCellStyle();
-            var dataFormat = workbook.CreateDataFormat();
-            cellStyle.DataFormat = dataFormat.GetFormat(numberFormat);
+            var styles = CellStyleCache.GetOrCreateValue(workbook);
+            if (!styles.TryGetValue(numberFormat, out var cellStyle))
+            {
+                cellStyle = workbook.CreateCellStyle();
+                var dataFormat = workbook.CreateDataFormat();
+                cellStyle.DataFormat = dataFormat.GetFormat(numberFormat);
+                styles[numberFormat] = cellStyle;
+            }
             cell.CellStyle = cellStyle;
         }
 
