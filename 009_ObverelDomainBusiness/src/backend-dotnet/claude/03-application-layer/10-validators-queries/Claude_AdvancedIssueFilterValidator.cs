@@ -18,7 +18,7 @@ public partial class AdvancedIssueFilterValidator
         ICachedParametersRepository parametersRepository)
     {
         RuleFor(t => t.Project.Name)
-            .Must(f => f.Values.All(name => name.Length <= 50))
+            .Must(f => f == null || f.Values.All(name => name.Length <= 50))
             .WithMessage("Project.Name: One or more values exceeds the maximum character length of 50.");
 
         When(t => t.ResponsibleDepartment.Name != null, () =>
