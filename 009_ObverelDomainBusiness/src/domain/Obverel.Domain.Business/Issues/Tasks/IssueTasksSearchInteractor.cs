@@ -94,7 +94,7 @@ public class IssueTasksSearchInteractor : IIssueTasksSearchInteractor
             var results = await _issueTasksRepository.Search(updatedFilter);
             if (results is not null && results.Items.Count > 0)
             {
-                return response.SetData(results.Items).AddPagingInformation(results.TotalItems, filter);
+                return response.SetData(results.Items).AddPagingInformation(results.TotalItems, updatedFilter);
             }
 
             return response.AddInfo<NotFound>();
