@@ -192,7 +192,6 @@ public partial class IssuePatchValidator : AbstractValidator<PatchIssueRequest>
                         context.RootContextData["initiatingUser"] as IUserIds);
                 })
                 .WithMessage($"User is not authorized to set {validationPath}.")
-                .When(x => x.IntValue != 0, ApplyConditionTo.CurrentValidator)
                 .DoesExistWithCustomMessage(
                     (substatusIid) => parent._issueCreateRepositoryWrapper.DoesSubstatusExist(substatusIid),
                     $"{{PropertyValue}} is not a valid {validationPath}.")
