@@ -68,7 +68,7 @@ public static class TracingExtensionsMethods
         await ExecuteFuncWithBeforeAndAfterTraceStepsAsync(tracingInteractor,
             async () =>
             {
-                await actionToExecuteAsync;
+                (await await actionToExecuteAsync)();
                 return true;
             },
             traceEventID,
