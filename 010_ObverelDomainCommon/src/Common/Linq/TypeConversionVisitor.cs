@@ -17,6 +17,9 @@ internal class TypeConversionVisitor : ExpressionVisitor
 
     protected override Expression VisitMember(MemberExpression node)
     {
+        if (node.Expression is null)
+            return base.VisitMember(node);
+
         Expression baseExpression = Visit(node.Expression);
 
         if (baseExpression.Type != node.Type)
