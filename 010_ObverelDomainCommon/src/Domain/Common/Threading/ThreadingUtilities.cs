@@ -9,8 +9,7 @@ namespace Obverel.Domain.Common.Threading
 			CancellationToken cancellationToken = cancellationTokenSource.Token;
 
 			Task<TaskResult> task = Task.Run(async () => await awaitableTaskFunction(), cancellationToken);
-			task.Wait(cancellationToken);
-			var taskCompleted = task.Wait(taskWaitTimeoutInMilliseconds);
+			var taskCompleted = task.Wait(taskWaitTimeoutInMilliseconds, cancellationToken);
 
 			if (taskCompleted)
 			{
