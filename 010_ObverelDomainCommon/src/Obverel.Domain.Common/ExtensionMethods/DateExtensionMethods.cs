@@ -32,7 +32,7 @@ public static class DateExtensionMethods
     {
         var destinationTz = TimeZoneInfo.FindSystemTimeZoneById(destinationTimeZone);
 
-        return source.Offset == destinationTz.BaseUtcOffset ? source.DateTime : TimeZoneInfo.ConvertTime(source, destinationTz).DateTime;
+        return source.Offset == destinationTz.GetUtcOffset(source) ? source.DateTime : TimeZoneInfo.ConvertTime(source, destinationTz).DateTime;
     }
 
     public static DateTime? ConvertFromTimeZone(this DateTime? source,
