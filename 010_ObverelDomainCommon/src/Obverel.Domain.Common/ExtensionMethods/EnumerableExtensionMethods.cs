@@ -17,7 +17,7 @@ public static class EnumerableExtensionMethods
     {
         var properties = typeof(TSource).GetProperties();
         var table      = new DataTable();
-        table.Columns.AddRange(properties.Select(p => new DataColumn(p.Name, p.PropertyType)).ToArray());
+        table.Columns.AddRange(properties.Select(p => new DataColumn(p.Name, Nullable.GetUnderlyingType(p.PropertyType) ?? p.PropertyType)).ToArray());
         foreach (var source1 in source)
         {
             table.Rows.Add(properties.Select(p => p.GetValue(source1, null)).ToArray());
