@@ -48,7 +48,15 @@ namespace Obverel.Domain.Common.Infrastructure.Caching
 
             var key = cacheElementGeneratorOptions.CacheKeyGeneratorFunction();
             var element = (Lazy<TResult>)scopeCache.GetOrAdd(key, _ => new Lazy<TResult>(cacheElementGeneratorOptions.CacheElementGeneratorFunction));
-            return element.Value;
+            try
+            {
+                return element.Value;
+            }
+            catch
+            {
+                scopeCache.TryRemove(key, out _);
+                throw;
+            }
         }
 
         public CacheElementGeneratorOptions<T> GenerateCacheOptions<T>(string name, Func<T> generateFunc, Func<TimeSpan> cacheSlidingExpirationDateGeneratorFunction = null, int cacheExpirationTimeInMilliseconds = 10000) =>
