@@ -23,19 +23,21 @@ public class IssueAuditCreateRepository(IDbConnection connection, ILogger<IssueA
             )
             OUTPUT INSERTED.AuditID
             SELECT 
-                  IssueNbr
-                , Type
-                , OldValue
-                , NewValue
-                , ModifiedBy
-            FROM OPENJSON(@json)
+                  a.IssueNbr
+                , a.Type
+                , a.OldValue
+                , a.NewValue
+                , a.ModifiedBy
+            FROM OPENJSON(@json) AS j
+            CROSS APPLY OPENJSON(j.[value])
             WITH (
                   IssueNbr   INT           '$.IssueNbr'
                 , Type       VARCHAR(100)  '$.Type'
                 , OldValue   VARCHAR(1000) '$.OldValue'
                 , NewValue   VARCHAR(1000) '$.NewValue'
                 , ModifiedBy VARCHAR(50)   '$.ModifiedBy'
-            )
+            ) AS a
+            ORDER BY CAST(j.[key] AS INT)
         """;
 
     private const string _bulkInsertLargeFieldAuditHistory = """
