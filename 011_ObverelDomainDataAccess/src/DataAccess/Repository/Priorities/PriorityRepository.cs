@@ -137,13 +137,13 @@ public class PriorityRepository : DapperRepository, IPriorityRepository
         return query.DefaultIntFilter(filter.Id, "p.PriorityID", filter.IsOr)
                     .DefaultIntFilter(filter.Iid, "p.PriorityID", filter.IsOr)
                     .DefaultStringFilter(filter.Name, "p.Priority", LegacyEncoding.HtmlEncoderExcludingApostropheAndIncludingBracketsAndDoubleApostrophe.Encode, filter.IsOr)
-                    .DefaultFloatFilter(filter.DisplayOrder, "p.PriorityOrder", false)
+                    .DefaultFloatFilter(filter.DisplayOrder, "p.PriorityOrder", filter.IsOr)
                     .DefaultStringFilter(filter.Message, "p.Message", LegacyEncoding.HtmlEncoderExcludingApostropheAndIncludingBracketsAndDoubleApostrophe.Encode, filter.IsOr)
                     .DefaultStringFilter(filter.Color, "p.Color", filter.IsOr)
                     .DefaultDateFilter(filter.CreatedDate, "p.CreatedDate", filter.IsOr)
                     .DefaultDateFilter(filter.ModifiedDate, "p.ModifiedDate", filter.IsOr)
-                    .DefaultIntFilter(filter.CreatedByUserIid, "p.CreatedByUserIid", filter.IsOr)
-                    .DefaultIntFilter(filter.ModifiedByUserIid, "p.ModifiedByUserIid", filter.IsOr);
+                    .DefaultIntFilter(filter.CreatedByUserIid, "CBU.UserNbr", filter.IsOr)
+                    .DefaultIntFilter(filter.ModifiedByUserIid, "MBU.UserNbr", filter.IsOr);
     }
 
     private static ViewPriority PriorityDecodeTransform(PagedPriorities encodedPriority)
