@@ -23,7 +23,7 @@ public class UdfListItemsRepository : DapperRepository, IUdfListItemsRepository
     {
         var sortColumnMappingDictionary = new Dictionary<UdfListItemSortOption, string>
         {
-            [UdfListItemSortOption.DisplayOrder] = "Id",
+            [UdfListItemSortOption.DisplayOrder] = "DisplayOrder",
         };
 
         Query query = GetBaseQuery()
