@@ -198,7 +198,8 @@ namespace Obverel.Domain.DataAccess.Repository.Subtypes
                 ModifiedDate = encodedSubtype.ModifiedDate,
                 Tooltip = encodedSubtype.Tooltip,
                 TooltipIsAgentOnly = encodedSubtype.TooltipIsAgentOnly,
-                IsActive = encodedSubtype.IsActive
+                IsActive = encodedSubtype.IsActive,
+                Level = encodedSubtype.Level
             };
         }
 
