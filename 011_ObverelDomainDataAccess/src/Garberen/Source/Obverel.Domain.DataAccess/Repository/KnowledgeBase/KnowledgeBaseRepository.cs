@@ -98,7 +98,7 @@ public class KnowledgeBaseRepository : DapperRepository, IKnowledgeBaseRepositor
     private static void AddFilters(KnowledgeBaseCategoryFilter filter, Query queryDefinition)
     {
         queryDefinition
-            .DefaultIntFilter(filter.Id, "Id")
+            .DefaultIntFilter(filter.Id, "CategoryID")
             .DefaultStringFilter(
                 filter.Name,
                 "Category",
