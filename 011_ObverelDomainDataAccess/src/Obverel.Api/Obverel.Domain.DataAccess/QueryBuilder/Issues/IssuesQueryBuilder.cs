@@ -225,16 +225,18 @@ public static class IssuesQueryBuilder
             IEnumerable<UserDefinedFilter<ReferencedEntityIntIdCollectionFilter>>? filterGroup, bool isOr)
         {
             return AddUdfFilterGroup(subQuery, filterGroup, f => f.Iid.HasFilter(),
-                (q, udfId, filter) => q.OrWhere(q1 =>
-                    q1.AddSingleAssociatedIssueFilter(cteBaseQuery, udfId, filter, isOr)));
+                (q, udfId, filter) => isOr
+                    ? q.OrWhere(q1 => q1.AddSingleAssociatedIssueFilter(cteBaseQuery, udfId, filter, isOr))
+                    : q.Where(q1 => q1.AddSingleAssociatedIssueFilter(cteBaseQuery, udfId, filter, isOr)));
         }
 
         Query AddMultiSelectUdfFilters(Query subQuery, Query cteBaseQuery,
             IEnumerable<UserDefinedFilter<ReferencedEntityIntIdCollectionFilter>>? filterGroup, bool isOr)
         {
             return AddUdfFilterGroup(subQuery, filterGroup, f => f.Iid.HasFilter(),
-                (q, udfId, filter) => q.OrWhere(q1 =>
-                    q1.AddSingleMultiSelectUdfFilter(cteBaseQuery, udfId, filter, isOr)));
+                (q, udfId, filter) => isOr
+                    ? q.OrWhere(q1 => q1.AddSingleMultiSelectUdfFilter(cteBaseQuery, udfId, filter, isOr))
+                    : q.Where(q1 => q1.AddSingleMultiSelectUdfFilter(cteBaseQuery, udfId, filter, isOr)));
         }
 
         Query AddUdfFilterGroup<TFilter>(Query subQuery, IEnumerable<UserDefinedFilter<TFilter>>? filterGroup,
@@ -365,7 +367,7 @@ public static class IssuesQueryBuilder
             .DefaultStringFilter(filter.Subject, "Issues.IssueDescription", LegacyEncoding.StringAsDoubledApostropheHtml.Encode, filter.IsOr)
             .DefaultIntFilter(filter.LaborHours, "Issues.Hours", filter.IsOr)
             .DefaultStringFilter(filter.AutoAssignType, "Issues.AutoAssignType", LegacyEncoding.StringAsDoubledApostropheHtml.Encode, filter.IsOr)
-            .DefaultBooleanFilter(filter.ShouldSuppressEmailNotifications, "Issues.SuppressEmail", filter.IsOr)
+            .DefaultBooleanFilter(filter.ShouldSuppressEmailNotifications, "Issues.NoEmail", filter.IsOr)
 
             // Dates
             .DefaultDateFilter(filter.SubmittedDate, "Issues.SubmittedDate", filter.IsOr)
@@ -407,16 +409,16 @@ public static class IssuesQueryBuilder
                 .DefaultBooleanFilter(filter.IsFirstCallResolution, "sli.FirstCallResolution", filter.IsOr)
             )
             .When(featureState.IsCausesEnabled, q =>
-                q.AddReferencedEntityIntFilter(filter.Cause, "Causes.CauseId", "Causes.CauseName",
+                q.AddReferencedEntityIntFilter(filter.Cause, "Causes.CauseId", "Causes.Cause",
                     LegacyEncoding.StringAsDoubledApostropheHtml.Encode, filter.IsOr))
             .When(featureState.IsClassesEnabled, q =>
-                q.AddReferencedEntityIntFilter(filter.Class, "Classes.ClassId", "Classes.ClassName",
+                q.AddReferencedEntityIntFilter(filter.Class, "Classes.ClassId", "Classes.Class",
                     LegacyEncoding.StringAsDoubledApostropheHtml.Encode, filter.IsOr))
             .When(featureState.IsConfigItemsEnabled, q =>
-                q.AddReferencedEntityIntFilter(filter.ConfigItem, "configItems.CIID", "configItems.CICode",
+                q.AddReferencedEntityIntFilter(filter.ConfigItem, "configItem.CIID", "configItem.CICode",
                     LegacyEncoding.StringAsDoubledApostropheHtml.Encode, filter.IsOr))
             .When(featureState.UseLocations, q =>
-                q.AddReferencedEntityStringFilter(filter.Location, "Locations.LocationId", "Locations.LocationIid", "Locations.LocationName",
+                q.AddReferencedEntityStringFilter(filter.Location, "Locations.LocationId", "Locations.IID", "Locations.LocationName",
                     LegacyEncoding.GreaterThanLessThanSymbols.Encode, filter.IsOr))
             .When(featureState.UseProjects, q =>
                 q.AddReferencedEntityIntFilter(filter.Project, "Projects.ProjectId", "Projects.ProjectTitle",
@@ -453,15 +455,15 @@ public static class IssuesQueryBuilder
                 "EnteredByUser.DisplayName", LegacyEncoding.HtmlEncoderExcludingApostropheAndIncludingBrackets.Encode, filter.IsOr)
             .AddReferencedEntityStringFilter(filter.SubmittedByUser, "SubmittedByUser.UserId", "SubmittedByUser.UserNbr",
                 "SubmittedByUser.DisplayName", LegacyEncoding.HtmlEncoderExcludingApostropheAndIncludingBrackets.Encode, filter.IsOr)
-            .AddReferencedEntityStringFilter(filter.ClosedBy, "ClosedByUser.UserId", "ClosedByUser.UserNbr",
-                "ClosedByUser.DisplayName", LegacyEncoding.HtmlEncoderExcludingApostropheAndIncludingBrackets.Encode, filter.IsOr)
-            .AddReferencedEntityStringFilter(filter.ReopenedBy, "ReopenedByUser.UserId", "ReopenedByUser.UserNbr",
-                "ReopenedByUser.DisplayName", LegacyEncoding.HtmlEncoderExcludingApostropheAndIncludingBrackets.Encode, filter.IsOr)
-            .AddReferencedEntityStringFilter(filter.LastActivityBy, "LastActivityByUser.UserId", "LastActivityByUser.UserNbr",
-                "LastActivityByUser.DisplayName", LegacyEncoding.HtmlEncoderExcludingApostropheAndIncludingBrackets.Encode, filter.IsOr)
-            .AddReferencedEntityIntFilter(filter.IssueType, "IssueTypes.IssueTypeId", "IssueTypes.IssueTypeName",
+            .AddReferencedEntityStringFilter(filter.ClosedBy, "ClosedBy.UserId", "ClosedBy.UserNbr",
+                "ClosedBy.DisplayName", LegacyEncoding.HtmlEncoderExcludingApostropheAndIncludingBrackets.Encode, filter.IsOr)
+            .AddReferencedEntityStringFilter(filter.ReopenedBy, "ReopenedBy.UserId", "ReopenedBy.UserNbr",
+                "ReopenedBy.DisplayName", LegacyEncoding.HtmlEncoderExcludingApostropheAndIncludingBrackets.Encode, filter.IsOr)
+            .AddReferencedEntityStringFilter(filter.LastActivityBy, "ActivityBy.UserId", "ActivityBy.UserNbr",
+                "ActivityBy.DisplayName", LegacyEncoding.HtmlEncoderExcludingApostropheAndIncludingBrackets.Encode, filter.IsOr)
+            .AddReferencedEntityIntFilter(filter.IssueType, "IssueTypes.IssueTypeId", "IssueTypes.IssueType",
                 LegacyEncoding.StringAsDoubledApostropheHtml.Encode, filter.IsOr)
-            .AddReferencedEntityIntFilter(filter.IssueForm, "IssueForms.CustomScreenID", "IssueForms.CustomScreen",
+            .AddReferencedEntityIntFilter(filter.IssueForm, "CustomScreens.CustomScreenID", "CustomScreens.CustomScreen",
                 LegacyEncoding.StringAsDoubledApostropheHtml.Encode, filter.IsOr)
             .AddReferencedEntityIntFilter(filter.Organization, "Organizations.OrganizationId", "Organizations.OrganizationName",
                 LegacyEncoding.StringAsHtml.Encode, filter.IsOr)
