@@ -134,14 +134,14 @@ namespace Obverel.Domain.DataAccess.Repository.Issues.Notes
             var parsedQuery = new Query("Notes")
                 .AsInsert(new
                 {
-                    note.IssueNumber,
-                    note.IsPrivate,
-                    note.IsDescription,
+                    IssueNbr = note.IssueNumber,
+                    NotePrivate = note.IsPrivate,
+                    FirstNote = note.IsDescription,
                     note.ContractId,
                     note.IsRichText,
-                    note.CreatedDate,
+                    NoteCreatedDate = note.CreatedDate,
                     CreatedBy = note.CreatedBy ?? initiatingUserId ,//Pass in CreatedBy/ModifedBy as UserID, not DisplayName.
-                    note.ModifiedDate,
+                    NoteModifiedDate = note.ModifiedDate,
                     note.ModifiedBy,
                     note.NoteTime,
                     StartDate = GetDateOnly(note.StartDate),//Need to split date and time since there are separate fields for both
@@ -335,13 +335,13 @@ namespace Obverel.Domain.DataAccess.Repository.Issues.Notes
             var parsedQuery = new Query("Notes")
                 .AsUpdate(new
                 {
-                    note.IssueNumber,
-                    note.IsPrivate,
-                    note.IsDescription,
+                    IssueNbr = note.IssueNumber,
+                    NotePrivate = note.IsPrivate,
+                    FirstNote = note.IsDescription,
                     note.IsRichText,
-                    note.CreatedDate,
+                    NoteCreatedDate = note.CreatedDate,
                     note.CreatedBy,
-                    note.ModifiedDate,
+                    NoteModifiedDate = note.ModifiedDate,
                     note.ModifiedBy,
                     note.NoteTime,
                     StartDate = GetDateOnly(note.StartDate),//Need to split date and time since there are separate fields for both
