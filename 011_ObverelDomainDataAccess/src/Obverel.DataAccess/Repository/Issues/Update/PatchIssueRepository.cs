@@ -149,7 +149,7 @@ public class PatchIssueRepository : DapperRepository, IPatchIssueRepository
     private async Task UpdateTextUdfs(int issueNumber, IList<FieldUpdate> operations)
     {
         var textOperations = operations
-            .Where(u => u.Category == PatchCategory.Text)
+            .Where(u => u.Category == PatchCategory.Text || u.Category == PatchCategory.LargeText)
             .Select(u =>
             {
                 return new
