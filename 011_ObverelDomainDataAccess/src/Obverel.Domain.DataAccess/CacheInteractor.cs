@@ -51,24 +51,31 @@ public class CacheInteractor : ICacheInteractor, IDisposable
 
     public async Task<T> GetOrSetByTag<T>(Func<Task<T>> generator, params string[] tags)
     {
-        var key = _tagMap.FirstOrDefault(t => t.Tags.SequenceEqual(tags))?.Key;
+        var existingGroup = _tagMap.FirstOrDefault(t => t.Tags.SequenceEqual(tags));
+        var key = existingGroup?.Key;
 
         if (!string.IsNullOrEmpty(key) && _cache[key] is T cachedResult)
         {
             return cachedResult;
         }
 
-        // Remove the old key from the Tag Map so it's not leaking
-        if (!string.IsNullOrEmpty(key)) _tagMap.TryTake(out _);
+        // Reuse the old entry in the Tag Map so it's not leaking
         key = Guid.NewGuid().ToString();
 
         // Update the TagCollection
-        var tagGroup = new TagGroup
+        if (existingGroup is { })
         {
-            Tags = tags,
-            Key = key,
-        };
-        _tagMap.Add(tagGroup);
+            existingGroup.Key = key;
+        }
+        else
+        {
+            var tagGroup = new TagGroup
+            {
+                Tags = tags,
+                Key = key,
+            };
+            _tagMap.Add(tagGroup);
+        }
 
         // Set the Cache
         var result = await generator.Invoke();
