@@ -165,9 +165,10 @@ public static class UserQueryBuilder
         if (filter.GroupMembership?.Values.Any()  == true)
         {
             queryDefinition
-                .Join("groupsMembers as gm", "gm.UserId", "U.UserId", type: "inner join")
-                .Join("Users as g", "g.UserId", "gm.GroupId", type: "inner join")
-                .WhereIn("g.UserNbr", filter.GroupMembership.Values);
+                .WhereExists(new Query("groupsMembers as gm")
+                    .Join("Users as g", "g.UserId", "gm.GroupId", type: "inner join")
+                    .WhereColumns("gm.UserId", "=", "U.UserId")
+                    .WhereIn("g.UserNbr", filter.GroupMembership.Values));
         }
 
         AddUdfFilters(filter.Udfs, queryDefinition);
