@@ -44,14 +44,14 @@ public class IssueLineItemRepository : DapperRepository, IIssueLineItemRepositor
 	{
 		bool orValues = filter.IsOr;
 		query
-			.DefaultIntFilter(filter.Id, "Id", orValues)
+			.DefaultIntFilter(filter.Id, "bli.LineItemId", orValues)
 			.DefaultIntFilter(filter.IssueNbr, "IssueNbr", orValues)
 			.AddReferencedEntityIntFilter(filter.ProductService, "bps", "ShortName", LegacyEncoding.StringAsDoubledApostropheHtml.Encode, orValues)
 			.DefaultIntFilter(filter.Quantity, "Quantity", orValues)
 			.DefaultEnumFilter(filter.Status, "Status", orValues)
 			.DefaultStringFilter(filter.Comment, "Comment", orValues)
 			.DefaultDateFilter(filter.LineItemDate, "LineItemDate", orValues)
-			.DefaultFloatFilter(filter.AdjustedRate, "AdjustedRate", orValues)
+			.DefaultFloatFilter(filter.AdjustedRate, "bli.AdjRate", orValues)
 			.AddReferencedEntityStringFilter(filter.CreatedBy, "bli.CreatedBy", "CBU.UserNbr", "CBU.DisplayName", LegacyEncoding.HtmlEncoderExcludingApostropheAndIncludingBrackets.Encode,
 				orValues)
 			.DefaultDateFilter(filter.CreatedDate, "CreatedDate", orValues)
