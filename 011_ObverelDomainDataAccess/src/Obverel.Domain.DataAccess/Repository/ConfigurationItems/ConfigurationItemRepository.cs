@@ -58,7 +58,7 @@ public class ConfigurationItemRepository : DapperRepository, IConfigurationItemR
             {
                 CICode = StringAsHtml.Encode(configurationItem.Name),
                 CIType = StringAsHtml.Encode(configurationItem.Type),
-                Inactive = !configurationItem.IsActive ?? true,
+                Inactive = !(configurationItem.IsActive ?? true),
                 Description = StringAsHtml.Encode(configurationItem.Description),
                 ModifiedBy = initiatingUserId
             })
