@@ -146,7 +146,7 @@ namespace Obverel.Domain.DataAccess.Repository
                 return null;
             }
 
-            return (await Search(new DepartmentFilter { Id = id })).Items.First();
+            return (await Search(new DepartmentFilter { Id = id })).Items.FirstOrDefault();
         }
 
         private sealed class PagedDepartment : ViewDepartment, IPagedSql
