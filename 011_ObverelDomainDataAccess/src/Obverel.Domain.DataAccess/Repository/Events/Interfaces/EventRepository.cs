@@ -50,8 +50,8 @@ public class EventRepository(IDbConnection connection, ILogger<DapperRepository>
 
     public Task<string> GetOutOfOfficeAssignment(string assignedTo, CancellationToken cancellationToken)
     {
-        var query = new Query("CalEvents ce")
-            .Join("CalEventUnavailable ceu", "ceu.EventID", "ce.EventId")
+        var query = new Query("CalEvents AS ce")
+            .Join("CalEventUnavailable AS ceu", "ceu.EventID", "ce.EventId")
             .Select("ceu.RouteAssignmentTo")
             .Where("ceu.UnavailableUserID", assignedTo)
             .ForSqlServer(s =>
@@ -74,14 +74,14 @@ public class EventRepository(IDbConnection connection, ILogger<DapperRepository>
         await _connection.ExecuteAsync(new CommandDefinition(sql, parameters, cancellationToken: cancellationToken));
     }
 
-    private Task DeleteIssueEvent(int eventId, CancellationToken cancellationToken)
+    private Task DeleteIssueEvent(int eventId, CancellationToken cancellationToken, IDbTransaction? transaction = null)
     {
         var query = new Query("CalEventIssues")
             .Where("EventID", eventId)
             .AsDelete();
         var (sql, parameters) = Compile(query);
         
-        return _connection.ExecuteAsync(new CommandDefinition(sql, parameters, cancellationToken: cancellationToken));
+        return _connection.ExecuteAsync(new CommandDefinition(sql, parameters, transaction: transaction, cancellationToken: cancellationToken));
     } 
 
     public async Task SetUserEvent(int eventId, string userId, CancellationToken cancellationToken)
@@ -117,9 +117,9 @@ public class EventRepository(IDbConnection connection, ILogger<DapperRepository>
         {
             try
             {
-                await DeleteIssueEvent(eventId, cancellationToken);
-                await DeleteUserEvent(eventId, cancellationToken);
-                await DeleteCalendarEvent(eventId, cancellationToken);
+                await DeleteIssueEvent(eventId, cancellationToken, transaction);
+                await DeleteUserEvent(eventId, cancellationToken, transaction);
+                await DeleteCalendarEvent(eventId, cancellationToken, transaction);
                 transaction.Commit();
             }
             catch
@@ -130,22 +130,22 @@ public class EventRepository(IDbConnection connection, ILogger<DapperRepository>
         }
     } 
 
-    private Task DeleteUserEvent(int eventId, CancellationToken cancellationToken)
+    private Task DeleteUserEvent(int eventId, CancellationToken cancellationToken, IDbTransaction? transaction = null)
     {
         var query = new Query("CalEventUsers")
             .Where("EventID", eventId)
             .AsDelete();
         var (sql, parameters) = Compile(query);
         
-        return _connection.ExecuteAsync(new CommandDefinition(sql, parameters, cancellationToken: cancellationToken));
+        return _connection.ExecuteAsync(new CommandDefinition(sql, parameters, transaction: transaction, cancellationToken: cancellationToken));
     }
 
-    private Task DeleteCalendarEvent(int eventId, CancellationToken cancellationToken)
+    private Task DeleteCalendarEvent(int eventId, CancellationToken cancellationToken, IDbTransaction? transaction = null)
     {
         var query = new Query("CalEvents")
             .Where("EventID", eventId)
             .AsDelete();
         var (sql, parameters) = Compile(query);
-        return _connection.ExecuteAsync(new CommandDefinition(sql, parameters, cancellationToken: cancellationToken));
+        return _connection.ExecuteAsync(new CommandDefinition(sql, parameters, transaction: transaction, cancellationToken: cancellationToken));
     }
 }
