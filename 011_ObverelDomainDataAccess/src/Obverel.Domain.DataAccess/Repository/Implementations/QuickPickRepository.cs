@@ -92,7 +92,7 @@ namespace Obverel.Domain.DataAccess.Repository
             int rowsPerPage = int.TryParse(parameterValue, out int parsedRowsPerPage) ? parsedRowsPerPage : 25; // default if not set or invalid
             pageNumber = pageNumber <= 0 ? 1 : pageNumber;
 
-            var queryWithWhere = AddWhereClause(_quickPickQuery, filter);
+            var queryWithWhere = AddWhereClause(_quickPickQuery.Clone(), filter);
             var paginatedQuery = _fullQuery(queryWithWhere)
                 .ForPage(pageNumber, rowsPerPage);
 
