@@ -257,14 +257,6 @@ public class IssueHubFiltersRepository(
         await _connection.ExecuteAsync(sqlResult.Sql, (Dictionary<string, object>)sqlResult.NamedBindings);
 
         sqlResult = CompileDeleteForAdminAuditing(
-            (new Query("IssueHubFilterDateRanges", null))
-                .WhereNotIn("Id", new Query("IssueHubFilterDateValues").Select("IssueHubFilterDateRangeId"))
-                .AsDelete(),
-            "Id",
-            initiatingUserId);
-        await _connection.ExecuteAsync(sqlResult.Sql, (Dictionary<string, object>)sqlResult.NamedBindings);
-
-        sqlResult = CompileDeleteForAdminAuditing(
             (new Query("IssueHubFilterYesNoValues", null))
                 .WhereNotIn("IssueHubFilterId", new Query("IssueHubFilters").Select("Id"))
                 .AsDelete(),
