@@ -114,6 +114,7 @@ public class IssueSlaRepository(IDbConnection connection, ILogger<DapperReposito
 
         var idCompile = Compile(new Query("ServiceLevelIssues")
             .Select("SLIssuesID")
+            .Where("IssueNbr", serviceLevelIssue.IssueIid)
             .Limit(1)
             .OrderByDesc("SLIssuesID"));
 
@@ -165,7 +166,7 @@ public class IssueSlaRepository(IDbConnection connection, ILogger<DapperReposito
 
         var compile = Compile(query);
 
-        var queryResult = await _connection.QueryFirstOrDefaultAsync<DateTime>(compile.Sql, compile.NamedBindings);
+        var queryResult = await _connection.QueryFirstOrDefaultAsync<DateTime?>(compile.Sql, compile.NamedBindings);
 
         return queryResult;
     }
