@@ -25,11 +25,12 @@ internal static class IssueVisibilityQueryBuilder
                 settings.UserDetails.Permissions.Permissions.HasFlag(Permission.ViewAllDepartmentIssues) || settings.FeatureVisibility.UseProjects,
                 q =>
                 {
-                    return q.UnionAll(new Query("ProjectsAndDepartmentCte AS pd").Select("pd.IssueNbr")).When(
-                        settings.FeatureVisibility.AllowEmailDistNote && shouldIncludeSubscriberAccess,
-                        qSubs => qSubs.UnionAll(new Query("CombinedNotificationCte AS s").Select("s.IssueNbr"))
-                    );
+                    return q.UnionAll(new Query("ProjectsAndDepartmentCte AS pd").Select("pd.IssueNbr"));
                 }
+            )
+            .When(
+                settings.FeatureVisibility.AllowEmailDistNote && shouldIncludeSubscriberAccess,
+                qSubs => qSubs.UnionAll(new Query("CombinedNotificationCte AS s").Select("s.IssueNbr"))
             )
         );
     }
@@ -377,7 +378,7 @@ internal static class IssueVisibilityQueryBuilder
                 .Join("GroupMembershipsCte AS gmcte", "gmcte.MemberId", "s.UserIid", type: "inner join")
                 .Join(
                     "Issues AS i",
-                    j => j.WhereRaw("s.TypeIid = 3").On(settings.FeatureVisibility.IsDepartmentBasedOnSubmitter ? "i.vAssigneeDepartmentIid" : "i.vSubmitterDepartmentIid", "s.ValueIid"),
+                    j => j.WhereRaw("s.TypeIid = 3").On(settings.FeatureVisibility.IsDepartmentBasedOnSubmitter ? "i.vSubmitterDepartmentIid" : "i.vAssigneeDepartmentIid", "s.ValueIid"),
                     "inner join")
                 .Select("i.IssueNbr")
                 .AddIssueFilters(filter)
