@@ -22,8 +22,8 @@ public class SubstatusRulesRepository : DapperRepository, ISubstatusRulesReposit
                 "sr.SubstatusRulePause as ShouldPause"
             )
             .SelectRaw($@"CASE 
-							WHEN COALESCE(ish.SubstatHistModEndDate,0)=0 AND i.IsOpen = CAST(1 AS BIT) THEN i.ClosedDate
-                            WHEN COALESCE(ish.SubstatHistModEndDate,0)=0 AND i.[IsOpen] <> CAST(1 AS BIT) THEN GETDATE()
+							WHEN COALESCE(ish.SubstatHistModEndDate,0)=0 AND i.IsOpen = CAST(1 AS BIT) THEN GETDATE()
+                            WHEN COALESCE(ish.SubstatHistModEndDate,0)=0 AND i.[IsOpen] <> CAST(1 AS BIT) THEN i.ClosedDate
                             WHEN ish.SubstatHistModEndDate > i.ClosedDate THEN i.ClosedDate
                             ELSE ish.SubstatHistModEndDate
 						END AS EndDate")
