@@ -74,7 +74,11 @@ namespace Obverel.Domain.DataAccess.Repository
                  .Where("name", category);
 
             var sql = Compile(query);
-            await _connection.ExecuteAsync(sql.Sql, sql.NamedBindings);
+            var affected = await _connection.ExecuteAsync(sql.Sql, sql.NamedBindings);
+            if (affected == 0)
+            {
+                throw new DBConcurrencyException($"The next available id {id} for category '{category}' has already been taken.");
+            }
         }
     }
 }
