@@ -451,6 +451,18 @@ public class UserRepository : DapperRepository, IUserRepository, IExistingActive
                     ",
                 new { option.DisplayOrder, option.DisplayText, initiatingUserId });
         }
+        else
+        {
+            await _connection.ExecuteAsync(
+                $@"
+                    UPDATE [UsersUDef{listNumber}]
+                        SET UsersUDef{listNumber} = @DisplayText,
+                            DisplayOrder = @DisplayOrder,
+                            ModifiedBy = @initiatingUserId
+                        WHERE [UsersUDef{listNumber}ID] = @Id;
+                    ",
+                new { option.Id, option.DisplayOrder, option.DisplayText, initiatingUserId });
+        }
         return id;
     }
 
@@ -1099,7 +1111,7 @@ public class UserRepository : DapperRepository, IUserRepository, IExistingActive
 
         await _connection.ExecuteAsync(compiledQuery.Sql, compiledQuery.NamedBindings);
         await _permissionsRepository.UpdatePermissions(oldUser.Id, user.Permissions, initiatingUserId);
-        await UpdatePrimaryOrganizationMemberships(user.Id, oldUser.PrimaryOrganization.Id, user.PrimaryOrganizationId,
+        await UpdatePrimaryOrganizationMemberships(user.Id, oldUser.PrimaryOrganization?.Id, user.PrimaryOrganizationId,
                                                    initiatingUserId);
 
         if (agentIsNotAnAgent)
@@ -1159,8 +1171,9 @@ public class UserRepository : DapperRepository, IUserRepository, IExistingActive
 
         if (primaryOrgsChanged)
         {
-            await _organizationMembershipRepository.RemoveOldPrimaryOrganizationFromMemberships(
-                userId, oldPrimaryOrganizationId.Value, initiatingUserId);
+            if (oldPrimaryOrganizationId.HasValue)
+                await _organizationMembershipRepository.RemoveOldPrimaryOrganizationFromMemberships(
+                    userId, oldPrimaryOrganizationId.Value, initiatingUserId);
             await _organizationMembershipRepository.SetNewPrimaryOrganizationAsPrimaryInMemberships(newPrimaryOrganizationId, initiatingUserId, userId);
         }
     }
