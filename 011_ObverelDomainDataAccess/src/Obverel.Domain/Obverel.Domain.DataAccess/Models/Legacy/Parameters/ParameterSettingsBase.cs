@@ -13,20 +13,20 @@ public abstract class ParameterSettingsBase
     }
 
     protected int GetInteger(string parameterName, int defaultValue = int.MinValue) {
-        if (!int.TryParse(_parameters[parameterName], out var result)) {
+        if (!_parameters.TryGetValue(parameterName, out var value) || !int.TryParse(value, out var result)) {
             return defaultValue;
         }
         return result;
     }
 
     protected bool GetBool(string parameterName, bool defaultValue = false) {
-        if (!bool.TryParse(_parameters[parameterName], out var result)) {
+        if (!_parameters.TryGetValue(parameterName, out var value) || !bool.TryParse(value, out var result)) {
             return defaultValue;
         }
         return result;
     }
 
     protected string GetString(string parameterName, string defaultValue = "") {
-        return _parameters[parameterName] ?? defaultValue;
+        return _parameters.TryGetValue(parameterName, out var value) ? value ?? defaultValue : defaultValue;
     }
 }
