@@ -71,7 +71,7 @@ namespace Obverel.Domain.DataAccess.Repository.Issues.UserDefined.List
                 .Join("UDListData AS ud", "u.UDFieldsID", "ud.UDFieldsID", "=")
                 .Where(q => q
                     .When(!shouldIgnoreActiveStatus, t => t.WhereTrue("ud.Active"))
-                    .When(entityId is not null, t => t.OrWhereIn("ud.UDListID", new Query("SelectedItems").Select("UDListID")))
+                    .When(entityId is not null && !shouldIgnoreActiveStatus, t => t.OrWhereIn("ud.UDListID", new Query("SelectedItems").Select("UDListID")))
                 )
                 .Select("ud.{UDListID AS Id, UDFieldsID AS FieldId, DisplayName, DisplayOrder, Active, ReferenceNbr AS ReferenceNumber, CreatedBy, CreatedDate, ModifiedBy, ModifiedDate}");
 

@@ -77,7 +77,7 @@ namespace Obverel.Domain.DataAccess.Repository.Issues.UserDefined.List
                     .When(!shouldIgnoreActiveStatus, t => t
                         .WhereTrue("ud.Active")
                     )
-                    .When(entityId is not null, t => t
+                    .When(entityId is not null && !shouldIgnoreActiveStatus, t => t
                         .OrWhereIn("ud.UDListID", new Query("SelectedItems").Select("UDListID"))
                     )
                 )
@@ -194,7 +194,7 @@ namespace Obverel.Domain.DataAccess.Repository.Issues.UserDefined.List
 	                ON [TARGET].[IssueDataId] = [SOURCE].[IssueDataId] AND [TARGET].[UdListItemId] = [SOURCE].[UDListID]
                 WHEN NOT MATCHED BY TARGET THEN INSERT
 	                (IssueDataId, UdListItemId) VALUES ([SOURCE].[IssueDataId], [SOURCE].[UDListID])
-                WHEN NOT MATCHED BY SOURCE THEN DELETE;",
+                WHEN NOT MATCHED BY SOURCE AND [TARGET].[IssueDataId] = @issueDataId THEN DELETE;",
 
                 new
                 {
