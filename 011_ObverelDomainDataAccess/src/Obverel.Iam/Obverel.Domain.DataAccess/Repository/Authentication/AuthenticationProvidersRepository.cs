@@ -98,10 +98,10 @@ namespace Obverel.Domain.DataAccess.Repository.Authentication
             });
         }
 
-        public Task<ViewAuthenticationProvider> GetById(Guid id, System.Threading.CancellationToken cancellationToken = default)
+        public async Task<ViewAuthenticationProvider> GetById(Guid id, System.Threading.CancellationToken cancellationToken = default)
         {
             var (sql, param) = Compile(BaseQuery().Where("ap.id", id));
-            return _connection.QuerySingleAsync<ViewAuthenticationProvider>(new CommandDefinition(sql, param, cancellationToken: cancellationToken));
+            return TransformPaged(await _connection.QuerySingleAsync<PagedViewAuthenticationProvider>(new CommandDefinition(sql, param, cancellationToken: cancellationToken)));
         }
 
         /// <summary>
