@@ -149,7 +149,7 @@ namespace Obverel.Domain.DataAccess.Repository.Legacy.Email
         private async Task<TType> GetParameter<TType>(string parameterName)
         {
             return await this.PerformActionOnOpenConnection(connection =>
-                connection.QuerySingleAsync<TType>("SELECT ParameterValue FROM Parameters WHERE Parameter = @parameterName", new { parameterName })
+                connection.QuerySingleOrDefaultAsync<TType>("SELECT ParameterValue FROM Parameters WHERE Parameter = @parameterName", new { parameterName })
             );
         }
 
