@@ -74,7 +74,7 @@ SELECT TOP 1 [Id] FROM @InsertedId;
                 orderToAssign++;
             }
 
-            return await _connection.QueryAsync<UserBookmark>("SELECT [Id], [Url], [Title], [DisplayOrder] AS [Order] FROM BookMarks WHERE UserNbr = @UserNbr ORDER BY DisplayOrder", new
+            return await _connection.QueryAsync<UserBookmark>("SELECT [Id], [Url], [Title] AS [Text], [DisplayOrder] AS [Order] FROM BookMarks WHERE UserNbr = @UserNbr ORDER BY DisplayOrder", new
             {
                 UserNbr = userNbr,
             });
