@@ -58,8 +58,7 @@ public class QuickNoteShareRepository : DapperRepository, IQuickNoteShareReposit
             .With("AlreadySharedWithUsers", new Query()
                 .From("QuickNoteUserShares")
                 .Select("ShareWithIid", "QuickNoteUserShares.Id AS ShareId")
-                .DefaultIntFilter(filter.QuickNoteId, "QuickNoteUserShares.quickNoteId")
-                .AddShareFilters(filter))
+                .DefaultIntFilter(filter.QuickNoteId, "QuickNoteUserShares.quickNoteId"))
             .With("UsersUserCanView", new Query()
                 .FromRaw("fnUsersUserCanView(?) [uucv]", initiatingUserId)
                 .Select("uucv.UserID AS ViewableUserId"))
@@ -69,13 +68,15 @@ public class QuickNoteShareRepository : DapperRepository, IQuickNoteShareReposit
                 .Where("UsersWithPermission.PermittedUserId", "<>", owningUserId)
             )
             .With("DisplayableUsers", UserQueryBuilder.GetBaseQueryWithoutSelect(RecordType.Persistent)
-                .Select("U.UserID AS UserId", "U.UserNbr AS UserIid", "U.DisplayName AS UserDisplayName", "AlreadySharedWithUsers.ShareId", "AlreadySharedWithUsers.ShareWithIid")
+                .Select("U.UserID AS UserId", "U.UserNbr AS UserIid", "U.DisplayName AS UserDisplayName", "AlreadySharedWithUsers.ShareId", "AlreadySharedWithUsers.ShareWithIid", "QuickNotes.Id AS QuickNoteId")
                 .Join("VisibleUsers", join => join.WhereColumns("U.UserId", "=", "VisibleUsers.VisibleUserId"), "left join")
                 .Join("AlreadySharedWithUsers", join => join.WhereColumns("U.UserNbr", "=", "AlreadySharedWithUsers.ShareWithIid"), "left join")
+                .Join("QuickNotes", join => join.DefaultIntFilter(filter.QuickNoteId, "QuickNotes.Id"), "left join")
                 .AddBaseUserFilters<QuickNoteShareWithUserSortOptions>(filter)
                 .Where(q => q.Where("SystemUser", "").OrWhereNull("SystemUser"))
                 .Where("U.Inactive", 0)
                 .Where(q => q.WhereNotNull("VisibleUserId").OrWhereNotNull("ShareWithIid"))
+                .AddShareFilters(filter)
                 .AddShareUserFilters(filter, "U") 
             )
             .With("DisplayableUsersWithIsShared", new Query("DisplayableUsers")
@@ -84,7 +85,7 @@ public class QuickNoteShareRepository : DapperRepository, IQuickNoteShareReposit
             )
             .Select("DisplayableUsersWithIsShared.*")
             .From("DisplayableUsersWithIsShared")
-            .DefaultIntFilterOrNull(filter.ShareId, "AlreadySharedWithGroups.ShareId")
+            .DefaultIntFilterOrNull(filter.ShareId, "DisplayableUsersWithIsShared.ShareId")
             .DefaultBooleanFilter(filter.IsShared, "IsShared");
 
         if (hasAnyPermissions > 0)
@@ -129,7 +130,7 @@ public class QuickNoteShareRepository : DapperRepository, IQuickNoteShareReposit
             )
             .Select("DisplayableGroupsWithIsShared.*")
             .From("DisplayableGroupsWithIsShared")
-            .DefaultIntFilterOrNull(filter.ShareId, "AlreadySharedWithGroups.ShareId")
+            .DefaultIntFilterOrNull(filter.ShareId, "DisplayableGroupsWithIsShared.ShareId")
             .DefaultBooleanFilter(filter.IsShared, "IsShared")
             .AddPaging(filter);
 
@@ -269,7 +270,7 @@ public class QuickNoteShareRepository : DapperRepository, IQuickNoteShareReposit
     private static void AddPermissionFilters(Permission hasAnyPermissions, Query queryDefinition)
     {
         var flagDelimitedString = ApplicationUserPermissionsInteractor.GetDelimitedPermissionKeysFromPermissionValue(hasAnyPermissions);
-        queryDefinition.JoinTableValuedFunction("dbo.clr_GetUserIDsForUsersGrantedSpecificPermissions(?) AS p", "p.UserID", "U.UserID", flagDelimitedString);
+        queryDefinition.JoinTableValuedFunction("dbo.clr_GetUserIDsForUsersGrantedSpecificPermissions(?) AS p", "p.UserID", "DisplayableUsersWithIsShared.UserId", flagDelimitedString);
     }
 
     private class PagedQuickNoteShareWithUser : QuickNoteShareWithUser, IPagedSql 
