@@ -76,8 +76,8 @@ public class ServiceLevelAgreementRepository(
             .DefaultDateFilter(filter.EndDate, "sla.ServiceEndDate", filter.IsOr)
             .DefaultDateFilter(filter.CreatedDate, "sla.CreatedDate", filter.IsOr)
             .DefaultDateFilter(filter.ModifiedDate, "sla.ModifiedDate", filter.IsOr)
-            .WithCreatedByFilter(filter.CreatedByUserIid, false)
-            .WithModifiedByFilter(filter.ModifiedByUserIid, false);
+            .WithCreatedByFilter(filter.CreatedByUserIid, filter.IsOr)
+            .WithModifiedByFilter(filter.ModifiedByUserIid, filter.IsOr);
     }
 
     /// <summary>
