@@ -206,24 +206,24 @@ internal static class SqlKataExtensions
                     .OrWhereNull(columnName)),
 
             IntMatchType.Less when !isOr =>
-                query.Where(columnName, "<", filter.Values.FirstOrDefault()).OrWhereNull(columnName),
+                query.Where(q => q.Where(columnName, "<", filter.Values.FirstOrDefault()).OrWhereNull(columnName)),
             IntMatchType.Less =>
-                query.OrWhere(columnName, "<", filter.Values.FirstOrDefault()).OrWhereNull(columnName),
+                query.OrWhere(q => q.Where(columnName, "<", filter.Values.FirstOrDefault()).OrWhereNull(columnName)),
 
             IntMatchType.Greater when !isOr =>
-                query.Where(columnName, ">", filter.Values.FirstOrDefault()).OrWhereNull(columnName),
+                query.Where(q => q.Where(columnName, ">", filter.Values.FirstOrDefault()).OrWhereNull(columnName)),
             IntMatchType.Greater =>
-                query.OrWhere(columnName, ">", filter.Values.FirstOrDefault()).OrWhereNull(columnName),
+                query.OrWhere(q => q.Where(columnName, ">", filter.Values.FirstOrDefault()).OrWhereNull(columnName)),
 
             IntMatchType.LessOrEqual when !isOr =>
-                query.Where(columnName, "<=", filter.Values.FirstOrDefault()).OrWhereNull(columnName),
+                query.Where(q => q.Where(columnName, "<=", filter.Values.FirstOrDefault()).OrWhereNull(columnName)),
             IntMatchType.LessOrEqual =>
-                query.OrWhere(columnName, "<=", filter.Values.FirstOrDefault()).OrWhereNull(columnName),
+                query.OrWhere(q => q.Where(columnName, "<=", filter.Values.FirstOrDefault()).OrWhereNull(columnName)),
 
             IntMatchType.GreaterOrEqual when !isOr =>
-                query.Where(columnName, ">=", filter.Values.FirstOrDefault()).OrWhereNull(columnName),
+                query.Where(q => q.Where(columnName, ">=", filter.Values.FirstOrDefault()).OrWhereNull(columnName)),
             IntMatchType.GreaterOrEqual =>
-                query.OrWhere(columnName, ">=", filter.Values.FirstOrDefault()).OrWhereNull(columnName),
+                query.OrWhere(q => q.Where(columnName, ">=", filter.Values.FirstOrDefault()).OrWhereNull(columnName)),
 
             _ => query
         };
@@ -284,8 +284,8 @@ internal static class SqlKataExtensions
         bool isOr = false) where T : Enum =>
         filter is null ? query :
             isOr
-                ? query.OrWhere(columnName, filter.GetIntegerValues())
-                : query.Where(columnName, filter.GetIntegerValues());
+                ? query.OrWhereIn(columnName, filter.GetIntegerValues())
+                : query.WhereIn(columnName, filter.GetIntegerValues());
 
     public static Query DefaultEnumTextFilter<T>(this Query query, EnumFilter<T>? filter, string columnName,
         bool isOr = false) where T : Enum =>
@@ -351,16 +351,16 @@ internal static class SqlKataExtensions
             return query;
         }
 
-        IEnumerable<object> queryValues = (column.Bindings ?? Enumerable.Empty<object>()).Union(filter.Values.Select(encoder));
+        object[] queryValues = (column.Bindings ?? Enumerable.Empty<object>()).Concat(filter.Values.Select(encoder)).ToArray();
 
         if (filter.Type == StringMatchType.Contains)
         {
-            var searchItem = queryValues.FirstOrDefault();
+            var searchItem = filter.Values.Select(encoder).FirstOrDefault();
             if (column.IsRaw)
             {
                 return isOr
-                    ? query.OrWhereRaw(column.Name + " LIKE ?", $"%{searchItem}%")
-                    : query.WhereRaw(column.Name + " LIKE ?", $"%{searchItem}%");
+                    ? query.OrWhereRaw(column.Name + " LIKE ?", (column.Bindings ?? Enumerable.Empty<object>()).Append($"%{searchItem}%").ToArray())
+                    : query.WhereRaw(column.Name + " LIKE ?", (column.Bindings ?? Enumerable.Empty<object>()).Append($"%{searchItem}%").ToArray());
             }
 
             return isOr
@@ -370,12 +370,12 @@ internal static class SqlKataExtensions
 
         if (filter.Type == StringMatchType.StartsWith)
         {
-            var searchItem = queryValues.FirstOrDefault();
+            var searchItem = filter.Values.Select(encoder).FirstOrDefault();
             if (column.IsRaw)
             {
                 return isOr
-                    ? query.OrWhereRaw(column.Name + " LIKE ?", $"{searchItem}%")
-                    : query.WhereRaw(column.Name + " LIKE ?", $"{searchItem}%");
+                    ? query.OrWhereRaw(column.Name + " LIKE ?", (column.Bindings ?? Enumerable.Empty<object>()).Append($"{searchItem}%").ToArray())
+                    : query.WhereRaw(column.Name + " LIKE ?", (column.Bindings ?? Enumerable.Empty<object>()).Append($"{searchItem}%").ToArray());
             }
 
             return isOr
@@ -719,7 +719,7 @@ internal static class SqlKataExtensions
 
     public static Query SubQueryDateFilter(this Query query, DateFilter? filter, string columnName,
         Func<Query> subQuery, bool isOr = false) =>
-        !filter.HasFilter() ? query : isOr
+        filter is null || (!filter.HasFilter() && filter.Type is DateMatchType.List or DateMatchType.Range) ? query : isOr
             ? query.OrWhereExists(subQuery().DefaultDateFilter(filter, columnName))
             : query.WhereExists(subQuery().DefaultDateFilter(filter, columnName));
 
