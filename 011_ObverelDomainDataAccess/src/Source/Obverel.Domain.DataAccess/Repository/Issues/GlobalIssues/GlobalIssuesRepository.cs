@@ -141,7 +141,7 @@ namespace Obverel.Domain.DataAccess.Repository.Issues.GlobalIssues {
             return results;
         }
 
-        public Task CloseChildIssues(int globalIssueIid, string initiatingUserId) {
+        public async Task CloseChildIssues(int globalIssueIid, string initiatingUserId) {
             var time = DateTime.Now;
             var query = new Query("Issues")
                 .WhereIn("IssueNbr", ChildIssuesSubQuery(globalIssueIid))
@@ -152,7 +152,18 @@ namespace Obverel.Domain.DataAccess.Repository.Issues.GlobalIssues {
                     SysMessageDate = time
                 });
             var sqlResult = Compile(query);
-            return _connection.ExecuteAsync(sqlResult.Sql, sqlResult.NamedBindings);
+            await _connection.ExecuteAsync(sqlResult.Sql, sqlResult.NamedBindings);
+
+            foreach (var childIssueIid in await GetChildIssueNumbers(globalIssueIid)) {
+                await _connection.ExecuteAsync("sp_Issue_Close", new {
+                    UserID = initiatingUserId,
+                    IssueNbr = childIssueIid,
+                    CloseDate = (DateTime?)null,
+                    IssueSolution = string.Empty,
+                    CauseID = (int?)null,
+                    SubstatusID = (int?)null
+                }, commandType: CommandType.StoredProcedure);
+            }
         }
 
         private static IDictionary<string, object> GetIssueUpdateFields(
