@@ -110,7 +110,7 @@ namespace Obverel.Domain.DataAccess.Repository
             var query = GroupQueryBuilder.GetBaseQuery()
                 .AddFilters(filter);
             var sqlResult = Compile(query);
-            return await _connection.QueryAsync<Group>(sqlResult.Sql,sqlResult.NamedBindings);
+            return (await _connection.QueryAsync<Group>(sqlResult.Sql,sqlResult.NamedBindings)).Select(ValidateAndDecodeGroup).Where(g => g != null);
         }
         
         static Query GenerateFilteredQuery(GroupFilter filter)
