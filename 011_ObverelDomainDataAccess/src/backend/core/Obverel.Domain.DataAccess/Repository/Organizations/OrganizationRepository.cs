@@ -731,7 +731,7 @@ namespace Obverel.Domain.DataAccess.Repository.Organizations
         private static void AddUserFilters(UserFilter filter, Query queryDefinitions)
         {
             queryDefinitions.DefaultStringFilter(filter.UserId, "u.UserID")
-                .DefaultIntFilter(filter.PrimaryOrganizationId, "O.PrimaryOrganizationId")
+                .DefaultIntFilter(filter.PrimaryOrganizationId, "u.PrimaryOrganizationID")
                 .DefaultIntFilter(filter.UserNumber, "u.UserNbr")
                 .AddReferencedEntityIntFilter(filter.PrimaryOrganization, "u.PrimaryOrganizationID", "O.OrganizationName",
                     LegacyEncoding.StringAsHtml.Encode)
