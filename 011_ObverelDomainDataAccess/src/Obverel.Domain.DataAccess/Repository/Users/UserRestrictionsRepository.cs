@@ -78,7 +78,7 @@ public class UserRestrictionsRepository : DapperRepository, IUserRestrictionsRep
 				CROSS APPLY [EntityTypeCountCte]", new
 		{
 			UserIid = userIid,
-			EntityType = entityType.ToString(),
+			EntityType = RestrictionsRepository.GetEntityTypeName(entityType),
 			EntityId = entityId
 		}) > 0;
 	}

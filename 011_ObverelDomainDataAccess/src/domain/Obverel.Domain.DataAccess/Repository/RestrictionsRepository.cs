@@ -281,7 +281,7 @@ public class RestrictionsRepository : DapperRepository, IRestrictionsRepository
 
         await ExecuteNonQuery(sql, new
         {
-            EntityType = entityType.ToString(),
+            EntityType = GetEntityTypeName(entityType),
             EntityId = entityId,
             RestrictedToType = restrictedToType.ToString(),
             RestrictedToId = restrictedToId,
@@ -351,7 +351,7 @@ public class RestrictionsRepository : DapperRepository, IRestrictionsRepository
         { RestrictedEntityType.QuickPick, "QuickPick" },
     };
 
-    private static string GetEntityTypeName(RestrictedEntityType entityType) =>
+    internal static string GetEntityTypeName(RestrictedEntityType entityType) =>
         _restrictionItemDictionary.TryGetValue(entityType, out string name)
             ? name
             : string.Empty;
