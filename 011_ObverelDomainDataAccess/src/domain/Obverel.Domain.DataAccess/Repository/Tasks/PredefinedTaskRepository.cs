@@ -19,8 +19,8 @@ namespace Obverel.Domain.DataAccess.Repository.Tasks
         private static void AddFilters(TaskGroupItemFilter filter, Query queryDefinition)
         {
             queryDefinition
-                .DefaultIntFilter(filter.Id, nameof(filter.Id))
-                .DefaultIntFilter(filter.TaskGroupId, nameof(filter.TaskGroupId));
+                .DefaultIntFilter(filter.Id, "it.TaskGroupItemID")
+                .DefaultIntFilter(filter.TaskGroupId, "it.TaskGroupID");
         }
 
         private static TaskGroupItem MapPagedTaskGroupItemToTaskGroupItem(PagedTaskGroupItem pagedTaskGroupItem)
