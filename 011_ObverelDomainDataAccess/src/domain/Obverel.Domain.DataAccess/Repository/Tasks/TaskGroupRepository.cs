@@ -116,6 +116,9 @@ namespace Obverel.Domain.DataAccess.Repository.Tasks
         {
             var idList = ids.ToList();
 
+            if (idList.Count == 0)
+                return Enumerable.Empty<CreateIssueTask>();
+
             var sql = "CASE";
 
             for (var idx = 0; idx < idList.Count; idx++)
