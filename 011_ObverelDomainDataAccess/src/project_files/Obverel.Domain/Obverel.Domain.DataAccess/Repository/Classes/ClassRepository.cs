@@ -41,9 +41,14 @@ namespace Obverel.Domain.DataAccess.Repository.Classes
                 }
             };
 
-            var query = Compile(GetBaseQuery().AddAdvancedFilter(filter.Filter, AddFilters));
+            var query = Compile(GetBaseQuery().AddAdvancedFilter(filter.Filter, AddFilters).OrderBy("c.DisplayOrder", "c.Class"));
 
-            return await _connection.QueryAsync<ViewClass>(query.Sql, query.NamedBindings);
+            var classes = await _connection.QueryAsync<ViewClass>(query.Sql, query.NamedBindings);
+            return classes.Select(c =>
+            {
+                c.Name = LegacyEncoding.HtmlEncoderExcludingApostropheAndIncludingBracketsAndDoubleApostrophe.Decode(c.Name);
+                return c;
+            }).ToList();
         }
 
         public async Task<Paged<ViewClass>> Search(ClassRootFilter filter)
