@@ -31,7 +31,8 @@ public class AdvancedFilterBuilder<T> where T : AdvancedFilter<T>, new()
     {
         if (_filter.IsOr)
         {
-            return clause(this);
+            _children.Add(clause(new AdvancedFilterBuilder<T>().AsOr().AsNot()).Build());
+            return this;
         }
         _children.Add(clause(new AdvancedFilterBuilder<T>().AsOr().AsNot()).Build());
         return this;
@@ -54,7 +55,8 @@ public class AdvancedFilterBuilder<T> where T : AdvancedFilter<T>, new()
             _children.Add(clause(new AdvancedFilterBuilder<T>().AsNot()).Build());
             return this;
         }
-        return clause(this);
+        _children.Add(clause(new AdvancedFilterBuilder<T>().AsNot()).Build());
+        return this;
     }
 
     public AdvancedFilterBuilder<T> Set(Action<T> clause)
