@@ -39,6 +39,8 @@ public class ViewProject : UpdateProject
 
     public ViewProject CloneWithNewTitle(string newTitle)
     {
-        return new ViewProject { Id = Id, Title = newTitle };
+        var copy = (ViewProject)MemberwiseClone();
+        copy.Title = newTitle;
+        return copy;
     }
 }
