@@ -6,7 +6,7 @@ public static class ServiceLayerExtensions
 {
     public static ServiceLayerResponse<TNew> Convert<TOld, TNew>(this ServiceLayerResponse<TOld> slr, Func<TOld, TNew> conversion)
     {
-        var retVal = new ServiceLayerResponse<TNew>(conversion(slr.Data!));
+        var retVal = new ServiceLayerResponse<TNew>(slr.Data is null ? default! : conversion(slr.Data));
         retVal.Information.AddRange(slr.Information);
         return retVal;
     }
