@@ -134,7 +134,7 @@ namespace Obverel.Services.Email.Common.Interactors
 
         private static string TrimEmailBodyToFitSizeLimitationsOnOutgoingEmailTable(object[] parameters, int amountToRemoveFromBody)
         {
-            return parameters[3].ToString().Substring(0, parameters[3].ToString().Length - (amountToRemoveFromBody + 3)) + "...";
+            return parameters[3].ToString().Substring(0, Math.Max(0, parameters[3].ToString().Length - (amountToRemoveFromBody + 3))) + "...";
         }
 
         private static string ConvertTemplateNewLinesToMatchHtmlStatus(string template, bool shouldTemplateBeHtml)
