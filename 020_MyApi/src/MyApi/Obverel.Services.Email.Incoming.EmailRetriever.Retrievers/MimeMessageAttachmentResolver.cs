@@ -69,8 +69,8 @@ namespace Obverel.Services.Email.Incoming.EmailRetriever.Retrievers
 
         private EmailAttachment ConvertToAttachment(MimeEntity mimeEntity)
         {
-            if (mimeEntity is MimePart mimeContentEntity && mimeEntity.ContentDisposition != null)
-                return new EmailAttachment() { FileName = EnsureFileIsUnder450Characters(mimeEntity.ContentType.Name ?? mimeContentEntity.ContentDisposition.FileName), Data = GetAttachmentData(mimeContentEntity.Content) };
+            if (mimeEntity is MimePart mimeContentEntity && (mimeEntity.ContentDisposition != null || mimeEntity.ContentType?.Name != null))
+                return new EmailAttachment() { FileName = EnsureFileIsUnder450Characters(mimeEntity.ContentType?.Name ?? mimeContentEntity.ContentDisposition?.FileName), Data = GetAttachmentData(mimeContentEntity.Content) };
             if (mimeEntity is MessagePart mimeEmailEntity && mimeEmailEntity.Message != null)
             {
                 return new EmailAttachment
