@@ -357,6 +357,7 @@ public class DapperIssueRepository : DapperBase, IIssueRepository
 
     private async Task SaveNote(NewIssueType issue, int issueNbr)
     {
+        var noteText = await ReplaceTokensInNoteText(issue.Description, issueNbr);
         var argsSave = new
         {
             CreatedBy = issue.SubmittedBy.Id,
@@ -365,7 +366,7 @@ public class DapperIssueRepository : DapperBase, IIssueRepository
             IssueNbr = issueNbr,
             NotePrivate = false,
             FirstNote = true,
-            NoteText = await ReplaceTokensInNoteText(issue.Description, issueNbr),
+            NoteText = noteText.Length > _sizeToSplitNote ? noteText.Substring(0, _sizeToSplitNote) : noteText,
             SendEmail = 0,
             IsOpen = true,
             Reopen = false,
@@ -375,7 +376,7 @@ public class DapperIssueRepository : DapperBase, IIssueRepository
 
         var noteId = await _connection.ExecuteScalarAsync<int>("sp_IEM_Notes_Ins", argsSave, commandType: CommandType.StoredProcedure);
 
-        await SaveNotesForNotesMore(issue.Description, noteId);
+        await SaveNotesForNotesMore(noteText, noteId);
     }
 
     private async Task<string> ReplaceTokensInNoteText(string noteText, int issueNbr)
