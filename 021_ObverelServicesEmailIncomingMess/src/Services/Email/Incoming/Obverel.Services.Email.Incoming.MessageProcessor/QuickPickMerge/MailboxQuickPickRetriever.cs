@@ -62,7 +62,7 @@ namespace Obverel.Services.Email.Incoming.MessageProcessor.QuickPickMerge
 
         private static bool IsQuickPickNameFoundInSubjectAsWholeWord(string quickPickName, string subject)
         {
-            return new Regex(@"(\b|\B)" + Regex.Escape(quickPickName) + @"(\b|\B)", RegexOptions.IgnoreCase).IsMatch(subject);
+            return new Regex(@"(?<!\w)" + Regex.Escape(quickPickName) + @"(?!\w)", RegexOptions.IgnoreCase).IsMatch(subject);
         }
 
         private async Task<QuickPick> RetrieveDefaultQuickPickIfConfigured(MailboxSettings mailboxSettings)
