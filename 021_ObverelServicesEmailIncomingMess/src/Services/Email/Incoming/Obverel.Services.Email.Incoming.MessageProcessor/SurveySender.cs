@@ -43,6 +43,9 @@ namespace Obverel.Services.Email.Incoming.MessageProcessor
         private async Task<int> GetIdOfMatchingSurvey(int? classId, int issueTypeId, int? subStatusId)
         {
             return (from sr in (await _surveyRepository.GetRules())
+                    where (sr.ClassId == 0 || sr.ClassId == classId)
+                          && (sr.IssueTypeId == 0 || sr.IssueTypeId == issueTypeId)
+                          && (sr.SubStatusId == 0 || sr.SubStatusId == subStatusId)
                     select (SurveyId: sr.SurveyId,
                             ClassMatch: (sr.ClassId != 0 && sr.ClassId == classId) ? 1 : 0,
                             itMatch: (sr.IssueTypeId != 0 && sr.IssueTypeId == issueTypeId) ? 1 : 0,
