@@ -57,6 +57,11 @@ namespace Obverel.Services.Email.Incoming.MessageProcessor.Transforms
             var parentNode = nodePosition.ParentNode;
             var workingNode = nodePosition.WorkingNode;
 
+            if (!parentNode.ChildNodes.Contains(workingNode))
+            {
+                return;
+            }
+
             var nodeToReplace = HtmlAgilityPackInteractor.CreateHtmlNode(nodeContents);
 
             parentNode.ReplaceChild(nodeToReplace, workingNode);
@@ -160,14 +165,9 @@ namespace Obverel.Services.Email.Incoming.MessageProcessor.Transforms
         {
             var regex = new Regex(GenerateWhitespaceLenientSafeRegexFromSearchText(textToBeFound), RegexOptions.IgnoreCase);
 
-            var match = regex.Match(textToBeSearched);
-
-            if (match.Success)
-            {
-                return new List<NodePosition> { new(match.Index, match.Length) };
-            }
-
-            return [];
+            return regex.Matches(textToBeSearched)
+                .Select(match => new NodePosition(match.Index, match.Length))
+                .ToList();
         }
     }
 }
