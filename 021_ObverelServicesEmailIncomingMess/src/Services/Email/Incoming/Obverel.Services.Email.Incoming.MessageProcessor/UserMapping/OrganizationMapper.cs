@@ -79,7 +79,9 @@ namespace Obverel.Services.Email.Incoming.MessageProcessor.UserMapping
         {
             var domain = GetDomain(emailAddress);
 
-            return domain.Substring(1, domain.IndexOf(".", StringComparison.Ordinal) - 1);
+            var dotIndex = domain.IndexOf(".", StringComparison.Ordinal);
+
+            return dotIndex < 0 ? domain.Substring(1) : domain.Substring(1, dotIndex - 1);
         }
 
         private static string GetDomain(string emailAddress) => emailAddress.Substring(emailAddress.IndexOf("@", StringComparison.Ordinal));
