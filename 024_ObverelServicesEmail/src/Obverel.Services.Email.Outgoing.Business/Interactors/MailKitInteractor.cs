@@ -256,7 +256,7 @@ public class MailKitInteractor : Obverel.Domain.Business.OutgoingEmail.Interface
             await client.ConnectAsync(
                   host: mailServer.MailServer,
                   port: mailServer.Port,
-                  options: mailServer.ShouldUseTLS ? SecureSocketOptions.StartTlsWhenAvailable : SecureSocketOptions.None,
+                  options: mailServer.ShouldUseTLS ? SecureSocketOptions.StartTls : SecureSocketOptions.None,
                   cancellationToken: cancellationToken);
 
             if (client.Capabilities.HasFlag(SmtpCapabilities.Authentication))
@@ -417,6 +417,7 @@ public class MailKitInteractor : Obverel.Domain.Business.OutgoingEmail.Interface
         characterSeparatedEmailAddresses
             .Split(new[] { ',', ';' })
             .Select(address => address.Trim())
+            .Where(address => address.Length > 0)
             .Select(address => new MailboxAddress(address, address));
 
     /// <summary>
@@ -507,7 +508,8 @@ public class MailKitInteractor : Obverel.Domain.Business.OutgoingEmail.Interface
     /// <returns><see langword="true"/> if they all have a valid email address format, <see langword="false"/>
     /// otherwise.</returns>
     private static bool DoesMimeMessageHaveValidFormatForSending(MimeMessage message) =>
-        !DoAnyMailboxAddressesInMailboxAddressSetHaveAnInvalidEmailAddressFormat(message.From.Mailboxes)
+        message.To.Count > 0
+        && !DoAnyMailboxAddressesInMailboxAddressSetHaveAnInvalidEmailAddressFormat(message.From.Mailboxes)
         && !DoAnyMailboxAddressesInMailboxAddressSetHaveAnInvalidEmailAddressFormat(message.To.Mailboxes);
 
     /// <summary>
