@@ -202,7 +202,7 @@ public class GraphApiSmtpInteractor : ISmtpInteractor, IGraphApiSmtpInteractor
 
         var doesEmailMessageHaveAnyInvalidMailAddressFormat = DoAnyMailboxAddressesInMailboxAddressSetHaveAnInvalidEmailAddressFormat(mailboxAddressList);
 
-        return !doesEmailMessageHaveAnyInvalidMailAddressFormat;
+        return message.ToRecipients.Count > 0 && !doesEmailMessageHaveAnyInvalidMailAddressFormat;
     }
 
     private static bool DoAnyMailboxAddressesInMailboxAddressSetHaveAnInvalidEmailAddressFormat(IEnumerable<Recipient> mailboxAddressCollection)
@@ -213,7 +213,7 @@ public class GraphApiSmtpInteractor : ISmtpInteractor, IGraphApiSmtpInteractor
     private static IEnumerable<Recipient> CreateAddressListFromString(string characterSeparatedEmailAddresses)
     {
         char[] splitChars = [',', ';'];
-        return characterSeparatedEmailAddresses.Split(splitChars).Select(address => new Recipient { EmailAddress = new EmailAddress { Name = address.Trim(), Address = address.Trim() } });
+        return characterSeparatedEmailAddresses.Split(splitChars, StringSplitOptions.RemoveEmptyEntries | StringSplitOptions.TrimEntries).Select(address => new Recipient { EmailAddress = new EmailAddress { Name = address.Trim(), Address = address.Trim() } });
     }
 
     private SentOutgoingEmailResultCodeContainer GetOutgoingEmailExceptionReturnInformation(Exception exception, int outgoingEmailMessageID)
