@@ -24,6 +24,17 @@ public class SignedRequestTests
     }
 
     [Fact]
+    public async Task AFieldWithoutAValueIsLeftOutOfTheJsonResponse()
+    {
+        ApiV1Server.Holds(new MenuItem { RecordID = 7, MenuID = 2, MenuName = "Reports" });
+
+        var response = await ApiV1Server.SendAsync(HttpMethod.Get, "v1/menuItems/7");
+
+        Assert.Equal(HttpStatusCode.OK, response.StatusCode);
+        Assert.False(JObject.Parse(await response.Content.ReadAsStringAsync()).ContainsKey("MenuPage"));
+    }
+
+    [Fact]
     public async Task ARequestSignedWithAnotherKeyIsRefused()
     {
         ApiV1Server.Holds(new MenuItem { RecordID = 7, MenuID = 2, MenuName = "Reports", MenuPage = "reports.aspx" });
