@@ -103,6 +103,18 @@ public class ApiV1Tests
     }
 
     [Fact]
+    public async Task TheRequestLogIsWrittenForAQueryThatRepeatsAParameter()
+    {
+        var request = new System.Net.Http.HttpRequestMessage(System.Net.Http.HttpMethod.Get, "http://localhost/v1/test/ids?ids=1&ids=2&loggingEnabled");
+        var actionContext = new System.Web.Http.Controllers.HttpActionContext { ControllerContext = new System.Web.Http.Controllers.HttpControllerContext { Request = request } };
+        var logger = Substitute.For<NLog.ILogger>();
+
+        await Obverel.API.Infrastructure.RequestLoggingFilter.WriteToRequestLog(actionContext, logger, () => "OnActionExecuting:  /v1/test/ids");
+
+        logger.Received(1).Debug(Arg.Is<string>(text => text.StartsWith("OnActionExecuting:  /v1/test/ids")));
+    }
+
+    [Fact]
     public async Task RequestWithoutALicenceIsRefusedByTheOwinPipeline()
     {
         var reached = false;
