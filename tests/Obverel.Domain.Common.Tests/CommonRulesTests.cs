@@ -1,5 +1,6 @@
 using NSubstitute;
 using Obverel.Domain.Common.Exceptions;
+using Obverel.Domain.Common.ExtensionMethods;
 using Obverel.Domain.Common.Functional;
 using Obverel.Domain.Common.Infrastructure.Caching;
 using Obverel.Domain.Common.Interactors;
@@ -138,5 +139,31 @@ public class CachingOptionTests
         Assert.False(scopeManager.IsActive);
         cacheManager.AddOrRetrieveExistingFromCache(options);
         inner.Received(1).AddOrRetrieveExistingFromCache(options);
+    }
+
+    [Fact]
+    public void AScopedElementWhoseGenerationFailedIsGeneratedAgain()
+    {
+        var scopeManager = new CacheScopeManager();
+        var cacheManager = new ProcessScopedCacheManager(Substitute.For<ICacheManager>(), scopeManager);
+        var calls = 0;
+        var options = new CacheElementGeneratorOptions<int> { CacheKeyGeneratorFunction = () => "key", CacheElementGeneratorFunction = () => ++calls == 1 ? throw new InvalidOperationException() : calls };
+
+        using (scopeManager.BeginScope())
+        {
+            Assert.Throws<InvalidOperationException>(() => cacheManager.AddOrRetrieveExistingFromCache(options));
+            Assert.Equal(2, cacheManager.AddOrRetrieveExistingFromCache(options));
+        }
+    }
+}
+
+public class DateConversionTests
+{
+    [Fact]
+    public void ATimeConvertsIntoAZoneThatObservesDaylightSavingTime()
+    {
+        var summerNoonUtc = new DateTimeOffset(2024, 7, 1, 12, 0, 0, TimeSpan.Zero);
+
+        Assert.Equal(new DateTime(2024, 7, 1, 13, 0, 0), summerNoonUtc.ConvertFromTimeZone("GMT Standard Time"));
     }
 }
