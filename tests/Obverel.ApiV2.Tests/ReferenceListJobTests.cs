@@ -92,6 +92,19 @@ public class ReferenceListJobTests : IClassFixture<InDevelopmentApiV2Factory>
         Assert.Contains("\"pageSize\":7", body);
     }
 
+    [Fact]
+    public async Task AnIssueTypeWithoutAFormGivesNoFormIid()
+    {
+        _factory.Fake<IIssueTypeRepository>().Search(Arg.Is<IssueTypeRootFilter>(x => x.Filter.Iid.Values.Single() == 31))
+            .Returns(One(new ViewIssueType { Id = 31, Name = Made }));
+
+        var response = await _factory.Client().GetAsync("/IssueTypes/31");
+
+        var body = await Body(response, HttpStatusCode.OK, "IssueTypes");
+        Assert.Contains("\"iid\":31", body);
+        Assert.Contains("\"issueFormIid\":null", body);
+    }
+
     // Each update finds its record (and, for a subtype, its unchanged parent one level up) and reads it back after the change.
     public static TheoryData<string, object, Action<LicensedApiV2Factory>, Func<LicensedApiV2Factory, Task>> Updates => new()
     {
