@@ -139,6 +139,25 @@ public class IssueAreaJobTests : IClassFixture<LicensedApiV2Factory>
     }
 
     [Fact]
+    public async Task ClosingDuplicatesTheUserCannotSeeClosesNone()
+    {
+        var issues = _factory.Fake<IIssueRepository>();
+        issues.DoAllExist(Arg.Any<List<int>>()).Returns(true);
+        // Issue 102 exists but is not visible to the user: the search leaves it out.
+        issues.Search(Arg.Is<AdvancedIssueRootFilter>(f => f.Filter.IssueNumber.Values.SequenceEqual(new[] { 101, 102 })), Arg.Any<IssueVisibilitySettings>())
+            .Returns(new Paged<ViewIssue>(1, new ViewIssue { IssueNumber = 101, Subject = "Printer jam" }));
+        _factory.Fake<IIssueVisibilityRepository>().GetRequiredUserDetails("admin").Returns(new UserDetails { UserId = "admin", IsInInternalDepartment = true });
+        var closed = _factory.Fake<ICloseDuplicateIssuesRepository>();
+        closed.ClearReceivedCalls();
+
+        var response = await _factory.Client().PostAsJsonAsync("/Issues/Close/Duplicate",
+            new { parentIssueNumber = 100, parentAssociatedIssueUdfId = 9, duplicateIssueNumbers = new[] { 101, 102 } });
+
+        Assert.False(response.IsSuccessStatusCode);
+        await closed.DidNotReceive().UpdateIssueStatus(Arg.Any<IEnumerable<int>>(), Arg.Any<string>());
+    }
+
+    [Fact]
     public async Task AnIssueIsCreatedAndReturned()
     {
         var saved = _factory.Fake<IIssueSaveRepository>();
