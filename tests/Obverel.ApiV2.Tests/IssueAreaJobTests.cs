@@ -180,6 +180,30 @@ public class IssueAreaJobTests : IClassFixture<LicensedApiV2Factory>
             i.Subject == "Printer on fire" && i.Description == "Smoke from tray 2" && i.IssueTypeIid == 3 && i.OrganizationIid == 4 && i.SubmittedBy.Id == "admin"));
     }
 
+    [Fact]
+    public async Task AnIssueWhoseFormRequiresTheCustomRecordIsCreatedWithItsSecondField()
+    {
+        var saved = _factory.Fake<IIssueSaveRepository>();
+        saved.SaveIssueData(Arg.Any<CreateIssue>()).Returns(500);
+        ArrangeIssueTypeWithForm(
+            new ViewIssueFormField { FieldId = (int)IssueFormFields.Subject },
+            new ViewIssueFormField { FieldId = (int)IssueFormFields.Description },
+            new ViewIssueFormField { FieldId = 57 },
+            new ViewIssueFormField { FieldId = 64 },
+            new ViewIssueFormField { FieldId = (int)IssueFormFields.CustomRecordTable, Required = true });
+        _factory.Fake<IIssueTypeRepository>().DoAllExist(Arg.Is<List<int>>(l => l.SequenceEqual(new[] { 3 }))).Returns(true);
+        _factory.Fake<IOrganizationRepository>().IsUserMemberOfOrganization("admin", 4).Returns(true);
+        _factory.Fake<IIssueSlaRepository>().GetAssetsOnIssue(500).Returns(new AssetsOnIssue { IssueIid = 500 });
+        _factory.Fake<IIssueAuditCreateRepository>().GetDisplayValuesForAuditableFields(Arg.Any<AuditIssueRequest>(), Arg.Any<IEnumerable<AuditField>>())
+            .Returns(new ViewAuditableFields { SubmittedById = "admin" });
+        await ArrangeIssueSearch(new ViewIssue { IssueNumber = 500, Subject = "Server down", IssueForm = new ReferencedEntityIntId { Id = 11 } });
+
+        var response = await _factory.Client().PostAsJsonAsync("/Issues/Create",
+            new { subject = "Server down", description = "Rack 4 is dark", issueTypeIid = 3, organizationIid = 4, customRecordField2 = "Rack 4" });
+
+        await AssertOk(response, "\"subject\":\"Server down\"");
+    }
+
     /// <summary>Issue type 3 ("Hardware") with form 11 holding <paramref name="fields"/>.</summary>
     private void ArrangeIssueTypeWithForm(params ViewIssueFormField[] fields)
     {
