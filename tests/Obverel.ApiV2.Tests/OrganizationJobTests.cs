@@ -83,6 +83,17 @@ public class OrganizationJobTests : IClassFixture<LicensedApiV2Factory>
     }
 
     [Fact]
+    public async Task OrganizationsAskedForPageZeroAreRefusedWithoutReadingThem()
+    {
+        _organizations.ClearReceivedCalls();
+
+        var (status, body) = await _factory.Client().Send(HttpMethod.Get, "/Organizations?pageNumber=0");
+
+        Assert.True(status == HttpStatusCode.BadRequest, status + " " + body);
+        await _organizations.DidNotReceive().GetPaged(Arg.Any<OrganizationFilter>());
+    }
+
+    [Fact]
     public async Task AnOrganizationsContractsAreListed()
     {
         _factory.Fake<IOrganizationContractsRepository>().GetPaged(Arg.Is<OrganizationServiceContractFilter>(c => c.OrganizationId.Values.Single() == 3 && c.PageSize == 5))
