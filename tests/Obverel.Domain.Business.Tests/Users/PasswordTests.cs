@@ -73,6 +73,17 @@ public class PasswordTests
     }
 
     [Fact]
+    public async Task Legacy_password_checks_against_the_password_but_not_against_its_stored_form()
+    {
+        var hasher = new LegacyPasswordHasher();
+        var hash = hasher.HashPassword("Legacy-Pass-1").Hash;
+        _stored.Add(new ViewUserPassword { UserNbr = _userNbr, Hash = hash, Salt = [], HasherId = hasher.Id, CreatedDate = DateTime.Now });
+
+        Assert.True(await _manager.ValidatePassword(_userNbr, "Legacy-Pass-1"));
+        Assert.False(await _manager.ValidatePassword(_userNbr, System.Text.Encoding.UTF8.GetString(hash)));
+    }
+
+    [Fact]
     public async Task Password_status_follows_maximum_age_and_forced_expiry()
     {
         Assert.Equal(PasswordExpirationStatus.NotSet, await _manager.GetPasswordStatus(_userId));
