@@ -108,6 +108,20 @@ public class EntityImportFileTests
     }
 
     [Fact]
+    public async Task Excel_yes_no_column_typed_as_text_is_read_back()
+    {
+        var workbook = await ExcelTemplate();
+        var row = workbook.GetSheet("ExportedData").CreateRow(1);
+        row.CreateCell(0).SetCellValue("G1");
+        row.CreateCell(1).SetCellValue("Group One");
+        row.CreateCell(4).SetCellValue("true");
+
+        var response = _interactor.GetListFromFile<GroupForImport>(File("groups.xlsx", Save(workbook)));
+
+        Assert.True(Assert.Single(response.Data!).IsAgentOnly);
+    }
+
+    [Fact]
     public async Task Excel_sheet_without_a_column_names_the_missing_header()
     {
         var workbook = await ExcelTemplate();
