@@ -13,6 +13,7 @@ using Obverel.Domain.DataAccess.Repository.Issues.Create.Interfaces;
 using Obverel.Domain.DataAccess.Repository.Issues.History.Interfaces;
 using Obverel.Domain.DataAccess.Repository.Issues.Notes.Interfaces;
 using Obverel.Domain.DataAccess.Repository.Issues.Update.Interfaces;
+using Obverel.Domain.DataAccess.Repository.Issues.UserDefined.Interfaces;
 using Obverel.Domain.DataAccess.Repository.Issues.Visibility.Interfaces;
 using Obverel.Domain.DataAccess.Repository.SpecialFunctions.interfaces;
 using Obverel.Domain.Models;
@@ -33,6 +34,7 @@ using Obverel.Domain.Models.IssueHubViews;
 using Obverel.Domain.Models.IssueTypes;
 using Obverel.Domain.Models.Notes;
 using Obverel.Domain.Models.UserDefinedFields;
+using Obverel.Domain.Models.UserDefinedFields.Issue;
 using Xunit;
 
 namespace Obverel.ApiV2.Tests;
@@ -202,6 +204,29 @@ public class IssueAreaJobTests : IClassFixture<LicensedApiV2Factory>
             new { subject = "Server down", description = "Rack 4 is dark", issueTypeIid = 3, organizationIid = 4, customRecordField2 = "Rack 4" });
 
         await AssertOk(response, "\"subject\":\"Server down\"");
+    }
+
+    [Fact]
+    public async Task AnIssueIsCreatedWithTwoTextFields()
+    {
+        var saved = _factory.Fake<IIssueSaveRepository>();
+        saved.SaveIssueData(Arg.Any<CreateIssue>()).Returns(501);
+        ArrangeIssueTypeWithForm(new ViewIssueFormField { UDFId = 7 }, new ViewIssueFormField { UDFId = 8 });
+        _factory.Fake<IIssueTypeRepository>().DoAllExist(Arg.Is<List<int>>(l => l.SequenceEqual(new[] { 3 }))).Returns(true);
+        _factory.Fake<IOrganizationRepository>().IsUserMemberOfOrganization("admin", 4).Returns(true);
+        _factory.Fake<IUserDefinedFieldsRepository>().DoesExist(Arg.Any<UserDefinedFieldFilter>()).Returns(true);
+        _factory.Fake<IIssueSlaRepository>().GetAssetsOnIssue(501).Returns(new AssetsOnIssue { IssueIid = 501 });
+        _factory.Fake<IIssueAuditCreateRepository>().GetDisplayValuesForAuditableFields(Arg.Any<AuditIssueRequest>(), Arg.Any<IEnumerable<AuditField>>())
+            .Returns(new ViewAuditableFields { SubmittedById = "admin" });
+        await ArrangeIssueSearch(new ViewIssue { IssueNumber = 501, Subject = "Printer on fire", IssueForm = new ReferencedEntityIntId { Id = 11 } });
+
+        var response = await _factory.Client().PostAsJsonAsync("/Issues/Create", new
+        {
+            subject = "Printer on fire", description = "Smoke from tray 2", issueTypeIid = 3, organizationIid = 4,
+            udfs = new { text = new[] { new { udfId = 7, value = "Tray 2" }, new { udfId = 8, value = "Floor 3" } } }
+        });
+
+        await AssertOk(response, "\"subject\":\"Printer on fire\"");
     }
 
     /// <summary>Issue type 3 ("Hardware") with form 11 holding <paramref name="fields"/>.</summary>
