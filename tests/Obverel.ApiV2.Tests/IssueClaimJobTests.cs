@@ -102,6 +102,29 @@ public class IssueClaimJobTests : IClassFixture<InDevelopmentApiV2Factory>
     }
 
     [Fact]
+    public async Task TasksSearchedWithoutAPageSizeArePagedByTheSiteDefault()
+    {
+        TheAgentMayEditTheIssue("taskagent");
+        _factory.Parameters["IssueMaxRecordsToReturn"] = "2";
+        _factory.Fake<IIssueTasksRepository>().Search(Arg.Is<IssueTaskRootFilter>(f => f.PageSize == 2))
+            .Returns(new Paged<ViewIssueTask>(5, [new ViewIssueTask { Iid = 31, IssueNumber = IssueIid, Text = "Replace the toner" }, new ViewIssueTask { Iid = 32, IssueNumber = IssueIid, Text = "Clean the drum" }]));
+
+        HttpResponseMessage response;
+        try
+        {
+            response = await _factory.Client("taskagent").PostAsJsonAsync($"/Issues/{IssueIid}/Tasks/Search", new { });
+        }
+        finally
+        {
+            _factory.Parameters.Remove("IssueMaxRecordsToReturn");
+        }
+
+        var body = await Body(response, HttpStatusCode.OK);
+        Assert.Contains("\"pageSize\":2", body);
+        Assert.Contains("\"numberOfPages\":3", body);
+    }
+
+    [Fact]
     public async Task AnAgentDeletesATaskOfAnIssue()
     {
         TheAgentMayEditTheIssue("taskagent");
