@@ -2,17 +2,19 @@ using System.Data;
 using Microsoft.Extensions.Logging.Abstractions;
 using Obverel.Domain.DataAccess.Models.Attachments;
 using Obverel.Domain.DataAccess.Repository.Attachments.Issues;
-using Obverel.Domain.DataAccess.Repository.Issues;
 using Obverel.Domain.DataAccess.Repository.Issues.UserDefined;
+using Obverel.Domain.DataAccess.Repository.Issues;
 using Obverel.Domain.DataAccess.Repository.Legacy.Email;
 using Obverel.Domain.DataAccess.Repository.Organizations;
+using Obverel.Domain.DataAccess.Repository.Subtypes;
 using Obverel.Domain.DataAccess.Repository.Tasks;
-using Obverel.Domain.Models.Filters;
 using Obverel.Domain.Models.Filters.FieldFilters;
-using Obverel.Domain.Models.Issue;
+using Obverel.Domain.Models.Filters;
 using Obverel.Domain.Models.Issue.Visibility;
+using Obverel.Domain.Models.Issue;
 using Obverel.Domain.Models.Organization;
 using Obverel.Domain.Models.Permissions;
+using Obverel.Domain.Models.Subtypes;
 using Obverel.Domain.Models.Tasks;
 using Xunit;
 
@@ -148,5 +150,18 @@ public class RepositorySqlTests
         Assert.Equal("jdoe", _db.Last["UserId"]);
         var issue = Assert.Single(page.Items);
         Assert.Equal((5, "O'Neil's printer", "High", 2, 1), (issue.IssueNumber, issue.Subject, issue.Priority.Name, issue.Priority.Iid, page.TotalItems));
+    }
+
+    [Fact]
+    public async Task SubtypeDelete_RemovesEachChildFromItsOwnLevelsTable()
+    {
+        _db.Results.Enqueue(FakeConnection.Rows([("Id", 9), ("Name", "Laptops"), ("ParentIid", 5), ("Level", 3), ("TotalItems", 1)]));
+        var repository = new SubtypeRepository(_db, NullLogger<SubtypeRepository>.Instance);
+
+        await repository.Delete(5, SubtypeLevel.Subtype2, "admin");
+
+        var childDelete = Assert.Single(_db.Commands, c => c.CommandText.Contains("DELETE FROM [IssueSubTypes3]"));
+        Assert.Equal(9, childDelete["Id"]);
+        Assert.DoesNotContain(_db.Commands, c => c.CommandText.Contains("DELETE FROM [IssueSubTypes]"));
     }
 }
