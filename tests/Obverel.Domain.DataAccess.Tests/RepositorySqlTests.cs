@@ -2,6 +2,7 @@ using System.Data;
 using Microsoft.Extensions.Logging.Abstractions;
 using Obverel.Domain.DataAccess.Models.Attachments;
 using Obverel.Domain.DataAccess.Repository.Attachments.Issues;
+using Obverel.Domain.DataAccess.Repository.Issues.Update;
 using Obverel.Domain.DataAccess.Repository.Issues.UserDefined;
 using Obverel.Domain.DataAccess.Repository.Issues;
 using Obverel.Domain.DataAccess.Repository.Legacy.Email;
@@ -10,12 +11,14 @@ using Obverel.Domain.DataAccess.Repository.Subtypes;
 using Obverel.Domain.DataAccess.Repository.Tasks;
 using Obverel.Domain.Models.Filters.FieldFilters;
 using Obverel.Domain.Models.Filters;
+using Obverel.Domain.Models.Issue.Update;
 using Obverel.Domain.Models.Issue.Visibility;
 using Obverel.Domain.Models.Issue;
 using Obverel.Domain.Models.Organization;
 using Obverel.Domain.Models.Permissions;
 using Obverel.Domain.Models.Subtypes;
 using Obverel.Domain.Models.Tasks;
+using Obverel.Domain.Models;
 using Xunit;
 
 namespace Obverel.Domain.DataAccess.Tests;
@@ -163,5 +166,16 @@ public class RepositorySqlTests
         var childDelete = Assert.Single(_db.Commands, c => c.CommandText.Contains("DELETE FROM [IssueSubTypes3]"));
         Assert.Equal(9, childDelete["Id"]);
         Assert.DoesNotContain(_db.Commands, c => c.CommandText.Contains("DELETE FROM [IssueSubTypes]"));
+    }
+
+    [Fact]
+    public async Task IssuePatch_WritesALargeTextUdfChange()
+    {
+        var repository = new PatchIssueRepository(_db, NullLogger<PatchIssueRepository>.Instance);
+
+        await repository.UpdateUserDefinedFields(12, [new FieldUpdate(PatchOperation.Replace, PatchIssueColumn.ValueString, "Printer moved to room 4", PatchCategory.LargeText, 3)]);
+
+        var textMerge = _db.Commands.First(c => c.CommandText.Contains("UPDATE SET [ValueString]"));
+        Assert.Contains("Printer moved to room 4", (string)textMerge["ItemsToUpdate"]);
     }
 }
