@@ -2,6 +2,7 @@ using System.Data;
 using Microsoft.Extensions.Logging.Abstractions;
 using Obverel.Domain.DataAccess.Models.Attachments;
 using Obverel.Domain.DataAccess.Repository.Attachments.Issues;
+using Obverel.Domain.DataAccess.Repository.Issues.Notes;
 using Obverel.Domain.DataAccess.Repository.Issues.Update;
 using Obverel.Domain.DataAccess.Repository.Issues.UserDefined;
 using Obverel.Domain.DataAccess.Repository.Issues;
@@ -14,6 +15,7 @@ using Obverel.Domain.Models.Filters;
 using Obverel.Domain.Models.Issue.Update;
 using Obverel.Domain.Models.Issue.Visibility;
 using Obverel.Domain.Models.Issue;
+using Obverel.Domain.Models.Notes;
 using Obverel.Domain.Models.Organization;
 using Obverel.Domain.Models.Permissions;
 using Obverel.Domain.Models.Subtypes;
@@ -177,5 +179,17 @@ public class RepositorySqlTests
 
         var textMerge = _db.Commands.First(c => c.CommandText.Contains("UPDATE SET [ValueString]"));
         Assert.Contains("Printer moved to room 4", (string)textMerge["ItemsToUpdate"]);
+    }
+
+    [Fact]
+    public async Task NoteCreate_InsertsIntoTheNotesColumns()
+    {
+        _db.Results.Enqueue(31);
+        var repository = new NoteRepository(_db, NullLogger<NoteRepository>.Instance);
+
+        var id = await repository.Create(new Note { IssueNumber = 12, IsPrivate = true, CreatedDate = new DateTime(2024, 5, 2), CreatedBy = "jdoe", NoteText = "Called back" }, "jdoe");
+
+        Assert.Equal(31, id);
+        Assert.StartsWith("INSERT INTO [Notes] ([IssueNbr], [NotePrivate], [FirstNote], [ContractId], [IsRichText], [NoteCreatedDate]", _db.Last.CommandText);
     }
 }
