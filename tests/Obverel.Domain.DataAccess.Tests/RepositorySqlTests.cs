@@ -2,25 +2,26 @@ using System.Data;
 using Microsoft.Extensions.Logging.Abstractions;
 using Obverel.Domain.DataAccess.Models.Attachments;
 using Obverel.Domain.DataAccess.Repository.Attachments.Issues;
+using Obverel.Domain.DataAccess.Repository.IssueHub;
+using Obverel.Domain.DataAccess.Repository.Issues;
 using Obverel.Domain.DataAccess.Repository.Issues.Notes;
 using Obverel.Domain.DataAccess.Repository.Issues.Update;
 using Obverel.Domain.DataAccess.Repository.Issues.UserDefined;
-using Obverel.Domain.DataAccess.Repository.Issues;
 using Obverel.Domain.DataAccess.Repository.Legacy.Email;
 using Obverel.Domain.DataAccess.Repository.Organizations;
 using Obverel.Domain.DataAccess.Repository.Subtypes;
 using Obverel.Domain.DataAccess.Repository.Tasks;
-using Obverel.Domain.Models.Filters.FieldFilters;
+using Obverel.Domain.Models;
 using Obverel.Domain.Models.Filters;
+using Obverel.Domain.Models.Filters.FieldFilters;
+using Obverel.Domain.Models.Issue;
 using Obverel.Domain.Models.Issue.Update;
 using Obverel.Domain.Models.Issue.Visibility;
-using Obverel.Domain.Models.Issue;
 using Obverel.Domain.Models.Notes;
 using Obverel.Domain.Models.Organization;
 using Obverel.Domain.Models.Permissions;
 using Obverel.Domain.Models.Subtypes;
 using Obverel.Domain.Models.Tasks;
-using Obverel.Domain.Models;
 using Xunit;
 
 namespace Obverel.Domain.DataAccess.Tests;
@@ -191,5 +192,16 @@ public class RepositorySqlTests
 
         Assert.Equal(31, id);
         Assert.StartsWith("INSERT INTO [Notes] ([IssueNbr], [NotePrivate], [FirstNote], [ContractId], [IsRichText], [NoteCreatedDate]", _db.Last.CommandText);
+    }
+
+    [Fact]
+    public async Task UdfFilterDelete_KeepsTheDateRangeLookups()
+    {
+        var repository = new IssueHubFiltersRepository(_db, NullLogger<IssueHubFiltersRepository>.Instance);
+
+        await repository.DeleteUserDefinedFieldFilters(8, "admin");
+
+        Assert.Contains(_db.Commands, c => c.CommandText.Contains("DELETE FROM [IssueHubFilterDateValues]"));
+        Assert.DoesNotContain(_db.Commands, c => c.CommandText.Contains("IssueHubFilterDateRanges"));
     }
 }
