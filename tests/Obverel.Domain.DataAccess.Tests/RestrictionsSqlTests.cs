@@ -26,4 +26,17 @@ public class RestrictionsSqlTests
 
         Assert.Contains("ORDER BY [ItemId]", db.Last.CommandText);
     }
+
+    // Reads, deletes and access checks look a subtype's restrictions up as "SubType-1" .. "SubType-4".
+    [Fact]
+    public async Task ARestrictionOnASubtypeIsSavedUnderTheNameItsReadsLookFor()
+    {
+        var db = new FakeConnection();
+        var repository = new RestrictionsRepository(db, NullLogger<RestrictionsRepository>.Instance);
+
+        await repository.SaveRestriction(RestrictedEntityType.SubType1, "4", RestrictedToType.Group, "helpdesk", "admin");
+
+        Assert.Contains("INSERT INTO", db.Last.CommandText);
+        Assert.Equal("SubType-1", db.Last["EntityType"]);
+    }
 }
