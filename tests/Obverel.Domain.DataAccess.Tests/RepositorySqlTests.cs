@@ -7,6 +7,7 @@ using Obverel.Domain.DataAccess.Repository.Issues;
 using Obverel.Domain.DataAccess.Repository.Issues.Notes;
 using Obverel.Domain.DataAccess.Repository.Issues.Update;
 using Obverel.Domain.DataAccess.Repository.Issues.UserDefined;
+using Obverel.Domain.DataAccess.Repository.Issues.UserDefined.List;
 using Obverel.Domain.DataAccess.Repository.Legacy.Email;
 using Obverel.Domain.DataAccess.Repository.Organizations;
 using Obverel.Domain.DataAccess.Repository.Subtypes;
@@ -22,6 +23,7 @@ using Obverel.Domain.Models.Organization;
 using Obverel.Domain.Models.Permissions;
 using Obverel.Domain.Models.Subtypes;
 using Obverel.Domain.Models.Tasks;
+using Obverel.Domain.Transactions;
 using Xunit;
 
 namespace Obverel.Domain.DataAccess.Tests;
@@ -203,5 +205,17 @@ public class RepositorySqlTests
 
         Assert.Contains(_db.Commands, c => c.CommandText.Contains("DELETE FROM [IssueHubFilterDateValues]"));
         Assert.DoesNotContain(_db.Commands, c => c.CommandText.Contains("IssueHubFilterDateRanges"));
+    }
+
+    [Fact]
+    public async Task SavingAnIssuesMultiSelectItemsDeletesOnlyThatIssuesUnselectedItems()
+    {
+        _db.Results.Enqueue(31);
+        var repository = new IssueMultiSelectListRepository(new TransactionManager(), _db, NullLogger<IssueMultiSelectListRepository>.Instance);
+
+        await repository.SetSelectedItems(5, 9, [1, 2]);
+
+        Assert.Contains("WHEN NOT MATCHED BY SOURCE AND [TARGET].[IssueDataId] = @issueDataId THEN DELETE;", _db.Last.CommandText);
+        Assert.Equal(31, _db.Last["issueDataId"]);
     }
 }
