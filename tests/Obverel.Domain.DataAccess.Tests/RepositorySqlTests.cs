@@ -3,6 +3,10 @@ using Microsoft.Extensions.Logging.Abstractions;
 using Obverel.Domain.DataAccess.Models.Attachments;
 using Obverel.Domain.DataAccess.Repository.Attachments.Issues;
 using Obverel.Domain.DataAccess.Repository.IssueHub;
+    }
+
+    [Fact]
+using Obverel.Domain.DataAccess.Repository.Issues.GlobalIssues;
 using Obverel.Domain.DataAccess.Repository.Issues;
 using Obverel.Domain.DataAccess.Repository.Issues.Notes;
 using Obverel.Domain.DataAccess.Repository.Issues.Update;
@@ -217,5 +221,21 @@ public class RepositorySqlTests
 
         Assert.Contains("WHEN NOT MATCHED BY SOURCE AND [TARGET].[IssueDataId] = @issueDataId THEN DELETE;", _db.Last.CommandText);
         Assert.Equal(31, _db.Last["issueDataId"]);
+    }
+
+    [Fact]
+    public async Task ClosingTheChildrenOfAGlobalIssueClosesEachChildAndDeletesNone()
+    {
+        _db.Results.Enqueue(FakeConnection.Rows([("ChildIssueIid", 11)], [("ChildIssueIid", 12)]));
+        var repository = new GlobalIssuesRepository(_db, NullLogger<GlobalIssuesRepository>.Instance);
+
+        await repository.CloseChildIssues(10, "admin");
+
+        var update = _db.Commands[0];
+        Assert.Contains("[IfDeleted] = @p0", update.CommandText);
+        Assert.Equal(false, update["p0"]);
+        var closes = _db.Commands.Where(c => c.CommandText == "sp_Issue_Close").ToList();
+        Assert.Equal(new object[] { 11, 12 }, closes.Select(c => c["IssueNbr"]));
+        Assert.All(closes, c => Assert.Equal((CommandType.StoredProcedure, "admin"), (c.CommandType, c["UserID"])));
     }
 }
