@@ -3,9 +3,7 @@ using Microsoft.Extensions.Logging.Abstractions;
 using Obverel.Domain.DataAccess.Models.Attachments;
 using Obverel.Domain.DataAccess.Repository.Attachments.Issues;
 using Obverel.Domain.DataAccess.Repository.IssueHub;
-    }
-
-    [Fact]
+using Obverel.Domain.DataAccess.Repository.Authentication;
 using Obverel.Domain.DataAccess.Repository.Issues.GlobalIssues;
 using Obverel.Domain.DataAccess.Repository.Issues;
 using Obverel.Domain.DataAccess.Repository.Issues.Notes;
@@ -17,12 +15,14 @@ using Obverel.Domain.DataAccess.Repository.Organizations;
 using Obverel.Domain.DataAccess.Repository.Subtypes;
 using Obverel.Domain.DataAccess.Repository.Tasks;
 using Obverel.Domain.Models;
+using Obverel.Domain.Models.AuthenticationProvider;
 using Obverel.Domain.Models.Filters;
 using Obverel.Domain.Models.Filters.FieldFilters;
 using Obverel.Domain.Models.Issue;
 using Obverel.Domain.Models.Issue.Update;
 using Obverel.Domain.Models.Issue.Visibility;
 using Obverel.Domain.Models.Notes;
+using Obverel.Domain.Models.OAuth;
 using Obverel.Domain.Models.Organization;
 using Obverel.Domain.Models.Permissions;
 using Obverel.Domain.Models.Subtypes;
@@ -237,5 +237,22 @@ public class RepositorySqlTests
         var closes = _db.Commands.Where(c => c.CommandText == "sp_Issue_Close").ToList();
         Assert.Equal(new object[] { 11, 12 }, closes.Select(c => c["IssueNbr"]));
         Assert.All(closes, c => Assert.Equal((CommandType.StoredProcedure, "admin"), (c.CommandType, c["UserID"])));
+    }
+
+    [Fact]
+    public async Task AuthenticationProviderSearch_MatchesAnyOfTheChosenProviderTypes()
+    {
+        var repository = new AuthenticationProvidersRepository(_db, NullLogger<AuthenticationProvidersRepository>.Instance);
+
+        await repository.Search(new AuthenticationProviderRootFilter
+        {
+            Filter = new AuthenticationProviderFilter { ProviderType = new EnumFilter<ProviderType> { Type = EnumMatchType.MatchAny, Values = [ProviderType.Adfs, ProviderType.Google] } },
+            PageNumber = 1,
+            PageSize = 10
+        });
+
+        Assert.Matches(@"\[ap\]\.\[ProviderType\] IN \(@p\d+, @p\d+\)", _db.Last.CommandText);
+        Assert.Contains("1", _db.Last.Values);
+        Assert.Contains("4", _db.Last.Values);
     }
 }
