@@ -255,4 +255,13 @@ public class RepositorySqlTests
         Assert.Contains("1", _db.Last.Values);
         Assert.Contains("4", _db.Last.Values);
     }
+
+    [Fact]
+    public async Task AParameterWithoutARowReadsAsItsDefault()
+    {
+        var repository = new DapperParametersRepository(_db, NullLogger<DapperParametersRepository>.Instance);
+
+        Assert.False(await repository.IsIncomingEmailEnabled());
+        Assert.Equal("ProcessIncomingEmail", _db.Last["parameterName"]);
+    }
 }
