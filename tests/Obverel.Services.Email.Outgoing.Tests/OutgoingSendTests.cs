@@ -121,4 +121,28 @@ public class OutgoingSendTests : IDisposable
         Assert.Equal((int)SmtpResultCode.InvalidMailAddressFormat, Assert.Single(_recorded).SmtpOperationResultCode);
         await _smtp.DidNotReceiveWithAnyArgs().SendAsync(default, default(MimeMessage), default, default);
     }
+
+    [Fact]
+    public async Task RecipientListWithTrailingSeparatorIsSentThroughSmtp()
+    {
+        var sent = new List<MimeMessage>();
+        await _smtp.SendAsync(Arg.Any<FormatOptions>(), Arg.Do<MimeMessage>(sent.Add), Arg.Any<CancellationToken>(), Arg.Any<ITransferProgress>());
+
+        var statistics = await SendPass("smtp", "a@test.com;");
+
+        Assert.Equal(1, statistics.CountOfOutgoingEmailMessagesProcessedForSiteWithSuccessfulResultCode);
+        Assert.Equal("a@test.com", Assert.Single(Assert.Single(sent).To.Mailboxes).Address);
+    }
+
+    [Fact]
+    public async Task RecipientListWithDoubledSeparatorIsSentThroughGraph()
+    {
+        var sent = new List<Message>();
+        await _graph.SendMessage("desk@test.com", Arg.Do<Message>(sent.Add), Arg.Any<CancellationToken>());
+
+        var statistics = await SendPass("o365", "a@test.com;;b@test.com");
+
+        Assert.Equal(1, statistics.CountOfOutgoingEmailMessagesProcessedForSiteWithSuccessfulResultCode);
+        Assert.Equal(new[] { "a@test.com", "b@test.com" }, Assert.Single(sent).ToRecipients.Select(r => r.EmailAddress.Address));
+    }
 }
