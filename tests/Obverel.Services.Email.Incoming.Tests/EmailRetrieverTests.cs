@@ -1,5 +1,6 @@
 using System.Text;
 using MailKit;
+using MimeKit;
 using NSubstitute;
 using Obverel.Services.Email.Common.Exceptions;
 using Obverel.Services.Email.Incoming.Common;
@@ -53,6 +54,20 @@ public class EmailRetrieverTests
         var attachment = Assert.IsType<DataAttachment>(Assert.Single(_context.Queued[1].Attachments));
         Assert.Equal(("m2.txt", "m2"), (attachment.Name, Encoding.UTF8.GetString(attachment.Data)));
         Assert.Equal(2, _context.GraphRequests.Count(r => r.StartsWith("PATCH")));
+    }
+
+    [Fact]
+    public async Task PartNamedOnlyByItsContentTypeIsQueuedAsAnAttachment()
+    {
+        var scan = new MimePart("application", "pdf") { Content = new MimeContent(new MemoryStream(Encoding.UTF8.GetBytes("scanned"))) };
+        scan.ContentType.Name = "scan.pdf";
+        _context.PopMailboxHolds(new MimeMessage(new[] { MailboxAddress.Parse("ann@example.test") }, new[] { MailboxAddress.Parse("helpdesk@example.test") },
+            "Scanner output", new Multipart("mixed") { new TextPart("plain") { Text = "See the scan." }, scan }));
+
+        await _context.ProcessorFor(RetrieverTestContext.Mailbox("pop")).ProcessEmails();
+
+        var attachment = Assert.IsType<DataAttachment>(Assert.Single(Assert.Single(_context.Queued).Attachments));
+        Assert.Equal(("scan.pdf", "scanned"), (attachment.Name, Encoding.UTF8.GetString(attachment.Data)));
     }
 
     [Fact]
