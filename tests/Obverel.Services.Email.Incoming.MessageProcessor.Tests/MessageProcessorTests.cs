@@ -87,6 +87,18 @@ public class MessageProcessorTests
     }
 
     [Fact]
+    public async Task QuickPickNameInsideALongerWordIsNotAWholeWordMatch()
+    {
+        _context.Mailbox = new(null, null, false, true, userName: "help@example.com");
+        _context.QuickPicks.GetAllIdsAndNames().Returns([new QuickPickIdAndName(3, "Print")]);
+        _context.QuickPicks.GetById(3).Returns(new QuickPick(3, "Print", null, null, null, 9, null, null, null, null, null, null, null, null, null, null, null));
+
+        await Process(Mail("Printer is on fire"));
+
+        await _context.Issues.Received(1).SaveIssue(Arg.Is<NewIssue>(i => i.QuickPickId != 3));
+    }
+
+    [Fact]
     public async Task UnknownSenderIsMappedToTheMailboxSubmitAsUser()
     {
         _context.Mailbox = new(null, null, false, false, submitAsUserId: "helpdesk", userName: "help@example.com");

@@ -32,13 +32,14 @@ internal sealed class ProcessorTestContext
     public IFileSystemInteractor Files { get; } = Substitute.For<IFileSystemInteractor>();
     public IOutgoingEmailQueueRepository OutgoingEmails { get; } = Substitute.For<IOutgoingEmailQueueRepository>();
     public ILocationRepository Locations { get; } = Substitute.For<ILocationRepository>();
+    public IQuickPickRepository QuickPicks { get; } = Substitute.For<IQuickPickRepository>();
     private readonly IApplicationLicenseInteractor _licence = Substitute.For<IApplicationLicenseInteractor>();
     public MailboxSettings Mailbox { get; set; } = new(null, null, false, false, userName: "help@example.com");
 
     private static readonly Type[] _otherBoundaries =
     [
         typeof(IIssueEmailDistributionRepository), typeof(IIssueTypeRepository), typeof(IPriorityRepository),
-        typeof(IOrganizationRepository), typeof(IQuickPickRepository), typeof(ISlaRepository), typeof(ISubStatusRepository),
+        typeof(IOrganizationRepository), typeof(ISlaRepository), typeof(ISubStatusRepository),
         typeof(ISurveyRepository), typeof(IUserDefinedFieldRepository), typeof(ICustomScreenRepository),
         typeof(IIemExcludeTextRepository), typeof(IQueueRepository), typeof(ILicensingRepository), typeof(DataAccess.IUserRepository),
         typeof(IUserSpecificationSetGeneratorDispatcher), typeof(IUserSpecificationSetImportDispatcher), typeof(ILdapSettingsRepository)
@@ -68,7 +69,7 @@ internal sealed class ProcessorTestContext
     {
         var services = Program.ConfigureServices(ServiceConfiguration.BuildFromArguments(["no-site.config", Path.GetTempPath()]));
         services.AddSingleton(Issues).AddSingleton(Parameters).AddSingleton(Users).AddSingleton(Mailboxes).AddSingleton(TokenDefinitions)
-            .AddSingleton(BlockedAttachments).AddSingleton(Files).AddSingleton(OutgoingEmails).AddSingleton(Locations).AddSingleton(_licence);
+            .AddSingleton(BlockedAttachments).AddSingleton(Files).AddSingleton(OutgoingEmails).AddSingleton(Locations).AddSingleton(QuickPicks).AddSingleton(_licence);
         foreach (var boundary in _otherBoundaries)
             services.AddSingleton(boundary, Substitute.For([boundary], []));
         return services.BuildServiceProvider().GetRequiredService<T>();
