@@ -2,18 +2,32 @@ using System.Data;
 using Microsoft.Extensions.Logging.Abstractions;
 using Obverel.Domain.DataAccess.Models.Attachments;
 using Obverel.Domain.DataAccess.Repository.Attachments.Issues;
+using Obverel.Domain.DataAccess.Repository.IssueHub;
+using Obverel.Domain.DataAccess.Repository.Authentication;
+using Obverel.Domain.DataAccess.Repository.Issues.GlobalIssues;
 using Obverel.Domain.DataAccess.Repository.Issues;
+using Obverel.Domain.DataAccess.Repository.Issues.Notes;
+using Obverel.Domain.DataAccess.Repository.Issues.Update;
 using Obverel.Domain.DataAccess.Repository.Issues.UserDefined;
+using Obverel.Domain.DataAccess.Repository.Issues.UserDefined.List;
 using Obverel.Domain.DataAccess.Repository.Legacy.Email;
 using Obverel.Domain.DataAccess.Repository.Organizations;
+using Obverel.Domain.DataAccess.Repository.Subtypes;
 using Obverel.Domain.DataAccess.Repository.Tasks;
+using Obverel.Domain.Models;
+using Obverel.Domain.Models.AuthenticationProvider;
 using Obverel.Domain.Models.Filters;
 using Obverel.Domain.Models.Filters.FieldFilters;
 using Obverel.Domain.Models.Issue;
+using Obverel.Domain.Models.Issue.Update;
 using Obverel.Domain.Models.Issue.Visibility;
+using Obverel.Domain.Models.Notes;
+using Obverel.Domain.Models.OAuth;
 using Obverel.Domain.Models.Organization;
 using Obverel.Domain.Models.Permissions;
+using Obverel.Domain.Models.Subtypes;
 using Obverel.Domain.Models.Tasks;
+using Obverel.Domain.Transactions;
 using Xunit;
 
 namespace Obverel.Domain.DataAccess.Tests;
@@ -148,5 +162,106 @@ public class RepositorySqlTests
         Assert.Equal("jdoe", _db.Last["UserId"]);
         var issue = Assert.Single(page.Items);
         Assert.Equal((5, "O'Neil's printer", "High", 2, 1), (issue.IssueNumber, issue.Subject, issue.Priority.Name, issue.Priority.Iid, page.TotalItems));
+    }
+
+    [Fact]
+    public async Task SubtypeDelete_RemovesEachChildFromItsOwnLevelsTable()
+    {
+        _db.Results.Enqueue(FakeConnection.Rows([("Id", 9), ("Name", "Laptops"), ("ParentIid", 5), ("Level", 3), ("TotalItems", 1)]));
+        var repository = new SubtypeRepository(_db, NullLogger<SubtypeRepository>.Instance);
+
+        await repository.Delete(5, SubtypeLevel.Subtype2, "admin");
+
+        var childDelete = Assert.Single(_db.Commands, c => c.CommandText.Contains("DELETE FROM [IssueSubTypes3]"));
+        Assert.Equal(9, childDelete["Id"]);
+        Assert.DoesNotContain(_db.Commands, c => c.CommandText.Contains("DELETE FROM [IssueSubTypes]"));
+    }
+
+    [Fact]
+    public async Task IssuePatch_WritesALargeTextUdfChange()
+    {
+        var repository = new PatchIssueRepository(_db, NullLogger<PatchIssueRepository>.Instance);
+
+        await repository.UpdateUserDefinedFields(12, [new FieldUpdate(PatchOperation.Replace, PatchIssueColumn.ValueString, "Printer moved to room 4", PatchCategory.LargeText, 3)]);
+
+        var textMerge = _db.Commands.First(c => c.CommandText.Contains("UPDATE SET [ValueString]"));
+        Assert.Contains("Printer moved to room 4", (string)textMerge["ItemsToUpdate"]);
+    }
+
+    [Fact]
+    public async Task NoteCreate_InsertsIntoTheNotesColumns()
+    {
+        _db.Results.Enqueue(31);
+        var repository = new NoteRepository(_db, NullLogger<NoteRepository>.Instance);
+
+        var id = await repository.Create(new Note { IssueNumber = 12, IsPrivate = true, CreatedDate = new DateTime(2024, 5, 2), CreatedBy = "jdoe", NoteText = "Called back" }, "jdoe");
+
+        Assert.Equal(31, id);
+        Assert.StartsWith("INSERT INTO [Notes] ([IssueNbr], [NotePrivate], [FirstNote], [ContractId], [IsRichText], [NoteCreatedDate]", _db.Last.CommandText);
+    }
+
+    [Fact]
+    public async Task UdfFilterDelete_KeepsTheDateRangeLookups()
+    {
+        var repository = new IssueHubFiltersRepository(_db, NullLogger<IssueHubFiltersRepository>.Instance);
+
+        await repository.DeleteUserDefinedFieldFilters(8, "admin");
+
+        Assert.Contains(_db.Commands, c => c.CommandText.Contains("DELETE FROM [IssueHubFilterDateValues]"));
+        Assert.DoesNotContain(_db.Commands, c => c.CommandText.Contains("IssueHubFilterDateRanges"));
+    }
+
+    [Fact]
+    public async Task SavingAnIssuesMultiSelectItemsDeletesOnlyThatIssuesUnselectedItems()
+    {
+        _db.Results.Enqueue(31);
+        var repository = new IssueMultiSelectListRepository(new TransactionManager(), _db, NullLogger<IssueMultiSelectListRepository>.Instance);
+
+        await repository.SetSelectedItems(5, 9, [1, 2]);
+
+        Assert.Contains("WHEN NOT MATCHED BY SOURCE AND [TARGET].[IssueDataId] = @issueDataId THEN DELETE;", _db.Last.CommandText);
+        Assert.Equal(31, _db.Last["issueDataId"]);
+    }
+
+    [Fact]
+    public async Task ClosingTheChildrenOfAGlobalIssueClosesEachChildAndDeletesNone()
+    {
+        _db.Results.Enqueue(FakeConnection.Rows([("ChildIssueIid", 11)], [("ChildIssueIid", 12)]));
+        var repository = new GlobalIssuesRepository(_db, NullLogger<GlobalIssuesRepository>.Instance);
+
+        await repository.CloseChildIssues(10, "admin");
+
+        var update = _db.Commands[0];
+        Assert.Contains("[IfDeleted] = @p0", update.CommandText);
+        Assert.Equal(false, update["p0"]);
+        var closes = _db.Commands.Where(c => c.CommandText == "sp_Issue_Close").ToList();
+        Assert.Equal(new object[] { 11, 12 }, closes.Select(c => c["IssueNbr"]));
+        Assert.All(closes, c => Assert.Equal((CommandType.StoredProcedure, "admin"), (c.CommandType, c["UserID"])));
+    }
+
+    [Fact]
+    public async Task AuthenticationProviderSearch_MatchesAnyOfTheChosenProviderTypes()
+    {
+        var repository = new AuthenticationProvidersRepository(_db, NullLogger<AuthenticationProvidersRepository>.Instance);
+
+        await repository.Search(new AuthenticationProviderRootFilter
+        {
+            Filter = new AuthenticationProviderFilter { ProviderType = new EnumFilter<ProviderType> { Type = EnumMatchType.MatchAny, Values = [ProviderType.Adfs, ProviderType.Google] } },
+            PageNumber = 1,
+            PageSize = 10
+        });
+
+        Assert.Matches(@"\[ap\]\.\[ProviderType\] IN \(@p\d+, @p\d+\)", _db.Last.CommandText);
+        Assert.Contains("1", _db.Last.Values);
+        Assert.Contains("4", _db.Last.Values);
+    }
+
+    [Fact]
+    public async Task AParameterWithoutARowReadsAsItsDefault()
+    {
+        var repository = new DapperParametersRepository(_db, NullLogger<DapperParametersRepository>.Instance);
+
+        Assert.False(await repository.IsIncomingEmailEnabled());
+        Assert.Equal("ProcessIncomingEmail", _db.Last["parameterName"]);
     }
 }

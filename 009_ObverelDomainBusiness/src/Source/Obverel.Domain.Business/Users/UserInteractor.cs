@@ -327,7 +327,7 @@ namespace Obverel.Domain.Business.Users
 
                 await response.AddValidationAsync(_listUdfOptionFilterValidator, filter);
 
-                if (response.IsAuthorizationError)
+                if (response.IsValidationError)
                 {
                     return response;
                 }
@@ -968,7 +968,7 @@ namespace Obverel.Domain.Business.Users
                                                                              Permission.ReadOnlyAdminForEverythingAllOrgs |
                                                                              Permission.ReadOnlyAdminForEverythingInOrg;
 
-            var suggestedPermissions = givenPermissions & ~(givenPermissions & ~permissionThatCanOnlyBeImplicitlyGrantedBySysAdminFlagOnUser);
+            var suggestedPermissions = givenPermissions & ~permissionThatCanOnlyBeImplicitlyGrantedBySysAdminFlagOnUser;
 
             return suggestedPermissions;
         }
@@ -1035,6 +1035,7 @@ namespace Obverel.Domain.Business.Users
                     return false;
                 }
 
+                filter.PrimaryOrganizationId.Type = Models.Filters.FieldFilters.IntMatchType.Equals;
                 filter.PrimaryOrganizationId.Values = filter.PrimaryOrganizationId.Values
                     .Where(usersOrganizationMemberships.Contains).ToList();
             }

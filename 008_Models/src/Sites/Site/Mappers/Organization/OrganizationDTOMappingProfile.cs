@@ -27,8 +27,8 @@ public class OrganizationDTOMappingProfile : Profile
         CreateMap<OrganizationSortOptionsDTO, OrganizationSortOptions>();
 
         CreateMap<OrganizationPageAndSortDTO, Domain.Models.Filters.Sort<Domain.Models.Organization.OrganizationSortOptions>>()
-            .ForMember(x => x.SortField, opt => opt.MapFrom(src => src.SortField))
-            .ForMember(x => x.SortDirection, opt => opt.MapFrom(src => src.SortDirection));
+            .ForMember(x => x.Field, opt => opt.MapFrom(src => src.SortField))
+            .ForMember(x => x.Direction, opt => opt.MapFrom(src => src.SortDirection));
 
         CreateMap<ExistingOrganization, OrganizationDTO>()
             .ForMember(s => s.Iid, option => option.MapFrom(src => src.Id))
@@ -59,16 +59,17 @@ public class OrganizationDTOMappingProfile : Profile
             .ForMember(x => x.Id, opt => opt.MapFrom(s => s.Iid))
 
 
+            .ForMember(x => x.Name, opt => opt.MapFrom(src => src.Name))
+            .ForMember(x => x.Email, opt => opt.MapFrom(src => src.Email))
+            .ForMember(x => x.Description, opt => opt.MapFrom(src => src.Description))
+            .ForMember(x => x.ContactUserNumber, opt => opt.MapFrom(src => src.ContactUserIid))
+            .ForMember(x => x.SecondaryContactUserNumber, opt => opt.MapFrom(src => src.SecondaryContactUserIid))
+            .ForMember(x => x.TertiaryContactUserNumber, opt => opt.MapFrom(src => src.TertiaryContactUserIid))
+
             //Ignored.
             .ForMember(x => x.CreatedByUserNumber, opt => opt.Ignore())
             .ForMember(x => x.ModifiedByUserNumber, opt => opt.Ignore())
-            .ForMember(x => x.Name, opt => opt.Ignore())
-            .ForMember(x => x.Email, opt => opt.Ignore())
-            .ForMember(x => x.Description, opt => opt.Ignore())
             .ForMember(x => x.Udf, opt => opt.Ignore())
-            .ForMember(x => x.ContactUserNumber, opt => opt.Ignore())
-            .ForMember(x => x.SecondaryContactUserNumber, opt => opt.Ignore())
-            .ForMember(x => x.TertiaryContactUserNumber, opt => opt.Ignore())
             ;
     }
 }
