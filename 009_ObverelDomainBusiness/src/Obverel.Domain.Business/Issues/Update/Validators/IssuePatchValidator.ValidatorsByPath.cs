@@ -90,17 +90,17 @@ public partial class IssuePatchValidator : AbstractValidator<PatchIssueRequest>
             nameof(PatchIssueFieldPaths.SubType4)
         };
         var requiredContextDependencyState = requiredContextDependency.ToDictionary(
-            index => index,
-            index => request.Operations.First(x => x.Path == index).Value != null);
+            path => path,
+            path => request.Operations.First(x => x.Path == path).Value != null);
         for (var priorIndex = 0; priorIndex < requiredContextDependency.Length; priorIndex++)
             if (requiredContextDependencyState[requiredContextDependency[priorIndex]])
                 for (var currentIndex = priorIndex + 1;
                     currentIndex < requiredContextDependency.Length;
                     currentIndex++)
                 {
-                    var subsequentIndex = requiredContextDependency[currentIndex];
+                    var subsequentPath = requiredContextDependency[currentIndex];
                     if (!applicationState.IsSubTypes1Enabled) break;
-                    if (requiredContextDependencyState[subsequentIndex] == false)
+                    if (requiredContextDependencyState[subsequentPath] == false)
                     {
                         var priorDependency = requiredContextDependency[priorIndex];
                         var dependency = requiredContextDependency[currentIndex];
