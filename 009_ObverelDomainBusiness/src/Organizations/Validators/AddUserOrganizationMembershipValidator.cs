@@ -24,9 +24,9 @@ public class AddUserOrganizationMembershipValidator : OrganizationMembershipVali
                         var memberIds = memberships.Select(x => x.Iid).ToList();
                         var membershipIds = await this.GetValidMembershipIds(memberships);
                         var invalidMemberships = memberIds.Except(membershipIds);
-                        foreach (var eyedee in invalidMemberships)
+                        foreach (var invalidMemberId in invalidMemberships)
                         {
-                            context.MessageFormatter.AppendArgument("PropertyId", eyedee);
+                            context.MessageFormatter.AppendArgument("PropertyId", invalidMemberId);
                             context.AddFailure("User ({PropertyId}) does not correspond to an existing User");
                         }
                     });
