@@ -85,9 +85,8 @@ namespace Obverel.Domain.Business.Issues.Update.Validators
                     .MustAsync(async (PatchRequest patchRequest, int severityIid, ValidationContext<PatchRequest> context, CancellationToken cancellationToken) =>
                     {
                         var initiatingUser = context.RootContextData["initiatingUser"] as IUserIds;
-                        var canModify = await parent._claimsAuthorizer
+                        return await parent._claimsAuthorizer
                             .Authorize(AuthorizationClaim.SLAsEscalationSeverityUse, initiatingUser);
-                        return canModify;
                     })
                     .WithMessage($"User is not authorized to set {PatchIssueFieldPaths.Severity}.")
                     // The int value is a valid Severity

@@ -29,7 +29,7 @@ namespace Obverel.Domain.Business.Issues.Update.Validators
                     {
                         if (int.TryParse(index, out var fieldIid))
                         {
-                            var udf = await parent._userDefinedFieldsRepository
+                            return await parent._userDefinedFieldsRepository
                                 .DoesExist(new UserDefinedFieldFilter
                                 {
                                     Iid = new IntFilter
@@ -43,7 +43,6 @@ namespace Obverel.Domain.Business.Issues.Update.Validators
                                         Values = new List<UdfType> { UdfType.LargeText }
                                     }
                                 });
-                            return udf;
                         }
                         return false;
                     })
@@ -99,7 +98,7 @@ namespace Obverel.Domain.Business.Issues.Update.Validators
                     {
                         if (int.TryParse(index, out var fieldIid))
                         {
-                            var udf = await parent._userDefinedFieldsRepository
+                            return await parent._userDefinedFieldsRepository
                                 .DoesExist(new UserDefinedFieldFilter
                                 {
                                     Iid = new IntFilter
@@ -113,7 +112,6 @@ namespace Obverel.Domain.Business.Issues.Update.Validators
                                         Values = new List<UdfType> { UdfType.List }
                                     }
                                 });
-                            return udf;
                         }
                         return false;
                     })
@@ -152,7 +150,7 @@ namespace Obverel.Domain.Business.Issues.Update.Validators
                     .WithMessage($"User is not authorized to edit this User Defined List Field ({index}).")
                     .MustAsync(async (request, listIid, context, token) =>
                     {
-                        var result = await parent._userDefinedFieldListItemsRepository
+                        return await parent._userDefinedFieldListItemsRepository
                             .DoesExist(new UdfListItemFilter
                             {
                                 Iid = new IntFilter
@@ -161,7 +159,6 @@ namespace Obverel.Domain.Business.Issues.Update.Validators
                                     Values = new List<int> { listIid }
                                 }
                             });
-                        return result;
                     })
                     .WithMessage($"{{PropertyValue}} is not a valid {PatchIssueFieldPaths.UserDefinedFieldValue}/{PatchIssueUdFieldPaths.List} value.")
                     .When(request => request.Op == PatchOperation.Replace && request.Value is not null, ApplyConditionTo.CurrentValidator);
