@@ -44,14 +44,14 @@ internal static class QueryExtensionMethods
     private static readonly Dictionary<int, string> _udfDataFilterColumnByKey = new()
     {
         { 1, "ValueString" }, // Alphanumeric
-        { 2, "ValueString" }, // Numeric (stored as ValueString)
+        { 2, "ValueString" }, // LargeText (stored as ValueString)
         { 3, "DisplayName" }, // List (filtered via UDListData join)
         { 4, "ValueDate" }, // Date
         { 5, "ValueDecimal" }, // Range (decimal)
         { 6, "ValueNumber" }, // WholeNumber
         { 7, "ValueYesNo" }, // YesNo
-        { 8, "ValueString" }, // TextArea (stored as ValueString)
-        { 9, "ValueString" }, // Link (stored as ValueString)
+        { 8, "ValueString" }, // Hyperlink (stored as ValueString)
+        { 9, "ValueString" }, // AssociatedIssue (stored as ValueString)
         { 10, "ValueMultiSelect" }, // MultiSelect (filtered via UDIssueData_MultiSelect and UDListData joins)
     };
 
@@ -59,14 +59,14 @@ internal static class QueryExtensionMethods
     private static readonly Dictionary<int, string> _udfDataSortFieldByKey = new()
     {
         { 1, "udid_sort.ValueString" }, // Alphanumeric
-        { 2, "udid_sort.ValueString" }, // Numeric (stored as ValueString)
+        { 2, "udid_sort.ValueString" }, // LargeText (stored as ValueString)
         { 3, "udld_sort.DisplayOrder" }, // List (use display order for sorting)
         { 4, "udid_sort.ValueDate" }, // Date
         { 5, "udid_sort.ValueDecimal" }, // Range (decimal)
         { 6, "udid_sort.ValueNumber" }, // WholeNumber
         { 7, "udid_sort.ValueYesNo" }, // YesNo
-        { 8, "udid_sort.ValueString" }, // TextArea (stored as ValueString)
-        { 9, "udid_sort.ValueString" }, // Link (stored as ValueString)
+        { 8, "udid_sort.ValueString" }, // Hyperlink (stored as ValueString)
+        { 9, "udid_sort.ValueString" }, // AssociatedIssue (stored as ValueString)
         { 10, "msc_sort.ConcatenatedNames" }, // MultiSelect (use concatenated names view)
     };
 
@@ -358,7 +358,7 @@ internal static class QueryExtensionMethods
                 }
                 break;
 
-            case 8: // TextArea
+            case 8: // Hyperlink
                 if (udfFilter.StringFilter != null)
                 {
                     if (shouldAddClause)
