@@ -71,7 +71,7 @@ namespace Obverel.ApiV2.Site.Mappers
                 .ForMember(o => o.OrganizationId, opt => opt.MapFrom(s => s.OrganizationIid));
 
             CreateMap<LocationUdfFilterDTO, IEnumerable<ILocationUdfFilter>>()
-                .ConvertUsing((src, foo, context) => LocationHelper.MapUdfFilters(src, context.Mapper));
+                .ConvertUsing((src, destination, context) => LocationHelper.MapUdfFilters(src, context.Mapper));
 
             CreateMap<IEnumerable<UserDefinedFieldValue>, ReadonlyLocationUdfValuesDTO>()
                 .ForMember(opt => opt.TextFields, opt => opt.MapFrom(s => s.OfType<TextUserDefinedFieldValue>()));
