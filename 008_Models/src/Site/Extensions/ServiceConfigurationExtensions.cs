@@ -247,10 +247,10 @@ public static class ServiceConfigurationExtensions
                          .Select(i => new
                          {
                              Interface = i,
-                             Implemtation = d
+                             Implementation = d
                          })))
         {
-            services.AddScoped(registration.Interface, registration.Implemtation);
+            services.AddScoped(registration.Interface, registration.Implementation);
         }
 
         return services;
