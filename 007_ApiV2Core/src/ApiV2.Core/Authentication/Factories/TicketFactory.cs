@@ -11,8 +11,7 @@ namespace Obverel.ApiV2.Core.Authentication.Factories
     {
       var principal = new ClaimsPrincipal(identity);
       var authProperties = new AuthenticationProperties();
-      var ticket = new AuthenticationTicket(principal, authProperties, scheme.Name);
-      return ticket;
+      return new AuthenticationTicket(principal, authProperties, scheme.Name);
     }
   }
 }
