@@ -91,7 +91,7 @@ namespace Obverel.ApiV2.Site.Mappers
             // ===========================================================
 
             CreateMap<DTOs.FieldFilters.EnumMatchTypeDTO, IntMatchType>()
-                .ConvertUsing(value => MapEnumToIntMapType(value));
+                .ConvertUsing(value => MapEnumToIntMatchType(value));
 
             CreateMap<DTOs.FieldFilters.EnumMatchTypeDTO, StringMatchType>()
                 .ConvertUsing(value => MapEnumMatchType(value));
@@ -245,7 +245,7 @@ namespace Obverel.ApiV2.Site.Mappers
             };
         }
 
-        private static IntMatchType MapEnumToIntMapType(DTOs.FieldFilters.EnumMatchTypeDTO value)
+        private static IntMatchType MapEnumToIntMatchType(DTOs.FieldFilters.EnumMatchTypeDTO value)
         {
             return value switch
             {
