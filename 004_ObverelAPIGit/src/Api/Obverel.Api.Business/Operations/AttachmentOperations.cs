@@ -49,7 +49,7 @@ namespace Obverel.BusinessLogic
                         {
                             return _attachmentDataModelBuilder.FindAsync(attachmentID, canIncludeAttachmentContent);
                         },
-                    queryResultSuccessFunc:
+                    queryResultFailureFunc:
                         delegate (ReadAttachmentDTO queryResult)
                         {
                             return queryResult == null;
@@ -79,7 +79,7 @@ namespace Obverel.BusinessLogic
                             {
                                 return Globals.EntityName.Attachment.ToString();
                             },
-                        queryResultSuccessFunc:
+                        queryResultFailureFunc:
                             delegate (IEnumerable<ReadAttachmentDTO> queryResult)
                             {
                                 return queryResult == null || !queryResult.Any();
@@ -136,7 +136,7 @@ namespace Obverel.BusinessLogic
                         {
                             return Container.DataModelBuilder.CreateEntityModelFromDataModelAsync(attachmentDTO);
                         },
-                    queryResultSuccessFunc:
+                    queryResultFailureFunc:
                         delegate (Attachment queryResult)
                         {
                             return queryResult == null;

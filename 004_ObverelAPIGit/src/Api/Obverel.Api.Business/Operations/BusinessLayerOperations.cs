@@ -37,7 +37,7 @@ namespace Obverel.BusinessLogic
                 DTOValidationResult.Categories failedValidationCategory,
                 Func<string> failedValidationErrorMessageParametersGeneratorFunc,
                 Func<Task<TQueryResult>> queryFuncAsync,
-                Func<TQueryResult, bool> queryResultSuccessFunc,
+                Func<TQueryResult, bool> queryResultFailureFunc,
                 ApplicationResourceManager.ResourceString failedQueryResourceString,
                 DTOValidationResult.Categories failedQueryCategory,
                 Func<string> failedQueryErrorMessageParametersGeneratorFunc,
@@ -50,7 +50,7 @@ namespace Obverel.BusinessLogic
                 FailedValidationCategory = failedValidationCategory;
                 FailedValidationErrorMessageParametersGeneratorFunc = failedValidationErrorMessageParametersGeneratorFunc;
                 QueryFuncAsync = queryFuncAsync;
-                QueryResultSuccessFunc = queryResultSuccessFunc;
+                QueryResultFailureFunc = queryResultFailureFunc;
                 FailedQueryResourceString = failedQueryResourceString;
                 FailedQueryCategory = failedQueryCategory;
                 FailedQueryErrorMessageParametersGeneratorFunc = failedQueryErrorMessageParametersGeneratorFunc;
@@ -63,7 +63,7 @@ namespace Obverel.BusinessLogic
             public DTOValidationResult.Categories FailedValidationCategory { get; }
             public Func<string> FailedValidationErrorMessageParametersGeneratorFunc { get; }
             public Func<Task<TQueryResult>> QueryFuncAsync { get; }
-            public Func<TQueryResult, bool> QueryResultSuccessFunc { get; }
+            public Func<TQueryResult, bool> QueryResultFailureFunc { get; }
             public ApplicationResourceManager.ResourceString FailedQueryResourceString { get; }
             public DTOValidationResult.Categories FailedQueryCategory { get; }
             public Func<string> FailedQueryErrorMessageParametersGeneratorFunc { get; }
@@ -165,7 +165,7 @@ namespace Obverel.BusinessLogic
                         ThrowDTOValidationExceptionForFailedTest(
                             delegate
                             {
-                                return queryDataModelParameters.QueryResultSuccessFunc(queryResult);
+                                return queryDataModelParameters.QueryResultFailureFunc(queryResult);
                             },
                             queryDataModelParameters.FailedQueryResourceString,
                             null,
