@@ -17,8 +17,8 @@ namespace Obverel.API.Data.Models.Infrastructure.Attributes {
             _customValidationContextContainer = new CustomValidationContextContainer(memberNameForValidation, containerNameForValidation);
         }
 
-        private static bool IsStringComposedOnlyOfWhitespaceCharacters(string textToCheckForWhitespaceOnlyCharacters) {
-            return !string.IsNullOrEmpty(textToCheckForWhitespaceOnlyCharacters) && !textToCheckForWhitespaceOnlyCharacters.All(Char.IsWhiteSpace);
+        private static bool DoesStringContainNonWhitespaceCharacters(string textToCheck) {
+            return !string.IsNullOrEmpty(textToCheck) && !textToCheck.All(Char.IsWhiteSpace);
         }
 
         protected override ValidationResult IsValid(object value, ValidationContext validationContext) {
@@ -31,7 +31,7 @@ namespace Obverel.API.Data.Models.Infrastructure.Attributes {
             var valueAsText = value as string;
             bool fundamentalRequiredValidation = base.IsValid(value);
 
-            return fundamentalRequiredValidation && (ShouldAllowOnlyWhitespace || valueAsText == null || IsStringComposedOnlyOfWhitespaceCharacters(valueAsText));
+            return fundamentalRequiredValidation && (ShouldAllowOnlyWhitespace || valueAsText == null || DoesStringContainNonWhitespaceCharacters(valueAsText));
         }
 
         public override string FormatErrorMessage(string valueThatIsRequired) {
