@@ -287,19 +287,13 @@ namespace Obverel.DataModels
             ICollection<ValidationResult> results = new List<ValidationResult>();
             if (!Validator.TryValidateObject(dataModel, context, results, true))
             {
-                var dataModelClassName = typeof(TAnyDTO).Name;
-
                 results.ForEachIfNonEmpty((element, index) =>
                 {
-                    var memberName = element.MemberNames != null ? String.Join(",", element.MemberNames) : "UnknownProperty";
-
-                    var formatForMetaDataInformationResourceString = element.ErrorMessage;
-
                     validationResults.ValidationResults.Add(
                         new DTOValidationResult
                         {
                             Category = DTOValidationResult.Categories.CustomError,
-                            Message = formatForMetaDataInformationResourceString,
+                            Message = element.ErrorMessage,
                             Severity = DTOValidationResult.Severities.Error
                         }
                     );
