@@ -12,7 +12,7 @@ namespace Obverel.BusinessLogic
 
         Task<QueryResultsContainer<ReadUserDTO>> GetAllUsersAsync();
 
-        Task<string> CreateUserAsync(CreateUserDTO createUserDTo);
+        Task<string> CreateUserAsync(CreateUserDTO createUserDTO);
 
         Task<string> UpdateUserAsync(UpdateUserDTO updateUserDTO);
 

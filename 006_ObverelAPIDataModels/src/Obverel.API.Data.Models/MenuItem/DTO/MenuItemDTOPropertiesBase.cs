@@ -12,7 +12,7 @@ using ObveRel.Common.Interfaces;
 namespace Obverel.DataModels.DTOs
 {
     [DataContract(Namespace = "")]
-    public abstract class MenuItemDtOpropertiesBase : MenuItemDTOBase
+    public abstract class MenuItemDTOPropertiesBase : MenuItemDTOBase
     {
         #region Properties
 

@@ -12,9 +12,9 @@ using ObveRel.Common.Interfaces;
 
 namespace Obverel.DataModels.DTOs
 {
-    public class ReadMenuItemDTO : MenuItemDtOpropertiesBase, IEntityCommon, IExtendableDataObject, IMetadataDataObject
+    public class ReadMenuItemDTO : MenuItemDTOPropertiesBase, IEntityCommon, IExtendableDataObject, IMetadataDataObject
     {
-        #region Backing FIelds
+        #region Backing Fields
 
         private List<CustomKeyValuePairDataElement> _extensionData = new List<CustomKeyValuePairDataElement>();
         private List<CustomKeyValuePairDataElement> _metadata = new List<CustomKeyValuePairDataElement>();

@@ -38,11 +38,11 @@ namespace Obverel.DataModels.DTOs
         /// </subjectformcontent>
         /// </example>
         /// </summary>
-        public static XElement GenerateUserDefinedFieldCollectionXElement(this IEnumerable<UserDefinedFieldDTOBase> userDefinedFieldDtOs, string rootElement)
+        public static XElement GenerateUserDefinedFieldCollectionXElement(this IEnumerable<UserDefinedFieldDTOBase> userDefinedFieldDTOs, string rootElement)
         {
             var customFieldsXElement = new XElement(rootElement);
 
-            userDefinedFieldDtOs.ForEachIfNonEmpty((userDefinedFieldDTO, index) =>
+            userDefinedFieldDTOs.ForEachIfNonEmpty((userDefinedFieldDTO, index) =>
             {
                 XElement xCustomField = userDefinedFieldDTO.GenerateUserDefinedFieldXElement();
                 if (xCustomField != null)
