@@ -32,11 +32,11 @@ namespace Obverel.API.Infrastructure
         /// <returns>A validated nullable list of properties assigned IgnoreDataMemberAttributes for API documentation purposes.</returns>
         private static IEnumerable<PropertyInfo> GetPropertiesForTypeWithIgnoreDataMemberAttribute(Type type)
         {
-            IList<PropertyInfo> firstDTOPropertyDescriptionAttributes = null;
+            IList<PropertyInfo> propertiesWithIgnoreDataMemberAttribute = null;
 
             if (type != null)
             {
-                firstDTOPropertyDescriptionAttributes = CacheManagement.RetrieveFromCache(
+                propertiesWithIgnoreDataMemberAttribute = CacheManagement.RetrieveFromCache(
                         new CacheManagementSettings<IList<PropertyInfo>>(
                                 cacheKeyForItemIfCachingIsEnabled: () => Obverel.Domain.Business.Security.Hashing.ComputeHash<SHA512Managed>("Cache-Key-For-GetPropertiesForTypeWithIgnoreDataMemberAttribute-For-" + type.FullName, Obverel.Domain.Business.Security.Hashing.SHA512HashGenerator),
                                 retrieveMethod: () => type.GetProperties().Where(propInfo => propInfo.GetCustomAttributes<IgnoreDataMemberAttribute>().Any()).ToList(),
@@ -46,7 +46,7 @@ namespace Obverel.API.Infrastructure
                                 applicationRestartWhenCachedItemChanges: false));
             }
 
-            return firstDTOPropertyDescriptionAttributes;
+            return propertiesWithIgnoreDataMemberAttribute;
         }
 
         /// <summary>

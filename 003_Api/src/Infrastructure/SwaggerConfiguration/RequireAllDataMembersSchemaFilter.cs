@@ -31,11 +31,11 @@ namespace Obverel.API.Infrastructure
         /// <returns>A validated nullable list of the public properties of the type for API documentation purposes.</returns>
         private static IEnumerable<PropertyInfo> GetPublicPropertiesForType(Type type)
         {
-            IList<PropertyInfo> firstDTOPropertyDescriptionAttributes = null;
+            IList<PropertyInfo> publicProperties = null;
 
             if (type != null)
             {
-                firstDTOPropertyDescriptionAttributes = CacheManagement.RetrieveFromCache(
+                publicProperties = CacheManagement.RetrieveFromCache(
                         new CacheManagementSettings<IList<PropertyInfo>>(
                                 cacheKeyForItemIfCachingIsEnabled: () => Obverel.Domain.Business.Security.Hashing.ComputeHash<SHA512Managed>("Cache-Key-For-GetPublicPropertiesForType-For-" + type.FullName, Obverel.Domain.Business.Security.Hashing.SHA512HashGenerator),
                                 retrieveMethod: () => type.GetProperties().ToList(),
@@ -45,7 +45,7 @@ namespace Obverel.API.Infrastructure
                                 applicationRestartWhenCachedItemChanges: false));
             }
 
-            return firstDTOPropertyDescriptionAttributes;
+            return publicProperties;
         }
 
         /// <summary>

@@ -72,9 +72,9 @@ namespace Obverel.API.Controllers
 	        if (dataModelToValidate != null)
 	            return;
 
-	        string ereTranslation = ApplicationResourceManager.GetFormattedResourceString(ApplicationResourceManager.ResourceString.MODEL_IS_EMPTY, ApplicationResourceManager.ApplicationResourceDeployment.PUBLIC_API, typeof(TDataModelToValidate).Name);
+	        string errorMessage = ApplicationResourceManager.GetFormattedResourceString(ApplicationResourceManager.ResourceString.MODEL_IS_EMPTY, ApplicationResourceManager.ApplicationResourceDeployment.PUBLIC_API, typeof(TDataModelToValidate).Name);
 
-	        throw new ModelValidationException(ereTranslation);
+	        throw new ModelValidationException(errorMessage);
 	    }
 
         /// <summary>

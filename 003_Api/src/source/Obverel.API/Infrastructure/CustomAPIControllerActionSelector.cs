@@ -16,7 +16,7 @@ namespace Obverel.API.Infrastructure
 
             try
             {
-                string _routeVersion = null;
+                string routeVersion = null;
 
                 action = base.SelectAction(controllerContext);
 
@@ -28,12 +28,12 @@ namespace Obverel.API.Infrastructure
 
                     if (!string.IsNullOrWhiteSpace(segment))
                     {
-                        _routeVersion = segment.TrimEnd('/').ToLower();
+                        routeVersion = segment.TrimEnd('/').ToLower();
                     }
                 }
                 
-                object _version = _routeVersion ?? CommonSettings.Default.APIDefaultVersion;
-                action.Properties.AddOrUpdate(CommonSettings.Default.APIVersionPropertyNameForActionDescriptor, _version, (key, existing) => _version);
+                object version = routeVersion ?? CommonSettings.Default.APIDefaultVersion;
+                action.Properties.AddOrUpdate(CommonSettings.Default.APIVersionPropertyNameForActionDescriptor, version, (key, existing) => version);
             }
             catch (HttpResponseException ex)
             {

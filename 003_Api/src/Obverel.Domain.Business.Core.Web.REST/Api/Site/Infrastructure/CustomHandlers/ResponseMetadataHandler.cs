@@ -35,12 +35,12 @@ namespace Obverel.Api.Site.Infrastructure.CustomHandlers
                 Dictionary<Type, Func<Type, object, IEnumerable, object, Type>> dictionary = new Dictionary<Type, Func<Type, object, IEnumerable, object, Type>>(listOfiMetadataDataObjectTypes.Count * 2);
                 foreach (Type iMetadataDataObjectType in listOfiMetadataDataObjectTypes)
                 {
-                    dictionary.Add(iMetadataDataObjectType, (generictype, metadataDataObject, enumerator, apiVersion) =>
+                    dictionary.Add(iMetadataDataObjectType, (responseContentType, metadataDataObject, enumerable, apiVersion) =>
                     {
                         AddMetadata(metadataDataObject as ObveRel.Common.Interfaces.IMetadataDataObject, apiVersion);
-                        return generictype;
+                        return responseContentType;
                     });
-                    dictionary.Add(_typeForQueryResultsContainer.MakeGenericType(iMetadataDataObjectType), (generictype, metadataDataObject, enumerable, apiVersion) =>
+                    dictionary.Add(_typeForQueryResultsContainer.MakeGenericType(iMetadataDataObjectType), (responseContentType, metadataDataObject, enumerable, apiVersion) =>
                     {
                         if (enumerable != null)
                         {
@@ -49,7 +49,7 @@ namespace Obverel.Api.Site.Infrastructure.CustomHandlers
                                 AddMetadata(record as ObveRel.Common.Interfaces.IMetadataDataObject, apiVersion);
                             }
                         }
-                        return generictype;
+                        return responseContentType;
                     });
                 }
                 _addMetadataToQueryResultsContainerMethods = dictionary.ToImmutableDictionary();
