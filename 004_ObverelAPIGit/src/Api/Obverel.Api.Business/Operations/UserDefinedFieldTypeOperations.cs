@@ -86,14 +86,14 @@ namespace Obverel.BusinessLogic
         private async Task AddReadUserDefinedListValueDTOInstancesToExtensionDataForReadUserDefinedFieldTypeDTOSetAsync(
                         ICollection<ReadUserDefinedFieldTypeDTO> setOfreadUserDefinedFieldTypeDTOThatAreListType)
         {
-            var lookupTableOfCityDataWithKeyByClientID =
+            var listValuesByUserDefinedFieldID =
                 await QueryForListUserDefinedFieldValuesAsync(setOfreadUserDefinedFieldTypeDTOThatAreListType);
 
             foreach (var readUserDefinedFieldTypeDTOWithListTypePropertyDefinitionID in
                 setOfreadUserDefinedFieldTypeDTOThatAreListType)
             {
                 foreach (var userDefinedListDataValue in
-                    lookupTableOfCityDataWithKeyByClientID[
+                    listValuesByUserDefinedFieldID[
                         readUserDefinedFieldTypeDTOWithListTypePropertyDefinitionID.UserDefinedFieldID])
                 {
                     readUserDefinedFieldTypeDTOWithListTypePropertyDefinitionID.ExtensionData.Add(
@@ -132,7 +132,7 @@ namespace Obverel.BusinessLogic
         public async Task<ReadUserDefinedFieldTypeDTO>
         FetchUserDefinedFieldTypeForUserDefinedFieldTypeIDAsync(int userDefinedFieldTypeID)
         {
-            var getUserDefinedFieldTypeByIkeyInvocationParameters = new QueryDataModelParameters<ReadUserDefinedFieldTypeDTO>(
+            var getUserDefinedFieldTypeByIDInvocationParameters = new QueryDataModelParameters<ReadUserDefinedFieldTypeDTO>(
                 _traceSource,
                 () => _userDefinedFieldTypeDataModelBuilder.ValidateDataModelAsync(
                                                     new ReadUserDefinedFieldTypeDTO
@@ -154,7 +154,7 @@ namespace Obverel.BusinessLogic
                 "UserDefinedFieldType for UserDefinedFieldType ID");
 
             var readUserDefinedFieldDTO = 
-                        await QueryDataModelWithTracingAsync(getUserDefinedFieldTypeByIkeyInvocationParameters);
+                        await QueryDataModelWithTracingAsync(getUserDefinedFieldTypeByIDInvocationParameters);
 
             await AddReadUserDefinedListValueDTOInstancesToExtensionDataAsync(new[] {readUserDefinedFieldDTO});
 

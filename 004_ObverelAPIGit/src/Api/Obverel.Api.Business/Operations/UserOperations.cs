@@ -33,10 +33,10 @@ namespace Obverel.BusinessLogic
         BusinessLayerOperations<User, ReadUserDTO>,
         IUserBusinessLayerOperationsAsync
     {
-        public UserOperations(IBusinessOperationsDependencyContainer<User, ReadUserDTO> container, IPasswordComplexityValidator passwordComplexityValidator, IPasswordManager passswordManager) : base(container)
+        public UserOperations(IBusinessOperationsDependencyContainer<User, ReadUserDTO> container, IPasswordComplexityValidator passwordComplexityValidator, IPasswordManager passwordManager) : base(container)
         {
             _passwordComplexityValidator = passwordComplexityValidator;
-            _passswordManager = passswordManager;
+            _passwordManager = passwordManager;
             _userDataModelBuilder = container.DataModelBuilder as IUserDataModelBuilder;
         }
 
@@ -87,7 +87,7 @@ namespace Obverel.BusinessLogic
         private Boolean _isDisposed;
 
         private readonly IPasswordComplexityValidator _passwordComplexityValidator;
-        private readonly IPasswordManager _passswordManager;
+        private readonly IPasswordManager _passwordManager;
 
         [NotNull]
         private readonly IUserDataModelBuilder _userDataModelBuilder;
@@ -525,7 +525,7 @@ namespace Obverel.BusinessLogic
                                 userPhotoImageFileExtension ?? CommonSettings.Default.DefaultUserPhotoFileExtension);
 
                          if (createUserDTO.Password != null) {
-                            await _passswordManager.SavePassword (
+                            await _passwordManager.SavePassword (
                                 createdUserID,
                                 createUserDTO.Password,
                                 "API"
@@ -628,7 +628,7 @@ namespace Obverel.BusinessLogic
                     () => Globals.EntityName.User.ToString(),
                     async () =>
                     {
-                       await _passswordManager.SavePassword (
+                       await _passwordManager.SavePassword (
                            updateUserPasswordDTO.UserID,
                            updateUserPasswordDTO.Password,
                            "API"
