@@ -56,7 +56,7 @@ namespace Obverel.API.Controllers
         /// <param name="warningCode">The warningCode for the warning message.  299 represents a warning that is sent along with a message
         /// that did not generate an 'error' or 'fail' HTTP code..</param>
         /// <returns>A new Tuple.</returns>
-        private static Tuple<string, string> GenerateWarningHttpResponseHeaderTuple(Uri requestUri, string warningText = "", int warningCode = 299)
+        private static Tuple<string, string> GenerateWarningHttpResponseHeaderTuple(Uri requestUri, string warningText = "", int warningCode = Common.DefaultWarningCodeForWarningHeader)
 	    {
 	        return Tuple.Create("Warning", $"{warningCode} {requestUri.Host} \"{warningText}\"");
         }

@@ -59,7 +59,7 @@ namespace Obverel.API.Infrastructure
             {
                 if (context.Exception is ListOfInt32FormatException || context.Exception is HttpParameterBindingException)
                 {
-                    result = new GlobalExceptionHandler.ErrorMessageResult(context.Exception, CommonSettings.Default.IncludeExceptionDetails, configuration.Services.GetContentNegotiator(), context.Request, configuration.Formatters, (HttpStatusCode)422, true);
+                    result = new GlobalExceptionHandler.ErrorMessageResult(context.Exception, CommonSettings.Default.IncludeExceptionDetails, configuration.Services.GetContentNegotiator(), context.Request, configuration.Formatters, HttpStatusCode.UnprocessableEntity, true);
                 }
                 else if ((context.Exception as ModelValidationException)?.Category == DTOValidationResult.Categories.NotFound)
                 {
