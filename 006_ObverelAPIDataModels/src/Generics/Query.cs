@@ -15,15 +15,11 @@ namespace Obverel.API.Data.Models.Generic {
         #region For Abstractions
 
         public static async Task<bool> DoesExistAsync<TEntity>(IRepositoryAsync<TEntity> repository, Expression<System.Func<TEntity, bool>> entityFilterExpression) where TEntity : Entity {
-            var doesEntityThatMatchesFilterExist = await repository.ExistsAsync(entityFilterExpression);
-
-            return doesEntityThatMatchesFilterExist;
+            return await repository.ExistsAsync(entityFilterExpression);
         }
 
         public static async Task<TEntity> FetchWithFilterAsync<TEntity>(IRepositoryAsync<TEntity> repository, Expression<System.Func<TEntity, bool>> entityFilterExpression) where TEntity : Entity {
-            var matchingEntity = await ForEntityAsync(repository, entityFilterExpression);
-
-            return matchingEntity;
+            return await ForEntityAsync(repository, entityFilterExpression);
         }
 
         public static async Task<TResult> FetchAndMapAsync<TEntity, TResult>(IRepositoryAsync<TEntity> repository, IMapper mapper, Expression<System.Func<TEntity, bool>> entityFilterExpression) where TEntity : Entity {
@@ -33,9 +29,7 @@ namespace Obverel.API.Data.Models.Generic {
         }
 
         private static async Task<TEntity> ForEntityAsync<TEntity>(IRepositoryAsync<TEntity> repository, Expression<System.Func<TEntity, bool>> entityFilterExpression) where TEntity : Entity {
-            var firstMatchingEntity = await repository.SingleOrDefaultAsync(entityFilterExpression);
-
-            return firstMatchingEntity;
+            return await repository.SingleOrDefaultAsync(entityFilterExpression);
         }
 
         #endregion
