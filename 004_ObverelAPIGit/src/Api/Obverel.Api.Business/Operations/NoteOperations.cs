@@ -140,9 +140,7 @@ namespace Obverel.BusinessLogic
 					_traceSource.TraceEvent(TraceEventType.Information, CommonSettings.Default.GenericTraceSourceEventID, Domain.Common.Utilities.Utilities.TraceTextWithThreadIDGenerator("Executing transaction loop iteration for CreateNoteAsync."));
 					UnitOfWorkOptions uow = UnitOfWorkOptions.Create(UnitOfWorkOptions.UnitOfWorkEnlistmentOptions.Enlist, CommonSettings.Default.TransactionIsolationLevelForCreateNote);
 					StoredProcedureExecutionResults<decimal> sprocResults = await Container.Repository.ExecuteStoredProcedureAsync<decimal>(CommonSettings.Default.InsertNoteWithChunkingStoredProcedureName, GenerateStoredProcedureParametersForDefineNote(noteDTO, isFirstNote), uow);
-					int createdNoteID = sprocResults.StoredProcedure.GetParameterValue<int>(StaticReflection.GetMemberName<ReadNoteDTO>(x => x.NoteID));
-
-					return createdNoteID;
+					return sprocResults.StoredProcedure.GetParameterValue<int>(StaticReflection.GetMemberName<ReadNoteDTO>(x => x.NoteID));
 				},
 					CommonSettings.Default.CreateNoteTransactionRetryAttempts, CommonSettings.Default.CreateNoteTransactionRetryDelayInMilliseconds), // queryFunction
 				queryResult => queryResult <= 0, // queryResultFailureCheckFunction
@@ -152,8 +150,7 @@ namespace Obverel.BusinessLogic
 				"Note Creation"), // invalidParameters arguments
 				"CreateNoteAsync");
 
-			int? output = newlyCreatedNoteId <= 0 ? (int?) null : newlyCreatedNoteId;
-			return output;
+			return newlyCreatedNoteId <= 0 ? (int?) null : newlyCreatedNoteId;
 		}
 
 		#endregion Public Methods

@@ -102,9 +102,7 @@ namespace Obverel.BusinessLogic
 
 			Paged<ViewProject> projectsFound = await _projectRepository.Search(projectFilter, projectVisibilityFilter);
 
-			ReadProjectDTO projectFoundDTO = DataModelMappingConfiguration.CurrentMapper.Map<ReadProjectDTO>(projectsFound.Items.SingleOrDefault());
-
-			return projectFoundDTO;
+			return DataModelMappingConfiguration.CurrentMapper.Map<ReadProjectDTO>(projectsFound.Items.SingleOrDefault());
 		}
 
 		private async Task<IEnumerable<ReadProjectDTO>> GetAllProjectUsingDapperRepository()
@@ -113,9 +111,7 @@ namespace Obverel.BusinessLogic
 
 			Paged<ViewProject> projectsFound = await _projectRepository.Search(new ProjectFilter(), visibilityFilter: projectVisibilityFilter);
 
-			IEnumerable<ReadProjectDTO> projectFoundDTO = DataModelMappingConfiguration.CurrentMapper.Map<IEnumerable<ReadProjectDTO>>(projectsFound.Items);
-
-			return projectFoundDTO;
+			return DataModelMappingConfiguration.CurrentMapper.Map<IEnumerable<ReadProjectDTO>>(projectsFound.Items);
 		}
 
 		#endregion Private Methods
