@@ -74,12 +74,12 @@ namespace Obverel.DataModels
         }
 
         private static async Task<DTOValidationResults> ValidateOrganizationModelAfterSanitizingTextPropertiesAsync<TOrganizationModel>(TOrganizationModel organizationDto,
-                                                                                                                                       Func<Task<DTOValidationResults>> validateLocationModelAsyncDelegate)
+                                                                                                                                       Func<Task<DTOValidationResults>> validateOrganizationModelAsyncDelegate)
             where TOrganizationModel : OrganizationDTOBase
         {
             organizationDto.ModifyAllPropertiesInObjectOfType<TOrganizationModel, string>(property => property?.Trim().Replace("'", "''"));
 
-            return await validateLocationModelAsyncDelegate();
+            return await validateOrganizationModelAsyncDelegate();
         }
 
         private DTOValidationResults ValidateForReadForOrganizationID(ReadOrganizationDTO organizationDTO)
@@ -355,51 +355,41 @@ namespace Obverel.DataModels
         private async Task<bool> DoesUserDefinedListOneValueExistAsync<TModel>(TModel organizationModel)
             where TModel : OrganizationDTOPropertiesBase
         {
-            var isUserDefinedListIDNull = organizationModel.UserDefinedID1.HasValue
+            return organizationModel.UserDefinedID1.HasValue
                 ? await _userDefOneRepository.ExistsAsync(udef => udef.OrgUserDef1ID == organizationModel.UserDefinedID1)
                 : true;
-
-            return isUserDefinedListIDNull;
         }
 
         private async Task<bool> DoesUserDefinedListTwoValueExistAsync<TModel>(TModel organizationModel)
             where TModel : OrganizationDTOPropertiesBase
         {
-            var isUserDefinedListIDNull = organizationModel.UserDefinedID2.HasValue
+            return organizationModel.UserDefinedID2.HasValue
                 ? await _userDefTwoRepository.ExistsAsync(udef => udef.OrgUserDef2ID == organizationModel.UserDefinedID2)
                 : true;
-
-            return isUserDefinedListIDNull;
         }
 
         private async Task<bool> DoesUserDefinedListThreeValueExistAsync<TModel>(TModel organizationModel)
             where TModel : OrganizationDTOPropertiesBase
         {
-            var isUserDefinedListIDNull = organizationModel.UserDefinedID3.HasValue
+            return organizationModel.UserDefinedID3.HasValue
                 ? await _userDefThreeRepository.ExistsAsync(udef => udef.OrgUserDef3ID == organizationModel.UserDefinedID3)
                 : true;
-
-            return isUserDefinedListIDNull;
         }
 
         private async Task<bool> DoesUserDefinedListFourValueExistAsync<TModel>(TModel organizationModel)
             where TModel : OrganizationDTOPropertiesBase
         {
-            var isUserDefinedListIDNull = organizationModel.UserDefinedID4.HasValue
+            return organizationModel.UserDefinedID4.HasValue
                 ? await _userDefFourRepository.ExistsAsync(udef => udef.OrgUserDef4ID == organizationModel.UserDefinedID4)
                 : true;
-
-            return isUserDefinedListIDNull;
         }
 
         private async Task<bool> DoesUserDefinedListFiveValueExistAsync<TModel>(TModel organizationModel)
             where TModel : OrganizationDTOPropertiesBase
         {
-            var isUserDefinedListIDNull = organizationModel.UserDefinedID5.HasValue
+            return organizationModel.UserDefinedID5.HasValue
                 ? await _userDefFiveRepository.ExistsAsync(udef => udef.OrgUserDef5ID == organizationModel.UserDefinedID5)
                 : true;
-
-            return isUserDefinedListIDNull;
         }
 
         private async Task<DTOValidationResults> ValidateSingleUserDefinedListValueExistsAsync<TModel>(TModel organizationModel,
