@@ -133,15 +133,15 @@ namespace Obverel.DataModels
                 ApplicationResourceManager.ResourceString.IsRequired,
                 CreateNoteDTOCreatedByPropertyName);
 
-            EntityExistenceCheckParametersModel m = new EntityExistenceCheckParametersModel
+            EntityExistenceCheckParametersModel existenceCheckParameters = new EntityExistenceCheckParametersModel
             {
                 IssueNumber = createNoteDTO.IssueNumber,
                 UserID = createNoteDTO.CreatedBy
             };
 
-            EntityExistenceCheckResults n = await ValidateExistence(m);
+            EntityExistenceCheckResults existenceCheckResults = await ValidateExistence(existenceCheckParameters);
 
-            if (!n.DoesUserIDExist)
+            if (!existenceCheckResults.DoesUserIDExist)
             {
                 validationResults.ValidationResults.Add(
                     new DTOValidationResult(
@@ -151,7 +151,7 @@ namespace Obverel.DataModels
                         CreateNoteDTOCreatedByPropertyName));
             }
 
-            if (!n.DoesIssueNumberExist)
+            if (!existenceCheckResults.DoesIssueNumberExist)
             {
                 validationResults.ValidationResults.Add(
                     new DTOValidationResult(
@@ -193,14 +193,14 @@ namespace Obverel.DataModels
                 ApplicationResourceManager.ResourceString.IsRequired,
                 CreateNoteDTOCreatedByPropertyName);
 
-            EntityExistenceCheckParametersModel m = new EntityExistenceCheckParametersModel
+            EntityExistenceCheckParametersModel existenceCheckParameters = new EntityExistenceCheckParametersModel
             {
                 UserID = createNoteDTO.CreatedBy
             };
 
-            EntityExistenceCheckResults n = await ValidateExistence(m);
+            EntityExistenceCheckResults existenceCheckResults = await ValidateExistence(existenceCheckParameters);
 
-            if (!n.DoesUserIDExist)
+            if (!existenceCheckResults.DoesUserIDExist)
             {
                 validationResults.ValidationResults.Add(
                     new DTOValidationResult(
