@@ -11,19 +11,19 @@ namespace Obverel.Services.Email.Outgoing.Business.Infrastructure.Loggers
     /// </summary>
     public class NLogProtocolLogger : IProtocolLogger
     {
-        private readonly ILogger<NLogProtocolLogger> _tracingInteractor;
+        private readonly ILogger<NLogProtocolLogger> _logger;
 
         /// <summary>
         /// Initializes an instance of the <see cref="NLogProtocolLogger"/> class.
         /// </summary>
-        /// <param name="tracingInteractor">
+        /// <param name="logger">
         /// The <see cref="ILogger{TCategoryName}"/> implementation instance
         /// to use for tracing
         /// </param>
         public NLogProtocolLogger(
-            ILogger<NLogProtocolLogger> tracingInteractor)
+            ILogger<NLogProtocolLogger> logger)
         {
-            _tracingInteractor = tracingInteractor;
+            _logger = logger;
         }
 
         /// <inheritdoc />
@@ -35,19 +35,19 @@ namespace Obverel.Services.Email.Outgoing.Business.Infrastructure.Loggers
         /// <inheritdoc />
         public void LogConnect(Uri uri)
         {
-            _tracingInteractor.LogTrace("Connected to {0}", uri.Host);
+            _logger.LogTrace("Connected to {0}", uri.Host);
         }
 
         /// <inheritdoc />
         public void LogClient(byte[] buffer, int offset, int count)
         {
-            _tracingInteractor.LogTrace("Client:\n{0}", GetTextWithSecretsMasked(buffer, offset, count));
+            _logger.LogTrace("Client:\n{0}", GetTextWithSecretsMasked(buffer, offset, count));
         }
 
         /// <inheritdoc />
         public void LogServer(byte[] buffer, int offset, int count)
         {
-            _tracingInteractor.LogTrace("Server:\n{0}", Encoding.UTF8.GetString(buffer, offset, count));
+            _logger.LogTrace("Server:\n{0}", Encoding.UTF8.GetString(buffer, offset, count));
         }
 
         /// <inheritdoc />

@@ -14,7 +14,7 @@ namespace Obverel.Services.Email.Common.Interactors
         const int _millisecondsInOneMinute = 60000;
 
         private readonly string _serviceConfigurationFilePath;
-        private readonly ILogger<EmailServiceConfigurationInteractor> _tracingInteractor;
+        private readonly ILogger<EmailServiceConfigurationInteractor> _logger;
         private readonly string _serviceVersion;
 
         private string EnvironmentExpandedServiceConfigurationFilePath => _environmentExpandedServiceConfigurationFilePath ??
@@ -22,10 +22,10 @@ namespace Obverel.Services.Email.Common.Interactors
                                                                               Environment.ExpandEnvironmentVariables(_serviceConfigurationFilePath));
         string _environmentExpandedServiceConfigurationFilePath;
 
-        public EmailServiceConfigurationInteractor(string serviceConfigurationFilePath, ILogger<EmailServiceConfigurationInteractor> tracingInteractor, string serviceVersion)
+        public EmailServiceConfigurationInteractor(string serviceConfigurationFilePath, ILogger<EmailServiceConfigurationInteractor> logger, string serviceVersion)
         {
             _serviceConfigurationFilePath = serviceConfigurationFilePath;
-            _tracingInteractor = tracingInteractor;
+            _logger = logger;
             _serviceVersion  = serviceVersion;  
         }
 
@@ -48,7 +48,7 @@ namespace Obverel.Services.Email.Common.Interactors
             }
             catch (Exception ex)
             {
-                _tracingInteractor.LogError(ex, "There was a failure reading the e-mail service configuration file from '{configurationFilePath}'.",
+                _logger.LogError(ex, "There was a failure reading the e-mail service configuration file from '{configurationFilePath}'.",
                     EnvironmentExpandedServiceConfigurationFilePath ?? "Unknown Configuration File Path");
                 throw;
             }
@@ -62,7 +62,7 @@ namespace Obverel.Services.Email.Common.Interactors
                 return emailConfiguration.PollingIntervalMinutes.OutgoingInterval * _millisecondsInOneMinute;
             }
 
-            _tracingInteractor.LogError($"The PollingIntervalMinutes Outgoing attribute is not an acceptable value.");
+            _logger.LogError($"The PollingIntervalMinutes Outgoing attribute is not an acceptable value.");
             throw new Exception();
         }
 

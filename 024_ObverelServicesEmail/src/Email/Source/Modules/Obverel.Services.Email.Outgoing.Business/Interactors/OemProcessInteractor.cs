@@ -10,13 +10,13 @@ namespace Obverel.Services.Email.Outgoing.Business.Interactors
 {
     public class OemProcessInteractor : IOemProcessInteractor
     {
-        private readonly ILogger<OemProcessInteractor> _tracingInteractor;
+        private readonly ILogger<OemProcessInteractor> _logger;
         private readonly IEmailServiceConfigurationInteractor _emailServiceConfigurationInteractor;
         private readonly ISiteSpecificResolverFactory _siteSpecificResolverFactory;
 
-        public OemProcessInteractor(ILogger<OemProcessInteractor> tracingInteractor, IEmailServiceConfigurationInteractor emailServiceConfigurationInteractor, ISiteSpecificResolverFactory siteSpecificResolverFactory)
+        public OemProcessInteractor(ILogger<OemProcessInteractor> logger, IEmailServiceConfigurationInteractor emailServiceConfigurationInteractor, ISiteSpecificResolverFactory siteSpecificResolverFactory)
         {
-            _tracingInteractor = tracingInteractor;
+            _logger = logger;
             _emailServiceConfigurationInteractor = emailServiceConfigurationInteractor ?? throw new InvalidOperationException(nameof(emailServiceConfigurationInteractor));
             _siteSpecificResolverFactory = siteSpecificResolverFactory;
         }
@@ -47,7 +47,7 @@ namespace Obverel.Services.Email.Outgoing.Business.Interactors
 
             outgoingMaxDegreeOfParallelism = appSettings.Sites.OutgoingMaxDegreeOfParallelism;
 
-            _tracingInteractor.LogInformation("{0} sites were defined for outgoing e-mail processing with OutgoingMaxDegreeOfParallelism = {1}.", sites.Count, outgoingMaxDegreeOfParallelism);
+            _logger.LogInformation("{0} sites were defined for outgoing e-mail processing with OutgoingMaxDegreeOfParallelism = {1}.", sites.Count, outgoingMaxDegreeOfParallelism);
             return (sites ?? Enumerable.Empty<Site>(), outgoingMaxDegreeOfParallelism);
         }
 
@@ -57,7 +57,7 @@ namespace Obverel.Services.Email.Outgoing.Business.Interactors
             
             OutgoingEmailProcessingResultCodeStatisticsContainer? siteProcessingResult = null;
 
-            using (_tracingInteractor.BeginScope(siteToProcess.Name))
+            using (_logger.BeginScope(siteToProcess.Name))
             {
                 try
                 {
@@ -66,7 +66,7 @@ namespace Obverel.Services.Email.Outgoing.Business.Interactors
                     var complianceResponse = await licenseComplianceInteractor.GetComplianceDetails();
                     if (complianceResponse.HasErrors || complianceResponse.Data.IsOutOfCompliance)
                     {
-                        _tracingInteractor.LogTrace("OEM processing failed for {0}. License out of compliance.", siteToProcess.Name);
+                        _logger.LogTrace("OEM processing failed for {0}. License out of compliance.", siteToProcess.Name);
                         return new OutgoingEmailProcessingResultCodeStatisticsContainer(siteToProcess.Name, 0, 0, 0, 0);
                     }
                     else
@@ -75,7 +75,7 @@ namespace Obverel.Services.Email.Outgoing.Business.Interactors
 
                        siteProcessingResult = await siteSpecificProcess.RetrieveEmailSendResultsForSite(outgoingEmailServer, cancellationToken);
 
-                        _tracingInteractor.LogInformation("{0} processed {1} message(s). Successful: {2}. Unsuccessful: {3}. Unsent: {4}.",
+                        _logger.LogInformation("{0} processed {1} message(s). Successful: {2}. Unsuccessful: {3}. Unsent: {4}.",
                                 siteProcessingResult.SiteName,
                                 siteProcessingResult.CountOfTotalOutgoingEmailMessagesProcessedForSite,
                                 siteProcessingResult.CountOfOutgoingEmailMessagesProcessedForSiteWithSuccessfulResultCode,
@@ -85,7 +85,7 @@ namespace Obverel.Services.Email.Outgoing.Business.Interactors
                 }
                 catch (Exception ex)
                 {
-                    _tracingInteractor.LogError(ex, "{0} - {1}", siteToProcess.Name, ex.ToString());
+                    _logger.LogError(ex, "{0} - {1}", siteToProcess.Name, ex.ToString());
                 }
             }
             return siteProcessingResult;

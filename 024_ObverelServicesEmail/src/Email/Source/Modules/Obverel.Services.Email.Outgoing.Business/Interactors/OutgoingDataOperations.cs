@@ -20,16 +20,16 @@ namespace Obverel.Services.Email.Outgoing.Business.Interactors
         private readonly IAttachmentsInteractor _attachmentsInteractor;
         private readonly IParametersRepository _parametersRepository;
         private readonly Guid _emailProcessingSessionUid;
-        private readonly ILogger<OutgoingDataOperations> _tracingInteractor;
+        private readonly ILogger<OutgoingDataOperations> _logger;
         private readonly ISecureStorage _secureStorage;
         private readonly ISite _site;
 
-        public OutgoingDataOperations(IOutgoingEmailRepository outgoingEmailRepository, IOAuthProviderRepository oAuthProviderRepository, ISite site, ILogger<OutgoingDataOperations> tracingInteractor, ISecureStorage secureStorage, IAttachmentsInteractor attachmentsInteractor, IIssueAttachmentRepository issueAttachmentRepository, IParametersRepository parameterRepository)
+        public OutgoingDataOperations(IOutgoingEmailRepository outgoingEmailRepository, IOAuthProviderRepository oAuthProviderRepository, ISite site, ILogger<OutgoingDataOperations> logger, ISecureStorage secureStorage, IAttachmentsInteractor attachmentsInteractor, IIssueAttachmentRepository issueAttachmentRepository, IParametersRepository parameterRepository)
         {
             _emailProcessingSessionUid = Guid.NewGuid();
             _outgoingEmailRepository = outgoingEmailRepository;
             _oAuthProviderRepository = oAuthProviderRepository;
-            _tracingInteractor = tracingInteractor;
+            _logger = logger;
             _secureStorage = secureStorage;
             _site = site;
             _attachmentsInteractor = attachmentsInteractor;
@@ -45,7 +45,7 @@ namespace Obverel.Services.Email.Outgoing.Business.Interactors
             }
             catch (Exception ex)
             {
-                _tracingInteractor.LogError(ex, "{0} - Error generating calendar events: {1}", _site.Name, ex.Message);
+                _logger.LogError(ex, "{0} - Error generating calendar events: {1}", _site.Name, ex.Message);
             }
         }
 
@@ -71,7 +71,7 @@ namespace Obverel.Services.Email.Outgoing.Business.Interactors
             }
             catch (Exception ex)
             {
-                _tracingInteractor.LogError(ex, "{0} - Error retrieving outgoing emails to be sent: {1}", _site.Name, ex.Message);
+                _logger.LogError(ex, "{0} - Error retrieving outgoing emails to be sent: {1}", _site.Name, ex.Message);
             }
 
             return new (resultSet ?? Enumerable.Empty<OutgoingEmailMessage>());
@@ -117,7 +117,7 @@ namespace Obverel.Services.Email.Outgoing.Business.Interactors
             }
             catch (Exception ex)
             {
-                _tracingInteractor.LogError(ex, "{0} - Error retrieving outgoing mail server information: {1}", _site.Name, ex.Message);
+                _logger.LogError(ex, "{0} - Error retrieving outgoing mail server information: {1}", _site.Name, ex.Message);
             }
             return null;
         }
@@ -137,7 +137,7 @@ namespace Obverel.Services.Email.Outgoing.Business.Interactors
             }
             catch (Exception ex)
             {
-                _tracingInteractor.LogError(ex, "{0} - Error updating EmailLogTemp with the return status codes: {1}", _site.Name, ex.Message);
+                _logger.LogError(ex, "{0} - Error updating EmailLogTemp with the return status codes: {1}", _site.Name, ex.Message);
             }
         }
 
@@ -159,7 +159,7 @@ namespace Obverel.Services.Email.Outgoing.Business.Interactors
             }
             catch (Exception ex)
             {
-                _tracingInteractor.LogError(ex, "{0} - Error retrieving OAuth Provider information: {1}", _site.Name, ex.Message);
+                _logger.LogError(ex, "{0} - Error retrieving OAuth Provider information: {1}", _site.Name, ex.Message);
             }
             return null;
         }
@@ -174,7 +174,7 @@ namespace Obverel.Services.Email.Outgoing.Business.Interactors
             if (daysToRetain > 0)
                 await _outgoingEmailRepository.RemoveProcessedMessagesPastDaysToRetain(daysToRetain);
             else
-                _tracingInteractor.LogError("{0} - Error removing messages past retention days: {1}", _site.Name, "Invalid DaysToRetainAfterProcessed value.");
+                _logger.LogError("{0} - Error removing messages past retention days: {1}", _site.Name, "Invalid DaysToRetainAfterProcessed value.");
         }
 
         public async Task RemoveIssueAttachmentsEmailedAsLinksPastDaysToRemainUnauthenticated(int daysToRemainUnauthenticated)
@@ -182,7 +182,7 @@ namespace Obverel.Services.Email.Outgoing.Business.Interactors
             if (daysToRemainUnauthenticated > 0)
                 await _issueAttachmentRepository.RemoveIssueAttachmentsEmailedAsUnauthenticatedPastDaysToRemainUnauthenticated(daysToRemainUnauthenticated);
             else if (daysToRemainUnauthenticated != 0)
-                _tracingInteractor.LogError("{0} - Error removing messages past retention days: {1}", _site.Name, "Invalid DaysToRetainAfterProcessed value.");
+                _logger.LogError("{0} - Error removing messages past retention days: {1}", _site.Name, "Invalid DaysToRetainAfterProcessed value.");
             
         }
     }
