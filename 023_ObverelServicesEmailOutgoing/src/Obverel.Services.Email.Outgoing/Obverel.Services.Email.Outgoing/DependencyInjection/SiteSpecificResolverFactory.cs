@@ -10,15 +10,15 @@ namespace Obverel.Services.Email.Outgoing.DependencyInjection
 {
     public class SiteSpecificResolverFactory : ISiteSpecificResolverFactory
     {
-        private readonly IServiceProvider _unityContainer;
-        public SiteSpecificResolverFactory(IServiceProvider unityContainer)
+        private readonly IServiceProvider _serviceProvider;
+        public SiteSpecificResolverFactory(IServiceProvider serviceProvider)
         {
-            _unityContainer = unityContainer;
+            _serviceProvider = serviceProvider;
         }
 
         public (ISiteSpecificProcessInteractor, ILicenseComplianceDetailsInteractor) GenerateSiteSpecificDependencies(Site siteToProcess)
         {
-            var siteSpecificServiceProvider = DependencyResolverFactory.GenerateSiteSpecificDependencyResolver(siteToProcess, _unityContainer);
+            var siteSpecificServiceProvider = DependencyResolverFactory.GenerateSiteSpecificDependencyResolver(siteToProcess, _serviceProvider);
             var iSiteSpecificProcessInteractor = siteSpecificServiceProvider.GetRequiredService<ISiteSpecificProcessInteractor>();
             var iLicenseComplianceDetailsInteractor = siteSpecificServiceProvider.GetRequiredService<ILicenseComplianceDetailsInteractor>();
 
