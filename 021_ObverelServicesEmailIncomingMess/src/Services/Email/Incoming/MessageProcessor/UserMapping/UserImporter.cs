@@ -54,9 +54,9 @@ public class UserImporter : IUserImporter
                                                            string userTypeForLogging)
 
     {
-        const string methodName = "c:\\g\\obverel\\obverel\\Services\\Email\\Incoming\\Obverel.Services.Email.Incoming.MessageProcessor\\UserMapping\\UserImporter.cs";
+        const string sourceFilePath = "c:\\g\\obverel\\obverel\\Services\\Email\\Incoming\\Obverel.Services.Email.Incoming.MessageProcessor\\UserMapping\\UserImporter.cs";
 
-        _logger.LogEntry(nameof(HandleUserNotFound), methodName);
+        _logger.LogEntry(nameof(HandleUserNotFound), sourceFilePath);
         _logger.LogIncomingValues((emailAddress,
                                    emailName,
                                    mappingType,
@@ -112,11 +112,11 @@ public class UserImporter : IUserImporter
 
     private MappedUser LogAndReturn(MappedUser user)
     {
-        const string methodName = "c:\\g\\obverel\\obverel\\Services\\Email\\Incoming\\Obverel.Services.Email.Incoming.MessageProcessor\\UserMapping\\UserImporter.cs";
+        const string sourceFilePath = "c:\\g\\obverel\\obverel\\Services\\Email\\Incoming\\Obverel.Services.Email.Incoming.MessageProcessor\\UserMapping\\UserImporter.cs";
 
         _logger.LogOutgoingValues((user));
 
-        _logger.LogExit(nameof(LogAndReturn), methodName);
+        _logger.LogExit(nameof(LogAndReturn), sourceFilePath);
 
         return user;
     }
