@@ -155,8 +155,7 @@ namespace Obverel.Services.Email.Common.Interactors.O365
             var attachmentRequestBuilder = graphServiceClient.Users[apiUserId].Messages[messageId].Attachments[attachmentId];
             var attachmentContentRequest = attachmentRequestBuilder.ToGetRequestInformation();
             attachmentContentRequest.URI = new Uri(attachmentContentRequest.URI.AbsoluteUri + "/$value");
-            var AttachmentContent = await graphServiceClient.RequestAdapter.SendPrimitiveAsync<Stream>(attachmentContentRequest, cancellationToken: default(CancellationToken));
-            return AttachmentContent;
+            return await graphServiceClient.RequestAdapter.SendPrimitiveAsync<Stream>(attachmentContentRequest, cancellationToken: default(CancellationToken));
         }
 
         public async Task SendMessage(string sendingApiUserId, Message message, CancellationToken cancellationToken)

@@ -70,7 +70,7 @@ namespace Obverel.Services.Email.Common.Interactors
         {
             var countOfOutgoingMessagesToProcessPerIteration = emailConfiguration.Sites.CountOfOutgoingMessagesToProcessPerIteration;
 
-            var siteList = emailConfiguration.Sites.SiteSet.Where(site => site.IsOutgoingActive  && string.Compare(site.Version, _serviceVersion, StringComparison.InvariantCultureIgnoreCase) == 0)
+            return emailConfiguration.Sites.SiteSet.Where(site => site.IsOutgoingActive  && string.Compare(site.Version, _serviceVersion, StringComparison.InvariantCultureIgnoreCase) == 0)
                 .Select(site => new Site
                             {
                                                 ConfigurationFilePath = site.ConfigurationFilePath,
@@ -86,8 +86,6 @@ namespace Obverel.Services.Email.Common.Interactors
                                                 Name = site.Name,
                                             }
                                 ).ToList();
-
-            return siteList;
         }
     }
 }
