@@ -72,13 +72,12 @@ namespace Obverel.Services.Email.Incoming.EmailRetriever.Retrievers
                     $"Refresh Token can't be found for mailbox {ServerRetrievalSettings.MailboxId}.");
             }
 
-            var oauthSettings = new OAuthProviderSettings
+            return new OAuthProviderSettings
             {
                 ClientId = oAuthProvider.ClientId,
                 ClientSecret = await GetSecureData(oAuthProvider.ClientSecretId),
                 RefreshToken = await GetSecureData(oAuthProvider.RefreshTokenId.Value)
             };
-            return oauthSettings;
         }
 
         protected async System.Threading.Tasks.Task<string> GetSecureData(Guid secureDataId)

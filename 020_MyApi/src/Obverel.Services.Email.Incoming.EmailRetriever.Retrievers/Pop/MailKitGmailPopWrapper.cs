@@ -60,8 +60,7 @@ namespace Obverel.Services.Email.Incoming.EmailRetriever.Retrievers.Pop
                 throw new ServerNotSupportedException("Pop mailbox does not support UIDL capabilities");
             }
 
-            var messageIdsAndUids = await _client.GetMessageUidsAsync();
-            return messageIdsAndUids;
+            return await _client.GetMessageUidsAsync();
         }
 
         public async Task ConnectToMailServer()
