@@ -163,11 +163,9 @@ namespace Obverel.Services.Email.Incoming.MessageProcessor
             if (!classesEnabled)
                 return default;
 
-            int? defaultClassId = mailboxSettings.DefaultClassId > 0
+            return mailboxSettings.DefaultClassId > 0
                 ? mailboxSettings.DefaultClassId
                 : await parametersRepository.GetDefaultClass();
-
-            return defaultClassId;
         }
     }
 }

@@ -282,8 +282,7 @@ public class UserImporter : IUserImporter
 
     private async Task<IemUser?> GetUserFromSpecifiedSubmitAsUser(string? userId)
     {
-        var user = await _userRepository.GetByUserId(userId!);
-        return user;
+        return await _userRepository.GetByUserId(userId!);
     }
 
     private async Task<IemUser?> TryCreateUserFromActiveDirectory(string emailAddress, string userTypeForLogging)

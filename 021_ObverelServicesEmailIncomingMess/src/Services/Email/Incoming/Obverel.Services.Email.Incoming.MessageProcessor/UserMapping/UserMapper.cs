@@ -120,9 +120,7 @@ namespace Obverel.Services.Email.Incoming.MessageProcessor.UserMapping
         private async Task<IList<MappedUser>> MapCcEmailAddressesToUsers(QueueItem queueItem, MailboxSettings mailboxSettings, int? issueNbr)
         {
             var ccUsers = await queueItem.CcEmailAddresses.SelectAsync(email => MapCcEmailAddressToUser(mailboxSettings, email.Address, email.Name, issueNbr));
-            var filteredCcUsers = ccUsers.Where(u => u?.IemUser != null).ToList();
-
-            return filteredCcUsers;
+            return ccUsers.Where(u => u?.IemUser != null).ToList();
         }
 
         private async Task<MappedUser> MapCcEmailAddressToUser(MailboxSettings mailboxSettings, string ccEmailAddress, string ccEmailName, int? issueNbr)
