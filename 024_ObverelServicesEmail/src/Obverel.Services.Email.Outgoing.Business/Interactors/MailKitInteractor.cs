@@ -378,14 +378,12 @@ public class MailKitInteractor : Obverel.Domain.Business.OutgoingEmail.Interface
             throw new RefreshTokenNotFoundException(string.Format(_refreshTokenCanTBeFoundErrorMessage, this._siteToProcess.Name));
         }
 
-        var secureData = new OAuthProviderSettings
+        return new OAuthProviderSettings
         {
             ClientId = oAuthProvider.ClientId,
             ClientSecret = await this.GetSecureData(oAuthProvider.ClientSecretId),
             RefreshToken = await this.GetSecureData(oAuthProvider.RefreshTokenId.Value)
         };
-
-        return secureData;
     }
 
     /// <summary>

@@ -149,8 +149,7 @@ public class GraphApiSmtpInteractor : ISmtpInteractor, IGraphApiSmtpInteractor
                     }
 
                     await throttler.WaitAsync(cancellationToken);
-                    SentOutgoingEmailResultCodeContainer sendResult = await SendSingleMessage(graphApiInteractor, graphApiUserId, mailServer, message, cancellationToken);
-                    return sendResult;
+                    return await SendSingleMessage(graphApiInteractor, graphApiUserId, mailServer, message, cancellationToken);
                 }
                 catch (ODataError graphException)
                 {

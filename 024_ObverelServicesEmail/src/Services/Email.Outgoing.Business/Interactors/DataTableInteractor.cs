@@ -9,12 +9,10 @@ namespace Obverel.Services.Email.Outgoing.Business.Interactors
     {
         public static IDictionary<string, object> GenerateStoredProcedureParametersForUpdatingEmailAfterSend(DataTable dataTableForSentEmailReturnCodes)
         {
-            IDictionary<string, object> parameters = new Dictionary<string, object>
+            return new Dictionary<string, object>
             {
                 { "@SentMessagesCollection", dataTableForSentEmailReturnCodes }
             };
-
-            return parameters;
         }
 
         public static DataTable GenerateReturnCodeDataTable(IEnumerable<SentOutgoingEmailResultCodeContainer> sentEmailReturnCodes)
