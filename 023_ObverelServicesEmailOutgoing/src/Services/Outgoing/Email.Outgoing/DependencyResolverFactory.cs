@@ -174,8 +174,7 @@ namespace Obverel.Services.Email.Outgoing.DependencyInjection
                             .AddScoped<ICachedParametersRepository, CachedParametersRepository>()
                             .AddScoped<ICacheInteractor, CacheInteractor>(provider =>
                             {
-                                var cache = new CacheInteractor(new MemoryCache(siteToProcess.Name, new NameValueCollection()));
-                                return cache;
+                                return new CacheInteractor(new MemoryCache(siteToProcess.Name, new NameValueCollection()));
                             })
                             .AddScoped<IUserAndGroupTypesRepository, UserAndGroupTypesRepository>(sp => new UserAndGroupTypesRepository(sp.GetRequiredService<IDbConnection>(),
                                                                                 oldContainer.GetRequiredService<ILogger<UserAndGroupTypesRepository>>()))
