@@ -90,7 +90,7 @@ namespace Obverel.Services.Email.Incoming.Common
 
             var results = compiler.Compile(query);
 
-            Logger.LogTrace("Query: {query}, parameters ({parameters})", results.Sql, string.Join(", ", ((System.Collections.Generic.Dictionary<string, object>)results.NamedBindings).Select(b => $"{b.Key} = {b.Value}")));
+            Logger.LogTrace("Query: {query}, parameters ({parameters})", results.Sql, string.Join(", ", results.NamedBindings.Select(b => $"{b.Key} = {b.Value}")));
 
             return results;
 
