@@ -103,9 +103,9 @@ public class AttachmentFilter : IAttachmentFilter
 
     private string GetHashOfContents(Stream attachment)
     {
-        using var sut = SHA256.Create();
+        using var sha256 = SHA256.Create();
         return BitConverter
-            .ToString(sut.ComputeHash(attachment))
+            .ToString(sha256.ComputeHash(attachment))
             .Replace("-", string.Empty);
     }
 }
