@@ -177,12 +177,12 @@ public class ControllerJobTests : IClassFixture<ApiV2Factory>
     }
 
     [Fact]
-    public async Task DeletingALocationIsHandedToItsRepository()
+    public async Task DeletingALocationIsRefusedWithoutALicence()
     {
         var result = await _factory.Controller<LocationsController>().Delete(UnknownIid);
 
-        Assert.Equal(200, Status(result));
-        await _factory.Fake<ILocationsRepository>().Received().Delete(UnknownIid, "admin");
+        Assert.Equal(403, Status(result));
+        await _factory.Fake<ILocationsRepository>().DidNotReceive().Delete(UnknownIid, "admin");
     }
 
     [Fact]

@@ -9,7 +9,7 @@ using Xunit;
 
 namespace Obverel.ApiV2.Tests;
 
-/// <summary>The locations' writes (jobs in development: <c>FEATURE_INDEV</c> is set) over HTTP, past the licence check, called by a system administrator.</summary>
+/// <summary>The locations' writes (jobs in development: <c>FEATURE_INDEV</c> is set) over HTTP, past the licence check, called by a system administrator (a delete also by an agent, who lacks the right).</summary>
 public class LocationJobTests : IClassFixture<InDevelopmentApiV2Factory>
 {
     private readonly InDevelopmentApiV2Factory _factory;
@@ -52,5 +52,14 @@ public class LocationJobTests : IClassFixture<InDevelopmentApiV2Factory>
         Assert.True(status == HttpStatusCode.OK, status + " " + body);
         Assert.Equal("Main office", (string)body["data"]["name"]);
         Assert.Equal((8, "HQ", "Main office", "SW1"), (updated.Iid, updated.Id, updated.Name, updated.Zip));
+    }
+
+    [Fact]
+    public async Task ALocationIsNotDeletedByAnAgentWithoutTheDeleteRight()
+    {
+        var (status, body) = await _factory.Client("agent").Send(HttpMethod.Delete, "/Locations/8");
+
+        Assert.True(status == HttpStatusCode.Forbidden, status + " " + body);
+        await _locations.DidNotReceiveWithAnyArgs().Delete(default, default);
     }
 }

@@ -4,6 +4,7 @@ using Obverel.Domain.Business.Authorization.Interfaces;
 using Obverel.Domain.Business.Locations.Interfaces;
 using Obverel.Domain.DataAccess.Repository.Interfaces;
 using Obverel.Domain.Models;
+using Obverel.Domain.Models.Authorization;
 using Microsoft.Extensions.Logging;
 
 namespace Obverel.Domain.Business.Locations
@@ -11,6 +12,7 @@ namespace Obverel.Domain.Business.Locations
     public class DeleteLocationsInteractor : IDeleteLocationsInteractor
     {
         private readonly ILocationsRepository _locationsRepository;
+        private readonly IClaimsAuthorizer _claimsAuthorizer;
         private readonly ILogger<DeleteLocationsInteractor> _logger;
 
         public DeleteLocationsInteractor(
@@ -19,6 +21,7 @@ namespace Obverel.Domain.Business.Locations
             ILogger<DeleteLocationsInteractor> logger)
         {
             _locationsRepository = locationsRepository;
+            _claimsAuthorizer = claimsAuthorizer;
             _logger = logger;
         }
 
@@ -26,6 +29,10 @@ namespace Obverel.Domain.Business.Locations
         {
             try
             {
+                if (!await _claimsAuthorizer.DoesUserHavePermissionsRequiredByClaim(AuthorizationClaim.LocationDelete, initiatingUserId))
+                {
+                    return new ServiceLayerResponse<int>().AddInfo<Unauthorized>("User is not authorized to delete a Location");
+                }
                 await _locationsRepository.Delete(iid, initiatingUserId);
                 return new ServiceLayerResponse<int>().SetData(iid);
             }
