@@ -96,7 +96,7 @@ public class SavedSearchAssetInteractor : ISavedSearchAssetInteractor
                     return response.AddInfo<Unauthorized>("User is not authorized to search Assets.");
                 }
 
-                var isDomainOfIssueAuthorized = await _entityClaimsAuthorizer.Authorize(EntityType.SavedSearch, EntityClaim.SavedSearch_QueryItem, contextIssue.ToString(), initiatingUser);
+                var isDomainOfIssueAuthorized = await _entityClaimsAuthorizer.Authorize(EntityType.Issue, EntityClaim.IssueView, contextIssue.ToString(), initiatingUser);
                 if (!isDomainOfIssueAuthorized)
                 {
                     return response.AddInfo<NotFound>(string.Empty);
