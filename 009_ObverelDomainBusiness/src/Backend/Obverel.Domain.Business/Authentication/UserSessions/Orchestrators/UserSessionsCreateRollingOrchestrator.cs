@@ -64,7 +64,7 @@ public class UserSessionsCreateRollingOrchestrator : IUserSessionsCreateRollingO
 
         var sessionId = Guid.NewGuid().ToString("D");
 
-        var validMinutes = _parameterInteractor.GetApplicationParameterValueOrDefaultAsInt32(Globals.ApplicationParameter.AuthenticationMfaOtpMagicTokenExpirationInMinutes, defaultValue: 120, false);
+        var validMinutes = _parameterInteractor.GetApplicationParameterValueOrDefaultAsInt32(Globals.ApplicationParameter.SESSION_TIMEOUT_IN_MINUTES, defaultValue: 120, false);
         var expirationDateUtc = _dateInteractor.GetUtcNow().AddMinutes(validMinutes);
         var expirationDateLocal = _dateInteractor.ToLocalTime(expirationDateUtc);
 
