@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Security.Cryptography;
 
 using Obverel.Domain.Models.IdentityManagement;
 using Obverel.Domain.Models.Licensing.Interfaces;
@@ -99,11 +100,12 @@ namespace Obverel.Domain.Business.ActiveDirectory.Models
 		public string UserDef3 { get; }
 		public bool? IsMappedToExistingUser { get; }
 		public UserType UserType { get; }
+		private readonly string _defaultPasswordSecret = Convert.ToHexString(RandomNumberGenerator.GetBytes(16));
 		public string Password
 		{
 			get
 			{
-				var defaultPassword = $"X{UserId}X";
+				var defaultPassword = $"X{_defaultPasswordSecret}X";
 				return defaultPassword.ToUpperInvariant();
 			}
 		}
