@@ -55,6 +55,15 @@ public class LocationJobTests : IClassFixture<InDevelopmentApiV2Factory>
     }
 
     [Fact]
+    public async Task ALocationIsDeleted()
+    {
+        var (status, body) = await _factory.Client().Send(HttpMethod.Delete, "/Locations/8");
+
+        Assert.True(status == HttpStatusCode.OK, status + " " + body);
+        await _locations.Received().Delete(8, "admin");
+    }
+
+    [Fact]
     public async Task ALocationIsNotDeletedByAnAgentWithoutTheDeleteRight()
     {
         var (status, body) = await _factory.Client("agent").Send(HttpMethod.Delete, "/Locations/8");
