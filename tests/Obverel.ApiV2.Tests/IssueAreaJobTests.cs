@@ -1,6 +1,8 @@
 using System.Net;
 using System.Net.Http.Json;
+using System.Transactions;
 using NSubstitute;
+using NSubstitute.ExceptionExtensions;
 using Obverel.Domain.DataAccess.Models;
 using Obverel.Domain.DataAccess.Models.IssueHub;
 using Obverel.Domain.DataAccess.Models.SpecialFunctions;
@@ -207,6 +209,29 @@ public class IssueAreaJobTests : IClassFixture<LicensedApiV2Factory>
     }
 
     [Fact]
+    public async Task AnIssueWhoseAuditCannotBeSavedIsNotCommitted()
+    {
+        var transaction = new RecordingResource();
+        _factory.Fake<IIssueSaveRepository>().SaveIssueData(Arg.Is<CreateIssue>(i => i.Subject == "Disk full"))
+            .Returns(502).AndDoes(_ => transaction.Enlist());
+        ArrangeIssueTypeWithForm();
+        _factory.Fake<IIssueTypeRepository>().DoAllExist(Arg.Is<List<int>>(l => l.SequenceEqual(new[] { 3 }))).Returns(true);
+        _factory.Fake<IOrganizationRepository>().IsUserMemberOfOrganization("admin", 4).Returns(true);
+        _factory.Fake<IIssueSlaRepository>().GetAssetsOnIssue(502).Returns(new AssetsOnIssue { IssueIid = 502 });
+        _factory.Fake<IIssueAuditCreateRepository>().GetDisplayValuesForAuditableFields(Arg.Is<AuditIssueRequest>(r => r.Subject == "Disk full"), Arg.Any<IEnumerable<AuditField>>())
+            .Returns(new ViewAuditableFields { SubmittedById = "admin", Description = "Volume D is at 100%" });
+        _factory.Fake<IIssueAuditCreateRepository>().BulkInsertIssueAudits(Arg.Is<IEnumerable<GenericIssueAudit>>(a => a.Any(x => x.IssueNbr == 502)))
+            .ThrowsAsync(new InvalidOperationException("The connection was lost."));
+        await ArrangeIssueSearch(new ViewIssue { IssueNumber = 502, Subject = "Disk full", IssueForm = new ReferencedEntityIntId { Id = 11 } });
+
+        var response = await _factory.Client().PostAsJsonAsync("/Issues/Create",
+            new { subject = "Disk full", description = "Volume D is at 100%", issueTypeIid = 3, organizationIid = 4 });
+
+        Assert.False(response.IsSuccessStatusCode, await response.Content.ReadAsStringAsync());
+        Assert.Equal("rollback", transaction.Outcome);
+    }
+
+    [Fact]
     public async Task AnIssueIsCreatedWithTwoTextFields()
     {
         var saved = _factory.Fake<IIssueSaveRepository>();
@@ -250,6 +275,22 @@ public class IssueAreaJobTests : IClassFixture<LicensedApiV2Factory>
         _factory.Fake<IIssueAssetRepository>().Search(Arg.Any<AdvancedRootFilter<AssetFilter, AssetSortOptions>>(), issue.IssueNumber).Returns(new Paged<ViewAsset>(0));
         _factory.Fake<IIssueRepository>().Search(Arg.Is<AdvancedIssueRootFilter>(f => f.Filter.Iid.Values.Contains(issue.IssueNumber)), Arg.Any<IssueVisibilitySettings>())
             .Returns(new Paged<ViewIssue>(1, issue));
+    }
+
+    /// <summary>Stands for the database's work in the ambient transaction: records whether it was committed or rolled back.</summary>
+    private sealed class RecordingResource : IEnlistmentNotification
+    {
+        public string Outcome { get; private set; }
+
+        public void Enlist() => Transaction.Current.EnlistVolatile(this, EnlistmentOptions.None);
+
+        public void Prepare(PreparingEnlistment preparingEnlistment) => preparingEnlistment.Prepared();
+
+        public void Commit(Enlistment enlistment) { Outcome = "commit"; enlistment.Done(); }
+
+        public void Rollback(Enlistment enlistment) { Outcome = "rollback"; enlistment.Done(); }
+
+        public void InDoubt(Enlistment enlistment) => enlistment.Done();
     }
 
     private static async Task AssertOk(HttpResponseMessage response, params string[] expected)
