@@ -4,6 +4,7 @@ using Obverel.Domain.DataAccess.Models.Attachments;
 using Obverel.Domain.DataAccess.Repository.Attachments.Issues;
 using Obverel.Domain.DataAccess.Repository.IssueHub;
 using Obverel.Domain.DataAccess.Repository.Authentication;
+using Obverel.Domain.DataAccess.Repository.Causes;
 using Obverel.Domain.DataAccess.Repository.Issues.GlobalIssues;
 using Obverel.Domain.DataAccess.Repository.Issues;
 using Obverel.Domain.DataAccess.Repository.Issues.Notes;
@@ -16,6 +17,7 @@ using Obverel.Domain.DataAccess.Repository.Subtypes;
 using Obverel.Domain.DataAccess.Repository.Tasks;
 using Obverel.Domain.Models;
 using Obverel.Domain.Models.AuthenticationProvider;
+using Obverel.Domain.Models.Causes;
 using Obverel.Domain.Models.Filters;
 using Obverel.Domain.Models.Filters.FieldFilters;
 using Obverel.Domain.Models.Issue;
@@ -145,6 +147,18 @@ public class RepositorySqlTests
         Assert.Contains("7", _db.Last.Values);
         var task = Assert.Single(page.Items);
         Assert.Equal((7, "Call O'Neil", "Yes/No", 1), (task.Id, task.Name, task.Type, page.TotalItems));
+    }
+
+    [Fact]
+    public async Task CauseSearch_SortedByIidOrdersByTheIdColumn()
+    {
+        _db.Results.Enqueue(FakeConnection.Rows([("Id", 3), ("Name", "Power"), ("TotalItems", 1)]));
+        var repository = new CauseRepository(_db, NullLogger<CauseRepository>.Instance);
+
+        var page = await repository.Search(new CauseFilter { Sort = CauseSortOptions.Iid, PageNumber = 1, PageSize = 10 });
+
+        Assert.Contains("ORDER BY [Id]", _db.Last.CommandText);
+        Assert.Equal(3, Assert.Single(page.Items).Id);
     }
 
     [Fact]

@@ -38,7 +38,8 @@ public class PriorityRepository : DapperRepository, IPriorityRepository
         var baseQuery = GetBaseQuery();
         var sqlSortOptions = new Dictionary<PrioritySortOptions, string>
         {
-            {PrioritySortOptions.Id, "Id"}
+            {PrioritySortOptions.Id, "Id"},
+            {PrioritySortOptions.Iid, "Id"}
         };
 
         var compiled = Compile(baseQuery

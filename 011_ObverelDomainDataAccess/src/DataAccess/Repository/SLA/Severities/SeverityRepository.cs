@@ -23,7 +23,7 @@ namespace Obverel.Domain.DataAccess.Repository.SLA.Severities
         public async Task<Paged<ViewSeverity>> Search(SeverityRootFilter filter)
         {
 
-            Dictionary<SeveritySortOptions, string> sortMappings = new Dictionary<SeveritySortOptions, string> { { (SeveritySortOptions)SeveritySortOptions.Id, "Id" } };
+            Dictionary<SeveritySortOptions, string> sortMappings = new Dictionary<SeveritySortOptions, string> { { (SeveritySortOptions)SeveritySortOptions.Id, "Id" }, { SeveritySortOptions.Iid, "Id" } };
 
             Query query = GetBaseQuery()
                 .AddAdvancedFilter(filter.Filter, AddFilters)

@@ -25,6 +25,7 @@ namespace Obverel.Domain.DataAccess.Repository.Causes
             var sortMappings = new Dictionary<CauseSortOptions, SortMapping>
             {
                 { CauseSortOptions.Id, new SortMapping { SortValue = "Id", IsRaw = false } },
+                { CauseSortOptions.Iid, new SortMapping { SortValue = "Id", IsRaw = false } },
                 { CauseSortOptions.ModifiedDateOrCreatedDate, new SortMapping { SortValue = "CASE WHEN [ModifiedDate] IS NULL THEN [CreatedDate] ELSE [ModifiedDate] END", IsRaw = true } },
             };
 

@@ -55,7 +55,8 @@ namespace Obverel.Domain.DataAccess.Repository.Classes
         {
             var sortMappings = new Dictionary<ClassSortOptions, string>
             {
-                { ClassSortOptions.Id, "Id" }
+                { ClassSortOptions.Id, "Id" },
+                { ClassSortOptions.Iid, "Id" }
             };
 
             var query = Compile(GetBaseQuery()
