@@ -1,6 +1,5 @@
 using System.Net;
 using System.Net.Http.Json;
-using System.Transactions;
 using NSubstitute;
 using NSubstitute.ExceptionExtensions;
 using Obverel.Domain.DataAccess.Models;
@@ -37,6 +36,7 @@ using Obverel.Domain.Models.IssueTypes;
 using Obverel.Domain.Models.Notes;
 using Obverel.Domain.Models.UserDefinedFields;
 using Obverel.Domain.Models.UserDefinedFields.Issue;
+using Obverel.Foundation.Tests;
 using Xunit;
 
 namespace Obverel.ApiV2.Tests;
@@ -275,22 +275,6 @@ public class IssueAreaJobTests : IClassFixture<LicensedApiV2Factory>
         _factory.Fake<IIssueAssetRepository>().Search(Arg.Any<AdvancedRootFilter<AssetFilter, AssetSortOptions>>(), issue.IssueNumber).Returns(new Paged<ViewAsset>(0));
         _factory.Fake<IIssueRepository>().Search(Arg.Is<AdvancedIssueRootFilter>(f => f.Filter.Iid.Values.Contains(issue.IssueNumber)), Arg.Any<IssueVisibilitySettings>())
             .Returns(new Paged<ViewIssue>(1, issue));
-    }
-
-    /// <summary>Stands for the database's work in the ambient transaction: records whether it was committed or rolled back.</summary>
-    private sealed class RecordingResource : IEnlistmentNotification
-    {
-        public string Outcome { get; private set; }
-
-        public void Enlist() => Transaction.Current.EnlistVolatile(this, EnlistmentOptions.None);
-
-        public void Prepare(PreparingEnlistment preparingEnlistment) => preparingEnlistment.Prepared();
-
-        public void Commit(Enlistment enlistment) { Outcome = "commit"; enlistment.Done(); }
-
-        public void Rollback(Enlistment enlistment) { Outcome = "rollback"; enlistment.Done(); }
-
-        public void InDoubt(Enlistment enlistment) => enlistment.Done();
     }
 
     private static async Task AssertOk(HttpResponseMessage response, params string[] expected)

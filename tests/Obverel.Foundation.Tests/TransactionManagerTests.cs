@@ -36,19 +36,4 @@ public class TransactionManagerTests
 
         Assert.Equal("rollback", resource.Outcome);
     }
-
-    private sealed class RecordingResource : IEnlistmentNotification
-    {
-        public string Outcome { get; private set; }
-
-        public void Enlist() => Transaction.Current.EnlistVolatile(this, EnlistmentOptions.None);
-
-        public void Prepare(PreparingEnlistment preparingEnlistment) => preparingEnlistment.Prepared();
-
-        public void Commit(Enlistment enlistment) { Outcome = "commit"; enlistment.Done(); }
-
-        public void Rollback(Enlistment enlistment) { Outcome = "rollback"; enlistment.Done(); }
-
-        public void InDoubt(Enlistment enlistment) => enlistment.Done();
-    }
 }
