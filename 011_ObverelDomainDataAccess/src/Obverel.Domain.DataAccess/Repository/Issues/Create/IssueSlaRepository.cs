@@ -110,15 +110,7 @@ public class IssueSlaRepository(IDbConnection connection, ILogger<DapperReposito
             );
 
         var spCompile = Compile(insertQuery);
-        await _connection.ExecuteScalarAsync(spCompile.Sql, spCompile.NamedBindings);
-
-        var idCompile = Compile(new Query("ServiceLevelIssues")
-            .Select("SLIssuesID")
-            .Where("IssueNbr", serviceLevelIssue.IssueIid)
-            .Limit(1)
-            .OrderByDesc("SLIssuesID"));
-
-        return await _connection.ExecuteScalarAsync<int>(idCompile.Sql, idCompile.NamedBindings);
+        return await _connection.ExecuteScalarAsync<int>(spCompile.Sql + "; SELECT SCOPE_IDENTITY();", spCompile.NamedBindings);
     }
 
     public async Task<int> UpdateServiceLevelIssue(UpdateServiceLevelIssue request)

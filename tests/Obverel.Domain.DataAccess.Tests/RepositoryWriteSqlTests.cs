@@ -1,0 +1,30 @@
+using Microsoft.Extensions.Logging.Abstractions;
+using Obverel.Domain.DataAccess.Repository;
+using Obverel.Domain.DataAccess.Repository.Issues.Create;
+using Obverel.Domain.Models.Issue.Create.ServiceLevelIssues;
+using Xunit;
+
+namespace Obverel.Domain.DataAccess.Tests;
+
+/// <summary>
+/// The commands that the repositories send to write rows (inserts that hand back the new row's id, imports),
+/// run against a recording connection.
+/// </summary>
+public class RepositoryWriteSqlTests
+{
+    private readonly FakeConnection _db = new();
+
+    [Fact]
+    public async Task ServiceLevelIssueCreate_ReturnsTheIdOfItsOwnInsert()
+    {
+        _db.Results.Enqueue(42);
+        var repository = new IssueSlaRepository(_db, NullLogger<DapperRepository>.Instance);
+
+        var id = await repository.CreateServiceLevelIssue(new CreateServiceLevelIssue { IssueIid = 12, SeverityIid = 2, AgreementIid = 3 });
+
+        Assert.Equal(42, id);
+        var insert = Assert.Single(_db.Commands);
+        Assert.Contains("INSERT INTO [ServiceLevelIssues]", insert.CommandText);
+        Assert.Contains("SCOPE_IDENTITY()", insert.CommandText);
+    }
+}
