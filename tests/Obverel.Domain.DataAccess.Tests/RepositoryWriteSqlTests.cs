@@ -1,7 +1,10 @@
+using System.Text.Json;
 using Microsoft.Extensions.Logging.Abstractions;
 using Obverel.Domain.DataAccess.Repository;
 using Obverel.Domain.DataAccess.Repository.Issues.Create;
+using Obverel.Domain.DataAccess.Repository.Regions.Import;
 using Obverel.Domain.Models.Issue.Create.ServiceLevelIssues;
+using Obverel.Domain.Models.Region;
 using Xunit;
 
 namespace Obverel.Domain.DataAccess.Tests;
@@ -26,5 +29,16 @@ public class RepositoryWriteSqlTests
         var insert = Assert.Single(_db.Commands);
         Assert.Contains("INSERT INTO [ServiceLevelIssues]", insert.CommandText);
         Assert.Contains("SCOPE_IDENTITY()", insert.CommandText);
+    }
+
+    [Fact]
+    public async Task RegionImport_StoresCodeAndNameEncodedAsASingleCreateDoes()
+    {
+        var repository = new RegionImportRepository(_db, NullLogger<RegionImportRepository>.Instance);
+
+        await repository.ImportRegions([new CreateRegion { Code = "R&D", Name = "O'Neil <North>" }], "admin");
+
+        var region = Assert.Single(JsonSerializer.Deserialize<List<CreateRegion>>((string)_db.Last["json"]));
+        Assert.Equal(("R&amp;D", "O''Neil &lt;North&gt;"), (region.Code, region.Name));
     }
 }

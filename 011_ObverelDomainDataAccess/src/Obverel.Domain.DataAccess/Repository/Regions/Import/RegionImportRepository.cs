@@ -1,5 +1,6 @@
 using Dapper;
 using Obverel.Domain.DataAccess.Repository.Regions.Import.Interface;
+using static Obverel.Domain.Encoding.LegacyEncoding;
 using Obverel.Domain.Models.Region;
 using Microsoft.Extensions.Logging;
 using System.Data;
@@ -26,7 +27,7 @@ public class RegionImportRepository(IDbConnection connection, ILogger<RegionImpo
             _jsonInsert,
             new
             {
-                json = JsonSerializer.Serialize(regionsToImport),
+                json = JsonSerializer.Serialize(regionsToImport.Select(r => new CreateRegion { Code = HtmlEncoderExcludingApostropheAndIncludingBracketsAndDoubleApostrophe.Encode(r.Code), Name = HtmlEncoderExcludingApostropheAndIncludingBracketsAndDoubleApostrophe.Encode(r.Name) })),
                 createdBy = initiatingUserId,
             });
     }
