@@ -1,8 +1,11 @@
 using Microsoft.Extensions.Logging.Abstractions;
 using Obverel.Domain.DataAccess.Repository.Issues;
+using Obverel.Domain.DataAccess.Repository.QuickNote;
+using Obverel.Domain.Models.Filters.FieldFilters;
 using Obverel.Domain.Models.Issue;
 using Obverel.Domain.Models.Issue.Visibility;
 using Obverel.Domain.Models.Permissions;
+using Obverel.Domain.Models.QuickNote;
 using Xunit;
 
 namespace Obverel.Domain.DataAccess.Tests;
@@ -29,5 +32,17 @@ public class RepositorySearchSqlTests
 
         Assert.Contains("[i].[vSubmitterDepartmentIid] = [s].[ValueIid]", _db.Last.CommandText);
         Assert.DoesNotContain("[i].[vAssigneeDepartmentIid] = [s].[ValueIid]", _db.Last.CommandText);
+    }
+
+    [Fact]
+    public async Task QuickNoteUserShareSearch_FiltersTheShareIdOfTheUserShares()
+    {
+        _db.Results.Enqueue("owner");
+        var repository = new QuickNoteShareRepository(_db, null, NullLogger<QuickNoteShareRepository>.Instance);
+
+        await repository.SearchUsers(new QuickNoteShareWithUserFilter { QuickNoteId = 3, ShareId = 8, PageNumber = 1, PageSize = 10 }, "jdoe");
+
+        Assert.Contains("[DisplayableUsersWithIsShared].[ShareId] IN (@p", _db.Last.CommandText);
+        Assert.DoesNotContain("AlreadySharedWithGroups", _db.Last.CommandText);
     }
 }
