@@ -83,6 +83,21 @@ public class OrganizationJobTests : IClassFixture<LicensedApiV2Factory>
     }
 
     [Fact]
+    public async Task PatchingTheReplyToAddressOfAMissingOrganizationIsRefusedAsInvalid()
+    {
+        _organizations.ClearReceivedCalls();
+
+        var (status, body) = await _factory.Client().Send(HttpMethod.Patch, "/Organizations/99", new[]
+        {
+            new PatchOrganizationDTO { Op = PatchOperation.Replace, Path = "/ReplyToEmailAddress", Value = "help@acme.example" },
+            new PatchOrganizationDTO { Op = PatchOperation.Replace, Path = "/ReplyToEmailName", Value = "Acme Help" }
+        });
+
+        Assert.True(status == HttpStatusCode.BadRequest && body.ToJsonString().Contains("does not correspond to an existing Organization"), status + " " + body);
+        await _organizations.DidNotReceive().Patch(Arg.Any<PatchOrganizationRequest>(), Arg.Any<string>());
+    }
+
+    [Fact]
     public async Task OrganizationsAskedForPageZeroAreRefusedWithoutReadingThem()
     {
         _organizations.ClearReceivedCalls();
