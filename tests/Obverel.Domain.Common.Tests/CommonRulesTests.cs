@@ -4,10 +4,12 @@ using Obverel.Domain.Common.ExtensionMethods;
 using Obverel.Domain.Common.Functional;
 using Obverel.Domain.Common.Infrastructure.Caching;
 using Obverel.Domain.Common.Interactors;
+using Obverel.Domain.Common.Linq;
 using Obverel.Domain.Common.Resolvers.User;
 using Obverel.Domain.Common.Utilities;
 using Obverel.Domain.Common.Validation;
 using Obverel.Domain.Models.User.Interfaces;
+using System.Linq.Expressions;
 using Xunit;
 using static Obverel.Domain.Common.Validation.DTOValidationResult;
 
@@ -165,5 +167,23 @@ public class DateConversionTests
         var summerNoonUtc = new DateTimeOffset(2024, 7, 1, 12, 0, 0, TimeSpan.Zero);
 
         Assert.Equal(new DateTime(2024, 7, 1, 13, 0, 0), summerNoonUtc.ConvertFromTimeZone("GMT Standard Time"));
+    }
+}
+
+public class LinqConversionTests
+{
+    public class Stored { public string Name { get; set; } = ""; }
+
+    public class Shown { public string Name { get; set; } = ""; }
+
+    [Fact]
+    public void AConditionNamingAStaticMemberIsConvertedToTheOtherType()
+    {
+        Expression<Func<Stored, bool>> named = s => s.Name != string.Empty;
+
+        var converted = named.Convert<Stored, Shown>().Compile();
+
+        Assert.True(converted(new Shown { Name = "Acme" }));
+        Assert.False(converted(new Shown()));
     }
 }
