@@ -1,4 +1,5 @@
 using System.Data;
+using System.Runtime.Caching;
 using Microsoft.Extensions.Logging.Abstractions;
 using Obverel.Domain.DataAccess.Models.Attachments;
 using Obverel.Domain.DataAccess.Repository.Attachments.Issues;
@@ -277,5 +278,15 @@ public class RepositorySqlTests
 
         Assert.False(await repository.IsIncomingEmailEnabled());
         Assert.Equal("ProcessIncomingEmail", _db.Last["parameterName"]);
+    }
+
+    [Fact]
+    public void ACachedParameterReadWithADefaultKeepsThatDefaultToItself()
+    {
+        using var cache = new CacheInteractor(new MemoryCache("parameters"));
+        var parameters = new Repository.CachedParametersRepository(new Repository.ParametersRepository(_db, NullLogger<Repository.ParametersRepository>.Instance), cache);
+
+        Assert.Equal("True", parameters.GetParameterValueAsStringSync("SimplifiedEmail", "True"));
+        Assert.Null(parameters.GetParameterValueAsStringSync("SimplifiedEmail"));
     }
 }

@@ -102,16 +102,16 @@ public class CachedParametersRepository : ICachedParametersRepository, IParamete
     {
         return _cacheInteractor.GetOrSet(
             GetCacheKeyForParameter(parameter),
-            () => ((IParametersRepositorySync)_parametersRepository).GetParameterValueAsStringSync(parameter, defaultValue)
-        );
+            () => ((IParametersRepositorySync)_parametersRepository).GetParameterValueAsStringSync(parameter)
+        ) ?? defaultValue!;
     }
 
     public string GetParameterValueAsStringSync(string parameter, string? defaultValue = null)
     {
         return _cacheInteractor.GetOrSet(
             GetCacheKeyForParameter(parameter),
-            () => ((IParametersRepositorySync)_parametersRepository).GetParameterValueAsStringSync(parameter, defaultValue)
-        );
+            () => ((IParametersRepositorySync)_parametersRepository).GetParameterValueAsStringSync(parameter)
+        ) ?? defaultValue!;
     }
 
     public int GetParameterValueAsIntSync(Globals.ApplicationParameter parameter, int defaultValue = 0)
