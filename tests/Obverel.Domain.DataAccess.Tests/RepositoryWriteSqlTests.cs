@@ -2,8 +2,10 @@ using System.Text.Json;
 using Microsoft.Extensions.Logging.Abstractions;
 using Obverel.Domain.DataAccess.Repository;
 using Obverel.Domain.DataAccess.Repository.Issues.Create;
+using Obverel.Domain.DataAccess.Repository.Issues.History;
 using Obverel.Domain.DataAccess.Repository.Regions.Import;
 using Obverel.Domain.Models.Issue.Create.ServiceLevelIssues;
+using Obverel.Domain.Models.Issue.History.IssueAuditHistory;
 using Obverel.Domain.Models.Region;
 using Xunit;
 
@@ -40,5 +42,19 @@ public class RepositoryWriteSqlTests
 
         var region = Assert.Single(JsonSerializer.Deserialize<List<CreateRegion>>((string)_db.Last["json"]));
         Assert.Equal(("R&amp;D", "O''Neil &lt;North&gt;"), (region.Code, region.Name));
+    }
+
+    [Fact]
+    public async Task IssueAuditBulkInsert_NumbersTheAuditsInInputOrderSoLargeFieldsGetTheirOwnAuditId()
+    {
+        _db.Results.Enqueue(FakeConnection.Rows([("AuditID", 11)], [("AuditID", 10)]));
+        var repository = new IssueAuditCreateRepository(_db, NullLogger<IssueAuditCreateRepository>.Instance);
+
+        await repository.BulkInsertIssueAudits([
+            new GenericIssueAudit { IssueNbr = 5, Type = "Description", AuditField = AuditField.IssueDescription, OldValue = "old", NewValue = "new" },
+            new GenericIssueAudit { IssueNbr = 5, Type = "Status", AuditField = AuditField.Status, OldValue = "Open", NewValue = "Closed" }]);
+
+        Assert.Contains("ORDER BY CAST(j.[key] AS INT)", _db.Commands[0].CommandText);
+        Assert.All(JsonSerializer.Deserialize<List<LargeFieldIssueAudit>>((string)_db.Last["json"]), f => Assert.Equal(10, f.AuditID));
     }
 }
