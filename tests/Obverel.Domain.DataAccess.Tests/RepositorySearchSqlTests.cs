@@ -1,10 +1,12 @@
 using Microsoft.Extensions.Logging.Abstractions;
 using Obverel.Domain.DataAccess.Repository.Issues;
+using Obverel.Domain.DataAccess.Repository.Priorities;
 using Obverel.Domain.DataAccess.Repository.QuickNote;
 using Obverel.Domain.Models.Filters.FieldFilters;
 using Obverel.Domain.Models.Issue;
 using Obverel.Domain.Models.Issue.Visibility;
 using Obverel.Domain.Models.Permissions;
+using Obverel.Domain.Models.Priorities;
 using Obverel.Domain.Models.QuickNote;
 using Xunit;
 
@@ -44,5 +46,17 @@ public class RepositorySearchSqlTests
 
         Assert.Contains("[DisplayableUsersWithIsShared].[ShareId] IN (@p", _db.Last.CommandText);
         Assert.DoesNotContain("AlreadySharedWithGroups", _db.Last.CommandText);
+    }
+
+    [Fact]
+    public async Task PrioritySearch_FiltersTheCreatorAndModifierOnTheJoinedUsers()
+    {
+        var repository = new PriorityRepository(_db, NullLogger<PriorityRepository>.Instance);
+        var user = new IntFilter { Type = IntMatchType.EqualTo, Values = [4] };
+
+        await repository.Search(new PriorityRootFilter { Filter = new PriorityFilter { CreatedByUserIid = user, ModifiedByUserIid = user }, PageNumber = 1, PageSize = 10 });
+
+        Assert.Contains("[CBU].[UserNbr] = @p", _db.Last.CommandText);
+        Assert.Contains("[MBU].[UserNbr] = @p", _db.Last.CommandText);
     }
 }
