@@ -2,12 +2,14 @@ using Microsoft.Extensions.Logging.Abstractions;
 using Obverel.Domain.DataAccess.Repository.Issues;
 using Obverel.Domain.DataAccess.Repository.Priorities;
 using Obverel.Domain.DataAccess.Repository.QuickNote;
+using Obverel.Domain.DataAccess.Repository.UserDefined.Issue.ListItems;
 using Obverel.Domain.Models.Filters.FieldFilters;
 using Obverel.Domain.Models.Issue;
 using Obverel.Domain.Models.Issue.Visibility;
 using Obverel.Domain.Models.Permissions;
 using Obverel.Domain.Models.Priorities;
 using Obverel.Domain.Models.QuickNote;
+using Obverel.Domain.Models.UserDefinedFields.Issue.ListItems;
 using Xunit;
 
 namespace Obverel.Domain.DataAccess.Tests;
@@ -58,5 +60,15 @@ public class RepositorySearchSqlTests
 
         Assert.Contains("[CBU].[UserNbr] = @p", _db.Last.CommandText);
         Assert.Contains("[MBU].[UserNbr] = @p", _db.Last.CommandText);
+    }
+
+    [Fact]
+    public async Task UdfListItemSearch_SortedByDisplayOrderOrdersByTheDisplayOrderColumn()
+    {
+        var repository = new UdfListItemsRepository(_db, NullLogger<UdfListItemsRepository>.Instance);
+
+        await repository.Search(new AdvancedUdfListItemRootFilter { Sort = UdfListItemSortOption.DisplayOrder, PageNumber = 1, PageSize = 10 });
+
+        Assert.Contains("ORDER BY [DisplayOrder]", _db.Last.CommandText);
     }
 }
