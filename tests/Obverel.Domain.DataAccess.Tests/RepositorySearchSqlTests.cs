@@ -1,11 +1,13 @@
 using Microsoft.Extensions.Logging.Abstractions;
 using Obverel.Domain.DataAccess.Repository.Issues;
+using Obverel.Domain.DataAccess.Repository.KnowledgeBase;
 using Obverel.Domain.DataAccess.Repository.Priorities;
 using Obverel.Domain.DataAccess.Repository.QuickNote;
 using Obverel.Domain.DataAccess.Repository.UserDefined.Issue.ListItems;
 using Obverel.Domain.Models.Filters.FieldFilters;
 using Obverel.Domain.Models.Issue;
 using Obverel.Domain.Models.Issue.Visibility;
+using Obverel.Domain.Models.KnowledgeBase;
 using Obverel.Domain.Models.Permissions;
 using Obverel.Domain.Models.Priorities;
 using Obverel.Domain.Models.QuickNote;
@@ -70,5 +72,16 @@ public class RepositorySearchSqlTests
         await repository.Search(new AdvancedUdfListItemRootFilter { Sort = UdfListItemSortOption.DisplayOrder, PageNumber = 1, PageSize = 10 });
 
         Assert.Contains("ORDER BY [DisplayOrder]", _db.Last.CommandText);
+    }
+
+    [Fact]
+    public async Task KnowledgeBaseCategoryPage_FiltersTheIdOnTheCategoryIdColumn()
+    {
+        _db.Results.Enqueue(FakeConnection.Rows([("Id", 3), ("Name", "Printers"), ("TotalItems", 1)]));
+        var repository = new KnowledgeBaseRepository(_db, NullLogger<KnowledgeBaseRepository>.Instance);
+
+        await repository.GetCategoriesPaged(new KnowledgeBaseCategoryFilter { Id = new IntFilter { Type = IntMatchType.EqualTo, Values = [3] }, PageNumber = 1, PageSize = 10 });
+
+        Assert.Contains("[CategoryID] = @p", _db.Last.CommandText);
     }
 }
