@@ -84,4 +84,16 @@ public class RepositorySearchSqlTests
 
         Assert.Contains("[CategoryID] = @p", _db.Last.CommandText);
     }
+
+    [Fact]
+    public async Task IssueSearch_TheSuppressEmailFilterNamesTheNoEmailColumn()
+    {
+        var repository = new IssueRepository(_db, NullLogger<IssueRepository>.Instance, null);
+        var visibility = new IssueVisibilitySettings { UserDetails = new UserDetails { UserId = "jdoe", Permissions = new ApplicationUserPermissions() }, FeatureVisibility = new FeatureState() };
+        var filter = new AdvancedIssueFilter { ShouldSuppressEmailNotifications = new BooleanFilter { Type = BooleanMatchType.IsTrue } };
+
+        await repository.Search(new AdvancedIssueRootFilter { Filter = filter, PageNumber = 1, PageSize = 10, Properties = { IncludeUdfs = false } }, visibility);
+
+        Assert.Contains("[Issues].[NoEmail] = @p", _db.Last.CommandText);
+    }
 }
