@@ -63,7 +63,7 @@ namespace Obverel.Domain.Business.ActiveDirectory
             {
                 GetObveRelToADMappings(serverId).ForEachWithIndex((mappingCollection, i) => mappingCollection.Value.ForEachWithIndex((mapping, x) => _mappingRepository.Delete(mapping.Value.ADTemplatesID, initiatingUserId)));
 
-                (await GetScheduledImports()).ForEachWithIndex((import, i) => _scheduledImportRepository.Delete(import.ScheduleID, initiatingUserId));
+                (await GetScheduledImports()).Where(import => import.ADParametersID == serverId).ForEachWithIndex((import, i) => _scheduledImportRepository.Delete(import.ScheduleID, initiatingUserId));
 
                 await _ldapSettingsRepository.Delete(serverId, initiatingUserId);
             });
