@@ -37,7 +37,7 @@ namespace Obverel.Domain.Business.Issues.Close
         {
             try
             {
-                var noteSeparator = _applicationParameterInteractor.GetApplicationParameterValueOrDefaultAsString(Globals.ApplicationParameter.NoteSeparatorCharacters);
+                var siteUrl = _applicationParameterInteractor.GetApplicationParameterValueOrDefaultAsString(Globals.ApplicationParameter.URL);
                 var allowNoteMetadata = _applicationParameterInteractor.GetApplicationParameterValueOrDefaultAsBoolean(Globals.ApplicationParameter.EnableRichTextNotes);
 
                 var notes = new List<Note>();
@@ -55,8 +55,8 @@ namespace Obverel.Domain.Business.Issues.Close
                         Description = duplicateIssue?.Description ?? string.Empty
                     };
 
-                    notes.Add(_noteFactory.CreateParentNote(context, initiatingUser.Id, noteSeparator, allowNoteMetadata));
-                    notes.Add(_noteFactory.CreateChildNote(context, initiatingUser.Id, noteSeparator, allowNoteMetadata));
+                    notes.Add(_noteFactory.CreateParentNote(context, initiatingUser.Id, siteUrl, allowNoteMetadata));
+                    notes.Add(_noteFactory.CreateChildNote(context, initiatingUser.Id, siteUrl, allowNoteMetadata));
                 }
 
                 await _noteRepository.CreateMany(notes, initiatingUser.Id, true);
