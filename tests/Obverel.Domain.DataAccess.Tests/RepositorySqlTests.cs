@@ -30,6 +30,7 @@ using Obverel.Domain.Models.Organization;
 using Obverel.Domain.Models.Permissions;
 using Obverel.Domain.Models.Subtypes;
 using Obverel.Domain.Models.Tasks;
+using Obverel.Domain.Models.User;
 using Obverel.Domain.Transactions;
 using Xunit;
 
@@ -92,6 +93,17 @@ public class RepositorySqlTests
         Assert.Contains("[O].[InternalIssues] = @p", sql);
         Assert.Contains("7", _db.Last.Values);
         Assert.Contains("False", _db.Last.Values);
+    }
+
+    [Fact]
+    public async Task PrimaryOrganizationForUser_FiltersTheUsersPrimaryOrganizationColumn()
+    {
+        var repository = new OrganizationRepository(_db, NullLogger<OrganizationRepository>.Instance);
+
+        await repository.GetPrimaryForUser(new UserFilter { PrimaryOrganizationId = new IntFilter { Type = IntMatchType.EqualTo, Values = [7] } });
+
+        Assert.Contains("[u].[PrimaryOrganizationID] = @p", _db.Last.CommandText);
+        Assert.Contains("7", _db.Last.Values);
     }
 
     [Fact]
