@@ -239,6 +239,16 @@ public class RepositorySqlTests
     }
 
     [Fact]
+    public async Task TabDelete_StopsBeforeDeletingTheRowsOfASystemTab()
+    {
+        var repository = new IssueHubTabsRepository(_db, NullLogger<IssueHubTabsRepository>.Instance, null);
+
+        await repository.DeleteTab("admin", Guid.NewGuid());
+
+        Assert.Matches(@"WHERE id = @id AND IsSystem = 1\) RETURN\s+DELETE FROM issueHubFilters", _db.Last.CommandText);
+    }
+
+    [Fact]
     public async Task SavingAnIssuesMultiSelectItemsDeletesOnlyThatIssuesUnselectedItems()
     {
         _db.Results.Enqueue(31);

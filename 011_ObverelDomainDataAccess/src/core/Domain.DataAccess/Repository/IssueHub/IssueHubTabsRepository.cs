@@ -342,6 +342,7 @@ namespace Obverel.Domain.DataAccess.Repository.IssueHub
         {
             return _connection.ExecuteAsync(@"
                 DECLARE @IssueHub_DeletesToAudit ctAdminAuditHistory_RowKeys
+                IF EXISTS (SELECT 1 FROM IssueHubTabs WHERE id = @id AND IsSystem = 1) RETURN
                
                 DELETE FROM issueHubFilters 
                     OUTPUT 'issueHubFilters' AS ChangedTable, DELETED.Id AS RowKey INTO @IssueHub_DeletesToAudit
