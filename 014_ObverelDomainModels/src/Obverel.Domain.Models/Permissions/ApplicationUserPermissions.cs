@@ -47,7 +47,7 @@ public class ApplicationUserPermissions
     }
     private IDictionary<string, bool> GetCalculatedPermissions()
     {
-        return GrantedPermissions.ToDictionary(p => p.PermissionName, p => p.IsPermissionGranted);
+        return GrantedPermissions.GroupBy(p => p.PermissionName).ToDictionary(g => g.Key, g => g.Any(p => p.IsPermissionGranted));
     }
 
     private Permission GetPermissions()
