@@ -15,6 +15,7 @@ namespace Obverel.Services.Email.Incoming.Common
     {
         private readonly List<T> _list = new List<T>();
         private readonly object _cacheLock = new object();
+        private readonly SemaphoreSlim _populateLock = new SemaphoreSlim(1, 1);
 
         /// <summary>
         ///     The number of times this instance has been populated with the
@@ -64,19 +65,28 @@ namespace Obverel.Services.Email.Incoming.Common
             Func<Task<IEnumerable<T>>> generator)
         {
             // Although adding an item to the cache requires a lock, it is not used for checking whether this item 
-            // should be added or not. Instead, an invariant value is used (i.e. `populated`). This prevents any 
-            // thread deadlock issues with quickly (un)locking and relocking while checking whether the items
-            // should be populated while simultaneously, another thread is trying to add items. Generally, it is a 
-            // performance gain to not perform these checks using the lock statement
+            // should be added or not. Instead, an invariant value is used (i.e. `populated`), checked and set under
+            // a semaphore that is awaited, so that a caller arriving while the generator runs waits for the items
+            // instead of reading an empty cache. `populated` is set only once the generator has succeeded, so a
+            // generator that throws leaves the cache to be populated by the next caller.
 
-            if (Interlocked.CompareExchange(ref _populated, 1, 0) == 0)
+            await _populateLock.WaitAsync();
+            try
             {
-                var list = await generator();
-
-                lock (_cacheLock)
+                if (_populated == 0)
                 {
-                    _list.AddRange(list);
+                    var list = await generator();
+
+                    lock (_cacheLock)
+                    {
+                        _list.AddRange(list);
+                    }
+                    _populated = 1;
                 }
+            }
+            finally
+            {
+                _populateLock.Release();
             }
 
             lock (_cacheLock)
