@@ -1,6 +1,7 @@
 using System.Security.Cryptography;
 using System.Text;
 using Microsoft.Extensions.DependencyInjection;
+using Microsoft.Extensions.Logging.Abstractions;
 using NSubstitute;
 using Obverel.Services.Email.Incoming.MessageProcessor;
 using Obverel.Domain.DataAccess.Models.Legacy.Users;
@@ -9,6 +10,7 @@ using Obverel.Services.Email.Incoming.Common.Configuration;
 using Obverel.Services.Email.Incoming.MessageProcessor.EmailNotifications;
 using Obverel.Services.Email.Incoming.MessageProcessor.MessageToken;
 using Obverel.Services.Email.Incoming.MessageProcessor.Repositories;
+using Obverel.Services.Email.Incoming.MessageProcessor.Repositories.Interfaces;
 using Obverel.Services.Email.Incoming.Tests.MessageProcessor.UserMapping;
 using Xunit;
 using static Obverel.MessageProcessor.Tests.ProcessorTestContext;
@@ -107,6 +109,19 @@ public class MessageProcessorTests
         await Process(Mail("Printer is on fire", author: "stranger@example.com"));
 
         await _context.Issues.Received(1).SaveIssue(Arg.Is<NewIssue>(i => i.SubmittedBy.Id == "helpdesk" && i.Description.Contains("stranger@example.com")));
+    }
+
+    [Fact]
+    public async Task ClosedIssueMatchingNoSurveyRuleCountsForNoSurvey()
+    {
+        var surveys = Substitute.For<ISurveyRepository>();
+        var otherClassRule = new SurveyRule(3, 0, 1, classId: 5, issueTypeId: 0, subStatusId: 0);
+        surveys.GetRules().Returns([otherClassRule]);
+        surveys.GetRuleBySurveyId(3).Returns(otherClassRule);
+
+        await new SurveySender(NullLogger<SurveySender>.Instance, surveys, _context.Parameters).SendSurveyInviteIfNeeded(7, 1, 2, null, Jane.Id);
+
+        await surveys.DidNotReceive().UpdateCloseCount(Arg.Any<int>(), Arg.Any<int>());
     }
 
     [Fact]
