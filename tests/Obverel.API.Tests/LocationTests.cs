@@ -1,8 +1,11 @@
 using System.Net;
 using System.Net.Http;
+using Microsoft.Extensions.DependencyInjection;
 using NSubstitute;
 using Obverel.API.Data.Models.Models.LocationModels;
+using Obverel.BusinessLogic;
 using Obverel.DataModels.DTOs;
+using Obverel.Domain.Common.Validation;
 using Xunit;
 
 namespace Obverel.API.Tests;
@@ -39,5 +42,17 @@ public class LocationTests
         Assert.Equal(HttpStatusCode.OK, response.StatusCode);
         await locations.Received(1).UpdateAndSaveAsync(Arg.Is<Location>(l =>
             l.LocationID == "HQ" && l.LocationName == "Main office" && l.LocationCity == "Leeds" && l.ModifiedBy == "API"));
+    }
+
+    /// <summary>A creation given no location is refused by the builder's validation (the data model is null), not ended by a null reference.</summary>
+    [Fact]
+    public async Task ACreationWithoutALocationIsRefusedAsInvalid()
+    {
+        using var scope = ApiV1Server.Provider.CreateScope();
+        var operations = scope.ServiceProvider.GetRequiredService<ILocationBusinessLayerOperationsAsync>();
+
+        var error = await Assert.ThrowsAsync<ModelValidationException>(() => operations.CreateLocationAsync(null));
+
+        Assert.Equal(DTOValidationResult.Categories.InvalidData, error.Category);
     }
 }
