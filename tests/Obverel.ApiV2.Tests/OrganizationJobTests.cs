@@ -1,5 +1,8 @@
 using System.Net;
+using Microsoft.Extensions.DependencyInjection;
 using NSubstitute;
+using Obverel.Domain.Business.Organizations.Interfaces;
+using Obverel.Domain.Business.Users.Interfaces;
 using Obverel.ApiV2.Site.Models.DTO.Organizations;
 using Obverel.ApiV2.Site.Models.DTO.Organizations.Udfs;
 using Obverel.ApiV2.Site.Models.DTO.UserDefinedFields.Values;
@@ -106,6 +109,21 @@ public class OrganizationJobTests : IClassFixture<LicensedApiV2Factory>
 
         Assert.True(status == HttpStatusCode.BadRequest, status + " " + body);
         await _organizations.DidNotReceive().GetPaged(Arg.Any<OrganizationFilter>());
+    }
+
+    /// <summary>The options of an organization list field, asked of the interactor (no API v2 route serves them) for page zero.</summary>
+    [Fact]
+    public async Task ListFieldOptionsAskedForPageZeroAreRefusedWithoutReadingThem()
+    {
+        _organizations.ClearReceivedCalls();
+        var admin = Substitute.For<IUserIds>();
+        admin.Id.Returns("admin");
+        using var scope = _factory.Services.CreateScope();
+
+        var response = await scope.ServiceProvider.GetRequiredService<IOrganizationInteractor>().GetPagedUserDefinedFieldListOptions(8, new ListUdfOptionFilter { PageNumber = 0 }, admin);
+
+        Assert.True(response.IsValidationError);
+        await _organizations.DidNotReceive().GetPagedUserDefinedFieldListOptions(Arg.Any<int>(), Arg.Any<ListUdfOptionFilter>());
     }
 
     [Fact]
