@@ -2,6 +2,7 @@ using System.Net;
 using System.Net.Http.Json;
 using NSubstitute;
 using NSubstitute.ClearExtensions;
+using Obverel.Domain.DataAccess.Repository.DateAndTime.Interfaces;
 using Obverel.Domain.DataAccess.Repository.Interfaces;
 using Obverel.Domain.DataAccess.Repository.SLA.Interfaces;
 using Obverel.Domain.Models;
@@ -67,6 +68,18 @@ public class ServiceLevelJobTests : IClassFixture<InDevelopmentApiV2Factory>
         Assert.Contains("\"iid\":8", body);
         Assert.Contains("\"comment\":\"Round the clock\"", body);
         Assert.Contains("\"createdDate\":\"2025-03-04T05:06:07+00:00\"", body);
+    }
+
+    [Fact]
+    public async Task AServiceLevelDateMarkedUtcIsReadInTheSystemZone()
+    {
+        _factory.Fake<ITimeZoneRepository>().GetTimeZoneNameFromTimeZoneId(Arg.Any<int>()).Returns("Tokyo Standard Time");
+        _serviceLevels.Search(Arg.Is<ServiceLevelRootFilter>(x => x.Filter.Id.Values.Single() == 8)).Returns(new Paged<ViewServiceLevel>(1,
+            new ViewServiceLevel { Id = 8, Name = "Gold", CreatedDate = new DateTime(2025, 3, 4, 5, 6, 7, DateTimeKind.Utc) }));
+
+        var response = await _factory.Client().GetAsync("/ServiceLevels/8");
+
+        Assert.Contains("\"createdDate\":\"2025-03-03T20:06:07+00:00\"", await Body(response, HttpStatusCode.OK));
     }
 
     [Fact]
